@@ -1,0 +1,1124 @@
+using System;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using SolriVan.Shared;
+using iServiceDatabase = SolriVan.Shared.iService.Database.Procedures;
+using SolriVan.Shared.iService.Objects;
+using SolriVan.iService.UpdateApp.Actions.Objects;
+using SolriVan.iService.UpdateApp.Navigation;
+using SolriVan.Shared.Database;
+using SolriVan.Shared.Database.Build;
+using Table = SolriVan.Shared.Database.Build.Tables.Table;
+using SolriVan.Shared.Database.Functions;
+using SolriVan.Shared.Database.Procedures;
+using Sample.GUI;
+
+namespace SolriVan.iService.UpdateApp.Tenant
+{
+    public class Version27 : VersionUtil
+    {
+        static string nameChat = "Chat";
+        static string nameFormsEngine = "FormsEngine";
+        static string nameCascadingDelete = "CascadingDelete";
+        static string nameCompositionAuditRemove = "CompositionAuditRemove";
+        static string nameHelpLinks = "HelpLinks";
+        static string nameContactDelete = "ContactDelete";
+        static string nameInteractionSearch = "InteractionSearch";
+        static string nameStockResponseLoad = "StockResponseLoad";
+        static string nameVariableCleanup = "VariableCleanup";
+        static string nameMessageQueueForm = "MessageQueueForm";
+        static string nameGetAllContact = "GetAllContact";
+        static string nameFindAnswerOptimization = "FindAnswerOptimization";
+        static string nameInteractionSearchURL = "InteractionSearchURL";
+        static string nameLazySessionLoading = "LazySessionLoading";
+        static string nameContactTypeLoading = "ContactTypeLoading";
+        static string nameDoUpdates = "DoUpdates";
+
+        static bool Chat(Form1.UpdateAction action, ref int updateCurrentIndex, ref bool haveUpdates, IListBox listBox, IError ierror, Context caller)
+        {
+            Context context = new Context(caller, ref nameChat);
+            try
+            {
+                if (!Actions.TableColumn.DoUpdateTableColumn("Chat", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new Actions.TableColumn.Column[]
+                {
+                    new Actions.TableColumn.Column("AgentsOptions", "isAvailable", "[bit]", false, "0", "0", null),
+                    new Actions.TableColumn.Column("StockResponses", "description", "[nvarchar] (256)", true),
+                    new Actions.TableColumn.Column("AgentsOptions", "maxChats", "[int]", false, "4", "4", null)
+                })) return false;
+                if (!Actions.TableAdd.DoUpdateTableAdd("Chat", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new Table[]
+                {
+                    new Table("AgentsAvailabilityAudit",
+                        Tables.Fields
+                        (
+                            "[ID] [int] IDENTITY (1, 1) NOT NULL",
+                            "[modifyTime] [datetime] NOT NULL",
+                            "[modifierContactID] [int] NULL",
+                            "[contactID] [int] NOT NULL",
+                            "[isAvailable] [bit] NOT NULL"
+                        ),
+                        Tables.Constraints
+                        (
+                            "CONSTRAINT [PK_AgentsAvailabilityAudit] PRIMARY KEY CLUSTERED ([ID]) ON [PRIMARY]"
+                        ),
+                        Tables.ForeignKeys
+                        (
+                            new Table.ForeignKeyConstraint("FK_AgentsAvailabilityAudit_contactID", "contactID", "Contacts", "ID"),
+                            new Table.ForeignKeyConstraint("FK_AgentsAvailabilityAudit_modifierContactID", "modifierContactID", "Contacts", "ID")
+                        )
+                    ),
+                    new Table("InteractionsChats",
+                        Tables.Fields
+                        (
+                            "[interactionID] [int] NOT NULL UNIQUE NONCLUSTERED",
+                            "[chatGuid] [nvarchar] (64) NULL",
+                            "[startTime] [datetime] NULL"
+                        ),
+                        Tables.Constraints(),
+                        Tables.ForeignKeys
+                        (
+                            new Table.ForeignKeyConstraint("FK_InteractionsChats_interactionID",
+                                "interactionID", "Interactions", "ID", true)
+                        ),
+                        Tables.Indexes
+                        (
+                            new Table.Index(false, Columns("interactionID"), "CI_InteractionsChats_interactionID"),
+                            new Table.Index(true, Columns("chatGuid"), "CI_InteractionsChats_chatGuid")
+                        )
+                    ),
+                    new Table("InteractionsChatsMessages",
+                        Tables.Fields
+                        (
+                            "[ID] [int] IDENTITY (1, 1) NOT NULL",
+                            "[interactionID] [int] NOT NULL",
+                            "[contactID] [int] NOT NULL",
+                            "[time] [datetime] NOT NULL",
+                            "[messageHtml] [ntext] NOT NULL"
+                        ),
+                        Tables.Constraints
+                        (
+                            "CONSTRAINT [PK_InteractionsChatsMessages] PRIMARY KEY CLUSTERED ([ID]) ON [PRIMARY]"
+                        ),
+                        Tables.ForeignKeys
+                        (
+                            new Table.ForeignKeyConstraint("FK_InteractionsChatsMessages_interactionID",
+                                "interactionID", "Interactions", "ID", true),
+                            new Table.ForeignKeyConstraint("FK_InteractionsChatsMessages_contactID",
+                                "contactID", "Contacts", "ID")
+                        ),
+                        Tables.Indexes
+                        (
+                            new Table.Index(true, Columns("interactionID"), "CI_InteractionsChatsMessages_interactionID")
+                        )
+                    )
+                })) return false;
+                if (!Actions.TableColumn.DoUpdateTableColumn("Chat", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new Actions.TableColumn.Column[]
+                {
+                    new Actions.TableColumn.Column("InteractionsChats", "keepAliveTime", "[datetime]", true)
+                })) return false;
+                if (!Actions.Procedures.DoUpdateStoredProcedures("Chat", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new ProcedureBase[]
+                {
+                    new Procedure<IntStringID>("iServiceAgentsGetForChat", false,
+                        Parameters
+                        (
+                            "@topicID int"
+                        ),
+                    @"CREATE TABLE #allaccess (agentID int, segmentID int )
+                    CREATE TABLE #allskills (agentID int, skillID int )
+                    EXEC iService_SubComputeAccessAll
+                    EXEC iService_SubComputeSkillsAll
+                    CREATE TABLE #needskills (skillID int )
+                    INSERT INTO #needskills (skillID) SELECT ts.skillID FROM TopicsSkills ts WHERE ts.ownerTopicID = @topicID
+                    SELECT DISTINCT ao.contactID FROM AgentsOptions ao, #allaccess aa, Topics t WHERE ao.isAvailable = 1 AND ao.contactID = aa.agentID AND aa.segmentID = t.segmentID AND t.ID = @topicID 
+	                    AND ao.contactID NOT IN (SELECT ao.contactID FROM AgentsOptions ao, #needskills ns WHERE ns.skillID NOT IN (SELECT skillID FROM #allskills s WHERE s.agentID = ao.contactID))
+                    DROP TABLE #needskills
+                    DROP TABLE #allskills
+                    DROP TABLE #allaccess"),
+                    new Procedure<IntStringID, string>("iServiceInteractionsChatsCreate", true,
+                        Parameters
+                        (
+                            "@interactionID int",
+                            "@chatGuid nvarchar(64)"
+                        ),
+                    @"INSERT INTO InteractionsChats(interactionID, chatGuid) VALUES(@interactionID, @chatGuid)"),
+                    new Procedure<string, DateTime?, DateTime?, bool>("iServiceInteractionsSearchType", false,
+                        Parameters
+                        (
+                            "@typeName nvarchar(64)",
+                            "@timeStart datetime",
+                            "@timeEnd datetime",
+                            "@combineResults bit"
+                        ),
+                    iServiceDatabase.SearchProcedureBody("i.ID", "Interactions i, Topics t, #access a, InteractionTypes it", "i.ID", "i.timeStamp", "i.topicID = t.ID AND t.segmentID = a.segmentID AND i.type = it.ID AND it.name = @typeName")),
+                    new Procedure<IntStringID, IntStringID, DateTime?, DateTime?, bool>("iServiceInteractionsSearchInbox", false,
+                        Parameters
+                        (
+                            "@agentID int",
+                            "@statusID int",
+                            "@timeStart datetime",
+                            "@timeEnd datetime",
+                            "@combineResults bit"
+                        ),
+                    iServiceDatabase.SearchProcedureBody("DISTINCT i.ID", "Interactions i", "i.ID", "i.timeStamp", "i.assignedToContactID = @agentID AND i.statusID = @statusID")),
+                    new Procedure<IntStringID>("iServiceWebsitesGetByID", false,
+                        Parameters
+                        (
+                            "@websiteID int"
+                        ),
+                    "SELECT name, style, passwordResetMailboxID, passwordResetAutoResponseID, alsoUseDefaultCSS, urlForwardExternal, urlFindAnswerArticle, spamPolicyUrl, registrationFormID FROM Websites WHERE ID = @websiteID"),
+                    //Chat procedures.
+                    new Procedure<IntStringID, DateTime>("iServiceInteractionsChatsAnswer", true,
+                        Parameters
+                        (
+                            "@interactionID int",
+                            "@time datetime"
+                        ),
+                    @"UPDATE InteractionsChats SET startTime = @time WHERE interactionID = @interactionID"),
+                    new Procedure<string>("iServiceInteractionsChatsFind", false,
+                        Parameters
+                        (
+                            "@chatGuid nvarchar(64)"
+                        ),
+                    @"SELECT interactionID FROM InteractionsChats WHERE chatGuid = @chatGuid"),
+                    new Procedure<string, DateTime>("iServiceInteractionsChatsKeepAlive", false,
+                        Parameters
+                        (
+                            "@interactionID int",
+                            "@keepAliveTime datetime"
+                        ),
+                    @"UPDATE InteractionsChats SET keepAliveTime = @keepAliveTime WHERE interactionID = @interactionID"),
+                    new Procedure<IntStringID, IntStringID, DateTime>("iServiceInteractionsChatsGetOld", false,
+                        Parameters(
+                            "@status1 int",
+                            "@status2 int",
+                            "@oldTime datetime"
+                        ),
+                    "SELECT c.interactionID FROM Interactions i, InteractionsChats c WHERE i.ID = c.interactionID AND (i.statusID = @status1 OR i.statusID = @status2) AND (c.keepAliveTime < @oldTime OR c.keepAliveTime IS NULL)"),
+                    new Procedure<IntStringID>("iServiceDepartmentsGetByID", true,
+                        Parameters
+                        (
+                            "@departmentID int"
+                        ),
+                    @"SELECT name FROM Departments WHERE ID = @departmentID
+                    SELECT skillID FROM DepartmentsSkills WHERE departmentID = @departmentID
+                    SELECT segmentID FROM DepartmentsSegments WHERE departmentID = @departmentID"),
+                    new Procedure<IntStringID, string, string, string>("iServiceStockResponsesModify", true,
+                        Parameters
+                        (
+                            "@stockResponseID int",
+                            "@name nvarchar(128)",
+                            "@bodyHtml ntext",
+                            "@description nvarchar(256)"
+                        ),
+                    "UPDATE StockResponses SET bodyHtml = @bodyHtml, name = @name, description = @description WHERE ID = @stockResponseID"),
+                    new Procedure<IntStringID>("iServiceAutoResponsesGetByID", false,
+                        Parameters
+                        (
+                            "@responseID int"
+                        ),
+                    @"SELECT name, description, subject, bodyHtml, noReply FROM AutoResponses WHERE ID = @responseID
+                    SELECT listName FROM AutoResponsesIncludeList WHERE responseID = @responseID"),
+                    new Procedure<IntStringID, IntStringID, DateTime, string>("iServiceInteractionsChatsMessage", false,
+                        Parameters
+                        (
+                            "@interactionID int",
+                            "@contactID int",
+                            "@time datetime",
+                            "@messageHtml ntext"
+                        ),
+                    @"INSERT INTO InteractionsChatsMessages(interactionID, contactID, time, messageHtml) VALUES(@interactionID, @contactID, @time, @messageHtml)"),
+                    new Procedure<IntStringID, IntStringID, IntStringID, IntStringID>("iService_SubMyAccountFilter", false,
+                        Parameters
+                        (
+                            "@statusSent int",
+                            "@statusSentWaiting int",
+                            "@statusPublicNote int",
+                            "@statusPrivateNote int"
+                        ),
+                    @"CREATE TABLE #FilterIDs ( [interactionID] [int] )
+                    INSERT INTO #FilterIDs (interactionID) SELECT DISTINCT z.interactionID FROM #AllIDs z, InteractionsEmails e, Interactions i WHERE z.interactionID = e.interactionID AND e.interactionID = i.ID AND i.statusID <> @statusPrivateNote
+                    INSERT INTO #FilterIDs (interactionID) SELECT DISTINCT z.interactionID FROM #AllIDs z, InteractionsResponses r WHERE z.interactionID = r.interactionID AND r.wasToCustomer = 1
+                    INSERT INTO #FilterIDs (interactionID) SELECT DISTINCT z.interactionID FROM #AllIDs z, InteractionsQuestions q WHERE z.interactionID = q.interactionID
+                    INSERT INTO #FilterIDs (interactionID) SELECT DISTINCT z.interactionID FROM #AllIDs z, InteractionsChats c WHERE z.interactionID = c.interactionID
+                    INSERT INTO #FilterIDs (interactionID) SELECT DISTINCT z.interactionID FROM #AllIDs z, InteractionsCompositions c, Interactions i WHERE i.ID = z.interactionID AND i.ID = c.interactionID AND (i.statusID = @statusSent OR i.statusID = @statusSentWaiting OR i.statusID = @statusPublicNote) AND z.interactionID NOT IN (SELECT z.interactionID FROM #AllIDs z, InteractionsResponses r WHERE z.interactionID = r.interactionID AND r.wasToCustomer = 0)
+                    DELETE FROM #AllIDs
+                    INSERT INTO #AllIDs (interactionID) SELECT DISTINCT interactionID FROM #FilterIDs
+                    DROP TABLE #FilterIDs"),
+                    new Procedure<IntStringID, bool, IntStringID, DateTime>("iServiceAgentsOptionsSetAvailable", true,
+                        Parameters
+                        (
+                            "@contactID int",
+                            "@isAvailable bit",
+                            "@modifierContactID int",
+                            "@modifyTime datetime"
+                        ),
+                    @"IF (SELECT isAvailable FROM AgentsOptions WHERE contactID = @contactID) <> @isAvailable
+                    BEGIN
+                        INSERT INTO AgentsAvailabilityAudit(modifyTime, modifierContactID, contactID, isAvailable) VALUES(@modifyTime, @modifierContactID, @contactID, @isAvailable)
+                    END
+                    UPDATE AgentsOptions SET isAvailable = @isAvailable WHERE contactID = @contactID")
+                })) return false;
+                if (!Actions.Procedures.DoUpdateStoredProceduresDelete("Chat", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new string[]
+                {
+                    "iServiceInteractionsAttachmentsList",
+                    "iServiceInteractionsCompositionsGet",
+                    "iServiceInteractionsEmailsGet",
+                    "iServiceInteractionsEmailsBodiesDecodedGet",
+                    "iServiceInteractionsFindAnswersGet",
+                    "iServiceInteractionsQuestionsGet",
+                    "iServiceInteractionsResponsesGet",
+                    "iServiceDepartmentsSkillsGet",
+                    "iServiceDepartmentsSegmentsGet",
+                    "iServiceAutoResponsesIncludeListGet"
+                })) return false;
+                if (!Actions.InteractionType.DoUpdateInteractionType("Chat", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context,
+                        Strings
+                        (
+                            "Chat"
+                        )
+                    )) return false;
+                if (!Actions.InteractionStatus.DoUpdateInteractionStatus("Chat", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context,
+                        Strings
+                        (
+                            "ChatWaiting",
+                            "ChatInProgress"
+                        )
+                    )) return false;
+                if (!Actions.DescriptionCode.DoUpdateDescriptionCode("Chat", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context,
+                        Strings
+                        (
+                            "ChatStart",
+                            "Chat Get Next",
+                            "Chat Dead",
+                            "Chat End"
+                        )
+                    )) return false;
+                if (!Actions.AccessRight.DoUpdateAccessRight("Chat", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new AccessRights.SystemRight[]
+                {
+                    context.tenant.accessRights.rightChatAnswer,
+                    context.tenant.accessRights.rightTabMessageQueueSuperviseChat
+                })) return false;
+                return true;
+            }
+            catch (Exception e)
+            {
+                return ierror.ExceptionError(context, e);
+            }
+        }
+
+        static bool FormsEngine(Form1.UpdateAction action, ref int updateCurrentIndex, ref bool haveUpdates, IListBox listBox, IError ierror, Context caller)
+        {
+            Context context = new Context(caller, ref nameFormsEngine);
+            try
+            {
+                if (!Actions.VariableAlter.DoUpdateVariables("Form processing", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new Actions.VariableAlter.Variable[]
+                {
+                    //Alert
+                    new Actions.VariableAlter.Variable(@"[$]Alert ?Items[$]", delegate(Match match) { return "$repeat -alertitems$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Alert ?Items ?End[$]", delegate(Match match) { return "$endrepeat$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Alert ?Name[$]", delegate(Match match) { return "$value -alert(name)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Alert ?Count[$]", delegate(Match match) { return "$value -alert(count)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Alert ?Item ?ID[$]", delegate(Match match) { return "$value -alertitem(id)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Alert ?Item ?Agent[$]", delegate(Match match) { return "$value -alertitem(agent)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Alert ?Item ?Name[$]", delegate(Match match) { return "$value -alertitem(name)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Alert ?Item ?Email[$]", delegate(Match match) { return "$value -alertitem(email)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Alert ?Item ?Subject[$]", delegate(Match match) { return "$value -alertitem(subject)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Alert ?Item ?Time[$]", delegate(Match match) { return "$value -alertitem(time)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Alert ?Item ?Date[$]", delegate(Match match) { return "$value -alertitem(date)$"; }),
+                    //Confirmation 
+                    new Actions.VariableAlter.Variable(@"[$]Today[$]", delegate(Match match) { return "$value -today$"; }),
+                    //Notify
+                    new Actions.VariableAlter.Variable(@"[$]Notify ?Response ?ID[$]", delegate(Match match) { return "$value -notifyresponse(id)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Notify ?Response ?Body[$]", delegate(Match match) { return "$value -notifyresponse(body)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Notify ?Response ?Body ?At ?Start[$]", delegate(Match match) { return "$value -notifyresponse(bodyatstart)$"; }),
+                    //Outbound
+                    new Actions.VariableAlter.Variable(@"[$]Forward ?URL[$]", delegate(Match match) { return "$value -forwardexternal(url)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Forward ?ID[$]", delegate(Match match) { return "$value -forwardexternal(id)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Forward ?GUID[$]", delegate(Match match) { return "$value -forwardexternal(guid)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Forwarding ?Agent ?Name[$]", delegate(Match match) { return "$value -forwardexternal(agentname)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Forwarding ?Agent ?Email[$]", delegate(Match match) { return "$value -forwardexternal(agentemail)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Forwarding ?Agent ?Private ?Comments[$]", delegate(Match match) { return "$value -forwardexternal(agentcomments)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Reset ?URL[$]", delegate(Match match) { return "$value -passwordreset(url)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Reset ?GUID[$]", delegate(Match match) { return "$value -passwordreset(guid)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Reset ?IP[$]", delegate(Match match) { return "$value -passwordreset(ipaddress)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Ref[$]", delegate(Match match) { return "$value -question(ref)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Original ?Subject[$]", delegate(Match match) { return "$value -question(subject)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Original ?Date[$]", delegate(Match match) { return "$value -question(date)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Original ?Time[$]", delegate(Match match) { return "$value -question(time)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Original ?Body[$]", delegate(Match match) { return "$value -question(body)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Quoted ?Question[$]", delegate(Match match) { return "$value -question(quotedbody)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Article ?URL[$]", delegate(Match match) { return "$value -article(url)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Article ?ID[$]", delegate(Match match) { return "$value -article(id)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Topic ?ID[$]", delegate(Match match) { return "$value -article(topicid)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Email[$]", delegate(Match match) { return "$value -question(fromemail)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Mailbox[$]", delegate(Match match) { return "$value -question(mailbox)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]name[$]", delegate(Match match) { return "$value -customer(name)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Company[$]", delegate(Match match) { return "$value -customer(company)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]first ?name[$]", delegate(Match match) { return "$value -customer(firstname)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Last ?Name[$]", delegate(Match match) { return "$value -customer(lastname)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Password[$]", delegate(Match match) { return "$value -customer(password)$"; }),
+                    //Multi formatted contact and question properties
+                    new Actions.VariableAlter.Variable(@"[$]Contact ?Property([- ]?((?<id>\d+)|'(?<name>[^']+)'))?[$]",
+                        delegate(Match match) { return match.Groups["id"].Value.Length > 0 ? "$value -customer(property" + match.Groups["id"].Value + ")$" : match.Groups["name"].Value.Length > 0 ? "$value -customer(property'" + match.Groups["name"].Value + "')$" : "$value -customer(property)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]Interaction ?Property([- ]?((?<id>\d+)|'(?<name>[^']+)'))?[$]",
+                        delegate(Match match) { return match.Groups["id"].Value.Length > 0 ? "$value -question(property" + match.Groups["id"].Value + ")$" : match.Groups["name"].Value.Length > 0 ? "$value -question(property'" + match.Groups["name"].Value + "')$" : "$value -question(property)$"; }),
+                    new Actions.VariableAlter.Variable(@"[$]value +(-(?<propsourceparam>(customer|question|answer)) *(\((property)\)) *((?<propid>\d+)|('(?<propname>[^']+)')))[$]",
+                        delegate(Match match) { return match.Groups["propid"].Value.Length > 0 ? "$value -" + match.Groups["propsourceparam"].Value + "(property" + match.Groups["propid"].Value + ")$" : match.Groups["propname"].Value.Length > 0 ? "$value -" + match.Groups["propsourceparam"].Value + "(property'" + match.Groups["propname"].Value + "')$" : "$value -" + match.Groups["propsourceparam"].Value + "(property)$"; }),
+                    //Stock responses
+                    new Actions.VariableAlter.Variable(@"[<$]stock ?((?<id>[1-9]\d*)|('(?<name>[^']+)'))+[>$]", delegate(Match match) { string id = match.Groups["id"].Value; string name = match.Groups["name"].Value; return "$stock" + (id.Length > 0 ? " -id'" + id + "'" : "") + (name.Length > 0 ? " -name'" + name + "'" : "") + "$"; })
+                })) return false;
+                if (!Actions.TableColumn.DoUpdateTableColumn("Form processing", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new Actions.TableColumn.Column[]
+                {
+                    new Actions.TableColumn.Column("MassMailing", "websiteID", "[int]", true)
+                })) return false;
+                if (!Actions.Procedures.DoUpdateStoredProcedures("Form processing", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new ProcedureBase[]
+                {
+                    //Mass mailing creation.
+                    new Procedure<IntStringID, IntStringID, IntStringID, IntStringID, int, string, DateTime>("iServiceMassMailingCreateArticleUpdate", true,
+                        Parameters
+                        (
+                            "@websiteID int",
+                            "@agentID int",
+                            "@articleID int",
+                            "@notificationID int",
+                            "@magic int",
+                            "@mailingListName nvarchar(256)",
+                            "@timeStamp datetime"
+                        ),
+                    @"INSERT INTO MassMailing(websiteID, agentID, articleID, notificationID, magic, mailingListName, timeStamp) VALUES(@websiteID, @agentID, @articleID, @notificationID, @magic, @mailingListName, @timeStamp)
+                    SELECT ID FROM MassMailing WHERE magic = @magic"),
+                    new Procedure<IntStringID, IntStringID, IntStringID, int, IntStringID, string, string, string, DateTime>("iServiceMassMailingCreateMailing", true,
+                        Parameters
+                        (
+                            "@websiteID int",
+                            "@agentID int",
+                            "@mailingID int",
+                            "@magic int",
+                            "@mailingListID int",
+                            "@mailingListName nvarchar(256)",
+                            "@messageName nvarchar(256)",
+                            "@criteriaName nvarchar(256)",
+                            "@timeStamp datetime"
+                        ),
+                    @"INSERT INTO MassMailing(websiteID, agentID, mailingID, magic, mailingListID, mailingListName, messageName, criteriaName, timeStamp) VALUES(@websiteID, @agentID, @mailingID, @magic, @mailingListID, @mailingListName, @messageName, @criteriaName, @timeStamp)
+                    SELECT ID FROM MassMailing WHERE magic = @magic"),
+                    new Procedure<IntStringID, IntStringID, IntStringID, IntStringID, string, string, int, DateTime>("iServiceMassMailingCreateCampaign", true,
+                        Parameters
+                        (
+                            "@websiteID int",
+                            "@messageID int",
+                            "@mailboxID int",
+                            "@campaignID int",
+                            "@messageName nvarchar(256)",
+                            "@campaignName nvarchar(256)",
+                            "@magic int",
+                            "@timeStamp datetime"
+                        ),
+                    @"INSERT INTO MassMailing(websiteID, messageID, mailboxID, campaignID, messageName, campaignName, magic, timeStamp) VALUES(@websiteID, @messageID, @mailboxID, @campaignID, @messageName, @campaignName, @magic, @timeStamp)
+                    SELECT ID FROM MassMailing WHERE magic = @magic"),
+                    new Procedure<IntStringID>("iServiceMassMailingGet", false,
+                        Parameters
+                        (
+                            "@mailingID int"
+                        ),
+                    @"SELECT agentID, articleID, notificationID, mailingID, mailingListID, messageID, mailboxID, campaignID, websiteID FROM MassMailing WHERE ID = @mailingID")
+                })) return false;
+                return true;
+            }
+            catch (Exception e)
+            {
+                return ierror.ExceptionError(context, e);
+            }
+        }
+
+        static bool CascadingDelete(Form1.UpdateAction action, ref int updateCurrentIndex, ref bool haveUpdates, IListBox listBox, IError ierror, Context caller)
+        {
+            Context context = new Context(caller, ref nameCascadingDelete);
+            try
+            {
+                if (!Actions.ForeignKey.DoUpdateForeignKey("Cascading Deletes", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new Actions.ForeignKey.Table[]
+                {
+                    new Actions.ForeignKey.Table("InteractionsAttachments",
+                        new Table.ForeignKeyConstraint("FK_InteractionsAttachments_interactionID", "interactionID", "Interactions", "ID"),
+                        new Table.ForeignKeyConstraint("FKCD_InteractionsAttachments_rawMessageFragmentID", "rawMessageFragmentID", "RawMessagesFragments", "ID", true),
+                        new Table.ForeignKeyConstraint("FK_InteractionsAttachments_fileID", "fileID", "Files", "ID")),
+                    new Actions.ForeignKey.Table("InteractionsEmails",
+                        new Table.ForeignKeyConstraint("FKCD_InteractionsEmails_rawMessageID", "rawMessageID", "RawMessages", "ID", true),
+                        new Table.ForeignKeyConstraint("FK_InteractionsEmails_interactionID", "interactionID", "Interactions", "ID")),
+                    new Actions.ForeignKey.Table("InteractionsResponses",
+                        new Table.ForeignKeyConstraint("FK_InteractionsResponses_interactionID", "interactionID", "Interactions", "ID"),
+                        new Table.ForeignKeyConstraint("FKCD_InteractionsResponses_smtpMessageID", "smtpMessageID", "SmtpOut", "ID", true),
+                        new Table.ForeignKeyConstraint("FK_InteractionsResponses_autoResponseID", "autoResponseID", "AutoResponses", "ID")),
+                    new Actions.ForeignKey.Table("SmtpOutFailure",
+                        new Table.ForeignKeyConstraint("FKCD_SmtpOutFailure_smtpMessageID", "smtpMessageID", "SmtpOut", "ID", true)),
+                    new Actions.ForeignKey.Table("RawMessages",
+                        new Table.ForeignKeyConstraint("FK_RawMessages_mailboxID", "mailboxID", "Mailboxes", "ID"),
+                        new Table.ForeignKeyConstraint("FKCD_RawMessages_filesRawMessageID", "textFileID", "FilesRawMessages", "ID", true)),
+                    new Actions.ForeignKey.Table("RawMessagesFragments",
+                        new Table.ForeignKeyConstraint("FKCD_RawMessagesFragments_rawMessageID", "rawMessageID", "RawMessages", "ID", true)),
+                    new Actions.ForeignKey.Table("InteractionsChats",
+                        new Table.ForeignKeyConstraint("FKCD_InteractionsChats_interactionID", "interactionID", "Interactions", "ID", true)),
+                    new Actions.ForeignKey.Table("InteractionsChatsMessages",
+                        new Table.ForeignKeyConstraint("FKCD_InteractionsChatsMessages_interactionID", "interactionID", "Interactions", "ID", true),
+                        new Table.ForeignKeyConstraint("FK_InteractionsChatsMessages_contactID", "contactID", "Contacts", "ID"))
+                })) return false;
+                if (!Actions.Indexes.DoUpdateIndexes("Cascading Deletes", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new Actions.Indexes.Index[]
+                {
+                    new Actions.Indexes.Index("InteractionsEmails", Columns("rawMessageID"), "NCI_InteractionsEmails_rawMessageID_interactionID", Columns("interactionID"), true),
+                    new Actions.Indexes.Index("InteractionsResponses", true, Columns("smtpMessageID"), "NCI_InteractionsResponses_smtpMessageID", true),
+                    new Actions.Indexes.Index("MassMailingLinks", Columns("interactionID"), "NCI_MassMailingLinks_interactionID_ID", Columns("ID"), true),
+                    new Actions.Indexes.Index("InteractionsAttachments", Columns("rawMessageFragmentID"), "NCI_InteractionsAttachments_rawMessageFragmentID_ID", Columns("ID"), true),
+                    new Actions.Indexes.Index("InteractionsCompositions", false, Columns("interactionID"), "CI_InteractionsCompositions_interactionID", true),
+                    new Actions.Indexes.Index("InteractionsCompositions", true, Columns("bodyFileID"), "NCI_InteractionsCompositions_bodyFileID", true),
+                    new Actions.Indexes.Index("InteractionsCompositions", true, Columns("bodyHtmlFileID"), "NCI_InteractionsCompositions_bodyHtmlFileID", true),
+                    new Actions.Indexes.Index("InteractionsCompositions", true, Columns("noteFileID"), "NCI_InteractionsCompositions_noteFileID", true)
+                })) return false;
+                if (!Actions.Procedures.DoUpdateStoredProcedures("Cascading Deletes", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new ProcedureBase[]
+                {
+                    new Procedure<string, int>("iServiceInteractionsMassDelete", true,
+                        Parameters
+                        (
+                            "@WhereClause nvarchar(512)",
+                            "@Max INT"
+                        ),
+                    @"SET NOCOUNT ON; 
+
+                    DECLARE @RowCount INT 
+                    DECLARE @MaxRows INT 
+                    DECLARE @theID INT 
+                    DECLARE @SearchStr NVARCHAR(640) 
+                    DECLARE @ReturnStr NVARCHAR(640) 
+
+                    CREATE TABLE #List (rownum INT IDENTITY (1,1) PRIMARY KEY NOT NULL, theID INT) 
+                    --Note: Prevents FindAnswers (type 10) from being deleted
+                    SELECT @SearchStr = 'INSERT INTO #List (theID) SELECT TOP ' + CAST(@Max AS NVARCHAR) + ' i.ID FROM dbo.Interactions i, dbo.InteractionTypes t WHERE i.type = t.ID AND t.name != ''Find Answer'' AND ' + @WhereClause 
+                    EXEC (@SearchStr) 
+
+                    SELECT @RowCount = 1 
+                    SELECT @MaxRows = count(*) FROM #List 
+
+                    WHILE @RowCount <= @MaxRows 
+                    BEGIN 
+                    SELECT @theID = theID FROM #List WHERE rownum = @RowCount 
+                    EXEC dbo.iServiceInteractionsDelete @theID 
+                    SELECT @RowCount = @RowCount + 1 
+                    END 
+
+                    DROP TABLE #List 
+
+                    SELECT @SearchStr = 'SELECT count(*) FROM dbo.Interactions i, dbo.InteractionTypes t WHERE i.type = t.ID AND t.name != ''Find Answer'' AND ' + REPLACE(@WhereClause, 'order by', '--') 
+
+                    SET NOCOUNT ON; 
+
+                    EXEC (@SearchStr)")
+                })) return false;
+                return true;
+            }
+            catch (Exception e)
+            {
+                return ierror.ExceptionError(context, e);
+            }
+        }
+
+        static bool CompositionAuditRemove(Form1.UpdateAction action, ref int updateCurrentIndex, ref bool haveUpdates, IListBox listBox, IError ierror, Context caller)
+        {
+            Context context = new Context(caller, ref nameCompositionAuditRemove);
+            try
+            {
+                if (!Actions.TableColumn.DoUpdateTableColumn("Composition Audit Remove", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new Actions.TableColumn.Column[]
+                {
+                    new Actions.TableColumn.Column("InteractionsFindAnswers", "modifyTime", "[datetime]", true)
+                })) return false;
+                if (!Actions.TableDrop.DoUpdateTableDrop("Composition Audit Remove", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, null, new string[]
+                {
+                    "InteractionsCompositionsAudit"
+                })) return false;
+                if (!Actions.Procedures.DoUpdateStoredProcedures("Composition Audit Remove", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new ProcedureBase[]
+                {
+                    new Procedure<IntStringID, bool, DateTime>("iServiceInteractionsFindAnswersModify", true,
+                        Parameters
+                        (
+                            "@interactionID int",
+                            "@isPublic bit",
+                            "@modifyTime datetime"
+                        ),
+                    @"UPDATE InteractionsFindAnswers SET isPublic = @isPublic, modifyTime = @modifyTime WHERE interactionID = @interactionID")
+                })) return false;
+                return true;
+            }
+            catch (Exception e)
+            {
+                return ierror.ExceptionError(context, e);
+            }
+        }
+
+        static bool HelpLinks(Form1.UpdateAction action, ref int updateCurrentIndex, ref bool haveUpdates, IListBox listBox, IError ierror, Context caller)
+        {
+            Context context = new Context(caller, ref nameHelpLinks);
+            try
+            {
+                if (!Actions.Procedures.DoUpdateStoredProceduresDelete("Help Links", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new string[]
+                {
+                    "iServiceApplicationDataGet",
+                    "iServiceApplicationDataList",
+                    "iServiceApplicationDataSet"
+                })) return false;
+                if (!Actions.TableDrop.DoUpdateTableDrop("Help Links", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, null, new string[]
+                {
+                    "ApplicationData"
+                })) return false;
+                return true;
+            }
+            catch (Exception e)
+            {
+                return ierror.ExceptionError(context, e);
+            }
+        }
+
+        static bool ContactDelete(Form1.UpdateAction action, ref int updateCurrentIndex, ref bool haveUpdates, IListBox listBox, IError ierror, Context caller)
+        {
+            Context context = new Context(caller, ref nameContactDelete);
+            try
+            {
+                if (!Actions.ForeignKey.DoUpdateForeignKey("Contact Delete", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new Actions.ForeignKey.Table[]
+                {
+                    new Actions.ForeignKey.Table("AgentsDepartments",
+                        new Table.ForeignKeyConstraint("FKCD_AgentsDepartments_contactID", "contactID", "Contacts", "ID", true),
+                        new Table.ForeignKeyConstraint("FK_AgentsDepartments_departmentID", "departmentID", "Departments", "ID")),
+                    new Actions.ForeignKey.Table("AgentsOptions",
+                        new Table.ForeignKeyConstraint("FKCD_AgentsOptions_contactID", "contactID", "Contacts", "ID", true)),
+                    new Actions.ForeignKey.Table("AgentsSegments",
+                        new Table.ForeignKeyConstraint("FKCD_AgentsSegments_contactID", "contactID", "Contacts", "ID", true),
+                        new Table.ForeignKeyConstraint("FK_AgentsSegments_segmentID", "segmentID", "Segments", "ID")),
+                    new Actions.ForeignKey.Table("AgentsSkills",
+                        new Table.ForeignKeyConstraint("FKCD_AgentsSkills_contactID", "contactID", "Contacts", "ID", true),
+                        new Table.ForeignKeyConstraint("FK_AgentsSkills_skillID", "skillID", "Skills", "ID")),
+                    new Actions.ForeignKey.Table("StockResponses",
+                        new Table.ForeignKeyConstraint("FK_StockResponses_ownerSegmentID", "ownerSegmentID", "Segments", "ID"),
+                        new Table.ForeignKeyConstraint("FKCD_StockResponses_ownerContactID", "ownerContactID", "Contacts", "ID", true)),
+                    new Actions.ForeignKey.Table("ContactsLogins",
+                        new Table.ForeignKeyConstraint("FKCD_ContactsLogins_contactID", "contactID", "Contacts", "ID", true)),
+                    new Actions.ForeignKey.Table("ContactsPassword", 
+                        new Table.ForeignKeyConstraint("FKCD_ContactsPassword_contactID", "contactID", "Contacts", "ID", true)),
+                    new Actions.ForeignKey.Table("ContactsProperties",
+                        new Table.ForeignKeyConstraint("FKCD_ContactsProperties_contactID", "contactID", "Contacts", "ID", true),
+                        new Table.ForeignKeyConstraint("FK_ContactsProperties_propertyID", "propertyID", "ContactPropertyDefinitions", "ID")),
+                    new Actions.ForeignKey.Table("ContactsPropertiesAudit",
+                        new Table.ForeignKeyConstraint("FK_ContactsPropertiesAudit_modifierContactID", "modifierContactID", "Contacts", "ID"),
+                        new Table.ForeignKeyConstraint("FKCD_ContactsPropertiesAudit_contactID", "contactID", "Contacts", "ID", true),
+                        new Table.ForeignKeyConstraint("FK_ContactsPropertiesAudit_propertyID", "propertyID", "ContactPropertyDefinitions", "ID")),
+                    new Actions.ForeignKey.Table("ContactsSegments",
+                        new Table.ForeignKeyConstraint("FKCD_ContactsSegments_contactID", "contactID", "Contacts", "ID", true),
+                        new Table.ForeignKeyConstraint("FK_ContactsSegments_segmentID", "segmentID", "Segments", "ID")),
+                    new Actions.ForeignKey.Table("ContactsSessions",
+                        new Table.ForeignKeyConstraint("FKCD_ContactsSessions_contactID", "contactID", "Contacts", "ID", true)),
+                    new Actions.ForeignKey.Table("ContactsSessionsAudit",
+                        new Table.ForeignKeyConstraint("FKCD_ContactsSessionsAudit_contactID", "contactID", "Contacts", "ID", true),
+                        new Table.ForeignKeyConstraint("FK_ContactsSessionsAudit_modifierContactID", "modifierContactID", "Contacts", "ID")),
+                    new Actions.ForeignKey.Table("ContactWindowsNames",
+                        new Table.ForeignKeyConstraint("FKCD_ContactWindowsNames_contactID", "contactID", "Contacts", "ID", true)),
+                    new Actions.ForeignKey.Table("InteractionsAttachmentsPending",
+                        new Table.ForeignKeyConstraint("FKCD_InteractionsAttachmentsPending_agentContactID", "agentContactID", "Contacts", "ID", true),
+                        new Table.ForeignKeyConstraint("FK_InteractionsAttachmentsPending_fileID", "fileID", "Files", "ID")),
+                    new Actions.ForeignKey.Table("SmtpOut",
+                        new Table.ForeignKeyConstraint("FK_SmtpOut_mailboxID", "mailboxID", "Mailboxes", "ID"),
+                        new Table.ForeignKeyConstraint("FK_SmtpOut_bodyFileID", "bodyFileID", "FilesText", "ID"),
+                        new Table.ForeignKeyConstraint("FK_SmtpOut_bodyHtmlFileID", "bodyHtmlFileID", "FilesText", "ID"),
+                        new Table.ForeignKeyConstraint("FKCD_SmtpOut_personalizationContactID", "personalizationContactID", "Contacts", "ID", true),
+                        new Table.ForeignKeyConstraint("FK_SmtpOut_personalizationAgentID", "personalizationAgentID", "Contacts", "ID"),
+                        new Table.ForeignKeyConstraint("FK_SmtpOut_personalizationMailingID", "personalizationMailingID", "MassMailing", "ID"),
+                        new Table.ForeignKeyConstraint("FK_SmtpOut_interactionIDAttachments", "interactionIDAttachments", "Interactions", "ID")),
+                    new Actions.ForeignKey.Table("Sessions",
+                        new Table.ForeignKeyConstraint("FKCD_Sessions_contactID", "contactID", "Contacts", "ID", true)),
+                    new Actions.ForeignKey.Table("MassMailingClicks", 
+                        new Table.ForeignKeyConstraint("FK_MassMailingClicks_linkID", "linkID", "MassMailingLinks", "ID"), 
+                        new Table.ForeignKeyConstraint("FKCD_MassMailingClicks_contactID", "contactID", "Contacts", "ID", true)), 
+                    new Actions.ForeignKey.Table("MassMailingCampaignsStatus",
+                        new Table.ForeignKeyConstraint("FK_MassMailingCampaignsStatus_campaignID", "campaignID", "MassMailingCampaigns", "ID"), 
+                        new Table.ForeignKeyConstraint("FKCD_MassMailingCampaignsStatus_contactID", "contactID", "Contacts", "ID", true)),
+                    new Actions.ForeignKey.Table("MassMailingOut", delegate() {string updateString = "UPDATE MassMailingOut SET interactionID = null WHERE interactionID NOT IN (SELECT ID FROM Interactions)"; if(!context.connection.NonQueryCommand(updateString, true, ierror, context)) return false; return true; },
+                        new Table.ForeignKeyConstraint("FK_MassMailingOut_mailingID", "mailingID", "MassMailing", "ID"), 
+                        new Table.ForeignKeyConstraint("FK_MassMailingOut_interactionID", "interactionID", "Interactions", "ID"), 
+                        new Table.ForeignKeyConstraint("FKCD_MassMailingOut_contactID", "contactID", "Contacts", "ID", true))
+                })) return false;
+                if (!Actions.Views.DoUpdateViews("Contact Delete", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new Views.View[]
+                {
+                    new Views.View
+                    (
+                        "vw_ContactsAgentsList",
+                        @"SELECT DISTINCT modifierContactID AS contactID
+                        FROM [dbo].[ContactsPropertiesAudit]
+                        WHERE modifierContactID IS NOT NULL
+                        AND   contactID != modifierContactID 
+                    UNION 
+                        SELECT DISTINCT modifierContactID  
+                        FROM [dbo].[ContactsSessionsAudit]
+                        WHERE modifierContactID IS NOT NULL
+                        AND contactID != modifierContactID
+                    UNION 
+                        SELECT  DISTINCT ISA.assignedToContactID  
+                        FROM [dbo].[InteractionsStatusAudit] AS ISA 
+                        INNER JOIN dbo.Interactions AS I ON I.ID = ISA.ID
+                        WHERE  ISA.assignedToContactID    IS NOT NULL 
+                    UNION
+                        SELECT DISTINCT modifierContactID 
+                        FROM DepartmentsSegmentsAudit 
+                    UNION
+                        SELECT DISTINCT personalizationAgentID
+                        FROM [dbo].[SmtpOut]
+                        WHERE personalizationAgentID IS NOT NULL
+                    UNION
+                        SELECT distinct resolvedByContactID  
+                        FROM [dbo].[Interactions]
+                        WHERE resolvedByContactID IS NOT NULL
+                    UNION
+                        SELECT distinct assignedToContactID  
+                        FROM [dbo].[Interactions]
+                        WHERE assignedToContactID IS NOT NULL"
+                    )
+                })) return false;
+                if (!Actions.Procedures.DoUpdateStoredProcedures("Contact Delete", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new ProcedureBase[]
+                {
+                    new Procedure<int, string>("iServiceContactsDelete", false,
+                        Parameters
+                        (
+                            "@contactRangeType int",
+                            "@contactRange nvarchar(640)"
+                        ),
+                    @"BEGIN
+                        SET NOCOUNT ON;
+                        SET XACT_ABORT ON; --Rollback on any errors or warnings, not including RAISEERRORs
+                        DECLARE @intMassDeleteClause nvarchar(640)
+                        DECLARE @contactDeleteStmt   nvarchar(640)
+                        DECLARE @contactCount        nvarchar(640)
+    
+                        IF @contactRangeType NOT IN (1,2)
+                    --  IF @contactRangeType NOT IN (1,2,3)
+                            BEGIN;
+                                RAISERROR('@contactRangeType must be 1 (single contact), 2 (date), or 3 (contact property)', 18, 0);
+                                RETURN;
+                            END; --@contactRangeType NOT IN (1,2)
+    
+                        IF  @contactRangeType = 1       --single contact delete
+                            BEGIN
+                                BEGIN TRY
+                                    SELECT CAST(@contactRange AS int)
+                                END TRY
+                                BEGIN CATCH
+                                    IF ERROR_NUMBER() = 245 
+                                        BEGIN
+                                            RAISERROR('Range type specified as single contact, but contact is not an integer', 18, 0);
+                                            RETURN
+                                        END 
+                                END CATCH    
+                                IF (SELECT CAST(@contactRange AS int)) IN (SELECT contactID FROM vw_ContactsAgentsList)
+                                    BEGIN;
+                                        RAISERROR('Cannot delete contact which has an agent record', 18, 0);
+                                        RETURN
+                
+                                    END;
+                                SET @intMassDeleteClause = 'customerContactID = ' + @contactRange 
+                                SET @contactDeleteStmt = 'DELETE FROM [dbo].[Contacts] WHERE ID = ' + @contactRange
+                            END --@contactRangeType = 1
+                        IF  @contactRangeType IN (2,3)  --ranged contact deletes  
+                            BEGIN
+        
+                            CREATE TABLE #ContactDeleteList	(contactID int PRIMARY KEY NOT NULL)
+                            SET @intMassDeleteClause = 'customerContactID IN (SELECT contactID FROM #ContactDeleteList)'
+                            SET @contactDeleteStmt = 'DELETE FROM [dbo].[Contacts] WHERE ID IN (SELECT contactID FROM #ContactDeleteList)'        
+                            IF @contactRangeType = 2  --delete by contact creation date 
+                                BEGIN
+                                    BEGIN TRY
+                                        SELECT CAST(@contactRange AS date)
+                                    END TRY
+                                    BEGIN CATCH
+                                        IF ERROR_NUMBER() = 241
+                                            BEGIN
+                                                RAISERROR('Range type specified as date, but contact range is not a date', 18, 0);
+                                                GOTO Cleanup;
+                                            END
+                                    END CATCH         
+
+                                INSERT INTO #ContactDeleteList SELECT ID FROM [dbo].[Contacts]
+                                WHERE ID IN 
+                                (
+                                  SELECT contactID FROM [dbo].[ContactsPropertiesAudit]
+                                  WHERE specialField = 'login'
+                                  AND	created = 1
+                                  AND	timeStamp < @contactRange 
+                                  AND   contactID NOT IN (SELECT contactID FROM [dbo].[vw_ContactsAgentsList])
+                                )
+            
+                                SET @contactCount = (SELECT CAST(COUNT(contactID) as nvarchar) FROM #ContactDeleteList)
+                                RAISERROR ('Deleting %s contacts from tenant..', 0, 1, @contactCount) WITH NOWAIT
+                                END -- @contactRangeType = 2
+        
+                            /*IF  @contactRangeType = 3  --delete by contact property (NOT YET)
+                                BEGIN
+                                     THROW 51000, 'Range type for contact property is not yet implemented', 1;
+                                END -- @contactRangeType = 3 
+                            */
+
+                            END --@contactRangeType IN (2,3)
+
+                            BEGIN TRANSACTION --Start Delete Batch
+                            BEGIN TRY
+                                --used in the CATCH block to echo the error back
+                                DECLARE @ErrorMessage nvarchar(400), @ErrorNumber int, @ErrorSeverity int, @ErrorState int, @ErrorLine int
+
+                                --Delete customer's related interactions
+                                EXEC [dbo].[iServiceInteractionsMassDelete] @IntMassDeleteClause, 999999
+                
+                                --Delete customer contact. Cascades through multiple tables in schema with FK to ContactID
+                                EXEC (@contactDeleteStmt)
+            
+                                COMMIT TRANSACTION            --End Delete Batch
+                            END TRY
+        
+                            BEGIN CATCH
+
+                                --will echo back the complete original error message
+                                SELECT @ErrorMessage = N'Error %d, Line %d, Message: '+ERROR_MESSAGE(),@ErrorNumber = ERROR_NUMBER(),@ErrorSeverity = ERROR_SEVERITY(),@ErrorState = ERROR_STATE(),@ErrorLine = ERROR_LINE()
+            
+                                RAISERROR (@ErrorMessage, @ErrorSeverity, @ErrorState, @ErrorNumber,@ErrorLine)
+            
+                                ROLLBACK TRANSACTION;
+            
+                            END CATCH
+
+                            Cleanup:
+                            IF OBJECT_ID('tempdb..#ContactDeleteList') IS NOT NULL
+                                DROP TABLE #ContactDeleteList
+                    END")
+                })) return false;
+                return true;
+            }
+            catch (Exception e)
+            {
+                return ierror.ExceptionError(context, e);
+            }
+        }
+
+        static bool InteractionSearch(Form1.UpdateAction action, ref int updateCurrentIndex, ref bool haveUpdates, IListBox listBox, IError ierror, Context caller)
+        {
+            Context context = new Context(caller, ref nameInteractionSearch);
+            try
+            {
+                if (!Actions.Indexes.DoUpdateIndexes("Interaction Search", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new Actions.Indexes.Index[]
+                {
+                    new Actions.Indexes.Index("Interactions", true, Columns("topicID"), "NCI_Interactions_topicID", true)
+                })) return false;
+                return true;
+            }
+            catch (Exception e)
+            {
+                return ierror.ExceptionError(context, e);
+            }
+        }
+
+        static bool StockResponseLoad(Form1.UpdateAction action, ref int updateCurrentIndex, ref bool haveUpdates, IListBox listBox, IError ierror, Context caller)
+        {
+            Context context = new Context(caller, ref nameStockResponseLoad);
+            try
+            {
+                //Agent load optimization, remove unneeded load data.
+                if (!Actions.Procedures.DoUpdateStoredProceduresDelete("Message Queue form", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new string[]
+                {
+                    "iServiceStockResponsesListSegment"
+                })) return false;
+                //Cache contact property definitions.
+                if (!Actions.Procedures.DoUpdateStoredProcedures("Message Queue form", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new ProcedureBase[]
+                {
+                    new Procedure<IntStringID>("iServiceContactPropertyDefinitionsGetByID", false,
+                        Parameters
+                        (
+                            "@propertyID int"
+                        ),
+                    "SELECT valueAdditionalDetailID, valueContactPropertyDefinitionID, valueSpecialType, ownerSegmentID, isMultiLine, isShared, allowMultiple, hasDescriptions, descriptionAdditionalDetailID, isOwnerViewable, isOwnerEditable, isAgentSetting, tenantDefaultValue, name FROM ContactPropertyDefinitions WHERE ID = @propertyID")
+                })) return false;
+                return true;
+            }
+            catch (Exception ex)
+            {
+                return ierror.ExceptionError(context, ex);
+            }
+        }
+
+        static bool VariableCleanup(Form1.UpdateAction action, ref int updateCurrentIndex, ref bool haveUpdates, IListBox listBox, IError ierror, Context caller)
+        {
+            Context context = new Context(caller, ref nameVariableCleanup);
+            try
+            {
+                if (!Actions.VariableAlter.DoUpdateVariables("Form Variable Cleanup", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new Actions.VariableAlter.Variable[]
+                {
+                    new Actions.VariableAlter.Variable(@"[$]repeat( +-Pid *'(?<Pid>[^']+)')?( +-attachments)( +-Pid *'(?<Pid>[^']+)')? *[$]", delegate(Match match) { string pid = match.Groups["Pid"].Value; return "$repeat -interaction(attachments)" + (Compare.Empty(pid) ? "" : " -Pid'" + pid + "'") + "$"; }), 
+                    new Actions.VariableAlter.Variable(@"[$]if( +-Pid *'(?<Pid>[^']+)')?( +-attachments)( +-Pid *'(?<Pid>[^']+)')? *[$]", delegate(Match match) { string pid = match.Groups["Pid"].Value; return "$if -interaction(attachments)" + (Compare.Empty(pid) ? "" : " -Pid'" + pid + "'") + "$"; })
+                })) return false;
+                return true;
+            }
+            catch (Exception ex)
+            {
+                return ierror.ExceptionError(context, ex);
+            }
+        }
+
+        static bool MessageQueueForm(Form1.UpdateAction action, ref int updateCurrentIndex, ref bool haveUpdates, IListBox listBox, IError ierror, Context caller)
+        {
+            Context context = new Context(caller, ref nameMessageQueueForm);
+            try
+            {
+                if (!Actions.Procedures.DoUpdateStoredProcedures("Message Queue form", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new ProcedureBase[]
+                {
+                    new Procedure<IntStringID, IntStringID, IntStringID>("iServiceInteractionSuperviseCounts", false,
+                        Parameters(
+                            "@statusID1 int",
+                            "@statusID2 int",
+                            "@statusID3 int"
+                            ),
+                    @"SELECT i.topicID as topicID, COUNT(i.ID) as Number INTO #OpenCounts FROM Interactions i WHERE (i.statusID = @statusID1 OR i.statusID = @statusID2) GROUP BY i.topicID
+                    SELECT * FROM #OpenCounts
+                    SELECT i.topicID as topicID, COUNT(i.ID) as Number INTO #PendingCounts FROM Interactions i WHERE (i.statusID = @statusID3) GROUP BY i.topicID
+                    SELECT * FROM #PendingCounts"),
+                    new Procedure("iService_SubInteractionSearchResultsPriorityIds", false, @"SELECT a.interactionID FROM #AllIDs a, Interactions i WHERE a.interactionID = i.ID ORDER BY DATEADD(mi, [priorityMinutes], [timeStamp]) ASC
+                    exec iService_SubInteractionSearchResultsCleanup")
+                })) return false;
+                return true;
+            }
+            catch (Exception ex)
+            {
+                return ierror.ExceptionError(context, ex);
+            }
+        }
+
+        static bool GetAllContact(Form1.UpdateAction action, ref int updateCurrentIndex, ref bool haveUpdates, IListBox listBox, IError ierror, Context caller)
+        {
+            Context context = new Context(caller, ref nameGetAllContact);
+            try
+            {
+                if (!Actions.TableColumn.DoUpdateTableColumn("Get All Contact", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new Actions.TableColumn.Column[]
+                {
+                    new Actions.TableColumn.Column("Segments", "queueAllSameContact", "[bit]", false, "0", "0", null)
+                })) return false;
+                if (!Actions.Procedures.DoUpdateStoredProcedures("Get All Contact", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new ProcedureBase[]
+                {
+                    //Fixing a bug where the newly added field SegmentQueueAllSameContact didn't get read.
+                    new Procedure<IntStringID>("iServiceSegmentsGetByID", false,
+                        Parameters(
+                            "@segmentID int"
+                        ),
+                    "SELECT parentSegmentID, description, isStandard, defaultServiceLevelID, queueAllSameContact FROM Segments WHERE ID = @segmentID"),
+                    new Procedure<IntStringID, string, IntStringID, string, bool, IntStringID, bool>("iServiceSegmentsModify", true,
+                        Parameters(
+                            "@segmentID int",
+                            "@name nvarchar(128)",
+                            "@parentID int",
+                            "@description nvarchar(1024)",
+                            "@isStandard bit",
+                            "@defaultServiceLevelID int",
+                            "@queueAllSameContact bit"
+                        ),
+                    "UPDATE Segments SET name = @name, parentSegmentID = @parentID, description = @description, isStandard = @isStandard, defaultServiceLevelID = @defaultServiceLevelID, queueAllSameContact = @queueAllSameContact WHERE ID = @segmentID")
+                })) return false;
+                return true;
+            }
+            catch (Exception ex)
+            {
+                return ierror.ExceptionError(context, ex);
+            }
+        }
+
+        static bool FindAnswerOptimization(Form1.UpdateAction action, ref int updateCurrentIndex, ref bool haveUpdates, IListBox listBox, IError ierror, Context caller)
+        {
+            Context context = new Context(caller, ref nameFindAnswerOptimization);
+            try
+            {
+                if (!Actions.Procedures.DoUpdateStoredProcedures("Find Answer Optimization", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new ProcedureBase[]
+                {
+                    new Procedure<IntStringID>("iService_SubComputeAccess", false,
+                        Parameters(
+                            "@agentID int"
+                        ),
+                    @"INSERT INTO #access (segmentID) 
+                    SELECT segmentID FROM dbo.fn_ComputeAgentSegmentAccess(@agentID)"),
+                    new Procedure<IntStringID>("iService_SubComputeSkills", true,
+                        Parameters(
+                            "@agentID int"
+                        ),
+                    @"INSERT INTO #haveskills ([skillID]) 
+                    SELECT skillid FROM dbo.fn_ComputeAgentSkillAccess(@agentID)"),
+                })) return false;
+                if (!Actions.Functions.DoUpdateStoredFunctions("Find Answer Optimization", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new FunctionBase[]
+                {
+                    new Function<IntStringID>("fn_ComputeAgentSegmentAccess", false,
+                        "TABLE",
+                        Parameters(
+                            "@agentid int"
+                        ),
+                    @"RETURN 
+                    ( 
+                    WITH ChildSegments 
+                    AS ( 
+                    SELECT ags.segmentID 
+                    FROM AgentsSegments AS ags 
+                    WHERE ags.contactID = @agentid 
+
+                    UNION 
+
+                    SELECT ds.segmentID 
+                    FROM DepartmentsSegments ds 
+                    INNER JOIN AgentsDepartments ad ON ds.departmentID = ad.departmentid 
+                    WHERE ad.contactID = @agentid 
+                    ) 
+
+                    SELECT segmentID FROM ChildSegments 
+                    UNION 
+                    SELECT ID AS segmentID FROM Segments s 
+                    WHERE s.parentSegmentID IN (SELECT segmentID FROM ChildSegments) 
+                    )"),
+                    new Function<IntStringID>("fn_ComputeAgentSkillAccess", false,
+                        "TABLE",
+                        Parameters(
+                            "@agentid int"
+                        ),
+                    @"RETURN 
+                    ( 
+                    SELECT ags.skillID 
+                    FROM AgentsSkills AS ags 
+                    WHERE ags.contactID = @agentid 
+
+                    UNION 
+
+                    SELECT ds.skillID 
+                    FROM DepartmentsSkills ds 
+                    INNER JOIN AgentsDepartments ad ON ds.departmentID = ad.departmentid 
+                    WHERE ad.contactID = @agentid 
+                    )"),
+                        new Function<int, string>("fn_GetInteractionAssignedTime", false, "datetime",
+                        Parameters("@interactionID int, @assignment varchar(5)"),
+                    @"BEGIN
+	                    DECLARE @AssignedTime datetime
+	                    SELECT TOP 1 @AssignedTime = timeStamp
+	                    FROM InteractionsStatusAudit
+	                    WHERE interactionID = @interactionID	AND
+		                      statusID = 2						AND
+		                      assignedToContactID IS NOT NULL
+	                    ORDER BY
+		                    CASE WHEN @assignment = 'last' THEN timeStamp END DESC, 
+		                    CASE WHEN 1=1 THEN timeStamp END  
+	                    RETURN @AssignedTime
+                    END")
+                })) return false;
+                return true;
+            }
+            catch (Exception ex)
+            {
+                return ierror.ExceptionError(context, ex);
+            }
+        }
+
+        static bool InteractionSearchURL(Form1.UpdateAction action, ref int updateCurrentIndex, ref bool haveUpdates, IListBox listBox, IError ierror, Context caller)
+        {
+            Context context = new Context(caller, ref nameInteractionSearchURL);
+            try
+            {
+                if (!Actions.VariableAlter.DoUpdateVariables("Interaction Search URLs", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new Actions.VariableAlter.Variable[] 
+                {
+                    new Actions.VariableAlter.Variable("mode=search&num=1&where0=entire&field0=ID&s0=", delegate(Match match) { return "mode=search&w1=entire&f1=ID&t1="; }), 
+                    new Actions.VariableAlter.Variable("mode=search&amp;num=1&amp;where0=entire&amp;field0=ID&amp;s0=", delegate(Match match) { return "mode=search&amp;w1=entire&amp;f1=ID&amp;t1="; }) 
+                })) return false;
+                return true;
+            }
+            catch (Exception ex)
+            {
+                return ierror.ExceptionError(context, ex);
+            }
+        }
+
+        static bool LazySessionLoading(Form1.UpdateAction action, ref int updateCurrentIndex, ref bool haveUpdates, IListBox listBox, IError ierror, Context caller)
+        {
+            Context context = new Context(caller, ref nameLazySessionLoading);
+            try
+            {
+                if (!Actions.Procedures.DoUpdateStoredProcedures("Lazy Session Loading", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new ProcedureBase[]
+                {
+                    new Procedure<IntStringID>("iServiceAgentsOptionsGet", false,
+                        Parameters(
+                            "@contactID int"
+                        ),
+                    @"SELECT wn.windowsName, ao.isAvailable FROM AgentsOptions ao LEFT JOIN ContactWindowsNames wn ON ao.contactID = wn.contactID
+                        WHERE ao.contactID = @contactID")
+                })) return false;
+                return true;
+            }
+            catch (Exception ex)
+            {
+                return ierror.ExceptionError(context, ex);
+            }
+        }
+
+        static bool ContactTypeLoading(Form1.UpdateAction action, ref int updateCurrentIndex, ref bool haveUpdates, IListBox listBox, IError ierror, Context caller)
+        {
+            Context context = new Context(caller, ref nameContactTypeLoading);
+            try
+            {
+                if (!Actions.Procedures.DoUpdateStoredProcedures("Lazy contact type loading", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new ProcedureBase[]
+                {
+                    new Procedure<IntStringID>("iServiceContactTypesGetID", true,
+                        Parameters(
+                            "@typeID int"
+                        ),
+                    @"SELECT typeName FROM ContactTypes WHERE ID = @typeID
+                    SELECT rightID FROM Permissions WHERE typeID = @typeID"),
+                    new Procedure<string>("iServiceContactTypesGetName", true, 
+                        Parameters(
+                            "@typeName nvarchar(128)"
+                        ),
+                    @"DECLARE @typeID int
+                    SELECT @typeID = ID FROM ContactTypes WHERE typeName = @typeName
+                    SELECT ID FROM ContactTypes WHERE ID = @typeID
+                    SELECT rightID FROM Permissions WHERE typeID = @typeID")
+                })) return false;
+                if (!Actions.Procedures.DoUpdateStoredProceduresDelete("Lazy contact type loading", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new string[]
+                {
+                    "iServicePermissionsGetForType"
+                })) return false;
+                return true;
+            }
+            catch (Exception ex)
+            {
+                return ierror.ExceptionError(context, ex);
+            }
+        }
+
+        public static bool DoUpdates(ref int version, Form1.UpdateAction action, ref int updateCurrentIndex, ref bool haveUpdates, IListBox listBox, IError ierror, Context caller)
+        {
+            Context context = new Context(caller, ref nameDoUpdates);
+            try
+            {
+                if (version > 27) return true;
+                if (version < 27 && action == Form1.UpdateAction.Upgrade) action = Form1.UpdateAction.NoDetect;
+                if (!Chat(action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context)) return false;
+                if (!FormsEngine(action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context)) return false;
+                if (!CascadingDelete(action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context)) return false;
+                if (!CompositionAuditRemove(action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context)) return false;
+                if (!HelpLinks(action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context)) return false;
+                if (!ContactDelete(action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context)) return false;
+                if (!InteractionSearch(action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context)) return false;
+                if (!StockResponseLoad(action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context)) return false;
+                if (!VariableCleanup(action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context)) return false;
+                if (!MessageQueueForm(action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context)) return false;
+                if (!GetAllContact(action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context)) return false;
+                if (!FindAnswerOptimization(action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context)) return false;
+                if (!InteractionSearchURL(action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context)) return false;
+                if (!LazySessionLoading(action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context)) return false;
+                if (!ContactTypeLoading(action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context)) return false;
+                if (!Actions.Version.DoUpdateVersion(ref version, 28, action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context)) return false;
+                return true;
+            }
+            catch (Exception e)
+            {
+                return ierror.ExceptionError(context, e);
+            }
+        }
+    }
+}

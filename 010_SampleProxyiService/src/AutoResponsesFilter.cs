@@ -1,0 +1,23 @@
+using System;
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Xml.Serialization;
+
+namespace SampleProxy.iService {
+
+    [GeneratedCodeAttribute("System.Xml", "4.8.4084.0")]
+    [SerializableAttribute()]
+    [DebuggerStepThrough()]
+    [DesignerCategoryAttribute("code")]
+    [XmlTypeAttribute(Namespace = "http://zendatra.com/iService")]
+    public class AutoResponsesFilter {
+        [XmlElement("listName")]
+        public string[] listName { get; set; }
+        public string segmentID { get; set; }
+        public string topicID { get; set; }
+        public string interactionID { get; set; }
+        public bool onlyForwardExternal { get; set; }
+    }
+
+}

@@ -1,0 +1,25 @@
+using System;
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Xml.Serialization;
+
+namespace SampleProxy.iService {
+
+    [GeneratedCodeAttribute("System.Xml", "4.8.4084.0")]
+    [SerializableAttribute()]
+    [DebuggerStepThrough()]
+    [DesignerCategoryAttribute("code")]
+    [XmlTypeAttribute(Namespace = "http://zendatra.com/iService")]
+    public class AutoResponsesGetByIDResult {
+        public string segmentID { get; set; }
+        public string name { get; set; }
+        public string description { get; set; }
+        public string subject { get; set; }
+        public string bodyHtml { get; set; }
+        public bool noReply { get; set; }
+        [XmlElement("listName")]
+        public string[] listName { get; set; }
+    }
+
+}
