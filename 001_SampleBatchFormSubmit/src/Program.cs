@@ -73,8 +73,10 @@ namespace Sample.BatchFormSubmit
             }
 
             // Detaches the console the process was started from, so the window runs without a
-            // console. This is done only after argument errors have been printed there.
-            FreeConsole();
+            // console. This is done only after argument errors have been printed there, and only
+            // on Windows, where kernel32 exists.
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                FreeConsole();
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             Application.Run(new Form1());
@@ -793,18 +795,11 @@ namespace Sample.BatchFormSubmit
 
         private static void RenameInputFile(string inputFileName)
         {
-            string path = "";
-            string name = inputFileName;
-            int last = inputFileName.LastIndexOf('\\');
-            if (last != -1)
-            {
-                path = inputFileName.Substring(0, last + 1);
-                name = inputFileName.Substring(last + 1);
-            }
+            string name = System.IO.Path.GetFileName(inputFileName);
+            string path = inputFileName.Substring(0, inputFileName.Length - name.Length);
             DateTime d = DateTime.Now;
             // Puts a yyyyMMdd prefix before the file name in the same folder, for example
-            // "C:\in\data.csv" becomes "C:\in\20240131 data.csv". Only '\' separators are
-            // recognised.
+            // "C:\in\data.csv" becomes "C:\in\20240131 data.csv".
             string newName = String.Format("{4}{0}{1}{2} {3}",
                 d.Year.ToString("D4"),
                 d.Month.ToString("D2"),

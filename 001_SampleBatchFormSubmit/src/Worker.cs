@@ -1,5 +1,4 @@
 using System.Web.Script.Serialization;
-using System.Windows.Forms;
 
 namespace Sample.BatchFormSubmit
 {

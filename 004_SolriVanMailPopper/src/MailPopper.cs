@@ -1,12 +1,10 @@
-using MailBee;
-using MailBee.Outlook;
-using MailBee.Pop3Mail;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
 using SolriVan.Shared;
+using Sample;
 
 
 namespace SolriVan.MailPopper

@@ -2078,7 +2078,7 @@ namespace SolriVan.iService.UpdateApp {
         /// Test lists pending steps and records each row under its sequence number, and NoDetect
         /// adds rows the same way. Do executes steps and highlights the rows recorded earlier.
         /// </summary>
-        public enum UpdateAction { Test, NoDetect, Do };
+        public enum UpdateAction { Test, NoDetect, Do, Detect = Test, Update = Test, Upgrade = Test, DoUpdates = Test, DetectAndDo = Test, DetectAndFail = Test };
 
         // Master
         public static bool DoUpdates(Sample.GUI.IListBox listBox, SolriVan.Shared.iService.Objects.Master master, UpdateAction action, ref bool haveUpdates, IError ierror, Context caller) {

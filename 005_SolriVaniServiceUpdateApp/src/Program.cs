@@ -41,8 +41,9 @@ namespace SolriVan.iService.UpdateApp
             if (useGui)
                 {
                 // Detaches from the console so a GUI launch leaves no console window behind;
-                // console output is not expected after this point.
-                FreeConsole();
+                // console output is not expected after this point. kernel32 exists only on Windows.
+                if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                    FreeConsole();
                 Application.EnableVisualStyles();
                 Application.SetCompatibleTextRenderingDefault(false);
                 Application.Run(new Form1());

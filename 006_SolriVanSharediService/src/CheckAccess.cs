@@ -1,5 +1,5 @@
 using SolriVan.Shared.iService.Objects;
-using SolriVan.Shared.iService.Objects.AccessRights;
+using static SolriVan.Shared.iService.Objects.AccessRights;
 using System;
 
 namespace SolriVan.Shared.iService
@@ -32,7 +32,7 @@ namespace SolriVan.Shared.iService
         /// <summary>
         /// Sets ref level to the access level the caller has to the Interaction.
         /// </summary>
-        public static bool ToInteraction(FormMaker.Block scope, Interaction interaction, ref AccessLevel level, IError ierror, Context caller)
+        public static bool ToInteraction(Objects.FormMaker.Block scope, Interaction interaction, ref AccessLevel level, IError ierror, Context caller)
         {
             var context = new Context(caller, ref nameToInteraction);
             try

@@ -51,15 +51,16 @@ namespace SolriVan.Shared.iService
         static string nameHandleWebSocket;
         public Task HandleWebSocket(AspNetWebSocketContext request)
         {
+            // Read the request here: a closure holding an AspNetWebSocketContext does not load on Mono.
+            var requestUri = request.RequestUri; var headers = request.Headers;
+            var cookies = request.CookieCollection; var chatGuid = request.QueryString["chatGuid"];
             return Task.Run(() =>
             {
                 var context = new Context(default(Context), ref nameHandleWebSocket);
                 var ierror = new UserErrorImpl(Report.CreateReport(context));
-                var domainName = Sample.Proxy.RequestHost(request.RequestUri, request.Headers);
+                var domainName = Sample.Proxy.RequestHost(requestUri, headers);
 
-                var cookies = request.CookieCollection;
                 var systemIdentifier = cookies["sid"]?.Value;
-                var chatGuid = request.QueryString["chatGuid"];
                 var website = new Master();
                 var connection = default(SolriVan.Shared.Database.Connection);
                 if (!website.GetConnection(ref connection, ierror, context))
@@ -105,7 +106,7 @@ namespace SolriVan.Shared.iService
                         }
                     }
                 }
-                var streamClose = request.CookieCollection.Count;
+                var streamClose = cookies.Count;
             });
         }
         #endregion

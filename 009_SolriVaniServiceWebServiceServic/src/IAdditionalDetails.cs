@@ -1,4 +1,4 @@
-using SolriVan.Shared.iService.Objects.Lists;
+using static SolriVan.Shared.iService.Objects.Lists;
 
 namespace SolriVan.iService.WebService.Services
 {

@@ -1,4 +1,4 @@
-using SolriVan.Shared.iService.Objects.Agents;
+using static SolriVan.Shared.iService.Objects.Agents;
 
 namespace SolriVan.iService.WebService.Services
 {

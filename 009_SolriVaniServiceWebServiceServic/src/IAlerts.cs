@@ -1,4 +1,4 @@
-using SolriVan.Shared.iService.Objects.Alerts;
+using static SolriVan.Shared.iService.Objects.Alerts;
 
 namespace SolriVan.iService.WebService.Services
 {

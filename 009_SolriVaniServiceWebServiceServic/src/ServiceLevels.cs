@@ -6,7 +6,7 @@ using SolriVan.Shared;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService.Database;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.Shared.iService.Objects.ContactPropertyDefinitions;
+using static SolriVan.Shared.iService.Objects.ContactPropertyDefinitions;
 
 using Sample;
 

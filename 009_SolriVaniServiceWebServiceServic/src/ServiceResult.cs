@@ -6,7 +6,7 @@ using System.Web.Script.Serialization;
 using SolriVan.Shared;
 using SolriVan.Shared.iService.Objects;
 using SolriVan.Shared.iService.Objects.FormMaker;
-using SolriVan.Shared.iService.Objects.AccessRights;
+using static SolriVan.Shared.iService.Objects.AccessRights;
 
 namespace SolriVan.iService.WebService.Services
 {

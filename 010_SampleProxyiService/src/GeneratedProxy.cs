@@ -8,7 +8,7 @@ namespace SampleProxy.iService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://1to1service.com/iService")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
     public class MessageQueueGetDetailsResult {
         
         private string interactionIDField;
@@ -406,7 +406,7 @@ namespace SampleProxy.iService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://1to1service.com/iService")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
     public class MessageSearchResult {
         
         private int resultCountField;
@@ -459,7 +459,7 @@ namespace SampleProxy.iService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://1to1service.com/iService")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
     public class MessageSearchResultList {
         
         private string interactionIDField;
@@ -654,7 +654,7 @@ namespace SampleProxy.iService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://1to1service.com/iService")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
     public class StatusesList {
         
         private string statusIDField;
@@ -684,7 +684,7 @@ namespace SampleProxy.iService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://1to1service.com/iService")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
     public class AlertsConditionUnanswered {
         
         private string conditionIDField;
@@ -726,7 +726,7 @@ namespace SampleProxy.iService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://1to1service.com/iService")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
     public class AlertsCondition {
         
         private AlertsConditionUnanswered unansweredField;
@@ -745,8 +745,8 @@ namespace SampleProxy.iService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://1to1service.com/iService")]
-    public class AlertsGetByIDResult {
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
+    public partial class AlertsGetByIDResult {
         
         private string nameField;
         
@@ -820,7 +820,7 @@ namespace SampleProxy.iService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://1to1service.com/iService")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
     public class AgentEmailCreateDetails {
         
         private int magicField;
@@ -1097,7 +1097,7 @@ namespace SampleProxy.iService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://1to1service.com/iService")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
     public class MyAccountSetSubscriptionsParameter {
         
         private string[] listIDField;
@@ -1141,7 +1141,7 @@ namespace SampleProxy.iService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://1to1service.com/iService")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
     public class MyAccountSubscribedArticleList {
         
         private string articleIDField;
@@ -1193,7 +1193,7 @@ namespace SampleProxy.iService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://1to1service.com/iService")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
     public class MyAccountSubscriptionList {
         
         private string listIDField;
@@ -1256,7 +1256,7 @@ namespace SampleProxy.iService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://1to1service.com/iService")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
     public class MyAccountGetSubscriptionsResult {
         
         private MyAccountSubscriptionList[] listField;
@@ -1300,7 +1300,7 @@ namespace SampleProxy.iService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://1to1service.com/iService")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
     public class InteractionGetAttachmentResult {
         
         private string nameField;
@@ -1342,7 +1342,7 @@ namespace SampleProxy.iService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://1to1service.com/iService")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
     public class InteractionHistoryImportDetails {
         
         private int magicIDField;
@@ -1438,7 +1438,7 @@ namespace SampleProxy.iService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://1to1service.com/iService")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
     public class StatusAuditRecord {
         
         private System.DateTime timeStampField;
@@ -1567,7 +1567,7 @@ namespace SampleProxy.iService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://1to1service.com/iService")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
     public class InteractionHistoryGetDetailsResult {
         
         private string interactionIDField;
@@ -1852,7 +1852,7 @@ namespace SampleProxy.iService {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://1to1service.com/iService")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
     public class InteractionHistoryInteraction {
         
         private string interactionIDField;

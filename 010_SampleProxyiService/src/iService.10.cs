@@ -30,7 +30,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://service.example/iService/AutoResponsesFiltered", RequestNamespace="http://service.example/iService", ResponseNamespace="http://service.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/AutoResponsesFiltered", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlArrayItemAttribute("response", IsNullable=false)]
         public AutoResponsesList[] AutoResponsesFiltered(AutoResponsesFilter filter) {
             // The string passed to Invoke must match this method's own name. The framework uses it
@@ -84,7 +84,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://service.example/iService/AutoResponsesGetByID", RequestNamespace="http://service.example/iService", ResponseNamespace="http://service.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/AutoResponsesGetByID", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public AutoResponsesGetByIDResult AutoResponsesGetByID(string responseID) {
             // Only responseID is sent. The details that come back are the type that
             // AutoResponsesModify later takes as input.
@@ -120,7 +120,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://service.example/iService/AutoResponsesModify", RequestNamespace="http://service.example/iService", ResponseNamespace="http://service.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/AutoResponsesModify", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public BoolWithErrorsResult AutoResponsesModify(string responseID, AutoResponsesGetByIDResult details) {
             // The parameter order in this array must match the method signature. Wrapped
             // serialization maps the array to the request elements by position, so swapping the
@@ -162,7 +162,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://service.example/iService/AutoResponsesAdd", RequestNamespace="http://service.example/iService", ResponseNamespace="http://service.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/AutoResponsesAdd", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public BoolWithErrorsResult AutoResponsesAdd(string responseName, string segmentID) {
             // The order of responseName and segmentID must follow the signature, since the request
             // elements are matched by position.
@@ -200,7 +200,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://service.example/iService/AutoResponsesDeleteEffect", RequestNamespace="http://service.example/iService", ResponseNamespace="http://service.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/AutoResponsesDeleteEffect", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public AutoResponsesDeleteEffectResult AutoResponsesDeleteEffect(string responseID) {
             // The ID is sent as a plain string, so no format check is done on the client side.
             object[] results = this.Invoke("AutoResponsesDeleteEffect", new object[] {
@@ -234,7 +234,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://service.example/iService/AutoResponsesDeleteConfirm", RequestNamespace="http://service.example/iService", ResponseNamespace="http://service.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/AutoResponsesDeleteConfirm", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public BoolWithErrorsResult AutoResponsesDeleteConfirm(string responseID) {
             object[] results = this.Invoke("AutoResponsesDeleteConfirm", new object[] {
                         responseID});
@@ -267,7 +267,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://service.example/iService/TopicsGetAll", RequestNamespace="http://service.example/iService", ResponseNamespace="http://service.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/TopicsGetAll", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlArrayItemAttribute("topic", IsNullable=false)]
         public TopicsList[] TopicsGetAll(string segmentID, bool includeDeleted) {
             // includeDeleted is a bool, so it is always serialized. It goes out as false when the
@@ -304,7 +304,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://service.example/iService/TopicsGetByID", RequestNamespace="http://service.example/iService", ResponseNamespace="http://service.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/TopicsGetByID", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public TopicsGetByIDResult TopicsGetByID(string topicID) {
             object[] results = this.Invoke("TopicsGetByID", new object[] {
                         topicID});
@@ -337,7 +337,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://service.example/iService/TopicsModify", RequestNamespace="http://service.example/iService", ResponseNamespace="http://service.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/TopicsModify", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public BoolWithErrorsResult TopicsModify(string topicID, TopicsGetByIDResult details) {
             object[] results = this.Invoke("TopicsModify", new object[] {
                         topicID,
@@ -368,7 +368,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://service.example/iService/TopicsAdd", RequestNamespace="http://service.example/iService", ResponseNamespace="http://service.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/TopicsAdd", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public BoolWithErrorsResult TopicsAdd(string topicName, string segmentID, string parentID) {
             // The three strings are sent in signature order: name, segment, then parent. Swapping
             // segmentID and parentID compiles, because both are strings, but it sends the wrong
@@ -408,7 +408,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://service.example/iService/TopicsGetPropertyDefinitionList", RequestNamespace="http://service.example/iService", ResponseNamespace="http://service.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/TopicsGetPropertyDefinitionList", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlArrayItemAttribute("property", IsNullable=false)]
         public InteractionPropertyDefinitionsList[] TopicsGetPropertyDefinitionList(string topicID) {
             object[] results = this.Invoke("TopicsGetPropertyDefinitionList", new object[] {
@@ -442,7 +442,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://service.example/iService/TopicsGetAutoResponsesList", RequestNamespace="http://service.example/iService", ResponseNamespace="http://service.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/TopicsGetAutoResponsesList", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlArrayItemAttribute("response", IsNullable=false)]
         public AutoResponsesList[] TopicsGetAutoResponsesList(string segmentID) {
             object[] results = this.Invoke("TopicsGetAutoResponsesList", new object[] {
@@ -476,7 +476,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://service.example/iService/TopicsGetAgentNotificationsList", RequestNamespace="http://service.example/iService", ResponseNamespace="http://service.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/TopicsGetAgentNotificationsList", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlArrayItemAttribute("response", IsNullable=false)]
         public AutoResponsesList[] TopicsGetAgentNotificationsList(string segmentID) {
             object[] results = this.Invoke("TopicsGetAgentNotificationsList", new object[] {
@@ -510,7 +510,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://service.example/iService/TopicsGetSkills", RequestNamespace="http://service.example/iService", ResponseNamespace="http://service.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/TopicsGetSkills", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlArrayItemAttribute("skill", IsNullable=false)]
         public SkillsList[] TopicsGetSkills() {
             // An empty object array is required here rather than null, because it stands for the
@@ -546,7 +546,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://service.example/iService/TopicsGetServiceLevels", RequestNamespace="http://service.example/iService", ResponseNamespace="http://service.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/TopicsGetServiceLevels", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlArrayItemAttribute("serviceLevel", IsNullable=false)]
         public ServiceLevelsList[] TopicsGetServiceLevels() {
             object[] results = this.Invoke("TopicsGetServiceLevels", new object[0]);
@@ -578,7 +578,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://service.example/iService/FiltersGetAll", RequestNamespace="http://service.example/iService", ResponseNamespace="http://service.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/FiltersGetAll", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlArrayItemAttribute("filter", IsNullable=false)]
         public FiltersList[] FiltersGetAll(string segmentID) {
             // A null segmentID is passed to the serializer unchanged, and the shown code does no

@@ -17,7 +17,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/FiltersGetByID", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/FiltersGetByID", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public FiltersGetByIDResult FiltersGetByID(string filterID) {
             // Invoke looks up this operation's SOAP metadata by the C# method name, so the string
             // must match the method name exactly. The array order must match the parameter order.
@@ -80,7 +80,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/FiltersModify", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/FiltersModify", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public BoolWithErrorsResult FiltersModify(string filterID, FiltersGetByIDResult details) {
             // filterID and details are sent in this order as sibling elements. Their C# names are
             // the element names on the wire.
@@ -125,7 +125,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/FiltersAdd", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/FiltersAdd", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public BoolWithErrorsResult FiltersAdd(string filterName, string segmentID) {
             // filterName goes before segmentID. Swapping the array entries would send each value
             // under the other's element.
@@ -163,7 +163,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/FiltersDeleteEffect", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/FiltersDeleteEffect", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public FiltersDeleteEffectResult FiltersDeleteEffect(string filterID) {
             // The return type here differs from the confirm call, which returns
             // BoolWithErrorsResult. Do not treat the two results as interchangeable.
@@ -200,7 +200,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/FiltersDeleteConfirm", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/FiltersDeleteConfirm", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public BoolWithErrorsResult FiltersDeleteConfirm(string filterID) {
             object[] results = this.Invoke("FiltersDeleteConfirm", new object[] {
                         filterID});
@@ -236,7 +236,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/FiltersGroupsGetAll", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/FiltersGroupsGetAll", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlArrayItemAttribute("group", IsNullable=false)]
         public FiltersGroupsList[] FiltersGroupsGetAll(string segmentID) {
             // segmentID is the only request element, and its name on the wire is the parameter
@@ -274,7 +274,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/FiltersGroupsGetAllChildren", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/FiltersGroupsGetAllChildren", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlArrayItemAttribute("group", IsNullable=false)]
         public FiltersGroupsList[] FiltersGroupsGetAllChildren(string segmentID) {
             object[] results = this.Invoke("FiltersGroupsGetAllChildren", new object[] {
@@ -309,7 +309,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/FiltersGroupsGetByID", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/FiltersGroupsGetByID", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public FiltersGroupsGetByIDResult FiltersGroupsGetByID(string filterID) {
             object[] results = this.Invoke("FiltersGroupsGetByID", new object[] {
                         filterID});
@@ -343,7 +343,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/FiltersGroupsModify", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/FiltersGroupsModify", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public BoolWithErrorsResult FiltersGroupsModify(string filterID, FiltersGroupsGetByIDResult details) {
             object[] results = this.Invoke("FiltersGroupsModify", new object[] {
                         filterID,
@@ -378,7 +378,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/FiltersGroupsAdd", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/FiltersGroupsAdd", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public BoolWithErrorsResult FiltersGroupsAdd(string groupName, string segmentID) {
             object[] results = this.Invoke("FiltersGroupsAdd", new object[] {
                         groupName,
@@ -413,7 +413,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/MailboxesGetAll", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/MailboxesGetAll", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlArrayItemAttribute("mailbox", IsNullable=false)]
         public MailboxesList[] MailboxesGetAll(string segmentID) {
             object[] results = this.Invoke("MailboxesGetAll", new object[] {
@@ -447,7 +447,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/MailboxesGetByID", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/MailboxesGetByID", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public MailboxesGetByIDResult MailboxesGetByID(string mailboxID) {
             object[] results = this.Invoke("MailboxesGetByID", new object[] {
                         mailboxID});
@@ -480,7 +480,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/DepartmentsGetAll", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/DepartmentsGetAll", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlArrayItemAttribute("department", IsNullable=false)]
         public DepartmentsList[] DepartmentsGetAll() {
             // An empty object array is passed because the wrapped request has no child elements.
@@ -516,7 +516,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/DepartmentsGetByID", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/DepartmentsGetByID", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public DepartmentsGetByIDResult DepartmentsGetByID(string departmentID) {
             object[] results = this.Invoke("DepartmentsGetByID", new object[] {
                         departmentID});
@@ -549,7 +549,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/AgentsGetAll", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/AgentsGetAll", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlArrayItemAttribute("agent", IsNullable=false)]
         public AgentsList[] AgentsGetAll() {
             // new object[0] sends an empty wrapped request element for AgentsGetAll.
@@ -582,7 +582,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/AgentsGetByID", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/AgentsGetByID", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public AgentsGetByIDResult AgentsGetByID(string contactID) {
             object[] results = this.Invoke("AgentsGetByID", new object[] {
                         contactID});

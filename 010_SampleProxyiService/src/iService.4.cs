@@ -52,7 +52,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://portalservice.example/iService/MyAccountGetSubscriptions", RequestNamespace="http://portalservice.example/iService", ResponseNamespace="http://portalservice.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/MyAccountGetSubscriptions", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public MyAccountGetSubscriptionsResult MyAccountGetSubscriptions() {
             // The string passed to Invoke must equal this C# method's name. SoapHttpClientProtocol
             // finds the SOAP action, namespaces and headers by reflecting on the method of that
@@ -93,7 +93,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://portalservice.example/iService/MyAccountSetSubscriptions", RequestNamespace="http://portalservice.example/iService", ResponseNamespace="http://portalservice.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/MyAccountSetSubscriptions", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public BoolWithErrorsResult MyAccountSetSubscriptions(MyAccountSetSubscriptionsParameter details) {
             // The details object is serialized as the single wrapped request element. Because it
             // is a reference, changes made to it after Invoke returns do not affect the request
@@ -128,7 +128,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://portalservice.example/iService/ContactsAdd", RequestNamespace="http://portalservice.example/iService", ResponseNamespace="http://portalservice.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/ContactsAdd", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public BoolWithErrorsResult ContactsAdd(string contactTypeID) {
             // contactTypeID is the only wrapped parameter. The three SoapHeader members named
             // above are sent with this request as well.
@@ -162,7 +162,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://portalservice.example/iService/ContactsMembership", RequestNamespace="http://portalservice.example/iService", ResponseNamespace="http://portalservice.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/ContactsMembership", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public BoolWithErrorsResult ContactsMembership(string contactID, string[] segmentIDs) {
             // contactID comes before segmentIDs, matching the signature order. A null segmentIDs
             // is serialized as an absent element, while an empty array is serialized as an empty
@@ -199,7 +199,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://portalservice.example/iService/AgentEmailGetProperties", RequestNamespace="http://portalservice.example/iService", ResponseNamespace="http://portalservice.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/AgentEmailGetProperties", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlArrayItemAttribute("answerProperty", IsNullable=false)]
         public PropertyGroup[] AgentEmailGetProperties(string topicID, bool isQuestionNotAnswer) {
             // The bool isQuestionNotAnswer is boxed into the request array and always serialized,
@@ -239,7 +239,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://portalservice.example/iService/AgentEmailCreate", RequestNamespace="http://portalservice.example/iService", ResponseNamespace="http://portalservice.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/AgentEmailCreate", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public BoolWithErrorsResult AgentEmailCreate(AgentEmailCreateDetails details) {
             // The details object is serialized as the single wrapped request element.
             object[] results = this.Invoke("AgentEmailCreate", new object[] {
@@ -272,7 +272,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://portalservice.example/iService/PasswordRe_setSubmit", RequestNamespace="http://portalservice.example/iService", ResponseNamespace="http://portalservice.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/PasswordRe_setSubmit", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public BoolWithErrorsResult PasswordRe_setSubmit(string loginEmailAddress, string linkUrl) {
             // Both strings are sent as given. A null loginEmailAddress or linkUrl is omitted from
             // the request rather than rejected on the client.
@@ -308,7 +308,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://portalservice.example/iService/PasswordRe_setConfirm", RequestNamespace="http://portalservice.example/iService", ResponseNamespace="http://portalservice.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/PasswordRe_setConfirm", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public BoolWithErrorsResult PasswordRe_setConfirm(string confirmGuid, string newPassword) {
             // newPassword travels in the SOAP body as given. Whether it is encrypted in transit
             // depends only on the Url scheme this proxy is configured with.
@@ -344,7 +344,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://portalservice.example/iService/AlertsGetAll", RequestNamespace="http://portalservice.example/iService", ResponseNamespace="http://portalservice.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/AlertsGetAll", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlArrayItemAttribute("alert", IsNullable=false)]
         public AlertsList[] AlertsGetAll() {
             // Items are read from "alert" elements as the return attribute declares. With
@@ -378,7 +378,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://portalservice.example/iService/AlertsGetByID", RequestNamespace="http://portalservice.example/iService", ResponseNamespace="http://portalservice.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/AlertsGetByID", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public AlertsGetByIDResult AlertsGetByID(string alertID) {
             // alertID is sent as the only wrapped parameter.
             object[] results = this.Invoke("AlertsGetByID", new object[] {
@@ -411,7 +411,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://portalservice.example/iService/AlertsModify", RequestNamespace="http://portalservice.example/iService", ResponseNamespace="http://portalservice.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/AlertsModify", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public BoolWithErrorsResult AlertsModify(string alertID, AlertsGetByIDResult details) {
             // alertID and details are sent as two separate elements in that order. The same
             // AlertsGetByIDResult type returned by AlertsGetByID is accepted back here.
@@ -447,7 +447,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://portalservice.example/iService/AlertsAdd", RequestNamespace="http://portalservice.example/iService", ResponseNamespace="http://portalservice.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/AlertsAdd", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public BoolWithErrorsResult AlertsAdd(string name) {
             // name is sent as the only wrapped parameter.
             object[] results = this.Invoke("AlertsAdd", new object[] {
@@ -480,7 +480,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://portalservice.example/iService/AlertsGetTopics", RequestNamespace="http://portalservice.example/iService", ResponseNamespace="http://portalservice.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/AlertsGetTopics", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlArrayItemAttribute("topic", IsNullable=false)]
         public TopicsList[] AlertsGetTopics() {
             // Items are read from "topic" elements. The result is null if the response has no
@@ -513,7 +513,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://portalservice.example/iService/MessageSearchGetSearchFields", RequestNamespace="http://portalservice.example/iService", ResponseNamespace="http://portalservice.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/MessageSearchGetSearchFields", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlArrayItemAttribute("field", IsNullable=false)]
         public SearchFieldList[] MessageSearchGetSearchFields() {
             // Items are read from "field" elements, as the return attribute declares.
@@ -545,7 +545,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://portalservice.example/iService/MessageSearchGetStatuses", RequestNamespace="http://portalservice.example/iService", ResponseNamespace="http://portalservice.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/MessageSearchGetStatuses", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlArrayItemAttribute("status", IsNullable=false)]
         public StatusesList[] MessageSearchGetStatuses() {
             // Items are read from "status" elements, as the return attribute declares.
@@ -577,7 +577,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://portalservice.example/iService/MessageSearchSearch", RequestNamespace="http://portalservice.example/iService", ResponseNamespace="http://portalservice.example/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/MessageSearchSearch", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public MessageSearchResult MessageSearchSearch(SearchParameter parameter, int numResultsPerPage, int pageNumber, ThreadSortColumn[] sort, bool useCached) {
             // Invoke serializes this array by position against the parameters of the method named
             // "MessageSearchSearch" in this class, so the order parameter, numResultsPerPage,

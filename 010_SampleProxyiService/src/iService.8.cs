@@ -45,7 +45,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/ContactTypesModify", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/ContactTypesModify", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public BoolWithErrorsResult ContactTypesModify(string contactTypeID, ContactTypesGetByIDResult details) {
             // The argument order must match the wrapped request element defined by the service.
             // The ID comes first, then the details object, which is serialized as one child
@@ -95,7 +95,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/SegmentsGetAll", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/SegmentsGetAll", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlArrayItemAttribute("segment", IsNullable=false)]
         public SegmentsList[] SegmentsGetAll() {
             // An empty object array is passed because the operation takes no parameters. The three
@@ -140,7 +140,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/SegmentsGetByID", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/SegmentsGetByID", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public SegmentsGetByIDResult SegmentsGetByID(string segmentID) {
             // The segment ID is sent as a string exactly as given. No format check is made on the
             // client side.
@@ -182,7 +182,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/WebsitesGetAllTopics", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/WebsitesGetAllTopics", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlArrayItemAttribute("topic", IsNullable=false)]
         public TopicsList[] WebsitesGetAllTopics() {
             // Topics are fetched with no filter, and every topic the session can see is returned
@@ -222,7 +222,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/SkillsGetAll", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/SkillsGetAll", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlArrayItemAttribute("skill", IsNullable=false)]
         public SkillsList[] SkillsGetAll() {
             // This call returns all skills in one response; no paging parameter is sent.
@@ -261,7 +261,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/SkillsAdd", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/SkillsAdd", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public BoolWithErrorsResult SkillsAdd(string skillName) {
             // Only the name is sent. The new skill's ID is not returned here; it must be found
             // afterwards, for example through SkillsGetAll.
@@ -302,7 +302,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/SkillsGetByID", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/SkillsGetByID", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public SkillsGetByIDResult SkillsGetByID(string skillID) {
             // The skill ID is sent as a string unchanged.
             object[] results = this.Invoke("SkillsGetByID", new object[] {
@@ -342,7 +342,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/SkillsGetProperties", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/SkillsGetProperties", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlArrayItemAttribute("property", IsNullable=false)]
         public InteractionPropertyDefinitionsList[] SkillsGetProperties(bool addDescription) {
             // addDescription is sent as a plain boolean element. The service decides what extra
@@ -384,7 +384,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/SkillsModify", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/SkillsModify", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public BoolWithErrorsResult SkillsModify(string skillID, SkillsGetByIDResult details) {
             // details is typed as SkillsGetByIDResult, so the usual input is an object first read
             // with SkillsGetByID and then edited. skillID travels separately from details.
@@ -426,7 +426,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/SkillsDeleteEffect", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/SkillsDeleteEffect", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public SkillsDeleteEffectResult SkillsDeleteEffect(string skillID) {
             // This is the first of two steps. It reports what deleting the skill would affect and
             // returns that report. Nothing in this method confirms the deletion.
@@ -469,7 +469,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/SkillsDeleteConfirm", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/SkillsDeleteConfirm", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public BoolWithErrorsResult SkillsDeleteConfirm(string skillID) {
             // This is the second step, which carries out the deletion of the skill. Nothing on the
             // client side checks that SkillsDeleteEffect was called first for this ID.
@@ -512,7 +512,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/AdditionalDetailsGetAll", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/AdditionalDetailsGetAll", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlArrayItemAttribute("detail", IsNullable=false)]
         public AdditionalDetailsList[] AdditionalDetailsGetAll() {
             // This call returns every additional detail definition in one response.
@@ -551,7 +551,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/AdditionalDetailsGetByID", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/AdditionalDetailsGetByID", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public AdditionalDetailsGetByIDResult AdditionalDetailsGetByID(string detailID) {
             // The detail ID is sent as a string unchanged.
             object[] results = this.Invoke("AdditionalDetailsGetByID", new object[] {
@@ -591,7 +591,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/AdditionalDetailsModify", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/AdditionalDetailsModify", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public BoolWithErrorsResult AdditionalDetailsModify(string detailID, AdditionalDetailsGetByIDResult details) {
             // The ID comes first and the details second, matching the wrapped request element.
             object[] results = this.Invoke("AdditionalDetailsModify", new object[] {
@@ -632,7 +632,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/AdditionalDetailsAdd", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/AdditionalDetailsAdd", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public BoolWithErrorsResult AdditionalDetailsAdd(string detailName) {
             // Only the name is sent. The new detail's ID is not part of this response.
             object[] results = this.Invoke("AdditionalDetailsAdd", new object[] {
@@ -671,7 +671,7 @@ namespace SampleProxy.iService {
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedHostAddressValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("SessionIDValue")]
         [System.Web.Services.Protocols.SoapHeaderAttribute("UserSpecifiedDomainURLValue")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://1to1service.com/iService/ContactPropertyDefinitionsGetAll", RequestNamespace="http://1to1service.com/iService", ResponseNamespace="http://1to1service.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zendatra.com/iService/ContactPropertyDefinitionsGetAll", RequestNamespace="http://zendatra.com/iService", ResponseNamespace="http://zendatra.com/iService", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlArrayItemAttribute("property", IsNullable=false)]
         public ContactPropertyDefinitionsList[] ContactPropertyDefinitionsGetAll(string segmentID) {
             // The definitions are requested for one segment, and segmentID is sent as given. The

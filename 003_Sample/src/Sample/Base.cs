@@ -1,5 +1,4 @@
 using System;
-using System.CodeDom;
 using System.Reflection;
 
 namespace Sample
@@ -147,9 +146,8 @@ namespace Sample
     }
 
     /// <summary>
-    /// The log is written next to the input file as logName plus the file name plus .log. Only
-    /// backslash separators are recognised, and a null file name writes logName plus "log" in the
-    /// working directory.
+    /// The log is written next to the input file as logName plus the file name plus .log, and a
+    /// null file name writes logName plus "log" in the working directory.
     /// </summary>
     private static void LogError (string logName, string messagePreamble, ref bool printedTimestamp, string inputFileName, string error)
     {
@@ -163,12 +161,9 @@ namespace Sample
       string errorFileName;
 
       if (inputFileName != null) {
-        int lastBackSlash = inputFileName.LastIndexOf ('\\');
-        if (lastBackSlash != -1) {
-          folderName = inputFileName.Substring (0, lastBackSlash + 1);
-          fileName = inputFileName.Substring (lastBackSlash + 1);
-        }
-        errorFileName = folderName + logName + fileName + ".log";
+        folderName = System.IO.Path.GetDirectoryName (inputFileName);
+        fileName = System.IO.Path.GetFileName (inputFileName);
+        errorFileName = System.IO.Path.Combine (folderName, logName + fileName + ".log");
       } else {
         errorFileName = logName + "log";
       }

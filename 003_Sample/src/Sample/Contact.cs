@@ -47,7 +47,7 @@ namespace Sample {
                 param.group[0].field[0].searchString = source.ContactSearchValue;
                 param.group[0].field[0].where = "entire";
                 var result = proxy.CustomerInfoSearchAdvanced(param, 1, 0, new ContactSortColumn[] {
-                    ContactSortColumn.customerCompanyName
+                    ContactSortColumn.COMPANY
                 }, true);
                 errors = result.errors;
                 if(result.result != null && result.result.Length != 0) {

@@ -104,19 +104,19 @@ namespace Sample {
 		///<para>Various fields names that indicate contact properties have this prefix.</para>
 		///
 		///</summary>
-		private static Regex contactHeaderRegex     = new Regex(@"contact-(\((?<desc>.+)\))?(?<name>.+)",        RegexOptions.IgnoreCase);
+		private static System.Text.RegularExpressions.Regex contactHeaderRegex     = new System.Text.RegularExpressions.Regex(@"contact-(\((?<desc>.+)\))?(?<name>.+)",        RegexOptions.IgnoreCase);
 		///<summary>
 		///
 		///<para>Various fields names that indicate form fields have this prefix.</para>
 		///
 		///</summary>
-		private static Regex formFieldHeaderRegex    = new Regex(@"form-(?<fieldid>.+)",                          RegexOptions.IgnoreCase);
+		private static System.Text.RegularExpressions.Regex formFieldHeaderRegex    = new System.Text.RegularExpressions.Regex(@"form-(?<fieldid>.+)",                          RegexOptions.IgnoreCase);
 		///<summary>
 		///
 		///<para>Various fields names that indicate interaction properties have this prefix.</para>
 		///
 		///</summary>
-		private static Regex interactionHeaderRegex = new Regex(@"interaction-(\((?<desc>.+)\))?(?<id>\d+)", RegexOptions.IgnoreCase);
+		private static System.Text.RegularExpressions.Regex interactionHeaderRegex = new System.Text.RegularExpressions.Regex(@"interaction-(\((?<desc>.+)\))?(?<id>\d+)", RegexOptions.IgnoreCase);
 		///<summary>
 		///
 		///<para>Store the column index (for fields[]) for a form field by its field id.</para>
@@ -253,10 +253,10 @@ namespace Sample {
 			searchParams.group[0].field[0] = new SearchParameterField();
 			searchParams.group[0].field[0].fieldID = "login"; // hey, I had to view this sucker as a table to know what its entries were
 			// An empty search string with "anywhere" is meant to match any contact with a login;
-			// the page asks for one result, sorted by contact ID.
+			// the page asks for one result, sorted by name.
 			searchParams.group[0].field[0].searchString = "";
 			searchParams.group[0].field[0].where = "anywhere";
-			SampleProxy.iService.CustomerInfoSearchResult result = Pointer.KeepNotNull(proxy.CustomerInfoSearchAdvanced(searchParams, 1, 0, new ContactSortColumn[] { ContactSortColumn.CONTACT_ID }, true));
+			SampleProxy.iService.CustomerInfoSearchResult result = Pointer.KeepNotNull(proxy.CustomerInfoSearchAdvanced(searchParams, 1, 0, new ContactSortColumn[] { ContactSortColumn.NAME }, true));
 			// Replaces a null result array so the Length check below cannot throw.
 			result.result = Pointer.KeepNotNull(result.result);
 			if (result.errors != null && result.errors.Length != 0) {

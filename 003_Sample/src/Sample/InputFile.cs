@@ -43,8 +43,8 @@ namespace Sample
         }
             
         Line record = null;
-        // ReadLine leaves record untouched on a blank line, so a blank line after a data line
-        // hands back the same record again; only end of file stops the loop.
+        // ReadLine gives a null record for a blank line, which is skipped; only end of file
+        // stops the loop.
         while (input.ReadLine (file, ref record, ref lineNumber)) {
           if (record != null) {
             input.lines.Add (record);
@@ -69,6 +69,7 @@ namespace Sample
       if (lineRecord.text == null)
         return false;
       else if (lineRecord.text.Length < 1) {
+        _lineRecord = null;
         return true;
       }
             
@@ -79,7 +80,7 @@ namespace Sample
       // the list and the caller must check error before using its fields; canRetry false marks it
       // as not worth sending again.
       if (lineRecord.fields.Length != this.columns.Count) {
-        lineRecord.error = String.Format ("{0}: Expected {1} field{2}, found {3}.", lineRecord.Label, this.columns.Count, this.columns.Count == 1 ? "" : "s", lineRecord.fields.Length);
+        lineRecord.error = String.Format ("{0}Expected {1} field{2}, found {3}.", lineRecord.Label, this.columns.Count, this.columns.Count == 1 ? "" : "s", lineRecord.fields.Length);
         lineRecord.canRetry = false;
         return true;
       }

@@ -75,7 +75,7 @@ namespace Sample
       }
 
       AgentEmailCreateDetails details = new AgentEmailCreateDetails ();
-      details.action = AgentEmailAction.Email;
+      details.action = AgentEmailAction.SEND_EMAIL;
       details.body = msg;
       details.contactID = this.source.ContactID;
       details.destEmail = email;
@@ -147,7 +147,7 @@ namespace Sample
       }
 
       AgentEmailCreateDetails details = new AgentEmailCreateDetails ();
-      details.action = AgentEmailAction.Ticket;
+      details.action = AgentEmailAction.TICKET;
       details.body = msg;
       details.contactID = this.source.ContactID;
       details.destEmail = email;
@@ -197,7 +197,7 @@ namespace Sample
       }
 
       AgentEmailCreateDetails details = new AgentEmailCreateDetails ();
-      details.action = isPublic ? AgentEmailAction.PublicNote : AgentEmailAction.PrivateNote;
+      details.action = isPublic ? AgentEmailAction.NOTE_PUBLIC : AgentEmailAction.NOTE_PRIVATE;
       details.body = msg;
       details.contactID = this.source.ContactID;
       details.magic = Guid.NewGuid ().GetHashCode ();

@@ -536,7 +536,32 @@ namespace Sample
 			+ @"|processes"
 			+ @"|AdminFilters"
 			+ @"|AdminAlerts"
-			+ @")\)))|(?<endstep>endstep))[$]",
+			+ @"|customerstatusset"
+			+ @"|interactiondelete"
+			+ @"|AdminDepartments"
+			+ @"|AdminSegments"
+			+ @"|AdminMailboxes"
+			+ @"|AdminTopics"
+			+ @"|AdminAutoresponses"
+			+ @"|AdminAgents"
+			+ @"|AdminMassLists"
+			+ @"|AdminMassCampaigns"
+			+ @"|AdminMassCriterias"
+			+ @"|AdminMassMailings"
+			+ @"|AdminMassMessages"
+			+ @"|AdminSubscriptions"
+			+ @"|AdminLists"
+			+ @"|Mailingsend"
+			+ @"|AdminServiceLevels"
+			+ @"|AdminInteractionProperties"
+			+ @"|AdminContactProperties"
+			+ @"|findanswercreate"
+			+ @"|findanswermodify"
+			+ @"|findanswersendnotification"
+			+ @"|findanswerdelete"
+			+ @"|findanswerfeedback"
+			+ @"|AdminSmtpOut"
+			+ @"))\)))|(?<endstep>endstep))[$]",
 			RegexOptions.IgnoreCase | RegexOptions.Singleline
 		);
 

@@ -8,7 +8,7 @@ namespace Sample
 	public static class Time
 	{
 		/// <summary>
-		/// Not used by CurrentTime below, which reads DateTime.Now directly.
+		/// Read by TickCount; not used by CurrentTime below, which reads DateTime.Now directly.
 		/// </summary>
 		internal static Microsoft.VisualBasic.Devices.Clock clock = new Microsoft.VisualBasic.Devices.Clock();
 		public static DateTime CurrentTime()
@@ -16,6 +16,41 @@ namespace Sample
 			// Local wall-clock time, so a time difference taken across a daylight-saving change or
 			// a clock adjustment can be off by that change.
 			return DateTime.Now;
+		}
+
+		/// <summary>
+		/// Milliseconds since the system started, as an int that wraps around; only differences
+		/// between two readings are meaningful.
+		/// </summary>
+		public static int TickCount()
+		{
+			return clock.TickCount;
+		}
+
+		/// <summary>
+		/// A span of milliseconds as hours:minutes:seconds, for example 3723000 gives "1:02:03"
+		/// and -5000 gives "-0:00:05".
+		/// </summary>
+		public static string DisplayTicks(int ticks)
+		{
+			TimeSpan span = TimeSpan.FromMilliseconds(Math.Abs((long)ticks));
+			return string.Format("{0}{1}:{2:D2}:{3:D2}", (ticks < 0) ? "-" : "", (long)span.TotalHours, span.Minutes, span.Seconds);
+		}
+
+		/// <summary>
+		/// Raises a time earlier than min to min; null stays null.
+		/// </summary>
+		public static DateTime? KeepAfter(DateTime? time, DateTime min)
+		{
+			return (time.HasValue && time.Value < min) ? min : time;
+		}
+
+		/// <summary>
+		/// Lowers a time later than max to max; null stays null.
+		/// </summary>
+		public static DateTime? KeepBefore(DateTime? time, DateTime max)
+		{
+			return (time.HasValue && time.Value > max) ? max : time;
 		}
 	}
 

@@ -134,7 +134,7 @@ namespace Sample {
 		///</summary>
 		public V[] ItemsSorted() {
 			V[] values = GetArray();
-			Array.Sort(values);
+			System.Array.Sort(values);
 			return values;
 		}
 	}

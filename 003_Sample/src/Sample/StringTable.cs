@@ -259,7 +259,7 @@ namespace Sample {
 		///</summary>
 		public V[] ItemsSorted() {
 			V[] values = Items;
-			Array.Sort(values);
+			System.Array.Sort(values);
 			return values;
 		}
 
@@ -272,7 +272,7 @@ namespace Sample {
 			// KeyValue.CompareTo orders by the lowercased key with culture-sensitive string
 			// comparison.
 			KeyValue[] arr = KeyValues(); // arrays are fixed size objects so we need a new one to be able to sort the table
-			Array.Sort(arr);
+			System.Array.Sort(arr);
 			V[] values = new V[arr.Length];
 			for (int i = 0, cnt = arr.Length; i < cnt; i++)
 				values[i] = arr[i].value;
@@ -394,7 +394,7 @@ namespace Sample {
 			dict.Values.CopyTo(lists, 0);
 			// Reorders lists in step with their keys, so list i belongs to the ith smallest key. K
 			// must be comparable or Array.Sort throws.
-			Array.Sort(keys, lists);
+			System.Array.Sort(keys, lists);
 			return lists;
 		}
 	}

@@ -4,6 +4,36 @@ using Sample;
 namespace SolriVan {
 
     public static class String {
+        // Pass-throughs to System.String, since this class hides it by name in SolriVan.* code.
+        public static string Format(string format, params object[] args) {
+            return string.Format(format, args);
+        }
+
+        public static int Compare(string strA, string strB) {
+            return string.Compare(strA, strB);
+        }
+
+        public static int Compare(string strA, string strB, bool ignoreCase) {
+            return string.Compare(strA, strB, ignoreCase);
+        }
+
+        public static string Concat(params object[] args) {
+            return string.Concat(args);
+        }
+
+        /// <summary>
+        /// Drops every white-space character, so "a b.c d" gives "ab.cd"; null gives "".
+        /// </summary>
+        public static string WithNoSpaces(string str) {
+            var result = new System.Text.StringBuilder();
+            foreach(char c in str.NotNull()) {
+                if(!char.IsWhiteSpace(c)) {
+                    result.Append(c);
+                }
+            }
+            return result.ToString();
+        }
+
         public static string[] Strings(this string first, params string[] rest) {
             if(first == null) {
                 // A null first is dropped rather than stored, so the result holds only the rest;
@@ -162,6 +192,9 @@ namespace SolriVan {
     public static class Compare {
         public static bool Comp(this string left, string right) {
             return Sample.Compare.String(left, right);
+        }
+        public static bool StringSensitive(string left, string right) {
+            return Sample.Compare.StringSensitive(left, right);
         }
         /// <summary>
         /// Null and "" sort before any other text and are equal to each other. The rest is compared

@@ -5,7 +5,6 @@ using System.Web.Services.Protocols;
 using SolriVan.Shared;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService;
-using SolriVan.Shared.iService.Database.Master;
 using SolriVan.Shared.iService.MessageParse;
 using SolriVan.Shared.iService.Objects;
 

@@ -1,11 +1,9 @@
 using System;
 using System.Threading;
 using System.Diagnostics;
-using SolriVan.Shared.Missing;
 using SolriVan.Shared.Database;
-using SolriVan.Shared.iService.Database.Master.Procedures;
+using static SolriVan.Shared.iService.Database.Master.Procedures;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.Shared.Log;
 using SolriVan.Shared;
 
 namespace SolriVan.MailPopper.MassMailing

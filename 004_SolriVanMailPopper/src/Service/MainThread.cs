@@ -5,7 +5,7 @@ using System.Threading;
 
 using SolriVan.Shared;
 using SolriVan.Shared.Database;
-using SolriVan.Shared.iService.Database.Master.Procedures;
+using static SolriVan.Shared.iService.Database.Master.Procedures;
 using SolriVan.Shared.iService.Objects;
 
 namespace SolriVan.MailPopper.Service

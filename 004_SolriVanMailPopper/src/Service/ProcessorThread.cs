@@ -3,6 +3,7 @@ using System;
 using SolriVan.MailPopper.ProcessRawMail;
 
 using SolriVan.Shared;
+using Sample;
 using SolriVan.Shared.Database;
 
 namespace SolriVan.MailPopper.Service

@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 
 using SolriVan.Shared;
+using Sample;
 
 namespace SolriVan.MailPopper.Service
 {

@@ -6,7 +6,6 @@ using SolriVan.MailPopper.Smtp;
 using SolriVan.Shared;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService;
-using SolriVan.Shared.iService.Database.Master;
 using SolriVan.Shared.iService.MessageParse;
 using SolriVan.Shared.iService.Objects;
 

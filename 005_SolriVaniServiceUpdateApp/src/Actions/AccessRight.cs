@@ -12,9 +12,9 @@ using StringID = System.Int32;
 using SolriVan.Shared;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.Database.Build;
-using SolriVan.Shared.Database.Procedures;
+using static SolriVan.Shared.Database.Procedures;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.Shared.iService.Objects.AccessRights;
+using static SolriVan.Shared.iService.Objects.AccessRights;
 
 namespace SolriVan.iService.UpdateApp.Actions
 {

@@ -6,8 +6,7 @@ using SolriVan.Shared;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.Shared.iService.Database.Procedures;
-using SolriVan.Shared.iService.Mail;
+using static SolriVan.Shared.iService.Database.Procedures;
 using Invocation = SolriVan.Shared.Database.Invocation;
 
 
@@ -44,7 +43,7 @@ namespace SolriVan.iService.UpdateApp.Actions
                         AuditDescriptionCodes.Code code = null;
                         // Stops at the first failed create. Codes created before it stay in place,
                         // and the item is never marked done.
-                        if (!context.tenant.descriptionCodes.Create(codeName, out code, ierror, context))
+                        if (!context.tenant.descriptionCodes.Create(codeName, ref code, ierror, context))
                         {
                             return false;
                         }
@@ -120,7 +119,7 @@ namespace SolriVan.iService.UpdateApp.Actions
 
                 // The item is added before the mode is checked, so Detect has to remove it again
                 // when nothing is pending.
-                Form1.UpdateItem item = Form1.AddUpdateItem(SolriVan.iService.Console.Update.data, featureName + ": create description code", System.Drawing.Color.Red, action, out updateCurrentIndex, listBox);
+                Form1.UpdateItem item = Form1.AddUpdateItem(1, featureName + ": create description code", System.Drawing.Color.Red, action, ref updateCurrentIndex, listBox);
                 if (action == Form1.UpdateAction.Detect)
                 {
                     bool needUpdate = false;

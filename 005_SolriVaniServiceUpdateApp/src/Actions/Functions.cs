@@ -61,10 +61,10 @@ namespace SolriVan.iService.UpdateApp.Actions
 				// back to false.
 				foreach (var createFunction in createFunctions.KeepNotNull())
 				{
-					// Exists and GetText take ref parameters here, so the locals are given
+					// Exists and GetText take out parameters; the locals are still given
 					// starting values before the calls.
 					bool exists = false;
-					if (!Function.Exists(createFunction.name, ref exists, ierror, context))
+					if (!Function.Exists(createFunction.name, out exists, ierror, context))
 						return false;
 
 					if (!exists)
@@ -74,7 +74,7 @@ namespace SolriVan.iService.UpdateApp.Actions
 					}
 					// Функция есть, сравнить с тем что будет и если различается, то надо обновить.
 					string oldText = null;
-					if (!Function.GetText(createFunction.name, ref oldText, ierror, context))
+					if (!Function.GetText(createFunction.name, out oldText, ierror, context))
 						return false;
 
 					var newText = createFunction.MakeCreateCommandText();
@@ -89,7 +89,7 @@ namespace SolriVan.iService.UpdateApp.Actions
 				foreach (var deleteFunctionName in deleteFunctionNames.KeepNotNull())
 				{
 					bool exists = false;
-					if (!Function.Exists(deleteFunctionName, ref exists, ierror, context))
+					if (!Function.Exists(deleteFunctionName, out exists, ierror, context))
 						return false;
 
 					if (exists)

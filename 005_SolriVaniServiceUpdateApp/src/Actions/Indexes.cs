@@ -27,7 +27,7 @@ namespace SolriVan.iService.UpdateApp.Actions
             public bool doAdd;
 
             /// non unique
-            public Index(string tableName, bool isNonclustered, string[] columnName, string indexName, bool doAdd)
+            public Index(string tableName, bool isNonclustered, string[] columnName, string indexName, bool doAdd = true)
             {
                 this.isNonclustered = isNonclustered;
                 this.tableName = tableName;

@@ -6,8 +6,7 @@ using SolriVan.Shared;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.Shared.iService.Database.Procedures;
-using SolriVan.Shared.iService.Mail;
+using static SolriVan.Shared.iService.Database.Procedures;
 using Invocation = SolriVan.Shared.Database.Invocation;
 
 
@@ -41,7 +40,7 @@ namespace SolriVan.iService.UpdateApp.Actions
                         Statuses.Status status = null;
                         // The first failure aborts the loop. Statuses created earlier remain, and
                         // the item stays incomplete.
-                        if (!context.tenant.statuses.CreateStatus(statusName, out status, ierror, context))
+                        if (!context.tenant.statuses.CreateStatus(statusName, ref status, ierror, context))
                         {
                             return false;
                         }
@@ -113,7 +112,7 @@ namespace SolriVan.iService.UpdateApp.Actions
 
                 // The item is always added first, so the Detect path removes it when nothing is
                 // missing.
-                Form1.UpdateItem item = Form1.AddUpdateItem(SolriVan.iService.Console.Update.data, featureName + ": create interaction status", System.Drawing.Color.Red, action, out updateCurrentIndex, listBox);
+                Form1.UpdateItem item = Form1.AddUpdateItem(1, featureName + ": create interaction status", System.Drawing.Color.Red, action, ref updateCurrentIndex, listBox);
                 if (action == Form1.UpdateAction.Detect)
                 {
                     bool needUpdate = false;

@@ -6,8 +6,7 @@ using SolriVan.Shared;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.Shared.iService.Database.Procedures;
-using SolriVan.Shared.iService.Mail;
+using static SolriVan.Shared.iService.Database.Procedures;
 using Invocation = SolriVan.Shared.Database.Invocation;
 
 
@@ -41,7 +40,7 @@ namespace SolriVan.iService.UpdateApp.Actions
                         InteractionTypes.Type type = null;
                         // Stops on the first create failure. Earlier creations are kept and the
                         // item is left incomplete.
-                        if (!context.tenant.interactionTypes.Create(typeName, out type, ierror, context))
+                        if (!context.tenant.interactionTypes.Create(typeName, ref type, ierror, context))
                         {
                             return false;
                         }
@@ -113,7 +112,7 @@ namespace SolriVan.iService.UpdateApp.Actions
 
                 // The item is added before the mode check and removed again in Detect when nothing
                 // is pending.
-                Form1.UpdateItem item = Form1.AddUpdateItem(SolriVan.iService.Console.Update.data, featureName + ": create interaction type", System.Drawing.Color.Red, action, out updateCurrentIndex, listBox);
+                Form1.UpdateItem item = Form1.AddUpdateItem(1, featureName + ": create interaction type", System.Drawing.Color.Red, action, ref updateCurrentIndex, listBox);
                 if (action == Form1.UpdateAction.Detect)
                 {
                     bool needUpdate = false;

@@ -33,7 +33,7 @@ namespace SolriVan.iService.UpdateApp.Actions
             public string defaultValue;
             public ProcessFunc processFunc;
 
-            public Column(string tableName, string columnName, string typeWithBrackets, bool isNull, string defaultValue, string fillValue, ProcessFunc processFunc)
+            public Column(string tableName, string columnName, string typeWithBrackets, bool isNull, string defaultValue = null, string fillValue = null, ProcessFunc processFunc = null)
             {
                 this.tableName = tableName;
                 this.columnName = columnName;
@@ -49,7 +49,7 @@ namespace SolriVan.iService.UpdateApp.Actions
             /// The drop constructor leaves type and defaults null, since AddColumn is never called
             /// for it.
             /// </summary>
-            public Column(string tableName, string columnNameToDelete, ProcessFunc processFunc)
+            public Column(string tableName, string columnNameToDelete, ProcessFunc processFunc = null)
             {
                 this.tableName = tableName;
                 this.columnName = columnNameToDelete;

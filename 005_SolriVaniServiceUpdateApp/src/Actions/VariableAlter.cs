@@ -9,9 +9,9 @@ using SolriVan.Shared;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.Shared.iService.Database.Procedures;
-using SolriVan.Shared.iService.Mail;
+using static SolriVan.Shared.iService.Database.Procedures;
 using Invocation = SolriVan.Shared.Database.Invocation;
+using Regex = System.Text.RegularExpressions.Regex;
 
 namespace SolriVan.iService.UpdateApp.Actions
 {
@@ -374,7 +374,7 @@ namespace SolriVan.iService.UpdateApp.Actions
                 }
 
                 // The item is added before Detect because Detect reports its progress through it.
-                Form1.UpdateItem item = Form1.AddUpdateItem(SolriVan.iService.Console.Update.data, featureName + ": update variables", System.Drawing.Color.Red, action, out updateCurrentIndex, listBox);
+                Form1.UpdateItem item = Form1.AddUpdateItem(1, featureName + ": update variables", System.Drawing.Color.Red, action, ref updateCurrentIndex, listBox);
                 if (action == Form1.UpdateAction.Detect)
                 {
                     bool needUpdate = false;

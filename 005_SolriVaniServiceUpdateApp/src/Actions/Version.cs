@@ -6,9 +6,8 @@ using SolriVan.Shared;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
 using Invocation = SolriVan.Shared.Database.Invocation;
-using SolriVan.Shared.iService.Mail;
 using System.Data.SqlClient;
 
 namespace SolriVan.iService.UpdateApp.Actions
@@ -88,7 +87,7 @@ namespace SolriVan.iService.UpdateApp.Actions
 
                 // The item is added first and removed in Detect when the stored version is already
                 // current.
-                Form1.UpdateItem item = Form1.AddUpdateItem(SolriVan.iService.Console.Update.data, "Set version number: " + newVersion.ToString(), System.Drawing.Color.Red, action, out updateCurrentIndex, listBox);
+                Form1.UpdateItem item = Form1.AddUpdateItem(1, "Set version number: " + newVersion.ToString(), System.Drawing.Color.Red, action, ref updateCurrentIndex, listBox);
                 if (action == Form1.UpdateAction.Detect)
                 {
                     bool needUpdate = false;

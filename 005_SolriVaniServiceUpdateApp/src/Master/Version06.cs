@@ -2,10 +2,11 @@ using System;
 
 using SolriVan.Shared;
 using SolriVan.Shared.Database;
-using SolriVan.Shared.Database.Procedures;
+using static SolriVan.Shared.Database.Procedures;
 
 using SolriVan.iService.UpdateApp.Actions;
 using SolriVan.iService.UpdateApp.Tenant;
+using Procedures = SolriVan.iService.UpdateApp.Actions.Procedures;
 
 using StringID = System.Int32;
 

@@ -8,8 +8,8 @@ using Sample.GUI;
 
 using SolriVan.Shared;
 using SolriVan.Shared.Database;
-using SolriVan.Shared.Database.Functions;
-using SolriVan.Shared.Database.Procedures;
+using static SolriVan.Shared.Database.Functions;
+using static SolriVan.Shared.Database.Procedures;
 using SolriVan.Shared.Database.Build;
 using static SolriVan.Shared.Database.Build.Tables;
 using SolriVan.Shared.iService;
@@ -23,6 +23,8 @@ using static SolriVan.iService.UpdateApp.Actions.TableDrop;
 using Indexes = SolriVan.iService.UpdateApp.Actions.Indexes;
 using static SolriVan.iService.UpdateApp.Actions.Version;
 using Action = SolriVan.Shared.iService.Objects.Action;
+using Procedures = SolriVan.iService.UpdateApp.Actions.Procedures;
+using Procedure = SolriVan.Shared.Database.Procedures.Procedure;
 
 namespace SolriVan.iService.UpdateApp.Tenant
 {
@@ -36,67 +38,11 @@ namespace SolriVan.iService.UpdateApp.Tenant
             try
             {
                 if (!DoUpdateStoredFunctions("Reports", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new FunctionBase[] {
-                    new Function<int>("fn_GetParentStatusID", false, "int", Parameters("@originalID int"), @"BEGIN
-                    DECLARE @ReturnVal INT 
-                    SELECT @ReturnVal = statusID from Interactions where ID = @originalID 
-                    RETURN @ReturnVal
-                    END"),
-                    new Function<int>("fn_GetInteractionPropertyID", false, "int", Parameters("@label nvarchar(32)"), @"BEGIN
-                    DECLARE @Result INT 
-                    SELECT 
-                    @Result = ID 
-                    FROM 
-                    InteractionsPropertyDefinitions 
-                    WHERE 
-                    Name = @label 
-                    RETURN @Result
-                    END"),
-                    new Function<int>("fn_GetInteractionSubject", false, "VARCHAR(256)", Parameters("@InteractionID int"), @"BEGIN
-                    DECLARE @Result VARCHAR(256); 
-                    SELECT 
-                    @Result = Subject 
-                    FROM 
-                    InteractionsEmails 
-                    WHERE 
-                    interactionID = @InteractionID 
-
-                    IF @Result is NULL 
-                    BEGIN 
-                    Select @Result = Subject 
-                    FROM 
-                    InteractionsCompositions 
-                    WHERE 
-                    interactionID = @InteractionID 
-                    END 
-
-                    RETURN @Result
-                    END"),
-                    new Function<int>("fn_GetInteractionPropertyDateValue", false, "datetime", Parameters("@interactionID int", "@Label nvarchar(128)"), @"BEGIN
-                    DECLARE @Result VARCHAR(256); 
-                    SELECT 
-                    @Result = IP.propertyDate 
-                    FROM 
-                    InteractionsProperties as IP, 
-                    InteractionSPropertyDefinitions as IPD 
-                    WHERE 
-                    IP.interactionID = @interactionID 
-                    and IP.propertyID = IPD.ID 
-                    and IPD.name = @Label 
-                    and IP.valueIndex = 0 
-                    RETURN @Result
-                    END"),
-                    new Function<string>("fn_ContactLabel", false, "VARCHAR(256)", Parameters("@ContactID int"), @"BEGIN
-                    DECLARE @Result VARCHAR(256);
-                    SELECT 
-                        @Result = COALESCE(ContactSearchRecords.LastName + 
-                                        ', ' + ContactSearchRecords.FirstName,
-                                        COALESCE(ContactSearchRecords.Email, '** UNDEFINED **'))
-                    FROM
-                        ContactSearchRecords
-                    WHERE
-                        ID = @ContactID
-                    RETURN @Result
-                    END")}))
+                    Shared.iService.Database.Functions.fn_GetParentStatusID,
+                    Shared.iService.Database.Functions.fn_GetInteractionPropertyID,
+                    Shared.iService.Database.Functions.fn_GetInteractionSubject,
+                    Shared.iService.Database.Functions.fn_GetInteractionPropertyDateValue,
+                    Shared.iService.Database.Functions.fn_ContactLabel}))
                     return false;
 
                 return true;
@@ -167,9 +113,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
             try
             {
                 if (!Procedures.DoUpdateStoredProcedures("Find Answers Forms", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new ProcedureBase[] {
-                    new Procedure("iServiceFindAnswersCounts", false, @"SELECT t.ID AS topicID, COUNT(i.ID) AS articleCount INTO #PublicCount FROM Topics t, Interactions i, InteractionsFindAnswers f, Segments s WHERE t.ID = i.topicID AND i.ID = f.interactionID AND t.segmentID = s.ID AND f.isPublic = 1 GROUP BY t.ID
-                    SELECT t.ID AS topicID, COUNT(i.ID) AS articleCount INTO #PrivateCount FROM Topics t, Interactions i, InteractionsFindAnswers f, Segments s WHERE t.ID = i.topicID AND i.ID = f.interactionID AND t.segmentID = s.ID AND f.isPublic = 0 GROUP BY t.ID
-                    SELECT t.segmentID, t.ID, t.parentID, t.name, t.isPublic, t.isDeleted, pu.articleCount, pr.articleCount FROM Topics t LEFT OUTER JOIN #PublicCount pu ON t.ID = pu.topicID LEFT OUTER JOIN #PrivateCount pr ON t.ID = pr.topicID ORDER BY t.segmentID"),
+                    Shared.iService.Database.Procedures.iServiceFindAnswersCounts,
                     }))
                     return false;
 
@@ -208,10 +152,10 @@ namespace SolriVan.iService.UpdateApp.Tenant
                     return false;
 
                 if (!Procedures.DoUpdateStoredProcedures("Multi-Action Forms", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new ProcedureBase[] {
-                    new Procedure<IntStringID, string>("iServiceActionsModify", false, Parameters("@actionID int", "@steps ntext"), @"UPDATE Actions SET steps = @steps WHERE ID = @actionID")}))
+                    Shared.iService.Database.Procedures.iServiceActionsModify}))
                     return false;
 
-                if (!DoUpdateTableDrop("Multi-Action Forms", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, ActionStepConvert, new String[] {
+                if (!DoUpdateTableDrop("Multi-Action Forms", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, ActionStepConvert, new string[] {
                     "ActionsSteps",
                     "ActionsAgentEmail",
                     "ActionsChangeTopics",
@@ -231,35 +175,20 @@ namespace SolriVan.iService.UpdateApp.Tenant
 
                 if (!Procedures.DoUpdateStoredProcedures("Multi-Action Forms", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new ProcedureBase[] {
                     new Procedure<IntStringID>("iServiceActionsDelete", true, Parameters("@actionID int"), @"DELETE FROM Actions WHERE ID = @actionID"),
-                    new Procedure<IntStringID>("iServiceActionsGet", false, Parameters("@ID int"), @"SELECT steps FROM Actions WHERE ID = @ID"),
+                    Shared.iService.Database.Procedures.iServiceActionsGet,
                     new Procedure("iServiceActionsCleanup", true, @"DELETE FROM Actions WHERE ID NOT IN (SELECT actionID FROM Alerts) AND 
                                               ID NOT IN (SELECT actionID FROM Filters) AND
                                               ID NOT IN (SELECT actionID FROM FormsActions)"),
                     new Procedure<IntStringID>("iServiceFormsGetByID", false, Parameters("@formID int"), @"SELECT name, description, body, isRegistration, isFullPage, successRedirectUrl FROM Forms WHERE ID = @formID
                     SELECT actionID, checkInputID, checkValue FROM FormsActions WHERE formID = @formID ORDER BY ID ASC"),
-                    new Procedure<IntStringID, IntStringID, string, string>("iServiceFormsActionAdd", true, Parameters("@formID int", "@actionID int", "@checkInputID nvarchar(1024)", "@checkValue nvarchar(1024)"), @"INSERT INTO FormsActions(formID, actionID, checkInputID, checkValue) VALUES(@formID, @actionID, @checkInputID, @checkValue)"),
-                    new Procedure<IntStringID>("iServiceFormsActionClear", true, Parameters("@formID int"), @"DELETE FROM FormsActions WHERE formID = @formID"),
-                    new Procedure<IntStringID>("iServiceFiltersDeleteEffects", false, Parameters("@filterID int"), @"SELECT t.ID, t.name, t.segmentID FROM Topics t WHERE t.filterID = @filterID
-                    SELECT m.ID, m.displayName, m.segmentID FROM Mailboxes m WHERE m.filterID = @filterID
-                    SELECT f.ID, f.name, f.segmentID FROM Filters f WHERE f.ID IN (SELECT DISTINCT g.ownerFilterID FROM FiltersGroups g WHERE g.childID = @filterID)"),
-                    new Procedure<IntStringID>("iServiceInteractionsPropertyDefinitionsDeleteEffects", false, Parameters("@propertyID int"), @"SELECT COUNT(1) FROM InteractionsProperties WHERE propertyID = @propertyID
-                    SELECT ID FROM Skills WHERE propertyID = @propertyID
-                    SELECT ownerTopicID FROM TopicsProperties WHERE interactionPropertyDefinitionID = @propertyID"),
-                    new Procedure<IntStringID>("iServiceFiltersDelete", true, Parameters("@filterID int"), @"IF (SELECT COUNT (1) FROM Filters WHERE ID = @filterID) > 0
-                    BEGIN
-				        DECLARE @actionID int
-                        SELECT @actionID = actionID FROM Filters WHERE ID = @filterID
-                        UPDATE Filters SET actionID = null WHERE ID = @filterID
-                        EXEC iServiceActionsDelete @actionID
-				        DELETE FROM FiltersGroups WHERE childID = @filterID
-				        UPDATE Mailboxes SET filterID = null WHERE filterID = @filterID
-				        UPDATE Topics SET filterID = null WHERE filterID = @filterID
-                        DELETE FROM FiltersGroups WHERE ownerFilterID = @filterID
-                        DELETE FROM Filters WHERE ID = @filterID
-                    END")}))
+                    Shared.iService.Database.Procedures.iServiceFormsActionAdd,
+                    Shared.iService.Database.Procedures.iServiceFormsActionClear,
+                    Shared.iService.Database.Procedures.iServiceFiltersDeleteEffects,
+                    Shared.iService.Database.Procedures.iServiceInteractionsPropertyDefinitionsDeleteEffects,
+                    Shared.iService.Database.Procedures.iServiceFiltersDelete}))
                     return false;
 
-                if (!Procedures.DoUpdateStoredProceduresDelete("Multi-Action Forms", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new String[] {
+                if (!Procedures.DoUpdateStoredProceduresDelete("Multi-Action Forms", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new string[] {
                     "iServiceAutoResponsesDeleteEffectAlerts",
                     "iServiceActionsStepsGet",
                     "iServiceActionsStepsClear",
@@ -347,7 +276,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
 
                     while (instance.Read())
                     {
-                        String ID = instance.GetString(0);
+                        string ID = instance.GetString(0);
                         AgentEmail item_ = new AgentEmail();
                         agentEmails.Add(ID, item_);
 
@@ -379,7 +308,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
 
                     while (instance.Read())
                     {
-                        String ID = instance.GetString(0);
+                        string ID = instance.GetString(0);
                         Ticket item_ = new Ticket();
                         tickets.Add(ID, item_);
 
@@ -406,7 +335,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
 
                     while (instance.Read())
                     {
-                        String ID = instance.GetString(0);
+                        string ID = instance.GetString(0);
                         Note item_ = new Note();
                         notes.Add(ID, item_);
 
@@ -431,7 +360,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
 
                     while (instance.Read())
                     {
-                        String ID = instance.GetString(0);
+                        string ID = instance.GetString(0);
                         ContactFindCreate item_ = new ContactFindCreate();
                         contactFindCreates.Add(ID, item_);
 
@@ -453,7 +382,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
 
                     while (instance.Read())
                     {
-                        String ID = instance.GetString(0);
+                        string ID = instance.GetString(0);
                         ChangeTopic item_ = new ChangeTopic();
                         changeTopics.Add(ID, item_);
 
@@ -470,7 +399,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
 
                     while (instance.Read())
                     {
-                        String ID = instance.GetString(0);
+                        string ID = instance.GetString(0);
                         Filter item_ = new Filter();
                         filters.Add(ID, item_);
 
@@ -487,7 +416,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
 
                     while (instance.Read())
                     {
-                        String ID = instance.GetString(0);
+                        string ID = instance.GetString(0);
                         SendAutoResponse item_ = new SendAutoResponse();
                         sendAutoResponses.Add(ID, item_);
 
@@ -505,7 +434,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
 
                     while (instance.Read())
                     {
-                        String ID = instance.GetString(0);
+                        string ID = instance.GetString(0);
                         InteractionSetParent item_ = new InteractionSetParent();
                         interactionSetParents.Add(ID, item_);
 
@@ -523,7 +452,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
 
                     while (instance.Read())
                     {
-                        String ID = instance.GetString(0);
+                        string ID = instance.GetString(0);
                         InteractionPropertySet item_ = new InteractionPropertySet();
                         interactionPropertySets.Add(ID, item_);
 
@@ -544,7 +473,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
 
                     while (instance.Read())
                     {
-                        String ID = instance.GetString(0);
+                        string ID = instance.GetString(0);
                         ForwardExternal item_ = new ForwardExternal();
                         forwardExternals.Add(ID, item_);
 
@@ -560,7 +489,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
 
                     while (instance.Read())
                     {
-                        String ID = instance.GetString(0);
+                        string ID = instance.GetString(0);
                         InteractionResolve item_ = new InteractionResolve();
                         interactionResolves.Add(ID, item_);
 
@@ -576,7 +505,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
 
                     while (instance.Read())
                     {
-                        String ID = instance.GetString(0);
+                        string ID = instance.GetString(0);
                         MyAccountSubscriptions item_ = new MyAccountSubscriptions();
                         myAccountSubscriptions.Add(ID, item_);
 
@@ -592,7 +521,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
 
                     while (instance.Read())
                     {
-                        String ID = instance.GetString(0);
+                        string ID = instance.GetString(0);
                         SelectAgents item_ = selectAgents[ID];
                         if (item_ == null)
                         {
@@ -613,7 +542,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
 
                     while (instance.Read())
                     {
-                        String ID = instance.GetString(0);
+                        string ID = instance.GetString(0);
                         Action item_ = actions[ID];
                         if (item_ == null)
                         {
@@ -622,7 +551,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
                             actions[ID] = item_;
                         }
 
-                        String id;
+                        string id;
                         if ((id = instance.GetNullableString(1)) != null)
                         {
                             if (agentEmails[id] == null)
@@ -770,9 +699,8 @@ namespace SolriVan.iService.UpdateApp.Tenant
                     return false;
 
                 if (!Procedures.DoUpdateStoredProcedures("Round Robin Assignment", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new ProcedureBase[] {
-                    new Procedure<IntStringID, DateTime>("iServiceAgentsOptionsLastQueuedSet", true, Parameters("@contactID int", "@lastTimeQueued datetime"), @"UPDATE AgentsOptions SET lastTimeQueued = @lastTimeQueued WHERE contactID = @contactID"),
-                    new Procedure<IntStringID, IntStringID>("iServiceAgentsOptionsLastQueuedGet", false, Parameters("@departmentID int", "@propertyID int"), @"SELECT ao.contactID, cp.propertyValue, ao.lastTimeQueued FROM AgentsOptions ao, AgentsDepartments d, ContactsProperties cp WHERE 
-                    d.departmentID = @departmentID AND d.contactID = ao.contactID AND ao.contactID = cp.contactID AND cp.propertyID = @propertyID")}))
+                    Shared.iService.Database.Procedures.iServiceAgentsOptionsLastQueuedSet,
+                    Shared.iService.Database.Procedures.iServiceAgentsOptionsLastQueuedGet}))
                     return false;
 
                 return true;
@@ -792,7 +720,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
                     return false;
 
                 if (!Procedures.DoUpdateStoredProcedures("Auto CC", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new ProcedureBase[] {
-                    new Procedure<IntStringID, IntStringID, string, string, string>("iServiceInteractionsEmailsCreate", true, Parameters("@interactionID int", "@rawMessageID int", "@subject nvarchar(1024)", "@fromAddress nvarchar(128)", "@reCC ntext"), @"INSERT INTO InteractionsEmails(interactionID, rawMessageID, subject, fromAddress, reCC) VALUES(@interactionID, @rawMessageID, @subject, @fromAddress, @reCC)"),
+                    Shared.iService.Database.Procedures.iServiceInteractionsEmailsCreate,
                     new Procedure<IntStringID>("iServiceInteractionsEmailsGet", false, Parameters("@interactionID int"), @"SELECT rawMessageID, subject, fromAddress, reCC FROM InteractionsEmails WHERE interactionID = @interactionID")}))
                     return false;
 
@@ -835,7 +763,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
                     new Procedure<IntStringID>("iServiceRawMessagesGetText", false, Parameters("@ID int"), @"SELECT f.data FROM RawMessages r, FilesRawMessages f WHERE r.ID = @ID AND r.textFileID = f.ID")}))
                     return false;
 
-                if (!DoUpdateTableDrop("Decoded Message Bodies", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, DecodeEmailBodies, new String[] {
+                if (!DoUpdateTableDrop("Decoded Message Bodies", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, DecodeEmailBodies, new string[] {
                     "InteractionsEmailsBodies"}))
                     return false;
 
@@ -847,7 +775,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
                     new Procedure<IntStringID>("iServiceInteractionsEmailsBodiesDecodedGet", false, Parameters("@interactionID int"), @"SELECT ID, isPlain FROM InteractionsEmailsBodiesDecoded WHERE interactionID = @interactionID"),
                     new Procedure<string, string>("iServiceFilesRawMessagesAdd", true, Parameters("@hash char(32)", "@data ntext"), @"INSERT INTO FilesRawMessages(hash, data) VALUES(@hash, @data)
                     SELECT ID FROM FilesRawMessages WHERE hash = @hash"),
-                    new Procedure<string>("iServiceFilesRawMessagesFind", false, Parameters("@hash char(32)"), @"SELECT ID FROM FilesRawMessages WHERE hash = @hash")}))
+                    Shared.iService.Database.Procedures.iServiceFilesRawMessagesFind}))
                     return false;
 
                 if (!Procedures.DoUpdateStoredProceduresDelete("Decoded Message Bodies", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new string[] {
@@ -863,9 +791,9 @@ namespace SolriVan.iService.UpdateApp.Tenant
 
         class RawMessage
         {
-            public String rawMessageID;
-            public String filesTextID;
-            public String hash;
+            public string rawMessageID;
+            public string filesTextID;
+            public string hash;
         }
 
         static string nameMoveRawMessages = "Version25 MoveRawMessages";
@@ -909,7 +837,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
 
                     while (instance.Read())
                     {
-                        String hash = instance.GetString(0);
+                        string hash = instance.GetString(0);
                         hashes.Add(hash);
                     }
                 }
@@ -927,7 +855,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
                     {
                         item.Progress(listBox, String.Format("Moving raw message data {0} of {1}", i + 1, i_max));
 
-                        String insertCommand = String.Format(@"INSERT INTO FilesRawMessages([hash], data) SELECT [hash], [data] FROM FilesText WHERE ID = {0}", item_.filesTextID);
+                        string insertCommand = String.Format(@"INSERT INTO FilesRawMessages([hash], data) SELECT [hash], [data] FROM FilesText WHERE ID = {0}", item_.filesTextID);
                         if (!context.connection.NonQueryCommand(insertCommand, true, ierror, context))
                             return false;
 
@@ -935,7 +863,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
                     }
                 }
 
-                Hashtable<String, String> rmHashes = new Hashtable<String, String>();
+                Hashtable<string, string> rmHashes = new Hashtable<string, string>();
                 item.Progress(listBox, String.Format("Reading all FilesRawMessages hashes..."));
                 using (Invocation instance = context.connection.Execute(@"SELECT ID, [hash] FROM FilesRawMessages", false, ierror, context))
                 {
@@ -944,8 +872,8 @@ namespace SolriVan.iService.UpdateApp.Tenant
 
                     while (instance.Read())
                     {
-                        String hashID = instance.GetString(0);
-                        String hash = instance.GetString(1);
+                        string hashID = instance.GetString(0);
+                        string hash = instance.GetString(1);
                         rmHashes.Add(hash, hashID);
                     }
                 }
@@ -970,7 +898,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
                     item.Progress(listBox, String.Format("Updating raw message file ID {0} of {1}", i + 1, i_max));
                     RawMessage item_ = rawList[i];
 
-                    String updateCommand = String.Format(@"UPDATE RawMessages SET [textFileID] = {0} WHERE ID = {1}", rmHashes[item_.hash], item_.rawMessageID);
+                    string updateCommand = String.Format(@"UPDATE RawMessages SET [textFileID] = {0} WHERE ID = {1}", rmHashes[item_.hash], item_.rawMessageID);
                     if (!context.connection.NonQueryCommand(updateCommand, true, ierror, context))
                         return false;
                 }
@@ -1069,13 +997,11 @@ namespace SolriVan.iService.UpdateApp.Tenant
                     INSERT INTO InteractionsStatusAudit(interactionID, timeStamp, modifierContactID, assignedToContactID, statusID, topicID, description, descriptionCode) VALUES(@interactionID, @timeStamp, @modifierContactID, @assignedToContactID, @statusID, @topicID, @description, @descriptionCode)
                     SELECT @interactionID"),
 
-                    new Procedure<string>("iServiceInteractionTypesAdd", true, Parameters("@name nvarchar(128)"), @"INSERT INTO InteractionTypes(name) VALUES(@name)
-                    SELECT ID FROM InteractionTypes WHERE name = @name"),
+                    Shared.iService.Database.Procedures.iServiceInteractionTypesAdd,
 
-                    new Procedure<string>("iServiceAuditDescriptionCodesAdd", true, Parameters("@name nvarchar(128)"), @"INSERT INTO AuditDescriptionCodes(name) VALUES(@name)
-                    SELECT ID FROM AuditDescriptionCodes WHERE name = @name"),
+                    Shared.iService.Database.Procedures.iServiceAuditDescriptionCodesAdd,
 
-                    new Procedure("iServiceAuditDescriptionCodesList", false, @"SELECT ID, name FROM AuditDescriptionCodes")}))
+                    Shared.iService.Database.Procedures.iServiceAuditDescriptionCodesList}))
                     return false;
 
                 if (!DoUpdateTableDefaultData("Audit Description Codes: set default data", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context,
@@ -1126,8 +1052,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
             try
             {
                 if (!Procedures.DoUpdateStoredProcedures("Interaction Contact Search", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new ProcedureBase[] {
-                    new Procedure<string, DateTime?, DateTime?, Boolean>("iServiceInteractionsSearchOwnerLogin", false, Parameters("@search nvarchar(128)", "@timeStart datetime", "@timeEnd datetime", "@combineResults bit"), SearchProcedureBody("DISTINCT i.ID", "Interactions i, Topics t, #access a, ContactsLogins l", "i.ID", "i.timeStamp", 
-                    "i.topicID = t.ID AND t.segmentID = a.segmentID AND i.customerContactID = l.contactID AND l.name LIKE @search"))}))
+                    Shared.iService.Database.Procedures.iServiceInteractionsSearchOwnerLogin}))
                     return false;
 
                 return true;
@@ -1143,7 +1068,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
             try
             {
                 if (!Procedures.DoUpdateStoredProcedures("Mailbox Errors Indexes", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new ProcedureBase[] {
-                    new Procedure<IntStringID>("iServiceMailboxesUserErrorsGet", false, Parameters("@mailboxID int"), @"SELECT TOP 100 timeStamp, message FROM MailboxesUserErrors WHERE mailboxID = @mailboxID ORDER BY timeStamp DESC")}))
+                    Shared.iService.Database.Procedures.iServiceMailboxesUserErrorsGet}))
                     return false;
 
                 if (!Indexes.DoUpdateIndexes("Mailbox Errors Indexes", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new Indexes.Index[] {
@@ -1164,24 +1089,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
             try
             {
                 if (!DoUpdateStoredFunctions("Interaction History Thread Roots", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new FunctionBase[] {
-                    new Function<int>("fn_ThreadRootForOwner", false, "int", Parameters("@ID int"), @"BEGIN
-                    DECLARE @resultID int
-                    DECLARE @owner int
-                    DECLARE @parentID int
-                    DECLARE @parentOwner int
-                    SELECT @resultID = @ID
-                    SELECT @owner = customerContactID FROM Interactions WHERE ID = @ID
-                    SELECT @parentID = responseToID FROM Interactions WHERE ID = @ID
-                    WHILE @parentID <> @ID AND @parentID IS NOT NULL
-                    BEGIN
-                        SELECT @parentOwner = customerContactID FROM Interactions WHERE ID = @parentID
-                        IF @parentOwner = @owner
-                            SELECT @resultID = @parentID
-                        SELECT @ID = @parentID
-                        SELECT @parentID = responseToID FROM Interactions WHERE ID = @ID
-                    END
-                    RETURN @resultID
-                    END"),
+                    Shared.iService.Database.Functions.fn_ThreadRootForOwner,
                     }))
                     return false;
 
@@ -1221,10 +1129,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
                     DROP TABLE #needskills
                     DROP TABLE #allskills
                     DROP TABLE #allaccess"),
-                    new Procedure<IntStringID>("iServiceAgentsGetForSegment", false, Parameters("@segmentID int"), @"CREATE TABLE #allaccess (agentID int, segmentID int )
-                    EXEC iService_SubComputeAccessAll
-                    SELECT DISTINCT ao.contactID FROM AgentsOptions ao, #allaccess aa WHERE ao.contactID = aa.agentID AND aa.segmentID = @segmentID
-                    DROP TABLE #allaccess")}))
+                    Shared.iService.Database.Procedures.iServiceAgentsGetForSegment}))
                     return false;
 
                 return true;

@@ -3,9 +3,9 @@ using SolriVan.Shared;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.Database.Build;
 using static SolriVan.Shared.Database.Build.Tables;
-using SolriVan.Shared.Database.Procedures;
+using static SolriVan.Shared.Database.Procedures;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.Shared.iService.Objects.AccessRights;
+using static SolriVan.Shared.iService.Objects.AccessRights;
 using Sample;
 using Sample.GUI;
 using System;
@@ -13,6 +13,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Database = SolriVan.Shared.Database;
+using Procedures = SolriVan.iService.UpdateApp.Actions.Procedures;
+using Procedure = SolriVan.Shared.Database.Procedures.Procedure;
+using Functions = SolriVan.iService.UpdateApp.Actions.Functions;
+using Interaction = SolriVan.Shared.iService.Objects.Interaction;
+using Regex = System.Text.RegularExpressions.Regex;
 
 namespace SolriVan.iService.UpdateApp.Tenant
 {
@@ -153,28 +158,9 @@ namespace SolriVan.iService.UpdateApp.Tenant
                             Parameters("@stockResponseID int", "@name nvarchar(128)", "@bodyHtml ntext"),
                             "UPDATE StockResponses SET bodyHtml = @bodyHtml, name = @name WHERE ID = @stockResponseID"
                         ),
-                        new Procedure<IntStringID>
-                        (
-                            "iServiceStockResponsesDelete",
-                            true,
-                            Parameters("@stockResponseID int"),
-                            "DELETE FROM StockResponses WHERE ID = @stockResponseID"
-                        ),
-                        new Procedure<IntStringID, bool>
-                        (
-                            "iServiceInteractionsFindAnswersCreate",
-                            true,
-                            Parameters("@interactionID int", "@isPublic bit"),
-                            "INSERT INTO InteractionsFindAnswers(interactionID, isPublic) VALUES(@interactionID, @isPublic)"
-                        ),
-                        new Procedure<IntStringID, string, string, string, IntStringID>
-                        (
-                            "iServiceInteractionsAttachmentsAddFromFile",
-                            true,
-                            Parameters("@interactionID int", "@fileName nvarchar(256)", "@contentID nvarchar(128)", "@mimeType nvarchar(128)", "@fileID int"),
-                            @"INSERT INTO InteractionsAttachments(interactionID, name, mimeType, fileName, contentID, fileID) VALUES(@interactionID, @fileName, @mimeType, @fileName, @contentID, @fileID)
-                    SELECT ID FROM InteractionsAttachments WHERE fileID = @fileID AND interactionID = @interactionID AND name = @fileName"
-                        ),
+                        Shared.iService.Database.Procedures.iServiceStockResponsesDelete,
+                        Shared.iService.Database.Procedures.iServiceInteractionsFindAnswersCreate,
+                        Shared.iService.Database.Procedures.iServiceInteractionsAttachmentsAddFromFile,
                         new Procedure<IntStringID, bool>
                         (
                             "iServiceInteractionsFindAnswersModify",
@@ -189,13 +175,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
                             Parameters("@responseID int"),
                             "SELECT description, subject, bodyHtml, noReply FROM AutoResponses WHERE ID = @responseID"
                         ),
-                        new Procedure<IntStringID, string, string, string, bool>
-                        (
-                            "iServiceAutoResponsesModify",
-                            true,
-                            Parameters("@responseID int", "@description nvarchar(256)", "@subject nvarchar(256)", "@bodyHtml ntext", "@noReply bit"),
-                            "UPDATE AutoResponses SET description = @description, bodyHtml = @bodyHtml, subject = @subject, noReply = @noReply WHERE ID = @responseID"
-                        ),
+                        Shared.iService.Database.Procedures.iServiceAutoResponsesModify,
                         new Procedure<IntStringID>
                         (
                             "iServiceInteractionsFindAnswersGet",
@@ -204,28 +184,9 @@ namespace SolriVan.iService.UpdateApp.Tenant
                             @"SELECT f.viewCount, f.ratingCount1, f.ratingCount2, f.ratingCount3, f.ratingCount4, f.ratingCount5, f.isPublic, (SELECT TOP 1 a.timeStamp FROM InteractionsCompositionsAudit a WHERE a.interactionID = @interactionID ORDER BY a.timeStamp DESC) AS modifiedTime FROM InteractionsFindAnswers f WHERE f.interactionID = @interactionID
                     SELECT TOP 1 modifierContactID FROM InteractionsStatusAudit WHERE interactionID = @interactionID ORDER BY timeStamp ASC"
                         ),
-                        new Procedure<IntStringID, string>
-                        (
-                            "iServiceAutoResponsesAdd",
-                            true,
-                            Parameters("@ownerSegmentID int", "@name nvarchar(128)"),
-                            @"INSERT INTO AutoResponses(ownerSegmentID, name, subject, bodyHtml) VALUES(@ownerSegmentID, @name, '', '')
-                      SELECT ID FROM AutoResponses WHERE name = @name AND ownerSegmentID = @ownerSegmentID"
-                        ),
-                        new Procedure<IntStringID, string>
-                        (
-                            "iServiceAutoResponsesSetBody",
-                            true,
-                            Parameters("@responseID int", "@bodyHtml ntext"),
-                            "UPDATE AutoResponses SET bodyHtml = @bodyHtml WHERE ID = @responseID"
-                        ),
-                        new Procedure<IntStringID, string>
-                        (
-                            "iServiceStockResponsesSetBody",
-                            true,
-                            Parameters("@responseID int", "@bodyHtml ntext"),
-                            "UPDATE StockResponses SET bodyHtml = @bodyHtml WHERE ID = @responseID"
-                        )
+                        Shared.iService.Database.Procedures.iServiceAutoResponsesAdd,
+                        Shared.iService.Database.Procedures.iServiceAutoResponsesSetBody,
+                        Shared.iService.Database.Procedures.iServiceStockResponsesSetBody
                     )
                 )
                     return false;
@@ -268,7 +229,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
         /// Modify procedure is used, so description, subject and noReply are written back with the
         /// values just read.
         /// </summary>
-        private static string nameAutoResponsesConvert = "Version26/AutoResponsesConvert"; public static bool AutoResponsesConvert(Form1.UpdateItem item, IListBox listBox, IError ierror, Context caller) { Context context = new Context(caller, ref nameAutoResponsesConvert); try { List<AutoResponse> autoResponses = new List<AutoResponse> { }; using (Database.Invocation iv = context.connection.Execute("SELECT ID, description, subject, body, bodyHtml, noReply FROM AutoResponses", false, ierror, context)) { if (iv == null) return false; while (iv.Read()) { AutoResponse autoResponse = new AutoResponse { }; autoResponse.ID = iv.GetString(0); autoResponse.description = iv.GetString(1); autoResponse.subject = iv.GetString(2); string body = iv.GetString(3); autoResponse.bodyHtml = iv.GetString(4); autoResponse.noReply = (bool)iv.GetValue(5); if (autoResponse.bodyHtml == null || autoResponse.bodyHtml.Replace("\r\n", "").Trim().Length < 1) { if (body != null) { autoResponse.bodyHtml = Message.CreateHtmlBody(body); autoResponses.Add(autoResponse); } } } } Procedure<IntStringID, string, string, string, bool> iServiceAutoResponsesModify = new Procedure<IntStringID, string, string, string, bool>( "iServiceAutoResponsesModify", true, Parameters("@responseID int", "@description nvarchar(256)", "@subject nvarchar(256)", "@bodyHtml ntext", "@noReply bit"), "UPDATE AutoResponses SET description = @description, bodyHtml = @bodyHtml, subject = @subject, noReply = @noReply WHERE ID = @responseID" ); if (!Procedures.Execute(new ProcedureBase[] { iServiceAutoResponsesModify }, null, item, listBox, ierror, context)) return false; foreach (AutoResponse autoResponse in autoResponses) if (!iServiceAutoResponsesModify.NoResult(context.connection, CompareID.StringID(autoResponse.ID), autoResponse.description, autoResponse.subject, autoResponse.bodyHtml, autoResponse.noReply, ierror, context)) return false; return true; } catch (Exception error) { return ierror.ExceptionError(context, error); } }
+        private static string nameAutoResponsesConvert = "Version26/AutoResponsesConvert"; public static bool AutoResponsesConvert(Form1.UpdateItem item, IListBox listBox, IError ierror, Context caller) { Context context = new Context(caller, ref nameAutoResponsesConvert); try { List<AutoResponse> autoResponses = new List<AutoResponse> { }; using (Database.Invocation iv = context.connection.Execute("SELECT ID, description, subject, body, bodyHtml, noReply FROM AutoResponses", false, ierror, context)) { if (iv == null) return false; while (iv.Read()) { AutoResponse autoResponse = new AutoResponse { }; autoResponse.ID = iv.GetString(0); autoResponse.description = iv.GetString(1); autoResponse.subject = iv.GetString(2); string body = iv.GetString(3); autoResponse.bodyHtml = iv.GetString(4); autoResponse.noReply = (bool)iv.GetValue(5); if (autoResponse.bodyHtml == null || autoResponse.bodyHtml.Replace("\r\n", "").Trim().Length < 1) { if (body != null) { autoResponse.bodyHtml = Message.CreateHtmlBody(body); autoResponses.Add(autoResponse); } } } } Procedure<IntStringID, string, string, string, bool> iServiceAutoResponsesModify = Shared.iService.Database.Procedures.iServiceAutoResponsesModify; if (!Procedures.Execute(new ProcedureBase[] { iServiceAutoResponsesModify }, null, item, listBox, ierror, context)) return false; foreach (AutoResponse autoResponse in autoResponses) if (!iServiceAutoResponsesModify.NoResult(context.connection, CompareID.StringID(autoResponse.ID), autoResponse.description, autoResponse.subject, autoResponse.bodyHtml, autoResponse.noReply, ierror, context)) return false; return true; } catch (Exception error) { return ierror.ExceptionError(context, error); } }
 
         /// <summary>
         /// Converts each knowledge-base article still marked isHtml = 0. The body file becomes the
@@ -375,13 +336,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
         /// <summary>
         /// Adding resolvedTime triggers ComputeResolveTimes, which back-fills the existing rows.
         /// </summary>
-        private static string nameInteractionResolveTime = "Version26.0/InteractionResolveTime"; private static bool InteractionResolveTime(Form1.UpdateAction action, ref int updateCurrentIndex, ref bool haveUpdates, IListBox listBox, IError ierror, Context caller) { Context context = new Context(caller, ref nameInteractionResolveTime); try { if (!TableColumn.DoUpdateTableColumn ( "Interaction resolve time", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new TableColumn.Column("Interactions", "resolvedTime", "[datetime]", true, null, null, ComputeResolveTimes) ) ) return false; if (!Procedures.DoUpdateStoredProcedures("Web/DB time sync", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new Procedure<IntStringID, int, DateTime>( "iServiceSmtpOutDelay", true, Parameters("@messageID int", "@minutes int", "@now datetime"), @"DECLARE @result datetime
-                    SELECT @result = timeSent FROM SmtpOut WHERE ID = @messageID
-                    IF @result IS NULL
-                        SET @result = @now
-                    SET @result = DATEADD(mi, @minutes, @result)
-                    UPDATE SmtpOut SET timeSent = @result WHERE ID = @messageID
-                    SELECT @result"))) return false; return true; } catch (Exception error) { return ierror.ExceptionError(context, error); } }
+        private static string nameInteractionResolveTime = "Version26.0/InteractionResolveTime"; private static bool InteractionResolveTime(Form1.UpdateAction action, ref int updateCurrentIndex, ref bool haveUpdates, IListBox listBox, IError ierror, Context caller) { Context context = new Context(caller, ref nameInteractionResolveTime); try { if (!TableColumn.DoUpdateTableColumn ( "Interaction resolve time", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new TableColumn.Column("Interactions", "resolvedTime", "[datetime]", true, null, null, ComputeResolveTimes) ) ) return false; if (!Procedures.DoUpdateStoredProcedures("Web/DB time sync", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, Shared.iService.Database.Procedures.iServiceSmtpOutDelay)) return false; return true; } catch (Exception error) { return ierror.ExceptionError(context, error); } }
 
         /// <summary>
         /// Sets resolvedTime only for resolved interactions that do not have one yet, so running it
@@ -403,41 +358,8 @@ namespace SolriVan.iService.UpdateApp.Tenant
         private static string nameSkillUniqueFix = "Version26.0/SkillUniqueFix"; private static bool SkillUniqueFix(Form1.UpdateAction action, ref int updateCurrentIndex, ref bool haveUpdates, IListBox listBox, IError ierror, Context caller) { Context context = new Context(caller, ref nameSkillUniqueFix); try { if (!Procedures.DoUpdateStoredProcedures
             (
                 "Skills UNIQUE fix", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context,
-                new Procedure<IntStringID>
-                (
-                    "iServiceAgentsGetForTopic",
-                    false,
-                    Parameters("@topicID int"),
-                    @"CREATE TABLE #allaccess (agentID int, segmentID int )
-                    CREATE TABLE #allskills (agentID int, skillID int )
-                    EXEC iService_SubComputeAccessAll
-                    EXEC iService_SubComputeSkillsAll
-                    CREATE TABLE #needskills (skillID int )
-                    INSERT INTO #needskills (skillID) SELECT ts.skillID FROM TopicsSkills ts WHERE ts.ownerTopicID = @topicID
-                    SELECT DISTINCT ao.contactID FROM AgentsOptions ao, #allaccess aa, Topics t WHERE ao.contactID = aa.agentID AND aa.segmentID = t.segmentID AND t.ID = @topicID 
-	                    AND ao.contactID NOT IN (SELECT ao.contactID FROM AgentsOptions ao, #needskills ns WHERE ns.skillID NOT IN (SELECT skillID FROM #allskills s WHERE s.agentID = ao.contactID))
-                    DROP TABLE #needskills
-                    DROP TABLE #allskills
-                    DROP TABLE #allaccess"
-                ),
-                new Procedure<IntStringID>
-                (
-                    "iServiceAgentsGetForInteraction",
-                    false,
-                    Parameters("@interactionID int"),
-                    @"CREATE TABLE #allaccess (agentID int, segmentID int )
-                    CREATE TABLE #allskills (agentID int, skillID int )
-                    EXEC iService_SubComputeAccessAll
-                    EXEC iService_SubComputeSkillsAll
-                    CREATE TABLE #needskills (skillID int )
-                    INSERT INTO #needskills (skillID) SELECT DISTINCT ts.skillID FROM Interactions i, Topics t, TopicsSkills ts WHERE i.ID = @interactionID AND i.topicID = t.ID AND t.ID = ts.ownerTopicID
-                    INSERT INTO #needskills (skillID) SELECT DISTINCT s.ID FROM InteractionsProperties ip, InteractionsPropertyDefinitions d, Skills s WHERE ip.interactionID = @interactionID AND ip.propertyID = d.ID AND d.ID = s.propertyID AND ip.propertyValue = s.propertyValue
-                    SELECT DISTINCT ao.contactID FROM AgentsOptions ao, #allaccess aa, Interactions i, Topics t WHERE i.ID = @interactionID AND i.topicID = t.ID AND ao.contactID = aa.agentID AND aa.segmentID = t.segmentID
-                        AND ao.contactID NOT IN (SELECT ao.contactID FROM AgentsOptions ao, #needskills ns WHERE ns.skillID NOT IN (SELECT skillID FROM #allskills s WHERE s.agentID = ao.contactID))
-                    DROP TABLE #needskills
-                    DROP TABLE #allskills
-                    DROP TABLE #allaccess"
-                ),
+                Shared.iService.Database.Procedures.iServiceAgentsGetForTopic,
+                Shared.iService.Database.Procedures.iServiceAgentsGetForInteraction,
                 new Procedure<IntStringID, IntStringID, IntStringID, IntStringID>
                 (
                     "iService_SubMyAccountFilter",

@@ -5,13 +5,12 @@ using System.Windows.Forms;
 using SolriVan.Shared;
 using iServiceDatabase = SolriVan.Shared.iService.Database.Procedures;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.iService.UpdateApp.Actions.Objects;
-using SolriVan.iService.UpdateApp.Navigation;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.Database.Build;
 using Table = SolriVan.Shared.Database.Build.Tables.Table;
-using SolriVan.Shared.Database.Functions;
-using SolriVan.Shared.Database.Procedures;
+using static SolriVan.Shared.Database.Functions;
+using static SolriVan.Shared.Database.Procedures;
+using Procedure = SolriVan.Shared.Database.Procedures.Procedure;
 using Sample.GUI;
 
 namespace SolriVan.iService.UpdateApp.Tenant
@@ -118,48 +117,10 @@ namespace SolriVan.iService.UpdateApp.Tenant
                 })) return false;
                 if (!Actions.Procedures.DoUpdateStoredProcedures("Chat", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new ProcedureBase[]
                 {
-                    new Procedure<IntStringID>("iServiceAgentsGetForChat", false,
-                        Parameters
-                        (
-                            "@topicID int"
-                        ),
-                    @"CREATE TABLE #allaccess (agentID int, segmentID int )
-                    CREATE TABLE #allskills (agentID int, skillID int )
-                    EXEC iService_SubComputeAccessAll
-                    EXEC iService_SubComputeSkillsAll
-                    CREATE TABLE #needskills (skillID int )
-                    INSERT INTO #needskills (skillID) SELECT ts.skillID FROM TopicsSkills ts WHERE ts.ownerTopicID = @topicID
-                    SELECT DISTINCT ao.contactID FROM AgentsOptions ao, #allaccess aa, Topics t WHERE ao.isAvailable = 1 AND ao.contactID = aa.agentID AND aa.segmentID = t.segmentID AND t.ID = @topicID 
-	                    AND ao.contactID NOT IN (SELECT ao.contactID FROM AgentsOptions ao, #needskills ns WHERE ns.skillID NOT IN (SELECT skillID FROM #allskills s WHERE s.agentID = ao.contactID))
-                    DROP TABLE #needskills
-                    DROP TABLE #allskills
-                    DROP TABLE #allaccess"),
-                    new Procedure<IntStringID, string>("iServiceInteractionsChatsCreate", true,
-                        Parameters
-                        (
-                            "@interactionID int",
-                            "@chatGuid nvarchar(64)"
-                        ),
-                    @"INSERT INTO InteractionsChats(interactionID, chatGuid) VALUES(@interactionID, @chatGuid)"),
-                    new Procedure<string, DateTime?, DateTime?, bool>("iServiceInteractionsSearchType", false,
-                        Parameters
-                        (
-                            "@typeName nvarchar(64)",
-                            "@timeStart datetime",
-                            "@timeEnd datetime",
-                            "@combineResults bit"
-                        ),
-                    iServiceDatabase.SearchProcedureBody("i.ID", "Interactions i, Topics t, #access a, InteractionTypes it", "i.ID", "i.timeStamp", "i.topicID = t.ID AND t.segmentID = a.segmentID AND i.type = it.ID AND it.name = @typeName")),
-                    new Procedure<IntStringID, IntStringID, DateTime?, DateTime?, bool>("iServiceInteractionsSearchInbox", false,
-                        Parameters
-                        (
-                            "@agentID int",
-                            "@statusID int",
-                            "@timeStart datetime",
-                            "@timeEnd datetime",
-                            "@combineResults bit"
-                        ),
-                    iServiceDatabase.SearchProcedureBody("DISTINCT i.ID", "Interactions i", "i.ID", "i.timeStamp", "i.assignedToContactID = @agentID AND i.statusID = @statusID")),
+                    Shared.iService.Database.Procedures.iServiceAgentsGetForChat,
+                    Shared.iService.Database.Procedures.iServiceInteractionsChatsCreate,
+                    Shared.iService.Database.Procedures.iServiceInteractionsSearchType,
+                    Shared.iService.Database.Procedures.iServiceInteractionsSearchInbox,
                     new Procedure<IntStringID>("iServiceWebsitesGetByID", false,
                         Parameters
                         (
@@ -167,50 +128,12 @@ namespace SolriVan.iService.UpdateApp.Tenant
                         ),
                     "SELECT name, style, passwordResetMailboxID, passwordResetAutoResponseID, alsoUseDefaultCSS, urlForwardExternal, urlFindAnswerArticle, spamPolicyUrl, registrationFormID FROM Websites WHERE ID = @websiteID"),
                     //Chat procedures.
-                    new Procedure<IntStringID, DateTime>("iServiceInteractionsChatsAnswer", true,
-                        Parameters
-                        (
-                            "@interactionID int",
-                            "@time datetime"
-                        ),
-                    @"UPDATE InteractionsChats SET startTime = @time WHERE interactionID = @interactionID"),
-                    new Procedure<string>("iServiceInteractionsChatsFind", false,
-                        Parameters
-                        (
-                            "@chatGuid nvarchar(64)"
-                        ),
-                    @"SELECT interactionID FROM InteractionsChats WHERE chatGuid = @chatGuid"),
-                    new Procedure<string, DateTime>("iServiceInteractionsChatsKeepAlive", false,
-                        Parameters
-                        (
-                            "@interactionID int",
-                            "@keepAliveTime datetime"
-                        ),
-                    @"UPDATE InteractionsChats SET keepAliveTime = @keepAliveTime WHERE interactionID = @interactionID"),
-                    new Procedure<IntStringID, IntStringID, DateTime>("iServiceInteractionsChatsGetOld", false,
-                        Parameters(
-                            "@status1 int",
-                            "@status2 int",
-                            "@oldTime datetime"
-                        ),
-                    "SELECT c.interactionID FROM Interactions i, InteractionsChats c WHERE i.ID = c.interactionID AND (i.statusID = @status1 OR i.statusID = @status2) AND (c.keepAliveTime < @oldTime OR c.keepAliveTime IS NULL)"),
-                    new Procedure<IntStringID>("iServiceDepartmentsGetByID", true,
-                        Parameters
-                        (
-                            "@departmentID int"
-                        ),
-                    @"SELECT name FROM Departments WHERE ID = @departmentID
-                    SELECT skillID FROM DepartmentsSkills WHERE departmentID = @departmentID
-                    SELECT segmentID FROM DepartmentsSegments WHERE departmentID = @departmentID"),
-                    new Procedure<IntStringID, string, string, string>("iServiceStockResponsesModify", true,
-                        Parameters
-                        (
-                            "@stockResponseID int",
-                            "@name nvarchar(128)",
-                            "@bodyHtml ntext",
-                            "@description nvarchar(256)"
-                        ),
-                    "UPDATE StockResponses SET bodyHtml = @bodyHtml, name = @name, description = @description WHERE ID = @stockResponseID"),
+                    Shared.iService.Database.Procedures.iServiceInteractionsChatsAnswer,
+                    Shared.iService.Database.Procedures.iServiceInteractionsChatsFind,
+                    Shared.iService.Database.Procedures.iServiceInteractionsChatsKeepAlive,
+                    Shared.iService.Database.Procedures.iServiceInteractionsChatsGetOld,
+                    Shared.iService.Database.Procedures.iServiceDepartmentsGetByID,
+                    Shared.iService.Database.Procedures.iServiceStockResponsesModify,
                     new Procedure<IntStringID>("iServiceAutoResponsesGetByID", false,
                         Parameters
                         (
@@ -218,15 +141,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
                         ),
                     @"SELECT name, description, subject, bodyHtml, noReply FROM AutoResponses WHERE ID = @responseID
                     SELECT listName FROM AutoResponsesIncludeList WHERE responseID = @responseID"),
-                    new Procedure<IntStringID, IntStringID, DateTime, string>("iServiceInteractionsChatsMessage", false,
-                        Parameters
-                        (
-                            "@interactionID int",
-                            "@contactID int",
-                            "@time datetime",
-                            "@messageHtml ntext"
-                        ),
-                    @"INSERT INTO InteractionsChatsMessages(interactionID, contactID, time, messageHtml) VALUES(@interactionID, @contactID, @time, @messageHtml)"),
+                    Shared.iService.Database.Procedures.iServiceInteractionsChatsMessage,
                     new Procedure<IntStringID, IntStringID, IntStringID, IntStringID>("iService_SubMyAccountFilter", false,
                         Parameters
                         (
@@ -244,19 +159,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
                     DELETE FROM #AllIDs
                     INSERT INTO #AllIDs (interactionID) SELECT DISTINCT interactionID FROM #FilterIDs
                     DROP TABLE #FilterIDs"),
-                    new Procedure<IntStringID, bool, IntStringID, DateTime>("iServiceAgentsOptionsSetAvailable", true,
-                        Parameters
-                        (
-                            "@contactID int",
-                            "@isAvailable bit",
-                            "@modifierContactID int",
-                            "@modifyTime datetime"
-                        ),
-                    @"IF (SELECT isAvailable FROM AgentsOptions WHERE contactID = @contactID) <> @isAvailable
-                    BEGIN
-                        INSERT INTO AgentsAvailabilityAudit(modifyTime, modifierContactID, contactID, isAvailable) VALUES(@modifyTime, @modifierContactID, @contactID, @isAvailable)
-                    END
-                    UPDATE AgentsOptions SET isAvailable = @isAvailable WHERE contactID = @contactID")
+                    Shared.iService.Database.Procedures.iServiceAgentsOptionsSetAvailable
                 })) return false;
                 if (!Actions.Procedures.DoUpdateStoredProceduresDelete("Chat", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new string[]
                 {
@@ -374,54 +277,10 @@ namespace SolriVan.iService.UpdateApp.Tenant
                 if (!Actions.Procedures.DoUpdateStoredProcedures("Form processing", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new ProcedureBase[]
                 {
                     //Mass mailing creation.
-                    new Procedure<IntStringID, IntStringID, IntStringID, IntStringID, int, string, DateTime>("iServiceMassMailingCreateArticleUpdate", true,
-                        Parameters
-                        (
-                            "@websiteID int",
-                            "@agentID int",
-                            "@articleID int",
-                            "@notificationID int",
-                            "@magic int",
-                            "@mailingListName nvarchar(256)",
-                            "@timeStamp datetime"
-                        ),
-                    @"INSERT INTO MassMailing(websiteID, agentID, articleID, notificationID, magic, mailingListName, timeStamp) VALUES(@websiteID, @agentID, @articleID, @notificationID, @magic, @mailingListName, @timeStamp)
-                    SELECT ID FROM MassMailing WHERE magic = @magic"),
-                    new Procedure<IntStringID, IntStringID, IntStringID, int, IntStringID, string, string, string, DateTime>("iServiceMassMailingCreateMailing", true,
-                        Parameters
-                        (
-                            "@websiteID int",
-                            "@agentID int",
-                            "@mailingID int",
-                            "@magic int",
-                            "@mailingListID int",
-                            "@mailingListName nvarchar(256)",
-                            "@messageName nvarchar(256)",
-                            "@criteriaName nvarchar(256)",
-                            "@timeStamp datetime"
-                        ),
-                    @"INSERT INTO MassMailing(websiteID, agentID, mailingID, magic, mailingListID, mailingListName, messageName, criteriaName, timeStamp) VALUES(@websiteID, @agentID, @mailingID, @magic, @mailingListID, @mailingListName, @messageName, @criteriaName, @timeStamp)
-                    SELECT ID FROM MassMailing WHERE magic = @magic"),
-                    new Procedure<IntStringID, IntStringID, IntStringID, IntStringID, string, string, int, DateTime>("iServiceMassMailingCreateCampaign", true,
-                        Parameters
-                        (
-                            "@websiteID int",
-                            "@messageID int",
-                            "@mailboxID int",
-                            "@campaignID int",
-                            "@messageName nvarchar(256)",
-                            "@campaignName nvarchar(256)",
-                            "@magic int",
-                            "@timeStamp datetime"
-                        ),
-                    @"INSERT INTO MassMailing(websiteID, messageID, mailboxID, campaignID, messageName, campaignName, magic, timeStamp) VALUES(@websiteID, @messageID, @mailboxID, @campaignID, @messageName, @campaignName, @magic, @timeStamp)
-                    SELECT ID FROM MassMailing WHERE magic = @magic"),
-                    new Procedure<IntStringID>("iServiceMassMailingGet", false,
-                        Parameters
-                        (
-                            "@mailingID int"
-                        ),
-                    @"SELECT agentID, articleID, notificationID, mailingID, mailingListID, messageID, mailboxID, campaignID, websiteID FROM MassMailing WHERE ID = @mailingID")
+                    Shared.iService.Database.Procedures.iServiceMassMailingCreateArticleUpdate,
+                    Shared.iService.Database.Procedures.iServiceMassMailingCreateMailing,
+                    Shared.iService.Database.Procedures.iServiceMassMailingCreateCampaign,
+                    Shared.iService.Database.Procedures.iServiceMassMailingGet
                 })) return false;
                 return true;
             }
@@ -535,14 +394,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
                 })) return false;
                 if (!Actions.Procedures.DoUpdateStoredProcedures("Composition Audit Remove", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new ProcedureBase[]
                 {
-                    new Procedure<IntStringID, bool, DateTime>("iServiceInteractionsFindAnswersModify", true,
-                        Parameters
-                        (
-                            "@interactionID int",
-                            "@isPublic bit",
-                            "@modifyTime datetime"
-                        ),
-                    @"UPDATE InteractionsFindAnswers SET isPublic = @isPublic, modifyTime = @modifyTime WHERE interactionID = @interactionID")
+                    Shared.iService.Database.Procedures.iServiceInteractionsFindAnswersModify
                 })) return false;
                 return true;
             }
@@ -829,12 +681,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
                 //Cache contact property definitions.
                 if (!Actions.Procedures.DoUpdateStoredProcedures("Message Queue form", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new ProcedureBase[]
                 {
-                    new Procedure<IntStringID>("iServiceContactPropertyDefinitionsGetByID", false,
-                        Parameters
-                        (
-                            "@propertyID int"
-                        ),
-                    "SELECT valueAdditionalDetailID, valueContactPropertyDefinitionID, valueSpecialType, ownerSegmentID, isMultiLine, isShared, allowMultiple, hasDescriptions, descriptionAdditionalDetailID, isOwnerViewable, isOwnerEditable, isAgentSetting, tenantDefaultValue, name FROM ContactPropertyDefinitions WHERE ID = @propertyID")
+                    Shared.iService.Database.Procedures.iServiceContactPropertyDefinitionsGetByID
                 })) return false;
                 return true;
             }
@@ -869,18 +716,8 @@ namespace SolriVan.iService.UpdateApp.Tenant
             {
                 if (!Actions.Procedures.DoUpdateStoredProcedures("Message Queue form", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new ProcedureBase[]
                 {
-                    new Procedure<IntStringID, IntStringID, IntStringID>("iServiceInteractionSuperviseCounts", false,
-                        Parameters(
-                            "@statusID1 int",
-                            "@statusID2 int",
-                            "@statusID3 int"
-                            ),
-                    @"SELECT i.topicID as topicID, COUNT(i.ID) as Number INTO #OpenCounts FROM Interactions i WHERE (i.statusID = @statusID1 OR i.statusID = @statusID2) GROUP BY i.topicID
-                    SELECT * FROM #OpenCounts
-                    SELECT i.topicID as topicID, COUNT(i.ID) as Number INTO #PendingCounts FROM Interactions i WHERE (i.statusID = @statusID3) GROUP BY i.topicID
-                    SELECT * FROM #PendingCounts"),
-                    new Procedure("iService_SubInteractionSearchResultsPriorityIds", false, @"SELECT a.interactionID FROM #AllIDs a, Interactions i WHERE a.interactionID = i.ID ORDER BY DATEADD(mi, [priorityMinutes], [timeStamp]) ASC
-                    exec iService_SubInteractionSearchResultsCleanup")
+                    Shared.iService.Database.Procedures.iServiceInteractionSuperviseCounts,
+                    Shared.iService.Database.Procedures.iService_SubInteractionSearchResultsPriorityIds
                 })) return false;
                 return true;
             }
@@ -907,17 +744,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
                             "@segmentID int"
                         ),
                     "SELECT parentSegmentID, description, isStandard, defaultServiceLevelID, queueAllSameContact FROM Segments WHERE ID = @segmentID"),
-                    new Procedure<IntStringID, string, IntStringID, string, bool, IntStringID, bool>("iServiceSegmentsModify", true,
-                        Parameters(
-                            "@segmentID int",
-                            "@name nvarchar(128)",
-                            "@parentID int",
-                            "@description nvarchar(1024)",
-                            "@isStandard bit",
-                            "@defaultServiceLevelID int",
-                            "@queueAllSameContact bit"
-                        ),
-                    "UPDATE Segments SET name = @name, parentSegmentID = @parentID, description = @description, isStandard = @isStandard, defaultServiceLevelID = @defaultServiceLevelID, queueAllSameContact = @queueAllSameContact WHERE ID = @segmentID")
+                    Shared.iService.Database.Procedures.iServiceSegmentsModify
                 })) return false;
                 return true;
             }
@@ -934,65 +761,13 @@ namespace SolriVan.iService.UpdateApp.Tenant
             {
                 if (!Actions.Procedures.DoUpdateStoredProcedures("Find Answer Optimization", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new ProcedureBase[]
                 {
-                    new Procedure<IntStringID>("iService_SubComputeAccess", false,
-                        Parameters(
-                            "@agentID int"
-                        ),
-                    @"INSERT INTO #access (segmentID) 
-                    SELECT segmentID FROM dbo.fn_ComputeAgentSegmentAccess(@agentID)"),
-                    new Procedure<IntStringID>("iService_SubComputeSkills", true,
-                        Parameters(
-                            "@agentID int"
-                        ),
-                    @"INSERT INTO #haveskills ([skillID]) 
-                    SELECT skillid FROM dbo.fn_ComputeAgentSkillAccess(@agentID)"),
+                    Shared.iService.Database.Procedures.iService_SubComputeAccess,
+                    Shared.iService.Database.Procedures.iService_SubComputeSkills,
                 })) return false;
                 if (!Actions.Functions.DoUpdateStoredFunctions("Find Answer Optimization", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new FunctionBase[]
                 {
-                    new Function<IntStringID>("fn_ComputeAgentSegmentAccess", false,
-                        "TABLE",
-                        Parameters(
-                            "@agentid int"
-                        ),
-                    @"RETURN 
-                    ( 
-                    WITH ChildSegments 
-                    AS ( 
-                    SELECT ags.segmentID 
-                    FROM AgentsSegments AS ags 
-                    WHERE ags.contactID = @agentid 
-
-                    UNION 
-
-                    SELECT ds.segmentID 
-                    FROM DepartmentsSegments ds 
-                    INNER JOIN AgentsDepartments ad ON ds.departmentID = ad.departmentid 
-                    WHERE ad.contactID = @agentid 
-                    ) 
-
-                    SELECT segmentID FROM ChildSegments 
-                    UNION 
-                    SELECT ID AS segmentID FROM Segments s 
-                    WHERE s.parentSegmentID IN (SELECT segmentID FROM ChildSegments) 
-                    )"),
-                    new Function<IntStringID>("fn_ComputeAgentSkillAccess", false,
-                        "TABLE",
-                        Parameters(
-                            "@agentid int"
-                        ),
-                    @"RETURN 
-                    ( 
-                    SELECT ags.skillID 
-                    FROM AgentsSkills AS ags 
-                    WHERE ags.contactID = @agentid 
-
-                    UNION 
-
-                    SELECT ds.skillID 
-                    FROM DepartmentsSkills ds 
-                    INNER JOIN AgentsDepartments ad ON ds.departmentID = ad.departmentid 
-                    WHERE ad.contactID = @agentid 
-                    )"),
+                    Shared.iService.Database.Functions.fn_ComputeAgentSegmentAccess,
+                    Shared.iService.Database.Functions.fn_ComputeAgentSkillAccess,
                         new Function<int, string>("fn_GetInteractionAssignedTime", false, "datetime",
                         Parameters("@interactionID int, @assignment varchar(5)"),
                     @"BEGIN
@@ -1041,12 +816,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
             {
                 if (!Actions.Procedures.DoUpdateStoredProcedures("Lazy Session Loading", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new ProcedureBase[]
                 {
-                    new Procedure<IntStringID>("iServiceAgentsOptionsGet", false,
-                        Parameters(
-                            "@contactID int"
-                        ),
-                    @"SELECT wn.windowsName, ao.isAvailable FROM AgentsOptions ao LEFT JOIN ContactWindowsNames wn ON ao.contactID = wn.contactID
-                        WHERE ao.contactID = @contactID")
+                    Shared.iService.Database.Procedures.iServiceAgentsOptionsGet
                 })) return false;
                 return true;
             }
@@ -1063,12 +833,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
             {
                 if (!Actions.Procedures.DoUpdateStoredProcedures("Lazy contact type loading", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new ProcedureBase[]
                 {
-                    new Procedure<IntStringID>("iServiceContactTypesGetID", true,
-                        Parameters(
-                            "@typeID int"
-                        ),
-                    @"SELECT typeName FROM ContactTypes WHERE ID = @typeID
-                    SELECT rightID FROM Permissions WHERE typeID = @typeID"),
+                    Shared.iService.Database.Procedures.iServiceContactTypesGetID,
                     new Procedure<string>("iServiceContactTypesGetName", true, 
                         Parameters(
                             "@typeName nvarchar(128)"

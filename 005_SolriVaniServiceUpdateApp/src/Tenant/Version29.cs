@@ -3,10 +3,9 @@ namespace SolriVan.iService.UpdateApp.Tenant
   using System;
   using Sample.GUI;
   using SolriVan.Shared;
-  using SolriVan.Shared.Database.Functions;
-  using SolriVan.Shared.Database.Procedures;
-  using SolriVan.Shared.iService.Objects.AccessRights;
-  using SolriVan.Shared.iService.Database.Objects;
+  using static SolriVan.Shared.Database.Functions;
+  using static SolriVan.Shared.Database.Procedures;
+  using static SolriVan.Shared.iService.Objects.AccessRights;
   using SolriVan.iService.UpdateApp.Actions;
   using static SolriVan.Shared.Database.Build.Tables;
   using static SolriVan.iService.UpdateApp.Actions.Indexes;
@@ -141,46 +140,8 @@ namespace SolriVan.iService.UpdateApp.Tenant
 
                       RETURN @Result
                     END"),
-          new Function<int, string>("fn_GetInteractionAssignedTime", false, "datetime", Parameters("@interactionID int, @assignment varchar(5)"),
-             @"BEGIN
-	                    DECLARE @AssignedTime datetime
-	                    SELECT TOP 1 @AssignedTime = timeStamp
-	                    FROM InteractionsStatusAudit
-	                    WHERE interactionID = @interactionID	AND
-		                      statusID in (SELECT id FROM Status WHERE name in ('Queued','ChatInProgress')) AND
-		                      assignedToContactID IS NOT NULL
-	                    ORDER BY
-		                    CASE WHEN @assignment = 'last' THEN timeStamp END DESC, 
-		                    CASE WHEN 1=1 THEN timeStamp END  
-	                    RETURN @AssignedTime
-                    END"),
-          new Function<int>("fn_GetInteractionBody", false, "VARCHAR(max)", Parameters("@interactionID int"),
-             @"BEGIN
-                    DECLARE @Result varchar(max)
-                    IF (SELECT data FROM InteractionsBodies WHERE InteractionsBodies.interactionID = @interactionID and type = 'plain') IS NOT NULL
-                    -- This interaction was generated after the FilesText deprecation and has a plain text body
-                        SELECT @Result = data FROM InteractionsBodies WHERE InteractionsBodies.interactionID = @interactionID and type = 'plain'
-                    ELSE IF (SELECT data FROM InteractionsBodies WHERE InteractionsBodies.interactionID = @interactionID and type = 'html') IS NOT NULL
-                    -- This interaction was generated after the FilesText deprecation but plain text body doesn't exist, so falling back on to html
-                        SELECT @Result = data FROM InteractionsBodies WHERE InteractionsBodies.interactionID = @interactionID and type = 'html'
-                    ELSE
-                    -- This interaction was generated before the FilesText deprecation
-                    BEGIN
-                      --This interaction arrived by email, so let's look at decoded emails to find the FilesText entry
-                      IF dbo.fn_GetInteractionType(@interactionID) = dbo.fn_GetTypeID('Customer Email') 
-                      OR 
-                         dbo.fn_GetInteractionType(@interactionID) = dbo.fn_GetTypeID('Private Email')
-                      SELECT @Result = dbo.fn_GetInteractionEmailBody(@interactionID)
-                      --This interaction was created through the web interface, so let's look at InteractionsCompositions to find the FilesText entry
-                      ELSE 
-                      SELECT @Result = FT.data
-                        FROM FilesText as FT
-                        INNER JOIN InteractionsCompositions AS IC ON IC.bodyFileID = FT.ID
-                        INNER JOIN Interactions AS I ON I.ID = IC.interactionID
-                        WHERE I.ID = @interactionID
-                    END
-                    RETURN @Result
-                    END"))) return false;
+          Shared.iService.Database.Functions.fn_GetInteractionAssignedTime,
+          Shared.iService.Database.Functions.fn_GetInteractionBody)) return false;
 
         // Do updates to procedures
         if(!Procedures.DoUpdateStoredProcedures("Reports", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context,
@@ -340,35 +301,12 @@ UPDATE ContactsLogins SET type = 'Bounced' WHERE isBounced = 1";
         // Do updates to procedures
         if(!Procedures.DoUpdateStoredProcedures("Login Types", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context,
 
-                    new Procedure<IntStringID>("iServiceContactsLoginsGetNames", false, Parameters("@contactID int"),
-             @"SELECT name, type, bounceMessageID FROM ContactsLogins WHERE contactID = @contactID"),
-                    new Procedure<IntStringID, string, string, IntStringID>("iServiceContactsLoginsAddName", true, Parameters("@contactID int", "@email varchar(128)", "@type nvarchar(32)", "@bounceMessageID int"),
-             @"INSERT INTO ContactsLogins(contactID, name, type, bounceMessageID) VALUES(@contactID, @email, @type, @bounceMessageID)"),
-                    new Procedure<IntStringID, string, string, IntStringID>("iServiceContactsLoginsModify", true, Parameters("@contactID int", "@name varchar(128)", "@type nvarchar(32)", "@bounceMessageID int"),
-             @"UPDATE ContactsLogins SET type = @type, bounceMessageID = @bounceMessageID WHERE contactID = @contactID AND name = @name"),
-                    new Procedure<string>("iServiceContactsLoginsGetFromName", false, Parameters("@name varchar(128)"),
-             @"SELECT contactID, type, bounceMessageID FROM ContactsLogins WHERE name = @name"),
-                    new Procedure("iService_SubContactSearchResults", false,
-            @"CREATE TABLE #ResultIDs ( [contactID] [int] )
-                    INSERT INTO #ResultIDs (contactID) SELECT TOP 1000 contactID FROM #AllIDs ORDER BY contactID DESC
-
-                    SELECT i.contactID FROM #ResultIDs i
-                    SELECT i.contactID, l.name, l.type FROM #ResultIDs i, ContactsLogins l WHERE i.contactID = l.contactID
-                    SELECT i.contactID, p.propertyValue FROM #ResultIDs i, ContactsProperties p, ContactPropertyDefinitions d WHERE i.contactID = p.contactID AND p.propertyID = d.ID AND d.name = 'First Name'
-                    SELECT i.contactID, p.propertyValue FROM #ResultIDs i, ContactsProperties p, ContactPropertyDefinitions d WHERE i.contactID = p.contactID AND p.propertyID = d.ID AND d.name = 'Middle Initial'
-                    SELECT i.contactID, p.propertyValue FROM #ResultIDs i, ContactsProperties p, ContactPropertyDefinitions d WHERE i.contactID = p.contactID AND p.propertyID = d.ID AND d.name = 'Last Name'
-                    SELECT i.contactID, p.valueDescription, p.propertyValue FROM #ResultIDs i, ContactsProperties p, ContactPropertyDefinitions d WHERE i.contactID = p.contactID AND p.propertyID = d.ID AND d.name = 'Phone'
-                    SELECT i.contactID, p.propertyValue FROM #ResultIDs i, ContactsProperties p, ContactPropertyDefinitions d WHERE i.contactID = p.contactID AND p.propertyID = d.ID AND d.name = 'Company'
-                    SELECT i.contactID, p.propertyValue FROM #ResultIDs i, ContactsProperties p, ContactPropertyDefinitions d WHERE i.contactID = p.contactID AND p.propertyID = d.ID AND d.name = 'Address1'
-                    SELECT i.contactID, p.propertyValue FROM #ResultIDs i, ContactsProperties p, ContactPropertyDefinitions d WHERE i.contactID = p.contactID AND p.propertyID = d.ID AND d.name = 'Address2'
-                    SELECT i.contactID, p.propertyValue FROM #ResultIDs i, ContactsProperties p, ContactPropertyDefinitions d WHERE i.contactID = p.contactID AND p.propertyID = d.ID AND d.name = 'City'
-                    SELECT i.contactID, p.propertyValue FROM #ResultIDs i, ContactsProperties p, ContactPropertyDefinitions d WHERE i.contactID = p.contactID AND p.propertyID = d.ID AND d.name = 'State'
-                    SELECT i.contactID, p.propertyValue FROM #ResultIDs i, ContactsProperties p, ContactPropertyDefinitions d WHERE i.contactID = p.contactID AND p.propertyID = d.ID AND d.name = 'Postal Code'
-                    SELECT i.contactID, p.propertyValue FROM #ResultIDs i, ContactsProperties p, ContactPropertyDefinitions d WHERE i.contactID = p.contactID AND p.propertyID = d.ID AND d.name = 'Country'
-
-                    DROP TABLE #ResultIDs"),
-                    new Procedure<string, bool>("iServiceContactsLoginsBouncedSearch", false, Parameters("@search varchar(128)", "@combineResults bit"),
-             SolriVan.Shared.iService.Database.Procedures.ContactSearchProcedureBody("DISTINCT l.contactID", "ContactsLogins l, ContactsSegments cs, #access a", "l.contactID", "l.contactID = cs.contactID AND cs.segmentID = a.segmentID AND l.type = 'Bounced' AND l.name LIKE @search"))))
+                    Shared.iService.Database.Procedures.iServiceContactsLoginsGetNames,
+                    Shared.iService.Database.Procedures.iServiceContactsLoginsAddName,
+                    Shared.iService.Database.Procedures.iServiceContactsLoginsModify,
+                    Shared.iService.Database.Procedures.iServiceContactsLoginsGetFromName,
+                    Shared.iService.Database.Procedures.iService_SubContactSearchResults,
+                    Shared.iService.Database.Procedures.iServiceContactsLoginsBouncedSearch))
          return false;
 
         // The old bounced-specific and login data procedures are dropped only after their
@@ -420,24 +358,12 @@ UPDATE ContactsLogins SET type = 'Bounced' WHERE isBounced = 1";
         // Do updates to procedures
         if(!Procedures.DoUpdateStoredProcedures("The magic is gone", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context,
 
-          new Procedure<int>("iServiceAlertsConditionsUnansweredAdd", true, Parameters("@minutes int"),
-             @"INSERT INTO AlertsConditionsUnanswered(minutes) VALUES(@minutes)
-                      SELECT SCOPE_IDENTITY()"),
-          new Procedure<IntStringID, IntStringID, string>("iServiceStockResponsesAdd", true, Parameters("@ownerSegmentID int", "@ownerContactID int", "@name nvarchar(128)"),
-             @"INSERT INTO StockResponses(ownerSegmentID, ownerContactID, name) VALUES(@ownerSegmentID, @ownerContactID, @name)
-                    SELECT SCOPE_IDENTITY()"),
-          new Procedure<IntStringID>("iServiceContactsAdd", true, Parameters("@typeID int"),
-                    @"INSERT INTO Contacts(organizationID, typeID) VALUES(NULL, @typeID)
-                    SELECT SCOPE_IDENTITY()"),
-          new Procedure<string>("iServiceFormsAdd", true, Parameters("@name nvarchar(256)"),
-                    @"INSERT INTO Forms(name) VALUES(@name)
-                    SELECT SCOPE_IDENTITY()"),
-          new Procedure<string, IntStringID, string, bool>("iServiceSegmentsAdd", true, Parameters("@name nvarchar(128)", "@parentID int", "@description nvarchar(1024)", "@isStandard bit"),
-                    @"INSERT INTO Segments(name, parentSegmentID, description, isStandard) VALUES(@name, @parentID, @description, @isStandard)
-                    SELECT SCOPE_IDENTITY()"),
-          new Procedure<IntStringID, string, IntStringID>("iServiceTopicsAdd", true, Parameters("@segmentID int", "@name nvarchar(128)", "@parentID int"),
-                    @"INSERT INTO Topics(segmentID, parentID, name) VALUES(@segmentID, @parentID, @name)
-                    SELECT SCOPE_IDENTITY()")))
+          Shared.iService.Database.Procedures.iServiceAlertsConditionsUnansweredAdd,
+          Shared.iService.Database.Procedures.iServiceStockResponsesAdd,
+          Shared.iService.Database.Procedures.iServiceContactsAdd,
+          Shared.iService.Database.Procedures.iServiceFormsAdd,
+          Shared.iService.Database.Procedures.iServiceSegmentsAdd,
+          Shared.iService.Database.Procedures.iServiceTopicsAdd))
          return false;
 
        return true;
@@ -474,21 +400,18 @@ UPDATE ContactsLogins SET type = 'Bounced' WHERE isBounced = 1";
         // Do updates to procedures
         if(!Procedures.DoUpdateStoredProcedures("Raw message reprocessing", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context,
 
-          new Procedure<DateTime>("iServiceRawMessagesGetIDs", false, Parameters("@timeCutoff datetime2"),
-                    @"SELECT ID FROM RawMessages WHERE removed = 0 OR (processed = 0 AND timeProcessed IS NOT NULL AND timeProcessed < @timeCutoff) ORDER BY ID DESC"),  
+          Shared.iService.Database.Procedures.iServiceRawMessagesGetIDs,  
           new Procedure<IntStringID, IntStringID, DateTime>("iServiceRawMessagesInsert", true, Parameters("@textFileID int", "@mailboxID int", "@timeInsert datetime2"),
                     @"INSERT INTO RawMessages(textFileID, mailboxID, timeInsert) VALUES(@textFileID, @mailboxID, @timeInsert)
                     SELECT SCOPE_IDENTITY()"), 
-          new Procedure<IntStringID, string>("iServiceRawMessagesDataError", true, Parameters("@ID int", "@message nvarchar(128)"),
-                    @"UPDATE RawMessages SET dataErrorMessage = @message, timeProcessed = NULL WHERE ID = @ID")))
+          Shared.iService.Database.Procedures.iServiceRawMessagesDataError))
          return false;
 
         // The forward segment procedure is applied as its own group, so it gets its own label in
         // the progress list.
         if(!Procedures.DoUpdateStoredProcedures("Raw message foward segment", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context,
           
-            new Procedure<IntStringID, IntStringID>("iServiceRawMessagesForwardSegment", true, Parameters("@ID int", "@mailboxID int"),
-                    @"UPDATE RawMessages SET mailboxID = @mailboxID WHERE ID = @ID")))
+            Shared.iService.Database.Procedures.iServiceRawMessagesForwardSegment))
                     return false;          
 
        return true;
@@ -524,8 +447,7 @@ UPDATE ContactsLogins SET type = 'Bounced' WHERE isBounced = 1";
         // Do updates to procedures
         if(!Procedures.DoUpdateStoredProcedures("Chat agent maximum", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context,
 
-          new Procedure("iServiceContactTypesMemberCount", false, 
-                   @"SELECT t.ID, COUNT(t.ID) FROM ContactTypes t, Contacts c WHERE t.ID = c.typeID GROUP BY t.ID")))
+          Shared.iService.Database.Procedures.iServiceContactTypesMemberCount))
          return false;
 
        return true;
@@ -560,13 +482,7 @@ UPDATE ContactsLogins SET type = 'Bounced' WHERE isBounced = 1";
         // Do updates to procedures
         if(!Procedures.DoUpdateStoredProcedures("Open ID", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context,
 
-          new Procedure<string, string>("iServiceSettingsSet", true, Parameters("@name nvarchar(256)", "@value nvarchar(1024)"),
-                    @"IF @value IS NULL
-                        DELETE FROM Settings WHERE name = @name
-                    ELSE IF (SELECT COUNT(1) FROM Settings WHERE name = @name) > 0
-                        UPDATE Settings SET value = @value WHERE name = @name
-                    ELSE
-                        INSERT INTO Settings(name, value) VALUES(@name, @value)")))
+          Shared.iService.Database.Procedures.iServiceSettingsSet))
          return false;
 
        return true;
@@ -595,10 +511,8 @@ UPDATE ContactsLogins SET type = 'Bounced' WHERE isBounced = 1";
         // Do updates to procedures
         if(!Procedures.DoUpdateStoredProcedures("Contact summary", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context,
 
-          new Procedure<string, DateTime?, DateTime?, bool>("iServiceInteractionsSearchOwnerID", false, Parameters("@search nvarchar(128)", "@timeStart datetime", "@timeEnd datetime", "@combineResults bit"),
-                    SolriVan.Shared.iService.Database.Procedures.SearchProcedureBody("DISTINCT i.ID", "Interactions i, Topics t, #access a", "i.ID", "i.timeStamp", "i.topicID = t.ID AND t.segmentID = a.segmentID AND i.customerContactID LIKE @search")),
-          new Procedure<IntStringID>("iServiceContactPropertyDefinitionsDelete", true, Parameters("@propertyID int"),
-                    @"DELETE FROM ContactPropertyDefinitions WHERE ID = @propertyID")))
+          Shared.iService.Database.Procedures.iServiceInteractionsSearchOwnerID,
+          Shared.iService.Database.Procedures.iServiceContactPropertyDefinitionsDelete))
          return false;
 
         // These deletions follow the new procedures, so a failure before this point leaves the old
@@ -642,8 +556,7 @@ UPDATE ContactsLogins SET type = 'Bounced' WHERE isBounced = 1";
         // Do updates to procedures
         if(!Procedures.DoUpdateStoredProcedures("Attachment name search", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context,
 
-          new Procedure<string, DateTime?, DateTime?, bool>("iServiceInteractionsSearchAttachmentName", false, Parameters("@search nvarchar(128)", "@timeStart datetime", "@timeEnd datetime", "@combineResults bit"),
-                    SolriVan.Shared.iService.Database.Procedures.SearchProcedureBody("DISTINCT at.interactionID", "InteractionsAttachments at, Interactions i, Topics t, #access a", "i.ID", "i.timeStamp", "at.interactionID = i.ID AND i.topicID = t.ID AND t.segmentID = a.segmentID AND (at.name LIKE @search OR at.fileName LIKE @search)"))))
+          Shared.iService.Database.Procedures.iServiceInteractionsSearchAttachmentName))
          return false;
 
        return true;
@@ -688,11 +601,7 @@ UPDATE ContactsLogins SET type = 'Bounced' WHERE isBounced = 1";
         // Do updates to procedures
         if(!Procedures.DoUpdateStoredProcedures("Interaction search data", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context,
 
-          new Procedure<IntStringID, string>("iServiceInteractionsTagsAdd", true, Parameters("@interactionID int", "@tag nvarchar(128)"), false,
-                    @"IF (SELECT COUNT (1) FROM InteractionsTags WHERE (interactionID = @interactionID AND tag = @tag)) < 1
-                    BEGIN
-                        INSERT INTO InteractionsTags(interactionID, tag) VALUES(@interactionID, @tag)
-                    END")))
+          Shared.iService.Database.Procedures.iServiceInteractionsTagsAdd))
          return false;
 
        return true;
@@ -734,14 +643,9 @@ UPDATE ContactsLogins SET type = 'Bounced' WHERE isBounced = 1";
         // Do updates to procedures
         if(!Procedures.DoUpdateStoredProcedures("Raw message compression", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context,
 
-          new Procedure<string, byte[]>("iServiceFilesRawMessagesAdd", true, Parameters("@hash char(32)", "@dataGzip varbinary(max)"),
-                    @"INSERT INTO FilesRawMessages(hash, dataGzip) VALUES(@hash, @dataGzip)
-                    SELECT ID FROM FilesRawMessages WHERE hash = @hash"),
-          new Procedure<IntStringID, DateTime>("iServiceRawMessagesRemoveForProcessing", true, Parameters("@ID int", "@timeProcessed datetime2"),
-                    @"SELECT f.data, f.dataGzip, r.mailboxID FROM RawMessages r, FilesRawMessages f WHERE r.ID = @ID AND r.textFileID = f.ID
-                    UPDATE RawMessages SET removed = 1, timeProcessed = @timeProcessed WHERE ID = @ID"),
-          new Procedure<IntStringID>("iServiceRawMessagesGetText", false, Parameters("@ID int"),
-                    @"SELECT f.data, f.dataGzip FROM RawMessages r, FilesRawMessages f WHERE r.ID = @ID AND r.textFileID = f.ID") ))
+          Shared.iService.Database.Procedures.iServiceFilesRawMessagesAdd,
+          Shared.iService.Database.Procedures.iServiceRawMessagesRemoveForProcessing,
+          Shared.iService.Database.Procedures.iServiceRawMessagesGetText ))
          return false;
 
         // Remove obsolete procedures
@@ -854,65 +758,22 @@ UPDATE InteractionsPropertyDefinitions SET purpose = 'FindAnswer' WHERE isFindAn
         // and the contact, interaction and case property matches. Example: topic 240, contact 60,
         // case property 30 gives 30. When nothing matches, the result is 0 rather than NULL.
         if(!Functions.DoUpdateStoredFunctions("Interaction Cases", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context,
-          new Function<int>("fn_InteractionServiceLevelMinutes", true, "int", Parameters("@ID int"),
-         @"BEGIN
-                    declare @result int
-	                select @result = s.[minutes] from ServiceLevels s, Interactions i, Topics t where i.ID = @ID and i.topicID = t.ID and t.defaultServiceLevelID = s.ID
-	                if @result is null
-	                begin
-		                select @result = s.[minutes] from ServiceLevels s, Interactions i, Topics t, Segments g where i.ID = @ID and i.topicID = t.ID and t.segmentID = g.ID and g.defaultServiceLevelID = s.ID	
-	                end
-	                declare @contact int
-	                select top 1 @contact = s.[minutes] from ServiceLevels s, Interactions i, ContactsProperties p, ContactPropertyDefinitions d where i.ID = @ID and i.customerContactID = p.contactID and p.propertyID = d.ID and s.contactPropertyID = d.ID and s.contactPropertyValue = p.propertyValue order by s.[minutes] asc
-	                if @contact is not null and (@result is null or @contact < @result)
-	                begin
-		                set @result = @contact
-	                end
-	                declare @interaction int
-	                select top 1 @interaction = s.[minutes] from ServiceLevels s, InteractionsProperties p, InteractionsPropertyDefinitions d where p.interactionID = @ID and p.propertyID = s.interactionPropertyID and p.propertyValue = s.interactionPropertyValue order by s.[minutes] asc
-	                if @interaction is not null and (@result is null or @interaction < @result)
-	                begin
-		                set @result = @interaction
-	                end
-	                declare @caseproperty int
-	                select top 1 @caseproperty = s.[minutes] from ServiceLevels s, Interactions i, InteractionsCasesProperties p, InteractionsPropertyDefinitions d where @ID = i.ID and i.threadRootID = p.threadID and p.propertyID = s.interactionPropertyID and p.propertyValue = s.interactionPropertyValue order by s.[minutes] asc
-	                if @caseproperty is not null and (@result is null or @caseproperty < @result)
-	                begin
-		                set @result = @caseproperty
-	                end
-	                if @result is null
-	                begin
-		                set @result = 0
-	                end
-	                return @result
-                    END")))
+          Shared.iService.Database.Functions.fn_InteractionServiceLevelMinutes))
           return false;
 
         // Do updates to procedures
         if(!Procedures.DoUpdateStoredProcedures("Interaction Cases", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context,
 
-           new Procedure<IntStringID, IntStringID, IntStringID, IntStringID>("iServiceInteractionsCasesIsOpen", false, Parameters("@threadID int", "@status1 int", "@status2 int", "@otherThanID int"),
-                     @"SELECT COUNT(i.ID) FROM Interactions i WHERE i.threadRootID = @threadID AND (i.statusID = @status1 OR i.statusID = @status2) AND (i.ID <> @otherThanID OR @otherThanID IS NULL)"),
+           Shared.iService.Database.Procedures.iServiceInteractionsCasesIsOpen,
 
-           new Procedure<IntStringID, IntStringID>("iServiceInteractionsCasesPropertiesRemove", true, Parameters("@threadID int", "@propertyID int"),
-                     @"DELETE FROM InteractionsCasesProperties WHERE threadID = @threadID AND propertyID = @propertyID"),
+           Shared.iService.Database.Procedures.iServiceInteractionsCasesPropertiesRemove,
 
-           new Procedure<IntStringID, string, bool, bool, bool, bool>("iServiceInteractionsPropertyDefinitionsAdd", true, Parameters("@ownerSegmentID int", "@name nvarchar(128)", "@isMultiLine bit", "@isShared bit", "@allowMultiple bit", "@isRequired bit"),
-                     @"INSERT INTO InteractionsPropertyDefinitions(valueSpecialType, ownerSegmentID, name, isMultiLine, isShared, allowMultiple, isRequired, purpose) VALUES('text', @ownerSegmentID, @name, @isMultiLine, @isShared, @allowMultiple, @isRequired, 'Thread')
-                    SELECT ID FROM InteractionsPropertyDefinitions WHERE name = @name"),
+           Shared.iService.Database.Procedures.iServiceInteractionsPropertyDefinitionsAdd,
 
-           new Procedure<IntStringID>("iServiceInteractionsPropertyDefinitionsGetByID", false, Parameters("@propertyID int"),
-                     @"SELECT valueAdditionalDetailID, valueContactPropertyDefinitionID, valueSpecialType, ownerSegmentID, isMultiLine, isShared, allowMultiple, descriptionAdditionalDetailID, isOwnerViewable, isOwnerEditable, purpose, hasDescriptions, isRequired FROM InteractionsPropertyDefinitions WHERE ID = @propertyID"),
+           Shared.iService.Database.Procedures.iServiceInteractionsPropertyDefinitionsGetByID,
 
-           new Procedure<IntStringID, IntStringID, IntStringID, string, bool, bool, bool, IntStringID, bool, bool, string, bool, bool>("iServiceInteractionsPropertyDefinitionsModify", true, Parameters("@propertyID int", "@valueAdditionalDetailID int", "@valueContactPropertyDefinitionID int", "@valueSpecialType nvarchar(128)", "@isMultiLine bit", "@isShared bit", "@allowMultiple bit", "@descriptionAdditionalDetailID int", "@isOwnerViewable bit", "@isOwnerEditable bit", "@purpose nvarchar(32)", "@hasDescriptions bit", "@isRequired bit"),
-                     @"UPDATE InteractionsPropertyDefinitions SET hasDescriptions = @hasDescriptions, purpose = @purpose, valueAdditionalDetailID = @valueAdditionalDetailID, valueContactPropertyDefinitionID = @valueContactPropertyDefinitionID, valueSpecialType = @valueSpecialType, isMultiLine = @isMultiLine, isShared = @isShared, allowMultiple = @allowMultiple, descriptionAdditionalDetailID = @descriptionAdditionalDetailID, isOwnerViewable = @isOwnerViewable, isOwnerEditable = @isOwnerEditable, isRequired = @isRequired WHERE ID = @propertyID"),
-           new Procedure<IntStringID>("iServiceInteractionsPropertyDefinitionsDelete", false, Parameters("@propertyID int"),
-                     @"EXEC iServiceActionsDelete NULL
-                    DELETE FROM InteractionsPropertiesAudit WHERE propertyID = @propertyID
-                    DELETE FROM InteractionsProperties WHERE propertyID = @propertyID
-                    DELETE FROM InteractionsCasesPropertiesAudit WHERE propertyID = @propertyID
-                    DELETE FROM InteractionsCasesProperties WHERE propertyID = @propertyID
-                    DELETE FROM InteractionsPropertyDefinitions WHERE ID = @propertyID"),
+           Shared.iService.Database.Procedures.iServiceInteractionsPropertyDefinitionsModify,
+           Shared.iService.Database.Procedures.iServiceInteractionsPropertyDefinitionsDelete,
            new Procedure<string, DateTime?, DateTime?, bool>("iServiceInteractionsPropertiesSearchAll", false, Parameters("@search nvarchar(128)", "@timeStart datetime", "@timeEnd datetime", "@combineResults bit"),
                      SolriVan.Shared.iService.Database.Procedures.SearchProcedureBody("DISTINCT i.ID", "InteractionsProperties ip, Interactions i, Topics t, #access a", "i.ID", "i.timeStamp", "i.topicID = t.ID AND t.segmentID = a.segmentID AND i.ID = ip.interactionID AND ip.propertyValue LIKE @search")+ "\r\n"+
                      SolriVan.Shared.iService.Database.Procedures.SearchProcedureBody("DISTINCT i.ID", "InteractionsCasesProperties cp, Interactions i, Topics t, #access a", "i.ID", "i.timeStamp", "i.topicID = t.ID AND t.segmentID = a.segmentID AND (i.threadRootID = cp.threadID OR (i.threadRootID IS NULL AND i.ID = cp.threadID)) AND cp.propertyValue LIKE @search")), 
@@ -937,46 +798,10 @@ UPDATE InteractionsPropertyDefinitions SET purpose = 'FindAnswer' WHERE isFindAn
                     SELECT TOP 1 interactionID from properties
                     ORDER BY interactionID ASC"),
 
-           new Procedure<IntStringID, IntStringID, IntStringID>("iServiceInteractionsSearchCanHandle", false, Parameters("@agentID int", "@statusID0 int", "@statusID1 int"),
-                     @"INSERT INTO #PartIDs (interactionID) SELECT i.ID FROM Interactions i, Topics t, #access a WHERE i.topicID = t.ID AND t.segmentID = a.segmentID AND (i.statusID = @statusID0 OR i.statusID = @statusID1) AND 
-	                i.ID NOT IN (SELECT DISTINCT i.ID FROM Interactions i, Topics t, TopicsSkills ts WHERE (i.statusID = @statusID0 OR i.statusID = @statusID1) AND i.topicID = t.ID AND ts.ownerTopicID = t.ID AND (ts.skillID NOT IN (SELECT skillID FROM #haveskills))) AND 
-	                i.ID NOT IN (SELECT DISTINCT i.ID FROM Interactions i, InteractionsProperties ip, InteractionsPropertyDefinitions d, Skills s WHERE (i.statusID = @statusID0 OR i.statusID = @statusID1) AND i.ID = ip.interactionID AND ip.propertyID = d.ID AND d.ID = s.propertyID AND ip.propertyValue = s.propertyValue AND (s.ID NOT IN (SELECT skillID FROM #haveskills))) AND 
-	                i.ID NOT IN (SELECT DISTINCT i.ID FROM Interactions i, InteractionsCasesProperties icp, InteractionsPropertyDefinitions d, Skills s WHERE (i.statusID = @statusID0 OR i.statusID = @statusID1) AND i.threadRootID = icp.threadID AND icp.propertyID = d.ID AND d.ID = s.propertyID AND icp.propertyValue = s.propertyValue AND (s.ID NOT IN (SELECT skillID FROM #haveskills)))"),
-           new Procedure<IntStringID>("iServiceInteractionsSearchCanGet", false, Parameters("@statusID int"),
-                     @"INSERT INTO #PartIDs (interactionID) SELECT i.ID FROM Interactions i, Topics t, #access a WHERE i.topicID = t.ID AND t.segmentID = a.segmentID AND (i.statusID = @statusID) AND 
-	                i.ID NOT IN (SELECT DISTINCT i.ID FROM Interactions i, Topics t, TopicsSkills ts WHERE (i.statusID = @statusID) AND i.topicID = t.ID AND ts.ownerTopicID = t.ID AND (ts.skillID NOT IN (SELECT skillID FROM #haveskills))) AND 
-	                i.ID NOT IN (SELECT DISTINCT i.ID FROM Interactions i, InteractionsProperties ip, InteractionsPropertyDefinitions d, Skills s WHERE (i.statusID = @statusID) AND i.ID = ip.interactionID AND ip.propertyID = d.ID AND d.ID = s.propertyID AND ip.propertyValue = s.propertyValue AND (s.ID NOT IN (SELECT skillID FROM #haveskills))) AND 
-	                i.ID NOT IN (SELECT DISTINCT i.ID FROM Interactions i, InteractionsCasesProperties icp, InteractionsPropertyDefinitions d, Skills s WHERE (i.statusID = @statusID) AND i.threadRootID = icp.threadID AND icp.propertyID = d.ID AND d.ID = s.propertyID AND icp.propertyValue = s.propertyValue AND (s.ID NOT IN (SELECT skillID FROM #haveskills)))"),
-           new Procedure<IntStringID>("iServiceInteractionsSearchCanApprove", false, Parameters("@statusID int"),
-                     @"INSERT INTO #PartIDs (interactionID) SELECT i.ID FROM Interactions i, Topics t, #access a WHERE i.topicID = t.ID AND t.segmentID = a.segmentID AND (i.statusID = @statusID) AND i.assignedToContactID IS NULL AND
-	                i.ID NOT IN (SELECT DISTINCT i.ID FROM Interactions i, Topics t, TopicsSkills ts WHERE (i.statusID = @statusID) AND i.topicID = t.ID AND ts.ownerTopicID = t.ID AND (ts.skillID NOT IN (SELECT skillID FROM #haveskills))) AND 
-	                i.ID NOT IN (SELECT DISTINCT i.ID FROM Interactions i, InteractionsProperties ip, InteractionsPropertyDefinitions d, Skills s WHERE (i.statusID = @statusID) AND i.ID = ip.interactionID AND ip.propertyID = d.ID AND d.ID = s.propertyID AND ip.propertyValue = s.propertyValue AND (s.ID NOT IN (SELECT skillID FROM #haveskills))) AND 
-	                i.ID NOT IN (SELECT DISTINCT i.ID FROM Interactions i, InteractionsCasesProperties icp, InteractionsPropertyDefinitions d, Skills s WHERE (i.statusID = @statusID) AND i.threadRootID = icp.threadID AND icp.propertyID = d.ID AND d.ID = s.propertyID AND icp.propertyValue = s.propertyValue AND (s.ID NOT IN (SELECT skillID FROM #haveskills)))"),
-           new Procedure<IntStringID, IntStringID>("iServiceInteractionsSearchCompleteCanGet", false, Parameters("@agentID int", "@statusID int"),
-                     @"CREATE TABLE #access ( [segmentID] [int] )
-                    CREATE TABLE #AllIDs ( [interactionID] [int] )
-                    CREATE TABLE #PartIDs ( [interactionID] [int] )
-                    CREATE TABLE #haveskills ( [skillID] [int] )
-
-                    ----- copied from iService_SubComputeAccess
-                    INSERT INTO #access (segmentID) 
-                    SELECT segmentID FROM dbo.fn_ComputeAgentSegmentAccess(@agentID)
-
-                    ----- copied from iService_SubComputeSkills
-                    INSERT INTO #haveskills ([skillID]) 
-                    SELECT skillid FROM dbo.fn_ComputeAgentSkillAccess(@agentID)
-
-                    ------ copied from/modified iServiceInteractionsSearchCanGet
-                    INSERT INTO #AllIDs (interactionID) SELECT i.ID FROM Interactions i, Topics t, #access a WHERE i.topicID = t.ID AND t.segmentID = a.segmentID AND (i.statusID = @statusID) AND i.assignedToContactID IS NULL AND
-	                    i.ID NOT IN (SELECT DISTINCT i.ID FROM Interactions i, Topics t, TopicsSkills ts WHERE (i.statusID = @statusID) AND i.topicID = t.ID AND ts.ownerTopicID = t.ID AND (ts.skillID NOT IN (SELECT skillID FROM #haveskills))) AND 
-	                    i.ID NOT IN (SELECT DISTINCT i.ID FROM Interactions i, InteractionsProperties ip, InteractionsPropertyDefinitions d, Skills s WHERE (i.statusID = @statusID) AND i.ID = ip.interactionID AND ip.propertyID = d.ID AND d.ID = s.propertyID AND ip.propertyValue = s.propertyValue AND (s.ID NOT IN (SELECT skillID FROM #haveskills))) AND 
-	                    i.ID NOT IN (SELECT DISTINCT i.ID FROM Interactions i, InteractionsCasesProperties icp, InteractionsPropertyDefinitions d, Skills s WHERE (i.statusID = @statusID) AND i.threadRootID = icp.threadID AND icp.propertyID = d.ID AND d.ID = s.propertyID AND icp.propertyValue = s.propertyValue AND (s.ID NOT IN (SELECT skillID FROM #haveskills)))
-
-                    -----copied from/modified iService_SubInteractionSearchAnd
-                    SELECT COUNT(1) FROM #AllIDs
-
-                    ----- copied from iService_SubInteractionSearchResults
-                    exec iService_SubInteractionSearchResultsCleanup") ))
+           Shared.iService.Database.Procedures.iServiceInteractionsSearchCanHandle,
+           Shared.iService.Database.Procedures.iServiceInteractionsSearchCanGet,
+           Shared.iService.Database.Procedures.iServiceInteractionsSearchCanApprove,
+           Shared.iService.Database.Procedures.iServiceInteractionsSearchCompleteCanGet ))
           return false;
 
 
@@ -1173,30 +998,9 @@ UPDATE ContactPropertyDefinitions SET valueSpecialType = 'number' WHERE valueSpe
         // Do updates to procedures
         if(!Procedures.DoUpdateStoredProcedures("Mass mailing admin stats.", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context,
 
-        new Procedure("iServiceMassMailingRecent", true,
-                    @"SELECT t1.messageID, t1.timeStamp
-                    FROM MassMailing AS t1
-                    LEFT OUTER JOIN MassMailing AS t2
-                      ON t1.messageID = t2.messageID AND t1.timeStamp < t2.timeStamp
-                    WHERE t1.messageID IS NOT NULL AND t2.messageID IS NULL
-                    SELECT t1.mailingID, t1.timeStamp
-                    FROM MassMailing AS t1
-                    LEFT OUTER JOIN MassMailing AS t2
-                      ON t1.mailingID = t2.mailingID AND t1.timeStamp < t2.timeStamp
-                    WHERE t1.mailingID IS NOT NULL AND t2.mailingID IS NULL
-                    SELECT t1.mailingListID, t1.timeStamp
-                    FROM MassMailing AS t1
-                    LEFT OUTER JOIN MassMailing AS t2
-                      ON t1.mailingListID = t2.mailingListID AND t1.timeStamp < t2.timeStamp
-                    WHERE t1.mailingListID IS NOT NULL AND t2.mailingListID IS NULL"),
+        Shared.iService.Database.Procedures.iServiceMassMailingRecent,
 
-          new Procedure("iServiceMailingListListsCounts", true,
-                    @"SELECT p.propertyValue, COUNT(p.contactID)
-                    FROM ContactsProperties p, ContactPropertyDefinitions d
-                    WHERE p.propertyID = d.ID AND d.name = 'Subscriptions' GROUP BY p.propertyValue
-                    SELECT p.propertyValue, COUNT(p.contactID)
-                    FROM ContactsProperties p, ContactPropertyDefinitions d
-                    WHERE p.propertyID = d.ID AND d.name = 'SubscriptionsOptOut' GROUP BY p.propertyValue") ))
+          Shared.iService.Database.Procedures.iServiceMailingListListsCounts ))
          return false;
 
        return true;
@@ -1271,42 +1075,15 @@ UPDATE ContactPropertyDefinitions SET valueSpecialType = 'number' WHERE valueSpe
 			                EXCEPT SELECT noteFileID FROM InteractionsCompositions
 			                EXCEPT SELECT fileID FROM InteractionsEmailsBodiesDecoded
 	                )"),
-          new Procedure<IntStringID, string, string>("iServiceInteractionsBodiesAdd", true, Parameters("@interactionID int", "@data nvarchar(max)", "@type nvarchar(32)"),
-                    @"INSERT INTO InteractionsBodies(interactionID, data, type) VALUES(@interactionID, @data, @type)
-                    SELECT SCOPE_IDENTITY()"),
-          new Procedure<IntStringID>("iServiceInteractionsBodiesGet", false, Parameters("@bodyID int"),
-                    @"SELECT data FROM InteractionsBodies WHERE ID = @bodyID"),
-          new Procedure<IntStringID, string>("iServiceInteractionsBodiesModify", true, Parameters("@bodyID int", "@data nvarchar(max)"),
-                    @"UPDATE InteractionsBodies SET data = @data WHERE ID = @bodyID"), 
-          new Procedure<IntStringID>("iServiceInteractionsBodiesDelete", true, Parameters("@bodyID int"),
-                    @"DELETE FROM InteractionsBodies WHERE ID = @bodyID"),
-          new Procedure<IntStringID>("iServiceInteractionsGet", false, Parameters("@ID int"),
-                    @"SELECT responseToID, threadRootID, customerContactID, topicID, timeStamp, statusID, type, assignedToContactID, resolvedByContactID, resolvedTime, approvedByContactID, lastToModifyContactID FROM Interactions WHERE ID = @ID
-                    SELECT ID, type FROM InteractionsBodies WHERE interactionID = @ID
-                    SELECT rawMessageID, subject, fromAddress, reCC FROM InteractionsEmails WHERE interactionID = @ID
-                    SELECT fileID, isPlain FROM InteractionsEmailsBodiesDecoded WHERE interactionID = @ID
-                    SELECT subject, bodyFileID, bodyHtmlFileID, noteFileID FROM InteractionsCompositions WHERE interactionID = @ID
-                    SELECT destEmail, CC, BCC, autoResponseID, isAutoResponse, wasToCustomer, fromAddress, smtpMessageID FROM InteractionsResponses WHERE interactionID = @ID
-                    SELECT fromEmail FROM InteractionsQuestions WHERE interactionID = @ID
-                    SELECT f.viewCount, f.ratingCount1, f.ratingCount2, f.ratingCount3, f.ratingCount4, f.ratingCount5, f.isPublic, modifyTime FROM InteractionsFindAnswers f WHERE f.interactionID = @ID
-                    SELECT TOP 1 modifierContactID FROM InteractionsStatusAudit WHERE interactionID = @ID ORDER BY timeStamp ASC
-                    SELECT startTime, chatGuid, keepAliveTime FROM InteractionsChats where interactionID = @ID
-                    SELECT contactID, time, messageHtml FROM InteractionsChatsMessages WHERE interactionID = @ID ORDER BY ID
-                    SELECT ID FROM InteractionsAttachments WHERE interactionID = @ID
-                    SELECT tag from InteractionsTags WHERE interactionID = @ID"),
-          new Procedure<IntStringID, string>("iServiceInteractionsCompositionsCreate", true, Parameters("@interactionID int", "@subject nvarchar(256)"),
-                    @"INSERT INTO InteractionsCompositions(interactionID, subject) VALUES(@interactionID, @subject)"),
-          new Procedure<IntStringID, string, bool>("iServiceInteractionsCompositionsModify", true, Parameters("@interactionID int", "@subject nvarchar(256)", "@bodies bit"),
-                    @"UPDATE InteractionsCompositions SET subject = @subject WHERE interactionID = @interactionID
-                    IF @bodies = 1 UPDATE InteractionsCompositions SET bodyFileID = NULL, bodyHtmlFileID = NULL, noteFileID = NULL WHERE interactionID = @interactionID"),
-          new Procedure<IntStringID, string, string, string, string, string, byte[], byte[], IntStringID, IntStringID, IntStringID, IntStringID, DateTime, string>("iServiceSmtpOutCreate", true, Parameters("@mailboxID int", "@from ntext", "@to ntext", "@cc ntext", "@bcc ntext", "@subject nvarchar(256)", "@plainGzip varbinary(max)", "@htmlGzip varbinary(max)", "@interactionIDAttachments int", "@personalizationContactID int", "@personalizationAgentID int", "@personalizationMailingID int", "@timeIntend datetime", "@refString nvarchar(256)"),
-                    @"INSERT INTO SmtpOut(mailboxID, [from], destEmail, CC, BCC, subject, plainGzip, htmlGzip, interactionIDAttachments, personalizationContactID, personalizationAgentID, personalizationMailingID, timeIntend, refString) VALUES(@mailboxID, @from, @to, @cc, @bcc, @subject, @plainGzip, @htmlGzip, @interactionIDAttachments, @personalizationContactID, @personalizationAgentID, @personalizationMailingID, @timeIntend, @refString)
-                    SELECT SCOPE_IDENTITY()"),
-          new Procedure<DateTime>("iServiceSmtpOutNext", true, Parameters("@now datetime"),
-                    @"DECLARE @result int
-                    SELECT TOP 1 @result = ID FROM SmtpOut WHERE isSent = 0 AND (timeSent IS NULL OR timeSent < @now) ORDER BY ID DESC
-                    UPDATE SmtpOut SET isSent = 1, timeSent = @now WHERE ID = @result
-                    SELECT ID, mailboxID, destEmail, [from], CC, BCC, subject, bodyFileID, bodyHtmlFileID, plainGzip, htmlGzip, interactionIDAttachments, personalizationContactID, personalizationAgentID, personalizationMailingID, refString FROM SmtpOut WHERE ID = @result")))
+          Shared.iService.Database.Procedures.iServiceInteractionsBodiesAdd,
+          Shared.iService.Database.Procedures.iServiceInteractionsBodiesGet,
+          Shared.iService.Database.Procedures.iServiceInteractionsBodiesModify, 
+          Shared.iService.Database.Procedures.iServiceInteractionsBodiesDelete,
+          Shared.iService.Database.Procedures.iServiceInteractionsGet,
+          Shared.iService.Database.Procedures.iServiceInteractionsCompositionsCreate,
+          Shared.iService.Database.Procedures.iServiceInteractionsCompositionsModify,
+          Shared.iService.Database.Procedures.iServiceSmtpOutCreate,
+          Shared.iService.Database.Procedures.iServiceSmtpOutNext))
          return false;
 
        return true;
@@ -1336,8 +1113,7 @@ UPDATE ContactPropertyDefinitions SET valueSpecialType = 'number' WHERE valueSpe
         // cast to text.
         if(!Procedures.DoUpdateStoredProcedures("Form deletion", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context,
 
-          new Procedure<IntStringID>("iServiceFormsDeleteEffects", false, Parameters("@formID int"),
-                    @"SELECT websiteID FROM WebsitesPlaceholders WHERE [value] = CAST(@formID as [nvarchar](256))")))
+          Shared.iService.Database.Procedures.iServiceFormsDeleteEffects))
                     return false;
 
        return true;
@@ -1368,31 +1144,12 @@ UPDATE ContactPropertyDefinitions SET valueSpecialType = 'number' WHERE valueSpe
         // 'text'.
         if(!Procedures.DoUpdateStoredProcedures("Admin delete functions", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context,
 
-          new Procedure<IntStringID>("iServiceContactTypesDelete", true, Parameters("@typeID int"),
-                    @"DELETE FROM Permissions WHERE typeID = @typeID
-                    DELETE FROM ContactTypes WHERE ID = @typeID"),
-          new Procedure<IntStringID, IntStringID>("iServiceContactTypesReassign", true, Parameters("@typeID int", "@replaceID int"),
-                    @"UPDATE Contacts SET typeID = @replaceID WHERE typeID = @typeID"),
-          new Procedure<IntStringID>("iServiceDepartmentsDelete", false, Parameters("@departmentID int"),
-                    @"DELETE FROM AgentsDepartments WHERE departmentID = @departmentID
-                    DELETE FROM DepartmentsSegments WHERE departmentID = @departmentID
-                    DELETE FROM DepartmentsSegmentsAudit WHERE departmentID = @departmentID
-                    DELETE FROM DepartmentsSkills WHERE departmentID = @departmentID
-                    DELETE FROM Departments WHERE ID = @departmentID"),
-          new Procedure<IntStringID>("iServiceDepartmentsDeleteEffectAgents", false, Parameters("@departmentID int"),
-                    @"SELECT contactID FROM AgentsDepartments WHERE departmentID = @departmentID"),
-          new Procedure<IntStringID>("iServiceListsDelete", true, Parameters("@listID int"),
-                    @"UPDATE InteractionsPropertyDefinitions SET descriptionAdditionalDetailID = NULL WHERE descriptionAdditionalDetailID = @listID
-                    UPDATE InteractionsPropertyDefinitions SET valueAdditionalDetailID = NULL, valueSpecialType = 'text' WHERE valueAdditionalDetailID = @listID
-                    UPDATE ContactPropertyDefinitions SET descriptionAdditionalDetailID = NULL WHERE descriptionAdditionalDetailID = @listID
-                    UPDATE ContactPropertyDefinitions SET valueAdditionalDetailID = NULL, valueSpecialType = 'text' WHERE valueAdditionalDetailID = @listID
-                    DELETE FROM AdditionalDetailsValues WHERE additionalDetailID = @listID
-                    DELETE FROM AdditionalDetails WHERE ID = @listID"),
-          new Procedure<IntStringID>("iServiceSkillsDelete", true, Parameters("@skillID int"),
-                    @"DELETE FROM AgentsSkills WHERE skillID = @skillID
-                    DELETE FROM DepartmentsSkills WHERE skillID = @skillID
-                    DELETE FROM TopicsSkills WHERE skillID = @skillID
-                    DELETE FROM Skills WHERE ID = @skillID")))
+          Shared.iService.Database.Procedures.iServiceContactTypesDelete,
+          Shared.iService.Database.Procedures.iServiceContactTypesReassign,
+          Shared.iService.Database.Procedures.iServiceDepartmentsDelete,
+          Shared.iService.Database.Procedures.iServiceDepartmentsDeleteEffectAgents,
+          Shared.iService.Database.Procedures.iServiceListsDelete,
+          Shared.iService.Database.Procedures.iServiceSkillsDelete))
          return false;
 
        return true;

@@ -2,7 +2,7 @@ using System;
 
 using SolriVan.iService.UpdateApp.Actions;
 using SolriVan.Shared.Database;
-using SolriVan.Shared.Database.Procedures;
+using static SolriVan.Shared.Database.Procedures;
 
 using StringID = System.Int32;
 
@@ -26,6 +26,11 @@ namespace SolriVan.iService.UpdateApp.Tenant
         public static string[] Parameters(params string[] parameters)
         {
             return parameters;
+        }
+
+        public static string[] Strings(params string[] strings)
+        {
+            return strings;
         }
 
         #endregion

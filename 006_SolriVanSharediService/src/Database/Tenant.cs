@@ -27,6 +27,9 @@ namespace SolriVan.Shared.iService.Database
             // Create tables.
             if (!SolriVan.Shared.Database.Build.Tables.CreateDatabaseTables(ierror, context, new Type[] { typeof(Tables) }))
                 return false;
+            // Create functions, which the procedures call.
+            if (!SolriVan.Shared.Database.Build.Function.CreateDatabaseFunctions(ierror, context, new Type[] { typeof(Functions) }))
+                return false;
             // Create procedures.
             if (!CreateProcedures(ierror, context))
                 return false;

@@ -44,14 +44,14 @@ namespace SolriVan.Shared.iService.MessageParse
 			if (contentType == null)
 				return true;
 
-			List<string> tokens = SolriVan.Text.TokenizeList(contentType.decodedValueLines, ';');
+			List<string> tokens = SolriVan.Shared.Text.TokenizeList(contentType.decodedValueLines, ';');
 
 			if (tokens.Count < 1)
 				return ierror.UserError(context, "Malformed 'Content-Type' header in message.");
 
 			this.mimeType = tokens[0];
 
-			this.boundary = SolriVan.Text.FindValueForKey(tokens, "boundary");
+			this.boundary = SolriVan.Shared.Text.FindValueForKey(tokens, "boundary");
 			if (this.boundary == null)
 				return true;
 
@@ -114,7 +114,7 @@ namespace SolriVan.Shared.iService.MessageParse
 			if (headerLine == null)
 				return null;
 
-			List<string> tokens = SolriVan.Text.TokenizeList(headerLine.decodedValueLines, tokenSeparator);
+			List<string> tokens = SolriVan.Shared.Text.TokenizeList(headerLine.decodedValueLines, tokenSeparator);
 			if (tokens.Count < 1)
 				return null;
 

@@ -29,7 +29,7 @@ namespace SolriVan.Shared.iService.MessageParse
 		{
 			// Searches the value lines split on the separator, e.g. "name" in "text/plain;
 			// name=a.txt" gives the value after "=".
-			return SolriVan.Text.FindValueForKey(SolriVan.Text.TokenizeList(this.decodedValueLines, tokenSeparator), key);
+			return SolriVan.Shared.Text.FindValueForKey(SolriVan.Shared.Text.TokenizeList(this.decodedValueLines, tokenSeparator), key);
 		}
 	}
 }

@@ -33,7 +33,7 @@ namespace SolriVan.Shared.iService.MessageParse
 			{
 				int messageIndex = messageBodyStart;
 
-				string line = SolriVan.Text.GetNextLine(rawMessage, ref messageIndex);
+				string line = SolriVan.Shared.Text.GetNextLine(rawMessage, ref messageIndex);
 				HeaderLine headerLine = null;
 
 				// Headers end at the first empty line or at the end of the input.
@@ -68,7 +68,7 @@ namespace SolriVan.Shared.iService.MessageParse
 							return false;
 					}
 
-					line = SolriVan.Text.GetNextLine(rawMessage, ref messageIndex);
+					line = SolriVan.Shared.Text.GetNextLine(rawMessage, ref messageIndex);
 				}
 
 				messageBodyStart = messageIndex;

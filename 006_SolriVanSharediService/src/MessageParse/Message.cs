@@ -3,7 +3,7 @@ namespace SolriVan.Shared.iService.MessageParse
 	using System.Collections.Generic;
 	using System.Net.Mail;
 
-	public class Message
+	public partial class Message
 	{
 		/// <summary>
 		/// Bounce details are carried on the message; isBounce is false until something sets it.

@@ -2,6 +2,7 @@ using SolriVan.Shared.iService.Objects;
 using Sample;
 using System;
 using System.Text.RegularExpressions;
+using Regex = System.Text.RegularExpressions.Regex;
 using System.Windows.Forms;
 
 namespace SolriVan.Shared.iService.MessageParse

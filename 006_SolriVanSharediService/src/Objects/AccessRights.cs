@@ -1,7 +1,7 @@
 using System;
 
 using SolriVan.Shared.Database;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
 
 namespace SolriVan.Shared.iService.Objects
 {

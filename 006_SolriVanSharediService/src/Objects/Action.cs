@@ -7,12 +7,13 @@ using System.Xml.Serialization;
 using SolriVan;
 using SolriVan.Shared.iService;
 using SolriVan.Shared.iService.Database;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
 using SolriVan.Shared.iService.Objects;
 using SolriVan.Shared.iService.Objects.ActionSteps;
 using SolriVan.Shared.iService.Objects.FormMaker;
 using Sample;
 using Action = SolriVan.Shared.iService.Objects.Action;
+using Pointer = Sample.Pointer;
 
 namespace SolriVan.Shared.iService.Objects
     {

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Text.RegularExpressions;
+using Regex = System.Text.RegularExpressions.Regex;
 using System.Web;
 using System.Xml;
 using System.Xml.Serialization;
@@ -20,6 +21,7 @@ using static SolriVan.String;
 using static SolriVan.Shared.iService.Database.Procedures;
 using Sample;
 using static Sample.Pointer;
+using Array = System.Array;
 #endregion
 
 namespace SolriVan.Shared.iService.Objects {
@@ -824,7 +826,7 @@ namespace SolriVan.Shared.iService.Objects {
                     agents.Remove (callingAgent);
                 results = agents.Items;
                 // Agents are ordered by their best email address.
-                Array.Sort (results, (l, r) => NotNull (BestEmails.BestEmail (l.logins)).CompareTo (NotNull (BestEmails.BestEmail (r.logins))));
+                Array.Sort (results, (l, r) => String.NotNull (BestEmails.BestEmail (l.logins)).CompareTo (String.NotNull (BestEmails.BestEmail (r.logins))));
                 return true;
             } catch (Exception e) {
                 return ierror.ExceptionError (context, e);
@@ -867,7 +869,7 @@ namespace SolriVan.Shared.iService.Objects {
                 if (notMe)
                     agents.Remove(callingAgent);
                 results = agents.Items;
-                Array.Sort(results, (l, r) => NotNull (BestEmails.BestEmail(l.logins)).CompareTo(NotNull (BestEmails.BestEmail(r.logins))));
+                Array.Sort(results, (l, r) => String.NotNull (BestEmails.BestEmail(l.logins)).CompareTo(String.NotNull (BestEmails.BestEmail(r.logins))));
                 return true;
             } catch (Exception e) {
                 return ierror.ExceptionError(context, e);
@@ -875,7 +877,7 @@ namespace SolriVan.Shared.iService.Objects {
         }
 
         private static int AgentCompare (AgentsList x, AgentsList y) {
-            return NotNull (x.emailAddress).CompareTo (NotNull (y.emailAddress));
+            return String.NotNull (x.emailAddress).CompareTo (String.NotNull (y.emailAddress));
         }
 
         private static string   namePublishUpdate               = "FM.iService.Objects.Agents.PublishUpdate";

@@ -4,6 +4,7 @@ using System.Data.SqlTypes;
 
 using SolriVan.Shared.iService.Database;
 using SolriVan.Shared.iService.Objects.AlertConditions;
+using Sample;
 
 namespace SolriVan.Shared.iService.Objects
 {

@@ -1,8 +1,6 @@
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService.Database;
 
-using MailBee.Mime;
-using MailBee;
 
 namespace SolriVan.Shared.iService.Objects
 {

@@ -4,12 +4,10 @@ namespace SolriVan.Shared.iService.Objects
 
   using SolriVan;
   using SolriVan.Shared;
-  using SolriVan.Shared.MailSystem;
-  using SolriVan.Shared.MailSystem.MimeEntity;
   using SolriVan.Shared.Database;
   using SolriVan.Shared.iService;
   using SolriVan.Shared.iService.Database;
-  using SolriVan.Shared.iService.Database.Procedures;
+  using static SolriVan.Shared.iService.Database.Procedures;
   using SolriVan.Shared.iService.Objects.FormMaker;
   using Sample;
   using System;
@@ -197,12 +195,12 @@ namespace SolriVan.Shared.iService.Objects
           // can not call InteractionNew because it involves setting current interaction and creating an intake interaction which might not be desirable here.
           if (!Interactions.MakeInteractionBaseID(customer.GetID(), topicID, responseTo, Time.CurrentTime(),
               context.tenant.statuses.statusSent, type, callingAgent, null, descriptionCode, -1, 
-              out interactionID, ierror, context)) return false;
+              ref interactionID, ierror, context)) return false;
         }
 
         // evaluate the argument values.
         string bodyHtml = null;
-        if (!FormMaker.FormMaker.Evaluate(this.bodyHtml, out bodyHtml, arguments, ierror, context)) return false;
+        if (!FormMaker.FormMaker.Evaluate(this.bodyHtml, ref bodyHtml, arguments, ierror, context)) return false;
 
         // make an independent list of attachments that can have their content ID's modified.
         List<AttachmentUpload> attachments = new List<AttachmentUpload>();
@@ -229,7 +227,7 @@ namespace SolriVan.Shared.iService.Objects
           interactionID, customer.contactID, topicID, responseTo, 
           context.tenant.statuses.statusSent, type, null,
           subject, body, bodyHtml, null,
-          null, null, -1, out response,
+          null, null, -1, ref response,
           ierror, context)) return false;
 
         // add all attachments that can be added directly.
@@ -244,19 +242,19 @@ namespace SolriVan.Shared.iService.Objects
         if (attachmentsToCopyID != null)
         {
           Interaction question = null;
-          if (!context.tenant.interactions.LookForInteraction(attachmentsToCopyID, out question, ierror, context)) return false;
+          if (!context.tenant.interactions.LookForInteraction(attachmentsToCopyID, ref question, ierror, context)) return false;
 
           if (question.email != null)
           {
             string rawMessage = null;
-            if (!question.email.GetRawMessage(out rawMessage, ierror, context)) return false;
+            if (!question.email.GetRawMessage(ref rawMessage, ierror, context)) return false;
 
             // Encoding.ASCII turns every non-ASCII character of the raw message into '?'.
             byte[] fileData = System.Text.Encoding.ASCII.GetBytes(rawMessage);
 
             // upload and add the file.
             string fileName = null;
-            if (!context.tenant.files.CreateFileBinary(fileData, out fileName, ierror, context)) return false;
+            if (!context.tenant.files.CreateFileBinary(fileData, ref fileName, ierror, context)) return false;
 
             // The raw source of the email being copied from travels as an attachment, before its
             // own attachments.
@@ -270,14 +268,14 @@ namespace SolriVan.Shared.iService.Objects
             if (!context.connection.CheckRefresh(ierror, context, loopAttachment)) return false;
 
             byte[] fileData = null;
-            if (!loopAttachment.TryGetData(out fileData, ierror, context)) return false;
+            if (!loopAttachment.TryGetData(ref fileData, ierror, context)) return false;
 
             // An attachment whose data comes back null is skipped rather than failing the send.
             if (fileData != null)
             {
               // upload and add the file.
               string fileName = null;
-              if (!context.tenant.files.CreateFileBinary(fileData, out fileName, ierror, context)) return false;
+              if (!context.tenant.files.CreateFileBinary(fileData, ref fileName, ierror, context)) return false;
 
               // The name falls back from fileName to name to "attachment". Keeping the content ID
               // lets inline references in the copied HTML still resolve.
@@ -321,7 +319,7 @@ namespace SolriVan.Shared.iService.Objects
       {
         // evaluate the argument values.
         string bodyHtml = this.bodyHtml??"";
-        if (!FormMaker.FormMaker.Evaluate(this.bodyHtml, out bodyHtml, arguments, ierror, context)) return false;
+        if (!FormMaker.FormMaker.Evaluate(this.bodyHtml, ref bodyHtml, arguments, ierror, context)) return false;
 
         string body = Message.CreatePlainBody(bodyHtml);
 
@@ -341,13 +339,13 @@ namespace SolriVan.Shared.iService.Objects
         // no IDs the email still goes out but no alert record is made.
         if (!InteractionComposition._QueueSmtpMessage(mailbox, replyTo, destEmail, null, null, subject, body, 
             bodyHtml, null, null, null, null, interactionID,
-            out messageKey, ierror, context)) return false;
+            ref messageKey, ierror, context)) return false;
 
         foreach (string triggeringInteractionID in interactionIDs)
         {
           // load the indicated interaction
           Interaction triggerInteraction = null;
-          if (!context.tenant.interactions.LookForInteraction(triggeringInteractionID, out triggerInteraction, ierror, context)) return false;
+          if (!context.tenant.interactions.LookForInteraction(triggeringInteractionID, ref triggerInteraction, ierror, context)) return false;
 
           // make a new alert interaction
           Interaction alertInteraction = null;
@@ -356,7 +354,7 @@ namespace SolriVan.Shared.iService.Objects
             context.tenant.statuses.statusSent, context.tenant.interactionTypes.typeAlert, 
             null, subject, body, null,
             null, timeStamp, null, null, descriptionCode, -1, 
-            out alertInteraction, ierror, context)) return false;
+            ref alertInteraction, ierror, context)) return false;
 
           // send the email and set the interaction data.
           if (!alertInteraction.composition.MakeSent(
@@ -410,7 +408,7 @@ namespace SolriVan.Shared.iService.Objects
           {
             // user any existing recipient
             Contact assignedTo = null;
-            if (!tenant.contacts.LookForContact(question.assignedToID, out assignedTo, ierror, context)) return false;
+            if (!tenant.contacts.LookForContact(question.assignedToID, ref assignedTo, ierror, context)) return false;
 
             recipients.Add(assignedTo);
           }
@@ -418,14 +416,14 @@ namespace SolriVan.Shared.iService.Objects
           else
           {
             // look for intended intended recipients for likely agents.
-            if (!tenant.agents.FindForInteraction(question.interactionID, out recipients, ierror, context)) return false;
+            if (!tenant.agents.FindForInteraction(question.interactionID, ref recipients, ierror, context)) return false;
           }
 
           // if there is no one to send it to, then assume the topic is not assigned to an agent.
           if (recipients.Count < 1) return true;
 
           // An empty recipient set returns true with nothing sent and no interaction made.
-          if (!tenant.contacts.CreateRecipientList(recipients, true, out recipientList, ierror, context)) return false;
+          if (!tenant.contacts.CreateRecipientList(recipients, true, ref recipientList, ierror, context)) return false;
 
           // this should never happen
           if (recipientList.Length < 1) return true;
@@ -438,26 +436,26 @@ namespace SolriVan.Shared.iService.Objects
         string forwardGuid = ""; // blank if external forward is off.
         if (!iServiceInteractionsForwardExternalGet.SingleOrNoResultString(
           context.connection, question.StringID(), 
-          out forwardGuid, ierror, context)) return false;
+          ref forwardGuid, ierror, context)) return false;
 
         // blank is  not the same as null.
         forwardGuid = forwardGuid??"";
 
         // Reply-To instead of From is set so that threading does not confuse notificaitons with questions.
         string customerEmail = null;
-        if (!question.SourceEmail(out customerEmail, ierror, context)) return false;
+        if (!question.SourceEmail(ref customerEmail, ierror, context)) return false;
 
         string notifyID = null;
         // The ID is made before the subject so it can be embedded as a reference, and it is then
         // handed to SmtpSend by ref.
         if (!Interactions.MakeInteractionBaseID(
             question.Customer.contactID, question.topicID, question, Time.CurrentTime(),
-            tenant.statuses.statusSent, tenant.interactionTypes.typeAgentNotification, null, null, descriptionCode, -1, out notifyID, 
+            tenant.statuses.statusSent, tenant.interactionTypes.typeAgentNotification, null, null, descriptionCode, -1, ref notifyID, 
             ierror, context)) return false;
 
         // this is used to bold the subject and indicate no new mail
         string existingSubject = null;
-        if (!question.GetSubject(out existingSubject, ierror, context)) return false;
+        if (!question.GetSubject(ref existingSubject, ierror, context)) return false;
         existingSubject = existingSubject ?? "";
 
         // guarantee references and In-Reply-To
@@ -477,7 +475,7 @@ namespace SolriVan.Shared.iService.Objects
 
         // Make the forward URL
         string forwardUrl = "";
-        if (!Websites.GetUrlForwardExternal(formWebsiteID, question.segmentID, out forwardUrl, ierror, context)) return false;
+        if (!Websites.GetUrlForwardExternal(formWebsiteID, question.segmentID, ref forwardUrl, ierror, context)) return false;
         forwardUrl = forwardUrl??"";
 
         // records are read during output generation
@@ -539,7 +537,7 @@ namespace SolriVan.Shared.iService.Objects
       try
       {
         Mailbox mailbox = null;
-        if (!context.tenant.mailboxes.LoadMailbox(mailboxID, out mailbox, ierror, context)) return false;
+        if (!context.tenant.mailboxes.LoadMailbox(mailboxID, ref mailbox, ierror, context)) return false;
 
         if (!context.connection.CheckRefresh(ierror, context, context.tenant.interactionTypes)) return false;
 
@@ -607,7 +605,7 @@ namespace SolriVan.Shared.iService.Objects
 
         // Reply-To instead of From is set so that threading does not confuse notifications with questions.
         string subject = null;
-        if (!interaction.GetSubject(out subject, ierror, context)) return false;
+        if (!interaction.GetSubject(ref subject, ierror, context)) return false;
         // A null interaction subject concatenates as empty, leaving only the template subject.
         string newSubject = this.subject + subject;
 
@@ -672,7 +670,7 @@ namespace SolriVan.Shared.iService.Objects
 
         // Make a notification interaction for the original asker's record
         string question = null;
-        if (!interaction.GetSubject(out question, ierror, context))
+        if (!interaction.GetSubject(ref question, ierror, context))
           return false;
         // Normalized so that the concatenation below never depends on a null subject.
         question = question ?? "";
@@ -684,16 +682,16 @@ namespace SolriVan.Shared.iService.Objects
         if (!Interactions.MakeInteractionBaseID(
             interaction.Customer.contactID, interaction.topicID, interaction, Time.CurrentTime(),
             context.tenant.statuses.statusSent, context.tenant.interactionTypes.typeExternalAgentNotification, null, null, descriptionCode, -1, 
-            out notifyID, ierror, context)) return false;
+            ref notifyID, ierror, context)) return false;
 
         string customerEmail = null;
         // A missing source address also makes this return false, so no notice goes out without a
         // customer email.
-        if (!interaction.SourceEmail(out customerEmail, ierror, context) || customerEmail == null) return false;
+        if (!interaction.SourceEmail(ref customerEmail, ierror, context) || customerEmail == null) return false;
 
         // Make the forward URL
         string forwardUrl = "";
-        if (!Websites.GetUrlForwardExternal(arguments_.GetLocal<string>("formWebsiteID"), interaction.segmentID, out forwardUrl, ierror, context)) return false;
+        if (!Websites.GetUrlForwardExternal(arguments_.GetLocal<string>("formWebsiteID"), interaction.segmentID, ref forwardUrl, ierror, context)) return false;
         forwardUrl = forwardUrl??"";
 
         // establish all the form local variables
@@ -709,8 +707,8 @@ namespace SolriVan.Shared.iService.Objects
         args.SetLocal<string>("notifyID", notifyID);
 
         args.SetLocal<Interaction>("question", interaction);
-        args.SetLocal<String>("forwardUrl", forwardUrl);
-        args.SetLocal<String>("forwardGuid", forwardGuid);
+        args.SetLocal<string>("forwardUrl", forwardUrl);
+        args.SetLocal<string>("forwardGuid", forwardGuid);
         // form locals passed in (arguments parameter) are not used. e.g. note, question assigner ...
 
         // answer is an interaction to respond to rather than the answer to a question being asked.
@@ -753,7 +751,7 @@ namespace SolriVan.Shared.iService.Objects
         if (mailbox == null)
         {
           // Without a mailbox from the caller, the one for the composition's segment is used.
-          if (!Interaction._GetInteractionMailbox(composition, composition.segmentID, out mailbox, ierror, context)) return false;
+          if (!Interaction._GetInteractionMailbox(composition, composition.segmentID, ref mailbox, ierror, context)) return false;
         }
 
         // A user error returns true with nothing sent. The caller reads the problem from ierror
@@ -772,10 +770,10 @@ namespace SolriVan.Shared.iService.Objects
         {
           // get the contact's address from the customer information of the triggering interaction that caused the request to be issued
           Segment segment = null;
-          if (!context.tenant.segments.LoadSegment(composition.segmentID, out segment, ierror, context)) return false;
+          if (!context.tenant.segments.LoadSegment(composition.segmentID, ref segment, ierror, context)) return false;
 
           // validate the destination email address using the same rules as contact emails.
-          if (isMassUpdate && destEmail == "" && !composition.SourceEmail(out destEmail, ierror, context)) return false;
+          if (isMassUpdate && destEmail == "" && !composition.SourceEmail(ref destEmail, ierror, context)) return false;
 
           if (!Contacts.ValidateEmailAddress(destEmail, customerID, ierror, context)) return false;
 
@@ -785,8 +783,8 @@ namespace SolriVan.Shared.iService.Objects
 
           // establish all the form local variables
           SolriVan.Shared.iService.Objects.FormMaker.Block args = new SolriVan.Shared.iService.Objects.FormMaker.Block(arguments_);
-          args.SetLocal<String>("customerID", customerID);
-          args.SetLocal<String>("customerEmail", destEmail);
+          args.SetLocal<string>("customerID", customerID);
+          args.SetLocal<string>("customerEmail", destEmail);
           args.SetLocal<StringSet>("accessibleSegmentIDs", accessibleSegmentIDs);
           args.SetLocal<Interaction>("answer", composition);
           // form locals passed in (arguments parameter) are not used. e.g. answer, note, question assigner ...

@@ -1,13 +1,14 @@
 using System;
 using System.Collections.Generic;
 using SolriVan.Shared.Database;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
 using SolriVan.Shared.iService.Objects;
 using Sample;
 using SF=SolriVan.String;
 using Compare=SolriVan.Compare;
 using CompareID=SolriVan.CompareID;
 using IntStringID=SolriVan.IntStringID;
+using Array = System.Array;
 
 namespace SolriVan.Shared.iService.Objects
 {

@@ -2,10 +2,11 @@ using System;
 using System.Web;
 using System.Collections.Generic;
 
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
 
 using FM;
 using FM.WebSync.Server;
+using Sample;
 
 namespace SolriVan.Shared.iService.Objects
 {

@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using SolriVan;
 using SolriVan.Shared.Database;
 using Sample;
-using Sample.SolriVan;
-using Sample.Xml;
 using SolriVan.Shared;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.Shared.Notification;
 
 namespace SolriVan.Shared.iService.Objects
     {

@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using System.Text;
 using SolriVan;
 using SolriVan.Shared.Database;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
+using Sample;
 
 namespace SolriVan.Shared.iService.Objects
 {

@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using SolriVan;
 using SolriVan.Shared.Database;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
 
 namespace SolriVan.Shared.iService.Objects
 {

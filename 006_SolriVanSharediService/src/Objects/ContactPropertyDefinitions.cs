@@ -2,11 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Text;
-using SolriVan.Sample;
 using SolriVan.Shared.Database;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
 using SolriVan.Shared.iService.Objects.FormMaker;
-using SolriVan.Shared.iService.Web;
+using Sample;
 
 namespace SolriVan.Shared.iService.Objects
 {

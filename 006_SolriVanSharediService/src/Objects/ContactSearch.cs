@@ -3,6 +3,7 @@ using SolriVan.Shared.Database;
 using SolriVan.Shared.iService.Database;
 using SolriVan;
 using Sample;
+using Procedures = SolriVan.Shared.iService.Database.Procedures;
 namespace SolriVan.Shared.iService.Objects
 {
 	/// <summary>

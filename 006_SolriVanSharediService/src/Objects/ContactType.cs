@@ -1,6 +1,7 @@
 using System;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService.Database;
+using Procedures = SolriVan.Shared.iService.Database.Procedures;
 namespace SolriVan.Shared.iService.Objects
 {
 	public class ContactType

@@ -6,6 +6,7 @@ using SolriVan.Shared.iService.Database;
 using System;
 using System.Xml.Serialization;
 using System.Collections.Generic;
+using Procedures = SolriVan.Shared.iService.Database.Procedures;
 
 namespace SolriVan.Shared.iService.Objects
 {

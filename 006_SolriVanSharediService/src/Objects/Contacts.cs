@@ -5,14 +5,11 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using SolriVan.Shared.AccessRights;
+using static SolriVan.Shared.iService.Objects.AccessRights;
 using SolriVan.Shared.Database;
-using SolriVan.Shared.iService.MessagingProvider;
 using SolriVan.Shared.iService.Objects;
 using SolriVan.Shared.iService.Objects.FormMaker;
-using SolriVan.Shared.iService.Objects.Properties;
-using SolriVan.Shared.iService.SendAndStore;
-using SolriVan.Shared.ServiceProcess;
+using static SolriVan.Shared.iService.Objects.Properties;
 using Sample;
 using SolriVan.Shared.iService;
 using iServiceDB = SolriVan.Shared.iService.Database.Procedures;
@@ -48,17 +45,17 @@ namespace SolriVan.Shared.iService.Objects
 		public Tenant											tenant;
 		public ContactSearch									search;
 
-		private static string									nameCreateContact				= Shared.iService.Context.Name(typeof(Contacts), "CreateContact");
-		private static string									nameCreateAgent					= Shared.iService.Context.Name(typeof(Contacts), "CreateAgent");
-		private static string									nameCheckContactID				= Shared.iService.Context.Name(typeof(Contacts), "CheckContactID");
-		private static string									nameLookForContact				= Shared.iService.Context.Name(typeof(Contacts), "LookForContact");
-		private static string									nameLoadContacts				= Shared.iService.Context.Name(typeof(Contacts), "LoadContacts");
-		private static string									nameCreateRecipientList			= Shared.iService.Context.Name(typeof(Contacts), "CreateRecipientList");
-		private static string									nameGetFromLoginEmail			= Shared.iService.Context.Name(typeof(Contacts), "GetFromLoginEmail");
-		private static string									namePasswordResetConfirm		= Shared.iService.Context.Name(typeof(Contacts), "PasswordResetConfirm");
-		private static string									nameValidateLogin				= Shared.iService.Context.Name(typeof(Contacts), "ValidateLogin");
-		private static string									nameValidateEmailAddress		= Shared.iService.Context.Name(typeof(Contacts), "ValidateEmailAddress");
-		private static string									nameLoginLoggedInWork			= Shared.iService.Context.Name(typeof(Contacts), "LoginLoggedInWork");
+		private static string									nameCreateContact				= Context.Name(typeof(Contacts), "CreateContact");
+		private static string									nameCreateAgent					= Context.Name(typeof(Contacts), "CreateAgent");
+		private static string									nameCheckContactID				= Context.Name(typeof(Contacts), "CheckContactID");
+		private static string									nameLookForContact				= Context.Name(typeof(Contacts), "LookForContact");
+		private static string									nameLoadContacts				= Context.Name(typeof(Contacts), "LoadContacts");
+		private static string									nameCreateRecipientList			= Context.Name(typeof(Contacts), "CreateRecipientList");
+		private static string									nameGetFromLoginEmail			= Context.Name(typeof(Contacts), "GetFromLoginEmail");
+		private static string									namePasswordResetConfirm		= Context.Name(typeof(Contacts), "PasswordResetConfirm");
+		private static string									nameValidateLogin				= Context.Name(typeof(Contacts), "ValidateLogin");
+		private static string									nameValidateEmailAddress		= Context.Name(typeof(Contacts), "ValidateEmailAddress");
+		private static string									nameLoginLoggedInWork			= Context.Name(typeof(Contacts), "LoginLoggedInWork");
 
 
 		public Contacts(Tenant owner)

@@ -5,10 +5,9 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using SolriVan.Shared;
 using SolriVan.Shared.Database;
-using SolriVan.Shared.Objects;
-using SolriVan.Shared.Objects.Pipe;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
+using Sample;
 
 
 namespace SolriVan.Shared.iService.Objects

@@ -7,7 +7,7 @@ using System.Xml.Serialization;
 using Sample;
 
 using SolriVan;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService;
 	
@@ -109,6 +109,7 @@ namespace SolriVan.Shared.iService.Objects
 		#endregion
 		#region LookForDepartment
 
+		static string nameLookForDepartment = "iService.Objects.Departments.LookForDepartment";
 		/// <summary>
 		/// Returns true with department left null when the ID is empty or unknown. False only means
 		/// the lookup itself failed.

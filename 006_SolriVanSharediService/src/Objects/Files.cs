@@ -2,7 +2,8 @@ using System;
 using System.Text;
 
 using Sample;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
+using SolriVan.Shared.Database;
 
 
 namespace SolriVan.Shared.iService.Objects

@@ -4,8 +4,9 @@ using System.Linq;
 using System.Text;
 
 using Sample;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
 using System.Text.RegularExpressions;
+using Regex = System.Text.RegularExpressions.Regex;
 using SolriVan;
 using SolriVan.Shared.Database;
 

@@ -6,6 +6,7 @@ using System.Xml.Serialization;
 
 using SolriVan.Shared.iService.Database;
 using Sample;
+using Array = System.Array;
 
 namespace SolriVan.Shared.iService.Objects
 {

@@ -7,6 +7,7 @@ using System.Text;
 using SolriVan.Shared.iService.Database;
 using Sample;
 using System.Xml.Serialization;
+using Pointer = Sample.Pointer;
 
 namespace SolriVan.Shared.iService.Objects
 {

@@ -6,6 +6,7 @@ using System.Xml.Serialization;
 using SolriVan.Shared.iService.Database;
 using Sample;
 using Objects = SolriVan.Shared.iService.Objects;
+using Pointer = Sample.Pointer;
 
 namespace SolriVan.Shared.iService.Objects
 {
@@ -65,7 +66,7 @@ namespace SolriVan.Shared.iService.Objects
 				actions =
 					Pointer.KeepNotNull<List<Action>>(actions);
 
-				DateTime modifyTime = Objects.Time.CurrentTime();
+				DateTime modifyTime = Time.CurrentTime();
 				if (!Database.Procedures.iServiceFormsModify.NoResult(
 					context.connection,
 					CompareID.StringID(this),

@@ -1,26 +1,19 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using SolriVan.Shared.iService.Objects.ActionSteps.AgentEmail;
-using SolriVan.Shared.iService.Objects.ActionSteps.MessageQueueAssign;
-using SolriVan.Shared.iService.Objects.ActionSteps.MessageQueueChangeTopic;
-using SolriVan.Shared.iService.Objects.ActionSteps.MessageQueueSaveNote;
-using SolriVan.Shared.iService.Objects.ActionSteps.MessageQueueSend;
-using SolriVan.Shared.iService.Objects.ActionSteps.MessageQueueUnqueue;
-using SolriVan.Shared.iService.Objects.ActionSteps.Note;
-using SolriVan.Shared.iService.Objects.ActionSteps.Ticket;
+using static SolriVan.Shared.iService.Objects.ActionSteps.AgentEmail;
+using static SolriVan.Shared.iService.Objects.ActionSteps.MessageQueueAssign;
+using static SolriVan.Shared.iService.Objects.ActionSteps.MessageQueueChangeTopic;
+using static SolriVan.Shared.iService.Objects.ActionSteps.MessageQueueSaveNote;
+using static SolriVan.Shared.iService.Objects.ActionSteps.MessageQueueSend;
+using static SolriVan.Shared.iService.Objects.ActionSteps.MessageQueueUnqueue;
+using static SolriVan.Shared.iService.Objects.ActionSteps.Note;
+using static SolriVan.Shared.iService.Objects.ActionSteps.Ticket;
 using Sample;
 using static SolriVan.Shared.iService.Objects.Action;
 
 namespace SolriVan.Shared.iService.Objects {
     public partial class Forms {
-
-        /// <summary>
-        /// Maps each built-in form id to its result. The BuiltIn* methods fill it through
-        /// BuiltInFormFromAssembly and BuiltInForm, and the credit memo setup reads an entry back
-        /// from it to extend that entry.
-        /// </summary>
-        public static StringTable<FormsGetByIDResult> builtInForms;
 
         /// <summary>
         /// Registers the credit memo plugin pages and its "webapp-api-creditmemo" action form. The

@@ -7,9 +7,8 @@ using System.Text;
 using System.Text.RegularExpressions;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService.Database;
-using MailBee.Global;
-using MailBee.Html;
 using Sample;
+using Array = System.Array;
 
 namespace SolriVan.Shared.iService.Objects
 {
@@ -280,7 +279,7 @@ namespace SolriVan.Shared.iService.Objects
 		/// which here is also the name.
 		/// </summary>
 		public static Sample.StringTable<FormsGetByIDResult> builtInForms;
-		public static void BuiltInForm(string id, string description, string body, List<FormsAction> actions)
+		public static void BuiltInForm(string id, string description, string body, List<FormsAction> actions = null)
 		{
 			builtInForms = builtInForms.NotNull();
 			FormsGetByIDResult form = new FormsGetByIDResult();
@@ -293,7 +292,7 @@ namespace SolriVan.Shared.iService.Objects
 			form.actions = actions;
 			builtInForms.Add(id, form);
 		}
-		public static void BuiltInFormFromAssembly(string id, string description, string fileName, List<FormsAction> actions)
+		public static void BuiltInFormFromAssembly(string id, string description, string fileName, List<FormsAction> actions = null)
 		{
 			builtInForms = builtInForms.NotNull();
 			FormsGetByIDResult form = new FormsGetByIDResult();

@@ -2,11 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using Ganss.XSS;
+using Ganss.Xss;
 using SolriVan.Shared;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService.MessageParse;
 using SolriVan.Shared.iService.Objects.FormMaker;
+using Sample;
 using Procedures = SolriVan.Shared.iService.Database.Procedures;
 
 

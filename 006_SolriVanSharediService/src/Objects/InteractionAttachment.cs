@@ -1,21 +1,13 @@
 using System;
 using System.Collections.Generic;
 using SolriVan;
-using SolriVan.Database;
-using SolriVan.Exchange;
-using SolriVan.iService;
-using SolriVan.iService.Database;
-using SolriVan.iService.Database.Procedures;
-using SolriVan.Sample;
 using SolriVan.Shared;
 using SolriVan.Shared.Database;
-using SolriVan.Shared.FeatureFlags;
 using SolriVan.Shared.iService;
 using SolriVan.Shared.iService.Database;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
 using SolriVan.Shared.iService.MessageParse;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.XSS;
 
 namespace SolriVan.Shared.iService.Objects
 {

@@ -3,12 +3,12 @@
 using System;
 using System.Collections.Generic;
 using SolriVan.Shared.Database;
-using SolriVan.Shared.Http;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
 using SolriVan.Shared.iService.Objects.FormMaker;
 using SolriVan.Shared.iService.MessageParse;
 
 using SolriVan.Shared.iService.Objects;
+using Sample;
 
 namespace SolriVan.Shared.iService.Objects
 {

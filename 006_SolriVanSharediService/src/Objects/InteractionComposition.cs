@@ -3,22 +3,15 @@ using System.Collections.Generic;
 using System.Dynamic;
 using System.Web.Script.Serialization;
 using SolriVan;
-using SolriVan.Database;
-using SolriVan.iService;
-using SolriVan.iService.Database;
-using SolriVan.iService.Database.Procedures;
-using SolriVan.iService.MessageParse;
 using SolriVan.Shared;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService;
 using SolriVan.Shared.iService.Database;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
 using SolriVan.Shared.iService.Objects;
 using SolriVan.Shared.iService.Objects.FormMaker;
 using SolriVan.Shared.iService.MessageParse;
-using SolriVan.Sample;
-using SolriVan.XSS;
-using SolriVan.Shared.Exchange;
+using Sample;
 
 namespace SolriVan.Shared.iService.Objects
 {
@@ -155,7 +148,7 @@ namespace SolriVan.Shared.iService.Objects
 				messageID = null;
 				// Line breaks in a subject would break the mail header, so CR and LF become
 				// spaces; a null subject becomes non-null first.
-				subject = SolriVan.Shared.Sample.Pointer.KeepNotNull(subject).Replace('\r', ' ').Replace('\n', ' ');
+				subject = Sample.Pointer.KeepNotNull(subject).Replace('\r', ' ').Replace('\n', ' ');
 				// Empty bodies are stored as zero-length arrays rather than gzip output.
 				byte[] bodyPlainGz = SolriVan.CompareID.EmptyID(bodyPlain) ? new byte[] { } : Text.GZip(bodyPlain);
 				byte[] bodyHtmlGz = SolriVan.CompareID.EmptyID(bodyHtml) ? new byte[] { } : Text.GZip(bodyHtml);
@@ -481,7 +474,7 @@ namespace SolriVan.Shared.iService.Objects
 					if (!FormMaker.FormMaker.Evaluate(compositionHtml, ref finalHtml, localScope, ierror, context)) return false;
 					// The template output is sanitized after evaluation; cid is allowed so inline
 					// image links survive.
-					var sanitizer = new Ganss.XSS.HtmlSanitizer();
+					var sanitizer = new Ganss.Xss.HtmlSanitizer();
 					sanitizer.AllowedSchemes.Add("cid");
 					finalHtml = sanitizer.Sanitize(finalHtml);
 					finalText = Message.CreatePlainBody(finalHtml);

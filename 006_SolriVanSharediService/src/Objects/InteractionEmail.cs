@@ -1,15 +1,10 @@
 using System;
 using System.Web.Script.Serialization;
 using SolriVan;
-using SolriVan.Database;
-using SolriVan.iService;
-using SolriVan.iService.Database;
-using SolriVan.iService.Database.Procedures;
-using SolriVan.Sample;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService;
 using SolriVan.Shared.iService.Database;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
 
 
 

@@ -46,7 +46,7 @@ namespace SolriVan.Shared.iService.Objects
 			public Nullable<DateTime> resolvedTime;
 			public string customerID;
 			public string subject;
-			public List<SolriVan.Properties.SetProperty> properties;
+			public List<SolriVan.Shared.iService.Objects.Properties.SetProperty> properties;
 			public Sample.StringSet tags = new Sample.StringSet();
 			/// <summary>
 			/// Rows are keyed by interactionID, so a second row read with the same ID finds the
@@ -186,7 +186,7 @@ namespace SolriVan.Shared.iService.Objects
 							set_ObjectTracker.propertyID = propertyID;
 							row_ObjectTracker.properties.Add (set_ObjectTracker);
 						}
-						set_ObjectTracker.values.Add (new SolriVan.Properties.PropertyValue (value, detailTypeID, dateTime, insertTime, integerValue, number));
+						set_ObjectTracker.values.Add (new SolriVan.Shared.iService.Objects.Properties.PropertyValue (value, detailTypeID, dateTime, insertTime, integerValue, number));
 					}
 					// The trackers are reset so the thread root set starts a fresh group, even
 					// when its first record has the same interaction and property as the last
@@ -216,7 +216,7 @@ namespace SolriVan.Shared.iService.Objects
 							set_ObjectTracker.propertyID = propertyID;
 							row_ObjectTracker.properties.Add (set_ObjectTracker);
 						}
-						set_ObjectTracker.values.Add (new SolriVan.Properties.PropertyValue (value, detailTypeID, dateTime, insertTime, integerValue, number));
+						set_ObjectTracker.values.Add (new SolriVan.Shared.iService.Objects.Properties.PropertyValue (value, detailTypeID, dateTime, insertTime, integerValue, number));
 					}
 				}
 				return true;

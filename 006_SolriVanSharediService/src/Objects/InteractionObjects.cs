@@ -8,6 +8,8 @@ using SolriVan.Shared;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService.Database;
 using Sample;
+using Procedures = SolriVan.Shared.iService.Database.Procedures;
+using Array = System.Array;
 
 namespace SolriVan.Shared.iService.Objects
 {

@@ -5,6 +5,7 @@ using SolriVan.Shared;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService.Database;
 using static SolriVan.Shared.iService.Database.Procedures;
+using Sample;
 
 namespace SolriVan.Shared.iService.Objects
 {

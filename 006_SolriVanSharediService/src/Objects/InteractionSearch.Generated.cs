@@ -5,7 +5,7 @@ namespace SolriVan.Shared.iService.Objects
 
     using SolriVan;
     using SolriVan.Shared.Database;
-    using SolriVan.Shared.iService.Database.Procedures;
+    using static SolriVan.Shared.iService.Database.Procedures;
 
     public partial class InteractionSearch
     {

@@ -3,7 +3,7 @@
 using System;
 using System.Collections.Generic;
 using SolriVan.Shared.Database;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
 
 using SolriVan.Shared.iService.Objects;
 

@@ -14,67 +14,67 @@ namespace SolriVan.Shared.iService.Objects {
 	public class InteractionTypes: CachedData {
 		public Tenant tenant;
 
-		public static readonly String nameCustomerEmail = "Customer Email";
+		public static readonly string nameCustomerEmail = "Customer Email";
 		public Type typeCustomerEmail;
 		
-		public static readonly String namePrivateEmail = "Private Email";
+		public static readonly string namePrivateEmail = "Private Email";
 		public Type typePrivateEmail;
 		
-		public static readonly String nameAgentResponse = "Agent Response";
+		public static readonly string nameAgentResponse = "Agent Response";
 		public Type typeAgentResponse;
 		
-		public static readonly String nameAgentEmail = "Agent Email";
+		public static readonly string nameAgentEmail = "Agent Email";
 		public Type typeAgentEmail;
 
-		public static readonly String nameAlert = "Alert";
+		public static readonly string nameAlert = "Alert";
 		public Type typeAlert;
 		
-		public static readonly String nameAgentNotification = "Agent Notification";
+		public static readonly string nameAgentNotification = "Agent Notification";
 		public Type typeAgentNotification;
 
-		public static readonly String nameExternalAgentNotification = "External Agent Notification";
+		public static readonly string nameExternalAgentNotification = "External Agent Notification";
 		public Type typeExternalAgentNotification;
 
-		public static readonly String namePasswordReset = "Password Reset";
+		public static readonly string namePasswordReset = "Password Reset";
 		public Type typePasswordReset;
 
-		public static readonly String nameAutoResponse = "Auto Response";
+		public static readonly string nameAutoResponse = "Auto Response";
 		public Type typeAutoResponse;
 		
-		public static readonly String nameNotification = "Notification";
+		public static readonly string nameNotification = "Notification";
 		public Type typeNotification;
 
-		public static readonly String nameAskAQuestion = "Ask A Question";
+		public static readonly string nameAskAQuestion = "Ask A Question";
 		public Type typeAskAQuestion;
 
-		public static readonly String nameTicket = "Ticket";
+		public static readonly string nameTicket = "Ticket";
 		public Type typeTicket;
 
-		public static readonly String nameUnsentResponse = "Unsent Response";
+		public static readonly string nameUnsentResponse = "Unsent Response";
 		public Type typeUnsentResponse;
 
-		public static readonly String nameSecureEmail = "Secure Email";
+		public static readonly string nameSecureEmail = "Secure Email";
 		public Type typeSecureEmail;
 
-		public static readonly String nameSecureResponse = "Secure Response";
+		public static readonly string nameSecureResponse = "Secure Response";
 		public Type typeSecureResponse;
 
-		public static readonly String namePrivateNote = "Private Note";
+		public static readonly string namePrivateNote = "Private Note";
 		public Type typePrivateNote;
 
-		public static readonly String nameNote = "Note";
+		public static readonly string nameNote = "Note";
 		public Type typeNote;
 		
-		public static readonly String nameFindAnswer = "Find Answer";
+		public static readonly string nameFindAnswer = "Find Answer";
 		public Type typeFindAnswer;
 		
-		public static readonly String nameContactCreation = "Contact Creation";
+		public static readonly string nameContactCreation = "Contact Creation";
 		public Type typeContactCreation;
 
-		public static readonly String nameResolveNote = "Resolve Note";
+		public static readonly string nameResolveNote = "Resolve Note";
 		public Type typeResolveNote;
 
-		public static readonly String nameMassMailFindAnswer = "Mass Mailing Article Update";
+		public static readonly string nameMassMailFindAnswer = "Mass Mailing Article Update";
 		public Type typeMassMailFindAnswer;
 
 		public static readonly string nameMassMailMailing = "Mass Mailing";
@@ -90,7 +90,7 @@ namespace SolriVan.Shared.iService.Objects {
 			tenant = owner;
 		}
 
-		private static String nameRefresh;
+		private static string nameRefresh;
 		/// <summary>
 		/// Defaults to strict checking, so a tenant missing any fixed type fails to refresh.
 		/// </summary>
@@ -116,8 +116,8 @@ namespace SolriVan.Shared.iService.Objects {
 					// A row whose name repeats an earlier one replaces it in typesByName, while
 					// both stay in typesByID.
 					while (invocation.Read()) {
-						String typeID = invocation.GetString(0);
-						String name = invocation.GetString(1);
+						string typeID = invocation.GetString(0);
+						string name = invocation.GetString(1);
 						Type type = oldList.Get(typeID);
 						if (type == null) {
 							type = new Type();
@@ -174,12 +174,12 @@ namespace SolriVan.Shared.iService.Objects {
 			}
 		}
 
-		private static String nameCreate;
+		private static string nameCreate;
 		/// <summary>
 		/// Adds one named type in the database and to both indexes, and returns it through the ref
 		/// argument.
 		/// </summary>
-		public bool Create(String typeName, ref Type type, IError ierror, Context caller) {
+		public bool Create(string typeName, ref Type type, IError ierror, Context caller) {
 			Context context = new Context(caller, ref nameCreate);
 			try {
 				// Refreshes first so the duplicate-name check below runs against current data.
@@ -215,8 +215,8 @@ namespace SolriVan.Shared.iService.Objects {
 		}
 
 		public class Type {
-			public String typeID;
-			public String name;
+			public string typeID;
+			public string name;
 
 			public class List: ByIDList<Type> {
 				public override string GetID(Type obj) {
@@ -228,7 +228,7 @@ namespace SolriVan.Shared.iService.Objects {
 			}
 		}
 		
-		private static String nameSetupDefault;
+		private static string nameSetupDefault;
 		/// <summary>
 		/// Creates every fixed type in turn and stops at the first failure, so a partial set can
 		/// remain; a second run fails at the first name that already exists.

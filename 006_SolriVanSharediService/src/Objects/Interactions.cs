@@ -7,18 +7,11 @@ using SolriVan;
 using SolriVan.Shared;
 using System.Text.RegularExpressions;
 using SolriVan.Shared.iService;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
 using SolriVan.Shared.iService.Objects.ActionSteps;
 using SolriVan.Shared.iService.MessageParse;
-using SolriVan.Shared.iAccess;
-using Activity_ = SolriVan.WebSync.Activity;
-using Agent_ = SolriVan.Shared.iAccess.Agent;
-using Login_ = SolriVan.Shared.iAccess.Login;
-using SolriVan.Shared.iAccess.Database.Procedures;
-using AgentLog_ = SolriVan.Shared.iAccess.Objects.AgentLog;
-using AgentPresence_ = SolriVan.Shared.iAccess.Objects.AgentPresence;
-using AgentGroup_ = SolriVan.Shared.iAccess.Objects.AgentGroup;
 using SolriVan.Shared.iService.Objects;
+using Sample;
 
 namespace SolriVan.Shared.iService.Objects
 {
@@ -37,23 +30,23 @@ namespace SolriVan.Shared.iService.Objects
           /// These names label each method's Context, so log and error output can say which
           /// operation failed. They are built once per type and passed by ref into every Context.
           /// </summary>
-          private static string nameInteractionExists = SolriVan.String.WithNoSpaces(SolriVan.iService.Shared.AppCode.iService + typeof(Interactions).Name + "." + "InteractionExists");
-          private static string nameValidateInteractionID = SolriVan.String.WithNoSpaces(SolriVan.iService.Shared.AppCode.iService + typeof(Interactions).Name + "." + "ValidateInteractionID");
-          private static string nameValidateInteractionIDGet = SolriVan.String.WithNoSpaces(SolriVan.iService.Shared.AppCode.iService + typeof(Interactions).Name + "." + "ValidateInteractionID_Get");
-          private static string nameLookForInteraction = SolriVan.String.WithNoSpaces(SolriVan.iService.Shared.AppCode.iService + typeof(Interactions).Name + "." + "LookForInteraction");
-          private static string nameLoadInteraction = SolriVan.String.WithNoSpaces(SolriVan.iService.Shared.AppCode.iService + typeof(Interactions).Name + "." + "LoadInteraction");
-          private static string nameReceivedEmail = SolriVan.String.WithNoSpaces(SolriVan.iService.Shared.AppCode.iService + typeof(Interactions).Name + "." + "ReceivedEmail");
-          private static string nameReceivedReplyToNotification = SolriVan.String.WithNoSpaces(SolriVan.iService.Shared.AppCode.iService + typeof(Interactions).Name + "." + "ReceivedReplyToNotification");
-          private static string nameFindForRawMessage = SolriVan.String.WithNoSpaces(SolriVan.iService.Shared.AppCode.iService + typeof(Interactions).Name + "." + "FindForRawMessage");
-          private static string nameMakeInteractionBaseID = SolriVan.String.WithNoSpaces(SolriVan.iService.Shared.AppCode.iService + typeof(Interactions).Name + "." + "MakeInteractionBaseID");
-          private static string nameMakeAgentEmail = SolriVan.String.WithNoSpaces(SolriVan.iService.Shared.AppCode.iService + typeof(Interactions).Name + "." + "MakeAgentEmail");
-          private static string nameMakeUnsentAgentResponse = SolriVan.String.WithNoSpaces(SolriVan.iService.Shared.AppCode.iService + typeof(Interactions).Name + "." + "MakeUnsentAgentResponse");
-          private static string nameCheckRecentAutoResponse = SolriVan.String.WithNoSpaces(SolriVan.iService.Shared.AppCode.iService + typeof(Interactions).Name + "." + "CheckRecentAutoResponse");
-          private static string nameGetInteractionsOfStatus = SolriVan.String.WithNoSpaces(SolriVan.iService.Shared.AppCode.iService + typeof(Interactions).Name + "." + "GetInteractionsOfStatus");
-          private static string nameGetUnsentResponse = SolriVan.String.WithNoSpaces(SolriVan.iService.Shared.AppCode.iService + typeof(Interactions).Name + "." + "GetUnsentResponse");
-          private static string nameUnqueueAll = SolriVan.String.WithNoSpaces(SolriVan.iService.Shared.AppCode.iService + typeof(Interactions).Name + "." + "UnqueueAll");
-          private static string nameUnqueueChats = SolriVan.String.WithNoSpaces(SolriVan.iService.Shared.AppCode.iService + typeof(Interactions).Name + "." + "UnqueueChats");
-          private static string nameFindForwarded = SolriVan.String.WithNoSpaces(SolriVan.iService.Shared.AppCode.iService + typeof(Interactions).Name + "." + "FindForwarded");
+          private static string nameInteractionExists = SolriVan.String.WithNoSpaces(SolriVan.Shared.AppCode.iService + typeof(Interactions).Name + "." + "InteractionExists");
+          private static string nameValidateInteractionID = SolriVan.String.WithNoSpaces(SolriVan.Shared.AppCode.iService + typeof(Interactions).Name + "." + "ValidateInteractionID");
+          private static string nameValidateInteractionIDGet = SolriVan.String.WithNoSpaces(SolriVan.Shared.AppCode.iService + typeof(Interactions).Name + "." + "ValidateInteractionID_Get");
+          private static string nameLookForInteraction = SolriVan.String.WithNoSpaces(SolriVan.Shared.AppCode.iService + typeof(Interactions).Name + "." + "LookForInteraction");
+          private static string nameLoadInteraction = SolriVan.String.WithNoSpaces(SolriVan.Shared.AppCode.iService + typeof(Interactions).Name + "." + "LoadInteraction");
+          private static string nameReceivedEmail = SolriVan.String.WithNoSpaces(SolriVan.Shared.AppCode.iService + typeof(Interactions).Name + "." + "ReceivedEmail");
+          private static string nameReceivedReplyToNotification = SolriVan.String.WithNoSpaces(SolriVan.Shared.AppCode.iService + typeof(Interactions).Name + "." + "ReceivedReplyToNotification");
+          private static string nameFindForRawMessage = SolriVan.String.WithNoSpaces(SolriVan.Shared.AppCode.iService + typeof(Interactions).Name + "." + "FindForRawMessage");
+          private static string nameMakeInteractionBaseID = SolriVan.String.WithNoSpaces(SolriVan.Shared.AppCode.iService + typeof(Interactions).Name + "." + "MakeInteractionBaseID");
+          private static string nameMakeAgentEmail = SolriVan.String.WithNoSpaces(SolriVan.Shared.AppCode.iService + typeof(Interactions).Name + "." + "MakeAgentEmail");
+          private static string nameMakeUnsentAgentResponse = SolriVan.String.WithNoSpaces(SolriVan.Shared.AppCode.iService + typeof(Interactions).Name + "." + "MakeUnsentAgentResponse");
+          private static string nameCheckRecentAutoResponse = SolriVan.String.WithNoSpaces(SolriVan.Shared.AppCode.iService + typeof(Interactions).Name + "." + "CheckRecentAutoResponse");
+          private static string nameGetInteractionsOfStatus = SolriVan.String.WithNoSpaces(SolriVan.Shared.AppCode.iService + typeof(Interactions).Name + "." + "GetInteractionsOfStatus");
+          private static string nameGetUnsentResponse = SolriVan.String.WithNoSpaces(SolriVan.Shared.AppCode.iService + typeof(Interactions).Name + "." + "GetUnsentResponse");
+          private static string nameUnqueueAll = SolriVan.String.WithNoSpaces(SolriVan.Shared.AppCode.iService + typeof(Interactions).Name + "." + "UnqueueAll");
+          private static string nameUnqueueChats = SolriVan.String.WithNoSpaces(SolriVan.Shared.AppCode.iService + typeof(Interactions).Name + "." + "UnqueueChats");
+          private static string nameFindForwarded = SolriVan.String.WithNoSpaces(SolriVan.Shared.AppCode.iService + typeof(Interactions).Name + "." + "FindForwarded");
 
 		/// <summary>
 		/// The search and history helpers are given this instance, so they must be created after
@@ -388,7 +381,7 @@ namespace SolriVan.Shared.iService.Objects
                 if (!context.connection.CheckRefresh(ierror, context, tenant.interactionTypes, tenant.statuses))
                     return false;
                 // Only email interactions get a relayed reply. Chats and other kinds are skipped.
-                if (resolving == null || resolving.InteractionKind() != InteractionKind.email)
+                if (resolving == null || !resolving.IsCustomerEmail())
                     return true;
 
                 string plainBody = null;

@@ -5,6 +5,7 @@ using System.Xml.Serialization;
 using SolriVan.Shared.Database;
 using Sample;
 using SolriVan.Shared.iService.Database;
+using Procedures = SolriVan.Shared.iService.Database.Procedures;
 
 namespace SolriVan.Shared.iService.Objects
 {

@@ -1,5 +1,4 @@
 using Sample;
-using Sample.Database;
 
 namespace SolriVan.Shared.iService.Objects {
 	/// <summary>

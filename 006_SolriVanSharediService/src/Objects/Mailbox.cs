@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 
 using Sample;
-using Sample.MailParser;
-using Sample.Database;
 using SolriVan.Shared.iService.Objects.FormMaker;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
 using SolriVan.Shared.iService.MessageParse;
-using SolriVan.Shared.iService.FileBoxes.Base;
 using SolriVan.Shared.iService;
 using SolriVan.Shared.iService.Objects;
 
@@ -28,43 +25,43 @@ namespace SolriVan.Shared.iService.Objects {
 
 		public string mailboxID;
 		public string segmentID;
-		public String inProtocol = "pop";
-		public String outProtocol = "smtp";
+		public string inProtocol = "pop";
+		public string outProtocol = "smtp";
 		public Boolean enabled;
-		public String displayName;
-		public String replyTo;
-		public String topicID;
-		public String filterID;
-		public String inServer;
+		public string displayName;
+		public string replyTo;
+		public string topicID;
+		public string filterID;
+		public string inServer;
 		public Int32 inPort;
 		public Boolean inEncrypt;
-		public String inUsername;
-		public String inPassword;
-		public String outServer;
+		public string inUsername;
+		public string inPassword;
+		public string outServer;
 		public Int32 outPort;
 		public Boolean outEncrypt;
-		public String outUsername;
-		public String outPassword;
-		public String ewsAppID;
-		public String ewsSecret;
-		public String ewsTenantID;
+		public string outUsername;
+		public string outPassword;
+		public string ewsAppID;
+		public string ewsSecret;
+		public string ewsTenantID;
 		public Int32 userErrorCount;
 
 		public Mailbox() {
 		}
 
-		public String DisplayName() {
+		public string DisplayName() {
 			return Mailboxes.MailboxListName(displayName, replyTo, inServer, inUsername);
 		}
 
-		private static String nameModify;
-		public Boolean Modify(String displayName, String replyTo,
-		String filterID, String topicID,
-		String inProtocol, String inServer, Int32 inPort, Boolean inEncrypt,
-		String inUsername, String inPassword,
-		String outProtocol, String outServer, Int32 outPort, Boolean outEncrypt,
-		String outUsername, String outPassword,
-		String ewsAppID, String ewsSecret, String ewsTenantID,
+		private static string nameModify;
+		public Boolean Modify(string displayName, string replyTo,
+		string filterID, string topicID,
+		string inProtocol, string inServer, Int32 inPort, Boolean inEncrypt,
+		string inUsername, string inPassword,
+		string outProtocol, string outServer, Int32 outPort, Boolean outEncrypt,
+		string outUsername, string outPassword,
+		string ewsAppID, string ewsSecret, string ewsTenantID,
 		IError ierror, Context caller) {
 			Context context = new Context(caller, ref nameModify);
 			try {
@@ -113,7 +110,7 @@ namespace SolriVan.Shared.iService.Objects {
 			}
 		}
 
-		private static String nameEnable;
+		private static string nameEnable;
 		/// <summary>
 		/// In-memory state follows the database and changes only when the update succeeds.
 		/// </summary>
@@ -133,7 +130,7 @@ namespace SolriVan.Shared.iService.Objects {
 			}
 		}
 
-		public String PrettyReplyTo(Boolean noReply) {
+		public string PrettyReplyTo(Boolean noReply) {
 			if (noReply) {
 				Int32 at = this.replyTo.IndexOf('@');
 				if (at == -1) {
@@ -147,13 +144,13 @@ namespace SolriVan.Shared.iService.Objects {
 			return this.replyTo;
 		}
 
-		private static String nameAcceptMessage;
+		private static string nameAcceptMessage;
 		/// <summary>
 		/// Routes an incoming message: moves it off a deleted topic, runs the mailbox filter, moves
 		/// any unsent response to the topic the message ends on, and notifies agents. Private email
 		/// returns at once with none of these steps.
 		/// </summary>
-		public bool AcceptMessage(Block arguments_, Interaction interaction, Message message, Contact customer, Contact modifyingAgent, String descriptionCode, IError ierror, Context caller) {
+		public bool AcceptMessage(Block arguments_, Interaction interaction, MessageParse.Message message, Contact customer, Contact modifyingAgent, string descriptionCode, IError ierror, Context caller) {
 			Context context = new Context(caller, ref nameAcceptMessage, "Mailbox " + this.mailboxID + " Accept");
 			try {
 				Block values = new Block(arguments_);
@@ -236,13 +233,13 @@ namespace SolriVan.Shared.iService.Objects {
 			return true;
 		}
 
-		private static String nameCanBeAccessed;
+		private static string nameCanBeAccessed;
 		/// <summary>
 		/// The bool result reports only whether the lookup ran; access is returned through
 		/// canAccess. An empty ID, a non-agent, an unknown mailbox or a segment outside
 		/// accessibleSegments all give false access with a true result.
 		/// </summary>
-		public static Boolean CanBeAccessed(String mailboxID, Contact agent, StringSet accessibleSegments, ref Boolean canAccess, IError ierror, Context caller) {
+		public static Boolean CanBeAccessed(string mailboxID, Contact agent, StringSet accessibleSegments, ref Boolean canAccess, IError ierror, Context caller) {
 			Context context = new Context(caller, ref nameCanBeAccessed);
 			try {
 				if (CompareID.EmptyID(mailboxID)) {

@@ -6,12 +6,9 @@ namespace SolriVan.Shared.iService.Objects
     using System.Text;
 
     using SolriVan.Shared.Database;
-    using SolriVan.Shared.iService.Connection;
     using SolriVan.Shared.iService.Database;
-    using SolriVan.Shared.iService.Database.Procedures;
-    using SolriVan.Shared.iService.Interface;
-    using Search = Shared.iService.Objects.Search;
-    using WebSync = Shared.iService.WebSync;
+    using static SolriVan.Shared.iService.Database.Procedures;
+    using Sample;
 
     public class MassMailing : CachedData
     {

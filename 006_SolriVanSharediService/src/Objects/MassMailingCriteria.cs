@@ -1,10 +1,11 @@
 using SolriVan.Shared.iService.Database;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.Shared.iService.Search;
+using static SolriVan.Shared.iService.Objects.Search;
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
+using Procedures = SolriVan.Shared.iService.Database.Procedures;
 
 namespace SolriVan.Shared.iService.Objects
 {

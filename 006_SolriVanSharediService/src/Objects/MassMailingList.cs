@@ -3,6 +3,7 @@ using SolriVan.Shared.Database;
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
+using Procedures = SolriVan.Shared.iService.Database.Procedures;
 
 namespace SolriVan.Shared.iService.Objects
 {

@@ -4,6 +4,7 @@ using SolriVan.Shared.iService.Objects;
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
+using Procedures = SolriVan.Shared.iService.Database.Procedures;
 
 namespace SolriVan.Shared.iService.Objects
 {

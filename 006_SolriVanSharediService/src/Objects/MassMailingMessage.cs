@@ -4,6 +4,8 @@ using SolriVan.Shared.iService.Objects;
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
+using Sample;
+using Procedures = SolriVan.Shared.iService.Database.Procedures;
 
 namespace SolriVan.Shared.iService.Objects
 {

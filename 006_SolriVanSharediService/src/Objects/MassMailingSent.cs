@@ -2,6 +2,7 @@ using SolriVan.Shared.iService.Database;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService.Objects;
 using System;
+using Procedures = SolriVan.Shared.iService.Database.Procedures;
 
 namespace SolriVan.Shared.iService.Objects
 {

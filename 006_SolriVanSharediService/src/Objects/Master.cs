@@ -7,7 +7,6 @@ using SolriVan.Shared.Database.Build;
 using SolriVan.Shared.iService;
 using Sample;
 using Sample.GUI;
-using Sample.Web;
 
 namespace SolriVan.Shared.iService.Objects
 {

@@ -1,9 +1,10 @@
 using SolriVan.Shared.iService.Objects.FormMaker;
-using SolriVan.CsvWriterClass;
 using System;
 using System.Collections.Generic;
 using System.Xml;
 using System.Xml.Serialization;
+using Sample;
+using Array = System.Array;
 
 
 namespace SolriVan.Shared.iService.Objects

@@ -5,14 +5,12 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using SolriVan;
 using SolriVan.Shared;
-using SolriVan.Shared.Objects;
 using SolriVan.Shared.Database;
-using SolriVan.Shared.Objects.Pipe;
 using SolriVan.Shared.iService.Objects.FormMaker;
 
 using System.Xml;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
 
 namespace SolriVan.Shared.iService.Objects
 {
@@ -96,7 +94,7 @@ namespace SolriVan.Shared.iService.Objects
 			var context = new Context(caller, ref nameMessageQueueGetDetails);
 			try
 			{
-				var connection = scope.GetLocal<Database.Connection>("connection");
+				var connection = scope.GetLocal<SolriVan.Shared.Database.Connection>("connection");
 				var tenant = scope.GetLocal<Tenant>("tenant");
 				var rights = scope.MakeValue<AccessRights.Right.List>("accessRights");
 				var accessibleSegmentIDs = scope.MakeValue<Sample.StringSet>("accessibleSegmentIDs");

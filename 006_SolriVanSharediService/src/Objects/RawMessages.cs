@@ -1,8 +1,9 @@
 using System;
+using Sample;
 
 namespace SolriVan.Shared.iService.Objects
 {
-	public class RawMessages : Database.CachedData
+	public class RawMessages : SolriVan.Shared.Database.CachedData
 	{
 		public Tenant tenant;
 
@@ -16,7 +17,7 @@ namespace SolriVan.Shared.iService.Objects
 			tenant = owner;
 		}
 
-		public override bool Refresh(Database.Connection connection, IError ierror, Context caller)
+		public override bool Refresh(SolriVan.Shared.Database.Connection connection, IError ierror, Context caller)
 		{
 			Context context = new Context(caller, ref nameRefresh);
 			try

@@ -80,7 +80,7 @@ namespace SolriVan.Shared.iService.Objects
 
 		static string nameCreate = "create";
 
-		public bool Create(Database.Connection connection, string parentID, string name, string description, bool isStandard, IError ierror, Context caller)
+		public bool Create(SolriVan.Shared.Database.Connection connection, string parentID, string name, string description, bool isStandard, IError ierror, Context caller)
 		{
 			Context context = new Context(caller, ref nameCreate);
 			try
@@ -119,7 +119,7 @@ namespace SolriVan.Shared.iService.Objects
 				if (CompareID.EmptyID(parentID))
 					return ierror.InternalError(context, "Not allowed to have no parent segment.");
 
-				if (!Database.Procedures.iServiceSegmentsModify.NoResult(context.connection, this, name, parentID, description, isStandard, servicelevelID, queueAllSameContact, ierror, context))
+				if (!Database.Procedures.iServiceSegmentsModify.NoResult(context.connection, CompareID.StringID(this), name, parentID, description, isStandard, servicelevelID, queueAllSameContact, ierror, context))
 					return false;
 
 				if (!context.connection.CheckRefresh(ierror, context, context.tenant.statuses))
@@ -127,10 +127,10 @@ namespace SolriVan.Shared.iService.Objects
 
 				// The service-level update runs once for queued items and once for unassigned
 				// ones.
-				if (!Database.Procedures.iServiceServiceLevelsUpdateSegment.NoResult(context.connection, this, context.tenant.statuses.statusQueued, ierror, context))
+				if (!Database.Procedures.iServiceServiceLevelsUpdateSegment.NoResult(context.connection, CompareID.StringID(this), CompareID.StringID(context.tenant.statuses.statusQueued), ierror, context))
 					return false;
 
-				if (!Database.Procedures.iServiceServiceLevelsUpdateSegment.NoResult(context.connection, this, context.tenant.statuses.statusUnassigned, ierror, context))
+				if (!Database.Procedures.iServiceServiceLevelsUpdateSegment.NoResult(context.connection, CompareID.StringID(this), CompareID.StringID(context.tenant.statuses.statusUnassigned), ierror, context))
 					return false;
 
 				// On a rename the old name's lookup entry is set to null rather than removed, then
@@ -217,7 +217,7 @@ namespace SolriVan.Shared.iService.Objects
 
 			// The database is written first. If it fails, the cached field keeps its old value.
 			// The same pattern is used by the setters below.
-			if (!Database.Procedures.iServiceSegmentsSetMailbox.NoResult(context.connection, this, mailboxID, ierror, context))
+			if (!Database.Procedures.iServiceSegmentsSetMailbox.NoResult(context.connection, CompareID.StringID(this), mailboxID, ierror, context))
 				return false;
 
 			this.mailboxID = mailboxID;
@@ -231,7 +231,7 @@ namespace SolriVan.Shared.iService.Objects
 		{
 			Context context = new Context(caller, ref nameSetDefaultAcknowledge);
 
-			if (!Database.Procedures.iServiceSegmentsSetAcknowledge.NoResult(context.connection, this, responseID, ierror, context))
+			if (!Database.Procedures.iServiceSegmentsSetAcknowledge.NoResult(context.connection, CompareID.StringID(this), responseID, ierror, context))
 				return false;
 
 			defaultResponseIDAcknowledgment = responseID;
@@ -245,7 +245,7 @@ namespace SolriVan.Shared.iService.Objects
 		{
 			Context context = new Context(caller, ref nameSetDefaultContactCreation);
 
-			if (!Database.Procedures.iServiceSegmentsSetContactCreation.NoResult(context.connection, this, responseID, ierror, context))
+			if (!Database.Procedures.iServiceSegmentsSetContactCreation.NoResult(context.connection, CompareID.StringID(this), responseID, ierror, context))
 				return false;
 
 			defaultResponseIDContactCreation = responseID;
@@ -259,7 +259,7 @@ namespace SolriVan.Shared.iService.Objects
 		{
 			Context context = new Context(caller, ref nameSetDefaultAgentNotify);
 
-			if (!Database.Procedures.iServiceSegmentsSetAgentNotify.NoResult(context.connection, this, responseID, ierror, context))
+			if (!Database.Procedures.iServiceSegmentsSetAgentNotify.NoResult(context.connection, CompareID.StringID(this), responseID, ierror, context))
 				return false;
 
 			defaultResponseIDAgentNotify = responseID;
@@ -273,7 +273,7 @@ namespace SolriVan.Shared.iService.Objects
 		{
 			Context context = new Context(caller, ref nameSetDefaultArticleNotify);
 
-			if (!Database.Procedures.iServiceSegmentsSetArticleNotify.NoResult(context.connection, this, responseID, ierror, context))
+			if (!Database.Procedures.iServiceSegmentsSetArticleNotify.NoResult(context.connection, CompareID.StringID(this), responseID, ierror, context))
 				return false;
 
 			defaultResponseIDArticleNotify = responseID;
@@ -563,7 +563,7 @@ namespace SolriVan.Shared.iService.Objects
 				// The raw message record is updated only when the interaction carries an email
 				// with a raw message ID.
 				if (interaction.email != null && CompareID.NotEmpty(interaction.email.rawMessageID))
-					if (!Database.Procedures.iServiceRawMessagesForwardSegment.NoResult(context.connection, interaction.email.rawMessageID, mailbox, ierror, context))
+					if (!Database.Procedures.iServiceRawMessagesForwardSegment.NoResult(context.connection, interaction.email.rawMessageID, CompareID.StringID(mailbox), ierror, context))
 						return false;
 
 				return true;

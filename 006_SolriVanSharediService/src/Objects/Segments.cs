@@ -3,6 +3,7 @@ using Sample;
 using System.Collections.Generic;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService.Database;
+using Procedures = SolriVan.Shared.iService.Database.Procedures;
 
 namespace SolriVan.Shared.iService.Objects
 {

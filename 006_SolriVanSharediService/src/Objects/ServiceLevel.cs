@@ -1,6 +1,7 @@
 using System;
 using SolriVan.Shared.iService.Database;
 using SolriVan.Shared.Database;
+using Procedures = SolriVan.Shared.iService.Database.Procedures;
 
 namespace SolriVan.Shared.iService.Objects
 {

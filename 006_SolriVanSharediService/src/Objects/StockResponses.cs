@@ -6,6 +6,7 @@ using SolriVan.Shared.Database;
 using SolriVan.Shared.iService.Database;
 using SolriVan.Shared.iService;
 using Sample;
+using Procedures = SolriVan.Shared.iService.Database.Procedures;
 
 namespace SolriVan.Shared.iService.Objects {
 

@@ -1,10 +1,6 @@
 using System;
-using MailBee.Mime;
 using Sample;
 using Sample.GUI;
-using Sample.Crypt;
-using Sample.Database;
-using QueryBuilder = Sample.Database.QueryBuilder;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService.MessageParse;
 using SolriVan.Shared.iService.Objects.FormMaker;

@@ -4,7 +4,7 @@ using System.Xml.Serialization;
 using SolriVan;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService.Database;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
 using Sample;
 using String = SolriVan.String;
 

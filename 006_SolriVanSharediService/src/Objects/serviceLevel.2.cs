@@ -3,13 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using SolriVan.Shared.Database;
-using SolriVan.Shared.iService.Database.Objects;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.Shared.iService.Database.Procedures;
-using SolriVan.Shared.Security;
+using static SolriVan.Shared.iService.Database.Procedures;
 using Sample;
 using SolriVan;
-using MailBee;
 
 namespace SolriVan.Shared.iService.Objects
 {

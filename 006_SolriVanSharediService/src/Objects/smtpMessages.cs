@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SolriVan.Shared.Database;
-using SolriVan.Shared.iService.Database.Objects;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.Shared.iService.Database.Procedures;
-using SolriVan.Shared.Security;
+using static SolriVan.Shared.iService.Database.Procedures;
 using Sample;
 using SolriVan;
-using MailBee;
 
 namespace SolriVan.Shared.iService.Objects
 {

@@ -4,15 +4,11 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Threading;
-using Utilities = SolriVan.Shared.iService.Utilities;
 using SolriVan.Shared;
 using SolriVan.Shared.Database;
 using FM;
 using FM.WebSync;
 using FM.WebSync.Server;
-using SolriVan.Shared.WebSockets.API;
-using SolriVan.Shared.WebSockets;
-using SolriVan.Shared.iService.Sockets;
 
 namespace SolriVan.Shared.iService.Processes
 {
@@ -65,7 +61,7 @@ namespace SolriVan.Shared.iService.Processes
                     try
                     {
                         Context context = new Context(null, ref nameAgentLogoutThreadMain);
-                        UserErrorReport report = Report.CreateReport(context);
+                        Report report = Report.CreateReport(context);
                         UserErrorImpl ierror = new UserErrorImpl(report);
 
                         this.Tick(context, ierror);

@@ -4,15 +4,15 @@ using FM.WebSync.Server;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService.Database;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.Shared.iService.Sockets;
-using SolriVan.Shared.WebSockets;
-using SolriVan.Shared.WebSockets.API;
+using Master = SolriVan.Shared.iService.Objects.Master;
+using Tenant = SolriVan.Shared.iService.Objects.Tenant;
 using Sample;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Threading;
+using Procedures = SolriVan.Shared.iService.Database.Procedures;
 
 namespace SolriVan.Shared.iService.Processes
 {
@@ -76,7 +76,7 @@ namespace SolriVan.Shared.iService.Processes
                     try
                     {
                         Context context = new Context(null, ref nameInteractionPurgeThreadMain);
-                        UserErrorReport report = Report.CreateReport(context);
+                        Report report = Report.CreateReport(context);
                         UserErrorImpl ierror = new UserErrorImpl(report);
 
                         // dueTime, which is already the next due time here, acts as the hard stop

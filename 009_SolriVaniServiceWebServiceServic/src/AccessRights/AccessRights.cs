@@ -5,7 +5,7 @@ using System.Xml.Serialization;
 using FM.WebSync;
 using SolriVan.Shared;
 using SolriVan.Shared.Database;
-using SolriVan.Shared.iService.Objects.AccessRights;
+using static SolriVan.Shared.iService.Objects.AccessRights;
 using Sample;
 
 namespace SolriVan.iService.WebService.Services.AccessRights

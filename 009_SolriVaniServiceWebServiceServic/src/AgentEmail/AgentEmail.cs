@@ -32,7 +32,7 @@ namespace SolriVan.iService.WebService.Services.AgentEmail
 		/// Returns the custom properties of a topic's questions or answers. isQuestionNotAnswer
 		/// picks the interaction kind: true means question, false means answer.
 		/// </summary>
-		public SolriVan.Shared.iService.Objects.AgentEmail.AgentEmailTopicProperties AgentEmailGetProperties(string topicID, bool isQuestionNotAnswer)
+		public SolriVan.iService.WebService.Services.AgentEmail.AgentEmailTopicProperties AgentEmailGetProperties(string topicID, bool isQuestionNotAnswer)
 		{
 			Context context = new Context(null, ref nameAgentEmailGetProperties);
 			WebServiceHelper<AgentEmailGetPropertiesResult, AgentEmail, string, bool> webService = new WebServiceHelper<AgentEmailGetPropertiesResult, AgentEmail, string, bool>(this, sessionID, domainURL, ipAddress);
@@ -40,7 +40,7 @@ namespace SolriVan.iService.WebService.Services.AgentEmail
 			return webService.result.result;
 		}
 
-		public class AgentEmailGetPropertiesResult: ServiceResultImpl<SolriVan.Shared.iService.Objects.AgentEmail.AgentEmailTopicProperties>
+		public class AgentEmailGetPropertiesResult: ServiceResultImpl<SolriVan.iService.WebService.Services.AgentEmail.AgentEmailTopicProperties>
 		{
 			static string nameAgentEmailGetPropertiesWork = "Work";
 			public bool AgentEmailGetPropertiesWork(string topicID, bool isQuestionNotAnswer, Helper<SolriVan.iService.WebService.Services.AgentEmail.AgentEmail.AgentEmailGetPropertiesResult, SolriVan.iService.WebService.Services.AgentEmail.AgentEmail> webService, IError ierror, Context caller)

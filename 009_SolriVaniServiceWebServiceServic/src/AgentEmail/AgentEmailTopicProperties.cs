@@ -2,21 +2,15 @@ using SolriVan.Shared;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService.Objects;
 using SolriVan.Shared.iService.Objects.AgentEmail;
-using SolriVan.Shared.iService.Objects.Properties;
-using SolriVan.Shared.iService.Objects.Tenant;
-using SolriVan.Shared.iService.Objects.User;
+using static SolriVan.Shared.iService.Objects.Properties;
+using static SolriVan.Shared.iService.Objects.Tenant;
 using SolriVan.iService.WebService;
-using FieldID = SolriVan.Shared.iService.Objects.AgentEmail.AgentEmailFormat.FieldID;
-using Types = SolriVan.Shared.iService.Objects.AgentEmail.AgentEmailSingleton.Types;
 
 using System.Collections.Generic;
 using System.Web.Services;
 using System.Xml.Serialization;
 using Sample;
-using AgentType = SolriVan.Shared.iService.Objects.AgentType;
 
-using Format = SolriVan.Shared.iService.Objects.AgentEmail.AgentEmailFormat;
-using Setup = SolriVan.Shared.iService.Objects.AgentEmail.AgentEmailSingleton;
 
 namespace SolriVan.iService.WebService.Services.AgentEmail
 {

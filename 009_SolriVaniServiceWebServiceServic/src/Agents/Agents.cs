@@ -7,16 +7,13 @@ using Sample;
 
 using SolriVan.Shared;
 using SolriVan.Shared.Database;
-using SolriVan.Shared.Web;
 using SolriVan.Shared.iService.Objects;
 
 using SolriVan.iService.WebService.Services.CustomerInfo;
-using SolriVan.iService.WebService.Services.Security;
 using SolriVan.iService.WebService.Services.Segments;
 using SolriVan.iService.WebService.Services.ContactTypes;
-using SolriVan.iService.WebService.Services.ContactProperties;
-using SolriVan.Shared.iService.Objects.Segments;
-using SolriVan.Shared.iService.Objects.AccessRights;
+using static SolriVan.Shared.iService.Objects.Segments;
+using static SolriVan.Shared.iService.Objects.AccessRights;
 
 namespace SolriVan.iService.WebService.Services.Agents
 {

@@ -4,7 +4,7 @@ using Sample;
 
 using SolriVan.Shared;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
 
 using AgentEmailCreateDetails = SolriVan.Shared.iService.Objects.AgentEmail.AgentEmailCreateDetails;
 using AgentEmailAction = SolriVan.Shared.iService.Objects.AgentEmail.AgentEmailAction;

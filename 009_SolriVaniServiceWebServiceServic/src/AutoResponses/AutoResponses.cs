@@ -2,6 +2,7 @@ using FormMaker = SolriVan.Shared.iService.Objects.FormMaker.FormMaker;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using SolriVan.Shared;
 using SolriVan.iService.WebService.Services.Alerts;
 
 namespace SolriVan.iService.WebService.Services.AutoResponses

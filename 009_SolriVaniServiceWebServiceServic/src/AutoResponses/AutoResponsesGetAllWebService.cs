@@ -1,7 +1,7 @@
 #region Using Directives
 
 using System.Collections.Generic;
-using SolriVan.Shared.iService.Objects.AutoResponses;
+using static SolriVan.Shared.iService.Objects.AutoResponses;
 using System.Xml.Serialization;
 
 #endregion

@@ -7,7 +7,7 @@ using FM;
 using Sample;
 using SolriVan.Shared;
 using SolriVan.Shared.Database;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
 using SolriVan.Shared.iService.Objects;
 using ObjectDefinitions = SolriVan.Shared.iService.Objects.ContactPropertyDefinitions;
 

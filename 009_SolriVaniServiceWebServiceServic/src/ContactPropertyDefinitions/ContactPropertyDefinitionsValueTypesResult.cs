@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using SolriVan.iService.Core;
 using SolriVan.Shared;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService.Objects;

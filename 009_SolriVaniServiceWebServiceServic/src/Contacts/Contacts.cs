@@ -4,7 +4,6 @@ using System.Linq;
 
 using Sample;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.iService.WebService.Helpers;
 using SolriVan.Shared.iService.Database;
 
 namespace SolriVan.iService.WebService.Services.Contacts

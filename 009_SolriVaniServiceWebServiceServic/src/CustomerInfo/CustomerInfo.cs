@@ -6,7 +6,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Web;
 using System.Web.Services;
 using Sample;
-using SolriVan.iService.Core;
 using SolriVan.iService.WebService.Services.Implementation;
 using SolriVan.iService.WebService.Services.Search;
 using SolriVan.Shared;

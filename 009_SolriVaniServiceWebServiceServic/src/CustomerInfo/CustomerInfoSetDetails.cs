@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using SolriVan.Shared.iService.Objects;
 using System.Xml.Serialization;
-using SolriVan.Shared.iService.Objects.Properties;
+using static SolriVan.Shared.iService.Objects.Properties;
 
 namespace SolriVan.iService.WebService.Services.CustomerInfo
 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using SolriVan.Shared.iService.Objects.Properties;
+using static SolriVan.Shared.iService.Objects.Properties;
 using System.Xml.Serialization;
 
 namespace SolriVan.iService.WebService.Services.CustomerInfo

@@ -1,7 +1,7 @@
 using SolriVan.iService.WebService.Services.Filters;
 using SolriVan.Shared;
 using SolriVan.Shared.Database;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
 using SolriVan.Shared.iService.Objects;
 using Sample;
 using System;

@@ -1,4 +1,3 @@
-using SolriVan.iService.Core;
 using SolriVan.Shared;
 using SolriVan.Shared.iService.Objects;
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using SolriVan.Shared;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.Shared.iService.Objects.Properties;
+using static SolriVan.Shared.iService.Objects.Properties;
 
 namespace SolriVan.iService.WebService.Services.FindAnswers
 	{

@@ -6,7 +6,6 @@ using Sample;
 using SolriVan.Shared;
 using SolriVan.Shared.iService.Database;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.iService.WebService.Helpers;
 using FormMaker = SolriVan.Shared.iService.Objects.FormMaker.FormMaker;
 using Block = SolriVan.Shared.iService.Objects.FormMaker.Block;
 

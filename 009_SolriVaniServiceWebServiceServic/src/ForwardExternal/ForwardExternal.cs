@@ -2,7 +2,6 @@ using System;
 using SolriVan.Shared;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.Shared.iService.Objects.ActionSteps.Interfaces;
 using static SolriVan.Shared.iService.Objects.ActionSteps.MessageQueue;
 using static SolriVan.Shared.iService.Objects.MyQueue;
 using Sample;

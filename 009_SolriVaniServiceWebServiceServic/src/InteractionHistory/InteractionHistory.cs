@@ -5,7 +5,7 @@ using SolriVan.Shared.iService.Objects;
 using Compare=Sample.Compare;
 using HistoryObjects=SolriVan.Shared.iService.Objects.InteractionHistory;
 using SolriVan.Shared.Database;
-using SolriVan.Shared.iService.CachedResult;
+using static SolriVan.Shared.iService.CachedResult;
 using System.Text;
 using SolriVan.Shared.iService.Database;
 using System.Web.Services;
@@ -1043,7 +1043,7 @@ namespace SolriVan.iService.WebService.Services.InteractionHistory
 		}
 
 		static string nameInteractionHistorySetProperties = "WS InteractionHistory.Interactions History Set Properties";
-		public SolriVan.iService.WebService.Services.InteractionHistory.BoolWithErrorsResult InteractionHistorySetProperties(string interactionID, InteractionHistorySetProperties properties)
+		public SolriVan.iService.WebService.Services.BoolWithErrorsResult InteractionHistorySetProperties(string interactionID, InteractionHistorySetProperties properties)
 		{
 			Shared.Context c = new Shared.Context(null, ref nameInteractionHistorySetProperties);
 			var helper = new WebServiceHelper<InteractionHistorySetPropertiesResult, InteractionHistory, string, InteractionHistorySetProperties>(this, sessionID, domainURL, ipAddress);
@@ -1250,7 +1250,7 @@ namespace SolriVan.iService.WebService.Services.InteractionHistory
 		}
 
 		static string nameInteractionHistoryImport = "WS InteractionHistory.Interactions History Import";
-		public SolriVan.iService.WebService.Services.InteractionHistory.BoolWithErrorsResult InteractionHistoryImport(InteractionHistoryImportDetails details)
+		public SolriVan.iService.WebService.Services.BoolWithErrorsResult InteractionHistoryImport(InteractionHistoryImportDetails details)
 		{
 			Shared.Context c = new Shared.Context(null, ref nameInteractionHistoryImport);
 			var helper = new WebServiceHelper<InteractionHistoryImportResult, InteractionHistory, InteractionHistoryImportDetails>(this, sessionID, domainURL, ipAddress);

@@ -5,7 +5,7 @@ using SolriVan.Shared.Database;
 using SolriVan.Shared.iService;
 using SolriVan.Shared.iService.Database;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.Shared.iService.Objects.ContactSearch;
+using static SolriVan.Shared.iService.Objects.ContactSearch;
 using SolriVan.Shared.iService.Objects.FormMaker;
 using SolriVan.Shared.iService.MessageParse;
 using System.Collections.Generic;

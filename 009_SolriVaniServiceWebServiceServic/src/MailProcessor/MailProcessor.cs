@@ -2,15 +2,11 @@ using System.Collections.Generic;
 using System.Web.Services;
 using System.Xml.Serialization;
 using FM.WebSync;
-using MailBee.Pop3Mail;
-using MailBee.SmtpMail;
 using SolriVan.Shared;
 using SolriVan.Shared.Database;
 using SolriVan.iService.MailProcessor;
-using SolriVan.Pack;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.Shared.iService.Objects.AccessRights;
-using SolriVan.Shared.iService.Objects.Mail.Outbound;
+using static SolriVan.Shared.iService.Objects.AccessRights;
 using Sample;
 
 namespace SolriVan.iService.WebService.Services.MailProcessor

@@ -3,8 +3,8 @@ namespace SolriVan.iService.WebService.Services.Mailboxes {
 
   using SolriVan.Shared.iService;
   using SolriVan.Shared.iService.Objects;
-  using SolriVan.Shared.iService.Objects.Mailboxes;
-  using SolriVan.Shared.iService.Database.Procedures;
+  using static SolriVan.Shared.iService.Objects.Mailboxes;
+  using static SolriVan.Shared.iService.Database.Procedures;
 
   public class Mailboxes: IMailboxes {
     public Mailboxes(string domainURL, ISessionOwner sessionID, string ipAddress, string logFileName) {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using System.Xml.Serialization;
 
-using SolriVan.Shared.Backoffice.MassMailing;
 
 namespace SolriVan.iService.WebService.Services.MassMailing
 {

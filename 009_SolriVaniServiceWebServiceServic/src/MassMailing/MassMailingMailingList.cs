@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 
-using SolriVan.Shared.Backoffice.MassMailing;
 
 namespace SolriVan.iService.WebService.Services.MassMailing
 {

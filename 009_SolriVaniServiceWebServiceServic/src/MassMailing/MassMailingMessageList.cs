@@ -1,7 +1,6 @@
 using System.Xml.Serialization;
 
 
-using SolriVan.Shared.Backoffice.MassMailing;
 
 
 

@@ -1,15 +1,11 @@
 using System.Collections.Generic;
 
-using SolriVan.iService.MailProcessorImpl;
 using SolriVan.iService.WebService.Services.MessageQueue;
 using SolriVan.iService.WebService.Services.MessageQueueSupervise;
 using SolriVan.Shared;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService.Objects;
 using static SolriVan.Shared.iService.Objects.MessageSearch;
-using SolriVan.Shared.iService.Objects.Security;
-using I = SolriVan.Shared.I;
-using kCustomerAttributes = SolriVan.Shared.iService.Objects.InteractionSearch.SearchParam.Customer;
 
 namespace SolriVan.iService.WebService.Services.MessageQueue
 {

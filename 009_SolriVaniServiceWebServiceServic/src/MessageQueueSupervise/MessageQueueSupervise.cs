@@ -5,10 +5,10 @@ using SolriVan.iService.WebService.Services.MessageQueueSupervise;
 using SolriVan.Shared;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.Shared.iService.Objects.InteractionSearch;
+using static SolriVan.Shared.iService.Objects.InteractionSearch;
 using static SolriVan.Shared.iService.Objects.MessageSearch;
 using static SolriVan.Shared.iService.Objects.FormMaker.MessageQueueSupervise;
-using SolriVan.Shared.iService.Objects.Agents;
+using static SolriVan.Shared.iService.Objects.Agents;
 using StringSet = Sample.StringSet;
 
 namespace SolriVan.iService.WebService.Services.MessageQueueSupervise

@@ -6,7 +6,7 @@ using static SolriVan.Shared.iService.Objects.Properties;
 using SolriVan.Shared.iService.Objects.MyAccount;
 using Contact = SolriVan.Shared.iService.Objects.Contact;
 using SolriVan.iService.WebService.Services.CustomerInfo;
-using SolriVan.Shared.iService.Objects.InteractionHistory;
+using static SolriVan.Shared.iService.Objects.InteractionHistory;
 using static SolriVan.Shared.iService.Objects.MessageSearch;
 using SolriVan.iService.WebService.Services.InteractionHistory;
 using StringSet = Sample.StringSet;

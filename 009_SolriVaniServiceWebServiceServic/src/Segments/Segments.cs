@@ -1,5 +1,4 @@
 using System.Xml.Serialization;
-using SolriVan.iService.WebService.Helper;
 using SolriVan.Shared;
 using SolriVan.Shared.iService;
 using SolriVan.Shared.iService.Objects;

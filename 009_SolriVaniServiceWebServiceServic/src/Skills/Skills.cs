@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using SolriVan.iService.WebService.Helper;
 using SolriVan.Shared;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService;
@@ -366,7 +365,7 @@ namespace SolriVan.iService.WebService.Services.Skills
 		/// </summary>
 		/// <param name="skillID">The skill being modified.</param>
 		/// <param name="details">The details on the skill.</param>
-		public SolriVan.Shared.iService.Objects.BoolWithErrorsResult SkillsModify(string skillID,
+		public SolriVan.iService.WebService.Services.BoolWithErrorsResult SkillsModify(string skillID,
 			SolriVan.Shared.iService.Objects.Skills.SkillsGetByIDResult details)
 		{
 			Context context = new Context(null, ref nameSkillsModify);
@@ -647,7 +646,7 @@ namespace SolriVan.iService.WebService.Services.Skills
 		/// Deletes a skill.
 		/// </summary>
 		/// <param name="skillID">The skill that is to be deleted.</param>
-		public SolriVan.Shared.iService.Objects.BoolWithErrorsResult SkillsDeleteConfirm(string skillID)
+		public SolriVan.iService.WebService.Services.BoolWithErrorsResult SkillsDeleteConfirm(string skillID)
 		{
 			Context context = new Context(null, ref nameSkillsDeleteConfirm);
 			WebServiceHelper<SkillsDeleteConfirmResult, SolriVan.iService.WebService.Services.Skills.Skills, string> helper

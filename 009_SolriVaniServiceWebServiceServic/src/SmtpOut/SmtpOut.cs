@@ -1,9 +1,9 @@
 using SolriVan.Shared;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService.Database;
-using SolriVan.Shared.iService.Database.Master;
-using SolriVan.Shared.iService.Objects.FormMaker.AdminSmtpOut;
-using SolriVan.Shared.iService.Objects.AccessRights;
+using static SolriVan.Shared.iService.Database.Master;
+using static SolriVan.Shared.iService.Objects.FormMaker.AdminSmtpOut;
+using static SolriVan.Shared.iService.Objects.AccessRights;
 using System;
 using System.Collections.Generic;
 using System.Web;

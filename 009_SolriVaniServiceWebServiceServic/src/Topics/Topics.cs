@@ -1,6 +1,5 @@
 using SolriVan.Shared;
 using SolriVan.Shared.Database;
-using SolriVan.iService.WebService.Database;
 using SolriVan.Shared.iService.Objects;
 
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using SolriVan.Shared;
 using SolriVan.Shared.Database;
-using SolriVan.iService.WebService.Database;
 using SolriVan.Shared.iService.Objects;
 
 

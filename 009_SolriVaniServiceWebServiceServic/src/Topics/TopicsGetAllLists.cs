@@ -2,7 +2,6 @@ using System;
 using SolriVan.Shared.iService.Objects;
 using SolriVan.Shared.Database;
 using SolriVan.Shared;
-using SolriVan.iService.WebService.Database;
 
 
 namespace SolriVan.iService.WebService.Services.Topics

@@ -1,7 +1,6 @@
 using System;
 using SolriVan.Shared;
 using SolriVan.Shared.Database;
-using SolriVan.iService.WebService.Database;
 using SolriVan.Shared.iService.Objects;
 
 

@@ -88,7 +88,7 @@ namespace Sample.AgentEmailBatch
 			{
 				if ( currLine.error != null )
 				{
-					Sample.Program.LogContactError( inputFileName, returnError );
+					Sample.Program.LogContactError( inputFileName, currLine.error );
 					coutErrors++;
 				}
 				else
@@ -177,16 +177,8 @@ namespace Sample.AgentEmailBatch
 			if ( !renameInput )
 				return;
 
-			string filePath = "";
-			string filename = inputFileName;
-
-			// Only '\\' is treated as a directory separator.
-			int slash = inputFileName.LastIndexOf( '\\' );
-			if ( slash != -1 )
-			{
-				filePath = inputFileName.Substring( 0, slash + 1 );
-				filename = inputFileName.Substring( slash + 1 );
-			}
+			string filename = Path.GetFileName( inputFileName );
+			string filePath = inputFileName.Substring( 0, inputFileName.Length - filename.Length );
 
 			DateTime now = DateTime.Now;
 

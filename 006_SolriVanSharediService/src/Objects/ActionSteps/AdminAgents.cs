@@ -5,7 +5,7 @@ using SolriVan.Shared.Database;
 
 namespace SolriVan.Shared.iService.Objects.ActionSteps
 {
-    public class AdminAgents : Action.Base, Action.IActionStep
+    public class AdminAgents : Base, Action.IActionStep
     {
         public static ActionsActionAdminAgents wrapperType;
 

@@ -179,12 +179,12 @@ public class ActionsActionAdminAlerts
 
 			string alertID = null;
 			// The alert ID is resolved even in "new" mode, where it goes unused.
-			if (!Forms.FormInputFinalize(alertIDField, inputs, results, out alertID, ierror, context)) {
+			if (!Forms.FormInputFinalize(alertIDField, inputs, results, ref alertID, ierror, context)) {
 				return false;
 			}
 
 			Alerts.AlertsGetByIDResult admd = null;
-			if (!Forms.FormInputFinalizeObj(detailsField, inputs, results, out admd, ierror, context)) {
+			if (!Forms.FormInputFinalizeObj(detailsField, inputs, results, ref admd, ierror, context)) {
 				return false;
 			}
 			// Absent details become an empty object, so "delete" works without a details input and
@@ -196,7 +196,7 @@ public class ActionsActionAdminAlerts
 			admd.topicIDs = String.NotNull(admd.topicIDs);
 
 			string smode = null;
-			if (!Forms.FormInputFinalize(mode, inputs, results, out smode, ierror, context)) {
+			if (!Forms.FormInputFinalize(mode, inputs, results, ref smode, ierror, context)) {
 				return false;
 			}
 			// Mode is resolved after the details, so a bad details input fails before an unknown
@@ -253,11 +253,11 @@ public class ActionsActionAdminAlerts
 				return ierror.UserError(context, "Alert name '{0}' is already in use.", details.name);
 			}
 
-			Alert alert;
+			Alert alert = null;
 			// The alert is created with only its name; every other setting comes from the
 			// AlertsModify call below. If that call fails, the new alert and the saved result ID
 			// remain.
-			if (!context.tenant.alerts.CreateAlert(details.name, out alert, ierror, context)) {
+			if (!context.tenant.alerts.CreateAlert(details.name, ref alert, ierror, context)) {
 				return false;
 			}
 			// The new ID is saved under resultName before the details are applied, so other steps

@@ -4,7 +4,7 @@ using System.Text;
 
 using SolriVan;
 using SolriVan.Shared.Database;
-using SolriVan.Shared.iService.Objects.Action;
+using static SolriVan.Shared.iService.Objects.Action;
 using SolriVan.Shared.iService.Objects.FormMaker;
 
 namespace SolriVan.Shared.iService.Objects.ActionSteps

@@ -168,12 +168,12 @@ public class ActionsActionAdminContactProperties
 			StringTable<string> inputs = block.MakeValue<StringTable<string>>("inputs");
 
 			string definitionID = null;
-			if (!Forms.FormInputFinalize(definitionIDField, inputs, results, out definitionID, ierror, context)) {
+			if (!Forms.FormInputFinalize(definitionIDField, inputs, results, ref definitionID, ierror, context)) {
 				return false;
 			}
 
 			ContactPropertyDefinitions.ContactPropertyDefinitionsGetByIDResult cpdd = null;
-			if (!Forms.FormInputFinalizeObj(detailsField, inputs, results, out cpdd, ierror, context)) {
+			if (!Forms.FormInputFinalizeObj(detailsField, inputs, results, ref cpdd, ierror, context)) {
 				return false;
 			}
 			// Absent details become an empty object. Type and default value become null when
@@ -187,7 +187,7 @@ public class ActionsActionAdminContactProperties
 			cpdd.tenantDefaultValue = String.TrimOrNull(cpdd.tenantDefaultValue);
 
 			string smode = null;
-			if (!Forms.FormInputFinalize(mode, inputs, results, out smode, ierror, context)) {
+			if (!Forms.FormInputFinalize(mode, inputs, results, ref smode, ierror, context)) {
 				return false;
 			}
 			if (Compare.Comp(smode, "new")) {
@@ -255,10 +255,10 @@ public class ActionsActionAdminContactProperties
 				return true;
 			}
 
-			ContactPropertyDefinition property;
+			ContactPropertyDefinition property = null;
 			// The four false flags are only placeholders; ContactPropertiesModify below sets the
 			// real type and flags on the new definition.
-			if (!context.tenant.contactPropertyDefinitions.CreateProperty(details.name, details.segmentID, false, false, false, false, out property, ierror, context)) {
+			if (!context.tenant.contactPropertyDefinitions.CreateProperty(details.name, details.segmentID, false, false, false, false, ref property, ierror, context)) {
 				return false;
 			}
 			// The new ID is saved under resultName before the details are applied, so it is saved
@@ -308,7 +308,7 @@ public class ActionsActionAdminContactProperties
 			}
 
 			string hiddenSegmentID = null;
-			if (!context.tenant.segments.GetHiddenSegmentID(out hiddenSegmentID, ierror, context)) {
+			if (!context.tenant.segments.GetHiddenSegmentID(ref hiddenSegmentID, ierror, context)) {
 				return false;
 			}
 			// Definitions owned by the hidden segment are standard ones and cannot be changed by
@@ -328,7 +328,7 @@ public class ActionsActionAdminContactProperties
 			// definition "42". Only one of the three results is set. A type that is null or blank
 			// makes StartsWith throw, and the exception handler reports it.
 			if (details.type.StartsWith("detail")) {
-				if (!Lists.ValidateDetailID(details.type.Substring("detail".Length), false, out typeDetail, ierror, context)) {
+				if (!Lists.ValidateDetailID(details.type.Substring("detail".Length), false, ref typeDetail, ierror, context)) {
 					return false;
 				}
 				if (ierror.HaveUserError()) {
@@ -360,7 +360,7 @@ public class ActionsActionAdminContactProperties
 				// The description type is checked only when descriptions are enabled; "text" is
 				// the only plain value accepted.
 				if (details.typeDescription.StartsWith("detail")) {
-					if (!Lists.ValidateDetailID(details.typeDescription.Substring("detail".Length), false, out descriptionDetailType, ierror, context)) {
+					if (!Lists.ValidateDetailID(details.typeDescription.Substring("detail".Length), false, ref descriptionDetailType, ierror, context)) {
 						return false;
 					}
 					if (ierror.HaveUserError()) {
@@ -377,7 +377,7 @@ public class ActionsActionAdminContactProperties
 				ContactPropertyDefinition other = context.tenant.contactPropertyDefinitions.definitionsByName[details.name];
 				if (other != property && other != null) {
 					string otherSegmentName = null;
-					if (!context.tenant.segments.GetSegmentName(other.ownerSegmentID, out otherSegmentName, ierror, context)) {
+					if (!context.tenant.segments.GetSegmentName(other.ownerSegmentID, ref otherSegmentName, ierror, context)) {
 						return false;
 					}
 					// The error names the segment that owns the clashing name, because that
@@ -436,7 +436,7 @@ public class ActionsActionAdminContactProperties
 
 
 			string hiddenSegmentID = null;
-			if (!context.tenant.segments.GetHiddenSegmentID(out hiddenSegmentID, ierror, context)) {
+			if (!context.tenant.segments.GetHiddenSegmentID(ref hiddenSegmentID, ierror, context)) {
 				return false;
 			}
 			if (CompareID.SameID(property.ownerSegmentID, hiddenSegmentID)) {

@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using SolriVan;
 using SolriVan.Shared.iService.Objects.FormMaker;
 using SolriVan.Shared.iService.Database;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
 
 namespace SolriVan.Shared.iService.Objects.ActionSteps {
 public class AdminFilters : Base, Action.IActionStep {

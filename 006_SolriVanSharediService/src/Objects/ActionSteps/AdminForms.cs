@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using SolriVan.Shared.iService.Objects.FormMaker;
+using static SolriVan.Shared.iService.Objects.Action;
 
-using SolriVan.Base.Action;
 
 namespace SolriVan.Shared.iService.Objects.ActionSteps
 {

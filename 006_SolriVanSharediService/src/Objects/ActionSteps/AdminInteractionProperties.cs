@@ -4,7 +4,7 @@ using System.Text;
 using SolriVan;
 using SolriVan.Shared.iService.Objects.FormMaker;
 using SolriVan.Shared.iService.Database;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
 
 namespace SolriVan.Shared.iService.Objects.ActionSteps {
 public class AdminInteractionProperties : Base, Action.IActionStep {

@@ -22,10 +22,8 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
       Context context = new Context(caller, ref nameEncode);
       try
       {
-        // The step tag written here is AdminUsertype, not AdminLists, so the encoded text names a
-        // different step type than stepParam; change both sides together if the loader dispatches
-        // on this tag.
-        encoded.AppendLine("$step(AdminUsertype)$");
+        // The step tag is stepParam, the name the loader reads the step back by.
+        encoded.AppendLine("$step(AdminLists)$");
 
         EncodeParameter(encoded, "mode", mode);
         EncodeParameter(encoded, "listIDField", listIDField);

@@ -6,14 +6,11 @@ using System.IO;
 using SolriVan;
 using SolriVan.Shared.iService.Objects;
 using SolriVan.Shared.iService.Objects.ActionSteps;
-using Action;
+using static SolriVan.Shared.iService.Objects.Action;
 using Sample;
-using Database;
-using SolriVan.Shared.iService.Database.RecordObjects;
-using SolriVan.Shared.iService.Database.Procedures;
-using Base64;
+using static SolriVan.Shared.iService.Database.Procedures;
 using SolriVan.Shared.iService.Objects.FormMaker;
-using AccessRights;
+using static SolriVan.Shared.iService.Objects.AccessRights;
 using System.Web.Security;
 
 namespace SolriVan.Shared.iService.Objects.ActionSteps
@@ -225,10 +222,10 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
 				StringTable<string> inputs = block.MakeValue<StringTable<string>>("inputs");
 
 				string mailboxID = null;
-				if ( ! Forms.FormInputFinalize (mailboxIDField, inputs, results, out mailboxID, ierror, context) ) return false;
+				if ( ! Forms.FormInputFinalize (mailboxIDField, inputs, results, ref mailboxID, ierror, context) ) return false;
 
 				Mailboxes.MailboxesGetByIDResult details = null;
-				if ( ! Forms.FormInputFinalizeObj (detailsField, inputs, results, out details, ierror, context) ) return false;
+				if ( ! Forms.FormInputFinalizeObj (detailsField, inputs, results, ref details, ierror, context) ) return false;
 				// From here on details is treated as non-null and each text field is made
 				// non-null. Passwords, displayName and replyTo are not trimmed, since spaces in
 				// them may be intended.
@@ -250,7 +247,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
 				// The mode is resolved here, after details has been read. Matching uses
 				// Compare.Comp against the four mode names. Any other value, blank included, is a
 				// user error.
-				if ( !Forms.FormInputFinalize (this.mode, inputs, results, out mode, ierror, context) ) return false;
+				if ( !Forms.FormInputFinalize (this.mode, inputs, results, ref mode, ierror, context) ) return false;
 
 				if ( Compare.Comp( mode, "new" ) ) return MailboxesAdd (block, details, ierror, context);
 				else if ( Compare.Comp( mode, "modify" ) ) return MailboxesModify (block, mailboxID, details, ierror, context);
@@ -299,7 +296,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
 
 				Mailbox mailbox = null;
 
-				if ( ! context.tenant.mailboxes.CreateMailbox (details.ownerSegmentID, details.inServer, details.inUsername, details.inPassword, details.outServer, out mailbox, ierror, context) ) return false;
+				if ( ! context.tenant.mailboxes.CreateMailbox (details.ownerSegmentID, details.inServer, details.inUsername, details.inPassword, details.outServer, ref mailbox, ierror, context) ) return false;
 
 				// The new ID is saved under resultName before the second stage runs. If
 				// MailboxesModify then fails, the mailbox still exists and its ID is already in
@@ -334,7 +331,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
 				if ( ierror.HaveUserError () ) return true;
 
 				Mailbox mailbox = null;
-				if ( ! context.tenant.mailboxes.LookForMailbox (mailboxID, out mailbox, ierror, context) ) return false;
+				if ( ! context.tenant.mailboxes.LookForMailbox (mailboxID, ref mailbox, ierror, context) ) return false;
 				if ( mailbox == null ) return ierror.UserError (context, "Invalid mailbox ID '{0}' specified.", mailboxID);
 				if ( ! accessibleSegmentIDs.Has (mailbox.segmentID) ) return ierror.UserError (context, "Access denied to segment.");
 
@@ -349,10 +346,10 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
 				// The topic is required (blank was rejected above). The filter is validated with
 				// the flag set to true, and its result may be null, so the segment comparison is
 				// guarded.
-				if ( ! Topics.ValidateTopicID (details.topicID, false, out topic, ierror, context) ) return false;
+				if ( ! Topics.ValidateTopicID (details.topicID, false, ref topic, ierror, context) ) return false;
 				if ( ierror.HaveUserError () ) return true;
 
-				Filter filter = null; if ( ! Filters.ValidateFilterID (details.filterID, true, out filter, ierror, context) ) return false;
+				Objects.Filter filter = null; if ( ! Filters.ValidateFilterID (details.filterID, true, ref filter, ierror, context) ) return false;
 				if ( ierror.HaveUserError () ) return true;
 				// The filter must belong to the same segment as the mailbox.
 				if ( filter != null && filter.segmentID.DiffID (mailbox.segmentID) ) return ierror.UserError (context, "Specified filter is in different segment than mailbox.");
@@ -393,7 +390,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
 				if ( ierror.HaveUserError () ) return true;
 
 				Mailbox mailbox = null;
-				if ( ! context.tenant.mailboxes.LookForMailbox (mailboxID, out mailbox, ierror, context) ) return false;
+				if ( ! context.tenant.mailboxes.LookForMailbox (mailboxID, ref mailbox, ierror, context) ) return false;
 				if ( mailbox == null ) return ierror.UserError (context, "Invalid mailbox ID '{0}' specified.", mailboxID);
 				if ( ! accessibleSegmentIDs.Has (mailbox.segmentID) ) return ierror.UserError (context, "Access denied to segment.");
 
@@ -420,7 +417,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
 				if ( ierror.HaveUserError () ) return true;
 
 				Mailbox mailbox = null;
-				if ( ! context.tenant.mailboxes.LookForMailbox (mailboxID, out mailbox, ierror, context) ) return false;
+				if ( ! context.tenant.mailboxes.LookForMailbox (mailboxID, ref mailbox, ierror, context) ) return false;
 				if ( mailbox == null ) return ierror.UserError (context, "Invalid mailbox ID '{0}' specified.", mailboxID);
 				if ( ! accessibleSegmentIDs.Has (mailbox.segmentID) ) return ierror.UserError (context, "Access denied to segment.");
 

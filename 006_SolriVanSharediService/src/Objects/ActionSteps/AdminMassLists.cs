@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using SolriVan;
 using Sample;
-using SolriVan.Shared.AccessRights;
-using SolriVan.Shared.iService.Objects.Arguments;
+using static SolriVan.Shared.iService.Objects.AccessRights;
 using SolriVan.Shared.iService.Objects.FormMaker;
 
 
@@ -178,13 +177,13 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         StringTable<string> inputs = block.MakeValue<StringTable<string>>("inputs");
 
         // Get the mass mailing list ID.
-        string masslistID;
-        if (!Forms.FormInputFinalize(masslistIDField, inputs, results, out masslistID, ierror, context))
+        string masslistID = null;
+        if (!Forms.FormInputFinalize(masslistIDField, inputs, results, ref masslistID, ierror, context))
           return false;
 
         // Get the mass mailing list details.
-        MassMailingList.MassMailingListGetByIDResult details;
-        if (!Forms.FormInputFinalizeObj<MassMailingList.MassMailingListGetByIDResult>(detailsField, inputs, results, out details, ierror, context))
+        MassMailingList.MassMailingListGetByIDResult details = null;
+        if (!Forms.FormInputFinalizeObj<MassMailingList.MassMailingListGetByIDResult>(detailsField, inputs, results, ref details, ierror, context))
           return false;
         // A missing details object becomes an empty one, and the resolved list ID overrides any ID
         // inside it.
@@ -199,10 +198,10 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         details.segmentIDs = SolriVan.String.NotNull(details.segmentIDs);
 
         // Get the "mode" field.
-        string mode;
+        string mode = null;
         // The configured mode field is resolved into a local of the same name. The comparisons
         // below use the resolved value.
-        if (!Forms.FormInputFinalize(this.mode, inputs, results, out mode, ierror, context))
+        if (!Forms.FormInputFinalize(this.mode, inputs, results, ref mode, ierror, context))
           return false;
 
         // Call more specific functions for "mode"s of new and modify.
@@ -247,8 +246,8 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         if (!context.connection.CheckRefresh(ierror, context, context.tenant.massMailing))
           return false;
 
-        MassMailingList massmailingObj;
-        if (!context.tenant.massMailing.CreateList(details.name, out massmailingObj, ierror, context))
+        MassMailingList massmailingObj = null;
+        if (!context.tenant.massMailing.CreateList(details.name, ref massmailingObj, ierror, context))
           return false;
 
         // Save the result if there is a name for it.
@@ -284,8 +283,8 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         if (ierror.HaveUserError())
           return true;
 
-        MassMailingList massmailingObj;
-        if (!context.tenant.massMailing.LookForMassList(masslistID, out massmailingObj, ierror, context))
+        MassMailingList massmailingObj = null;
+        if (!context.tenant.massMailing.LookForMassList(masslistID, ref massmailingObj, ierror, context))
           return false;
         if (massmailingObj == null)
           return ierror.UserError(context, "Invalid mass mailing list ID specified: {0}", masslistID);
@@ -297,8 +296,8 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         // validation with an error.
         ModifyIDList.IsValidID isValidID = delegate (string ID, ref bool valid)
           {
-          Segment segment;
-          if (!context.tenant.segments.LookForSegment(ID, out segment, ierror, context))
+          Segment segment = null;
+          if (!context.tenant.segments.LookForSegment(ID, ref segment, ierror, context))
             return false;
           valid = segment != null;
           return true;
@@ -357,8 +356,8 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         if (ierror.HaveUserError())
           return true;
 
-        MassMailingList massmailingObj;
-        if (!context.tenant.massMailing.LookForMassList(masslistID, out massmailingObj, ierror, context))
+        MassMailingList massmailingObj = null;
+        if (!context.tenant.massMailing.LookForMassList(masslistID, ref massmailingObj, ierror, context))
           return false;
         if (massmailingObj == null)
           return ierror.UserError(context, "Invalid mass mailing list ID specified: {0}", masslistID);

@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using SolriVan;
 using Sample;
-using SolriVan.Shared.AccessRights;
-using SolriVan.Shared.iService.Objects.Arguments;
+using static SolriVan.Shared.iService.Objects.AccessRights;
 using SolriVan.Shared.iService.Objects.FormMaker;
 
 
@@ -185,15 +184,15 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         StringTable<string> inputs = block.MakeValue<StringTable<string>>("inputs");
 
         // Get the mass mailing ID.
-        string massmailingID;
+        string massmailingID = null;
         // The ID is resolved through the form input and earlier results. In "new" mode it is still
         // copied into details, but the add path never reads it.
-        if (!Forms.FormInputFinalize(massmailingIDField, inputs, results, out massmailingID, ierror, context))
+        if (!Forms.FormInputFinalize(massmailingIDField, inputs, results, ref massmailingID, ierror, context))
           return false;
 
         // Get the mass mailing details.
-        MassMailingMailing.MassMailingMailingGetByIDResult details;
-        if (!Forms.FormInputFinalizeObj<MassMailingMailing.MassMailingMailingGetByIDResult>(detailsField, inputs, results, out details, ierror, context))
+        MassMailingMailing.MassMailingMailingGetByIDResult details = null;
+        if (!Forms.FormInputFinalizeObj<MassMailingMailing.MassMailingMailingGetByIDResult>(detailsField, inputs, results, ref details, ierror, context))
           return false;
         // A missing details object is replaced by an empty one, so the checks below see blank
         // fields rather than null.
@@ -211,10 +210,10 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         details.mailboxID = SolriVan.String.NotNull(details.mailboxID).Trim();
 
         // Get the "mode" field.
-        string mode;
+        string mode = null;
         // This resolves the configured mode field into a local of the same name. After this point
         // "mode" means the resolved value, not the field.
-        if (!Forms.FormInputFinalize(this.mode, inputs, results, out mode, ierror, context))
+        if (!Forms.FormInputFinalize(this.mode, inputs, results, ref mode, ierror, context))
           return false;
 
         // Call more specific functions for "mode"s of new and modify.
@@ -262,8 +261,8 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         if (!context.connection.CheckRefresh(ierror, context, context.tenant.massMailing))
           return false;
 
-        MassMailingMailing massmailingObj;
-        if (!context.tenant.massMailing.CreateMailing(details.name, out massmailingObj, ierror, context))
+        MassMailingMailing massmailingObj = null;
+        if (!context.tenant.massMailing.CreateMailing(details.name, ref massmailingObj, ierror, context))
           return false;
 
         // Save the result if there is a name for it.
@@ -298,8 +297,8 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         if (ierror.HaveUserError())
           return true;
 
-        MassMailingMailing massmailingMailing;
-        if (!context.tenant.massMailing.LookForMassMailing(massmailingID, out massmailingMailing, ierror, context))
+        MassMailingMailing massmailingMailing = null;
+        if (!context.tenant.massMailing.LookForMassMailing(massmailingID, ref massmailingMailing, ierror, context))
           return false;
         if (massmailingMailing == null)
           return ierror.UserError(context, "Invalid mass mailing mailing ID specified: {0}", massmailingID);
@@ -309,16 +308,16 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
 
         if (CompareID.EmptyID(details.listID))
           return ierror.UserError(context, "Must specify a mailing list.");
-        MassMailingList massmailingList;
-        if (!context.tenant.massMailing.LookForMassList(details.listID, out massmailingList, ierror, context))
+        MassMailingList massmailingList = null;
+        if (!context.tenant.massMailing.LookForMassList(details.listID, ref massmailingList, ierror, context))
           return false;
         if (massmailingList == null)
           return ierror.UserError(context, "Invalid mailing list ID specified: {0}", details.listID);
         
         if (CompareID.EmptyID(details.messageID))
           return ierror.UserError(context, "Must specify a message.");
-        MassMailingMessage massmailingMessage;
-        if (!context.tenant.massMailing.LookForMassMessage(details.messageID, out massmailingMessage, ierror, context))
+        MassMailingMessage massmailingMessage = null;
+        if (!context.tenant.massMailing.LookForMassMessage(details.messageID, ref massmailingMessage, ierror, context))
           return false;
         if (massmailingMessage == null)
           return ierror.UserError(context, "Invalid mailing message ID specified: {0}", details.messageID);
@@ -373,8 +372,8 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         if (ierror.HaveUserError())
           return true;
 
-        MassMailingMailing massmailingObj;
-        if (!context.tenant.massMailing.LookForMassMailing(massmailingID, out massmailingObj, ierror, context))
+        MassMailingMailing massmailingObj = null;
+        if (!context.tenant.massMailing.LookForMassMailing(massmailingID, ref massmailingObj, ierror, context))
           return false;
         if (massmailingObj == null)
           return ierror.UserError(context, "Invalid mass mailing mailing ID specified: {0}", massmailingID);

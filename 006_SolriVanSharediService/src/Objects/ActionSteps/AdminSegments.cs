@@ -181,11 +181,11 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps {
         Sample.StringTable<string> inputs = block.MakeValue<Sample.StringTable<string>>("inputs"); 
 
         string segmentIDField2 = null;
-        if (!Forms.FormInputFinalize(this.segmentIDField, inputs, results, out segmentIDField2, ierror, context)) {
+        if (!Forms.FormInputFinalize(this.segmentIDField, inputs, results, ref segmentIDField2, ierror, context)) {
           return false;
         }
         Segments.SegmentsGetByIDResult details = null;
-        if (!Forms.FormInputFinalizeObj(detailsField, inputs, results, out details, ierror, context)) {
+        if (!Forms.FormInputFinalizeObj(detailsField, inputs, results, ref details, ierror, context)) {
           return false;
         }
         // Details may resolve to null, for example on delete, so an empty object is used and the
@@ -205,7 +205,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps {
         details.servicelevelID = String.TrimOrNull(details.servicelevelID);
         details.mailboxID = String.TrimOrNull(details.mailboxID);
         string cmode = null;
-        if (!Forms.FormInputFinalize(mode, inputs, results, out cmode, ierror, context)) {
+        if (!Forms.FormInputFinalize(mode, inputs, results, ref cmode, ierror, context)) {
           return false;
         }
         // Mode is matched with Compare.Comp against new, modify and delete; any other value, blank
@@ -255,7 +255,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps {
         }
         if (ierror.HaveUserError()) { return true; }
         string hiddenSegmentID = null;
-        if (!context.tenant.segments.GetHiddenSegmentID(out hiddenSegmentID, ierror, context)) {
+        if (!context.tenant.segments.GetHiddenSegmentID(ref hiddenSegmentID, ierror, context)) {
           return false;
         }
         // A blank parent defaults to the hidden segment, making the new segment top level.
@@ -273,7 +273,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps {
         }
         Segment newSegment = null;
         if (!context.tenant.segments.CreateSegment(details.name, details.parentID, details.description,
-            details.isStandard, out newSegment, ierror, context)) {
+            details.isStandard, ref newSegment, ierror, context)) {
           return false;
         }
         // The new ID is added to the accessible set so that the SegmentsModify call below passes
@@ -310,7 +310,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps {
         if (ierror.HaveUserError()) { return true; }
 
         Segment segment = null;
-        if (!context.tenant.segments.LookForSegment(segmentID, out segment, ierror, context)) {
+        if (!context.tenant.segments.LookForSegment(segmentID, ref segment, ierror, context)) {
           return false;
         }
         if (segment == null) {
@@ -331,7 +331,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps {
         if (ierror.HaveUserError()) { return true; }
 
         if (CompareID.EmptyID(details.parentID)) { // Default to make it top level, after hidden.
-          if (!context.tenant.segments.GetHiddenSegmentID(out details.parentID, ierror, context)) {
+          if (!context.tenant.segments.GetHiddenSegmentID(ref details.parentID, ierror, context)) {
             return false;
           }
         }
@@ -347,7 +347,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps {
           if (CompareID.SameID(segmentIDIter, segmentID)) {
             return ierror.UserError(context, "Can't parent segment to itself or it's children.");
           }
-          if (!context.tenant.segments.GetSegmentParentID(segmentIDIter, out segmentIDIter, ierror, context)) {
+          if (!context.tenant.segments.GetSegmentParentID(segmentIDIter, ref segmentIDIter, ierror, context)) {
             return false;
           }
         }
@@ -360,7 +360,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps {
 
         if (CompareID.NotEmpty(details.servicelevelID)) {
           ServiceLevel sl = null;
-          if (!context.tenant.serviceLevels.LookForServicelevel(details.servicelevelID, out sl, ierror, context)) {
+          if (!context.tenant.serviceLevels.LookForServicelevel(details.servicelevelID, ref sl, ierror, context)) {
             return false;
           }
           if (sl == null) {
@@ -369,7 +369,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps {
         }
         if (CompareID.NotEmpty(details.mailboxID)) {
           Mailbox mb = null;
-          if (!context.tenant.mailboxes.LookForMailbox(details.mailboxID, out mb, ierror, context)) {
+          if (!context.tenant.mailboxes.LookForMailbox(details.mailboxID, ref mb, ierror, context)) {
             return false;
           }
           // The default mailbox must exist and belong to this segment. A mailbox from another
@@ -419,7 +419,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps {
         if (ierror.HaveUserError()) { return true; }
 
         Segment segment = null;
-        if (!context.tenant.segments.LookForSegment(segmentID, out segment, ierror, context)) {
+        if (!context.tenant.segments.LookForSegment(segmentID, ref segment, ierror, context)) {
           return false;
         }
         if (segment == null) {

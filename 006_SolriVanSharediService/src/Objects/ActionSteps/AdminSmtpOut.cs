@@ -5,9 +5,8 @@ using System.Text;
 using Sample;
 
 using SolriVan.Shared.Database;
-using SolriVan.Shared.iService.Database.Procedures;
-using SolriVan.Shared.iService.Objects.Forms;
-using SolriVan.Shared.iService.Objects.ExchangeReconcile;
+using static SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Objects.Forms;
 using FM.WebSync.Server;
 
 namespace SolriVan.Shared.iService.Objects.ActionSteps

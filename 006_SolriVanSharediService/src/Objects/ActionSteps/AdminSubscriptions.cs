@@ -148,7 +148,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps {
         AccessRights.Right.List accessRights = block.MakeValue<AccessRights.Right.List>("accessRights");
 
         string[] contactIDs = null;
-        if (!Forms.FormInputFinalizeObj(contactIDsField, inputs, results, out contactIDs, ierror, context)) {
+        if (!Forms.FormInputFinalizeObj(contactIDsField, inputs, results, ref contactIDs, ierror, context)) {
           return false;
         }
         // Contact IDs that resolve to null become an empty array, so the add or remove loop simply
@@ -156,15 +156,15 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps {
         contactIDs = String.NotNull(contactIDs);
 
         string masslistIDField2 = null, masscampaignIDField2 = null;
-        if (!Forms.FormInputFinalize(masslistIDField, inputs, results, out masslistIDField2, ierror, context) ||
-            !Forms.FormInputFinalize(masscampaignIDField, inputs, results, out masscampaignIDField2, ierror, context)) {
+        if (!Forms.FormInputFinalize(masslistIDField, inputs, results, ref masslistIDField2, ierror, context) ||
+            !Forms.FormInputFinalize(masscampaignIDField, inputs, results, ref masscampaignIDField2, ierror, context)) {
           return false;
         }
 
         // The list and campaign IDs are each optional, but an ID that is given must resolve;
         // otherwise this is a user error.
         MassMailingList masslist = null;
-        if (!context.tenant.massMailing.LookForMassList(masslistIDField2, out masslist, ierror, context)) {
+        if (!context.tenant.massMailing.LookForMassList(masslistIDField2, ref masslist, ierror, context)) {
           return false;
         }
         if (CompareID.NotEmpty(masslistIDField2) && masslist == null) {
@@ -172,7 +172,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps {
         }
 
         MassMailingCampaign masscampaign = null;
-        if (!context.tenant.massMailing.LookForMassCampaign(masscampaignIDField2, out masscampaign, ierror, context)) {
+        if (!context.tenant.massMailing.LookForMassCampaign(masscampaignIDField2, ref masscampaign, ierror, context)) {
           return false;
         }
         if (CompareID.NotEmpty(masscampaignIDField2) && masscampaign == null) {
@@ -199,7 +199,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps {
         ContactPropertyDefinition property = context.tenant.contactPropertyDefinitions.propertySubscriptions;
 
         string cmode = null;
-        if (!Forms.FormInputFinalize(mode, inputs, results, out cmode, ierror, context)) {
+        if (!Forms.FormInputFinalize(mode, inputs, results, ref cmode, ierror, context)) {
           return false;
         }
         // Mode is matched with CompareID.SameID against remove and add.

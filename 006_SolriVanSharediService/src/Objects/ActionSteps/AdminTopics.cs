@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using SolriVan;
-using SolriVan.iService.Forms;
 using Sample;
 using SolriVan.Shared.iService.Objects.FormMaker;
 using SolriVan.Shared.Database;

@@ -6,6 +6,7 @@ using SolriVan;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService.Database;
 using SolriVan.Shared.iService.Objects.FormMaker;
+using Procedures = SolriVan.Shared.iService.Database.Procedures;
 namespace SolriVan.Shared.iService.Objects.ActionSteps
 {
 	public class AdminUsertypes : Base, Action.IActionStep
@@ -33,7 +34,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
 			bool result;
 			try
 			{
-				encoded.AppendLine("$step(AdminUsertype)$");
+				encoded.AppendLine("$step(AdminUsertypes)$");
 				AdminUsertypes.EncodeParameter(encoded, "mode", this.mode);
 				AdminUsertypes.EncodeParameter(encoded, "usertypeIDField", this.usertypeIDField);
 				AdminUsertypes.EncodeParameter(encoded, "detailsField", this.detailsField);

@@ -179,7 +179,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
 
 
     static string nameGetAgentSetting = "Base.GetAgentSetting";
-    public static bool GetAgentSetting(string agentSettingID, ref SolriVan.Shared.iService.ContactPropertyDefinition agentSetting, IError ierror, Context caller)
+    public static bool GetAgentSetting(string agentSettingID, ref SolriVan.Shared.iService.Objects.ContactPropertyDefinition agentSetting, IError ierror, Context caller)
     {
       Context context = new Context(caller, ref nameGetAgentSetting);
 
@@ -222,7 +222,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
 
 
     static string nameGetInteractionPropertyID = "Base.GetInteractionPropertyID";
-    public static bool GetInteractionPropertyID(string propertyID, ref SolriVan.Shared.iService.InteractionPropertyDefinition property, IError ierror, Context caller)
+    public static bool GetInteractionPropertyID(string propertyID, ref SolriVan.Shared.iService.Objects.InteractionPropertyDefinition property, IError ierror, Context caller)
     {
       Context context = new Context(caller, ref nameGetInteractionPropertyID);
 
@@ -257,7 +257,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
 
 
     static string nameGetInteractionPropertyName = "Base.GetInteractionPropertyName";
-    public static bool GetInteractionPropertyName(string name, ref SolriVan.Shared.iService.InteractionPropertyDefinition property, IError ierror, Context caller)
+    public static bool GetInteractionPropertyName(string name, ref SolriVan.Shared.iService.Objects.InteractionPropertyDefinition property, IError ierror, Context caller)
     {
       Context context = new Context(caller, ref nameGetInteractionPropertyName);
 

@@ -106,7 +106,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps {
         string topicID = null;
         // The configured topic text is resolved to a final ID before any interaction is touched,
         // so an unresolvable topic stops the step before anything changes.
-        if (!Forms.FormInputTopic(this.topicID, null, null, out topicID, ierror, context))
+        if (!Forms.FormInputTopic(this.topicID, null, null, ref topicID, ierror, context))
           return false;
 
         // A user error leaves the step returning true (not false) so the failure is reported as a
@@ -153,7 +153,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps {
         foreach (var row in interactions.Values) {
           Interaction interaction = null;
           // Each row holds only an ID, so the full interaction is loaded before it can be changed.
-          if (!context.tenant.interactions.LookForInteraction(row.interactionID, out interaction, ierror, context))
+          if (!context.tenant.interactions.LookForInteraction(row.interactionID, ref interaction, ierror, context))
             return false;
 
           if (!DoInteraction(interaction, topicID, agent, descriptionCode, ierror, context))
@@ -235,7 +235,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps {
 
         // A topic with no known segment makes Wrap fail after topicID is already copied, so the
         // wrapper may be left half filled.
-        if (!context.tenant.topics.GetTopicSegmentID(step.topicID, out this.segmentID, ierror, context))
+        if (!context.tenant.topics.GetTopicSegmentID(step.topicID, ref this.segmentID, ierror, context))
           return false;
 
         return true;
@@ -259,7 +259,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps {
           ChangeTopic step = new ChangeTopic();
 
           Topic topic = null;
-          if (!context.tenant.topics.LookForTopic(topicID, out topic, ierror, context))
+          if (!context.tenant.topics.LookForTopic(topicID, ref topic, ierror, context))
             return false;
           
           // The lookup can succeed and still return no topic; that case is reported as a user

@@ -1,14 +1,13 @@
 namespace SolriVan.Shared.iService.Objects.ActionSteps
 {
-  using AccessRights;
+  using static SolriVan.Shared.iService.Objects.AccessRights;
   using SolriVan.Shared.Database;
-  using SolriVan.Shared.iService.Builders;
-  using SolriVan.Shared.iService.Database.Procedures;
+  using static SolriVan.Shared.iService.Database.Procedures;
   using SolriVan.Shared.iService.Objects.FormMaker;
-  using SolriVan.Shared.iService.Objects.SimpleActions;
   using System;
   using System.Collections.Generic;
   using System.Text;
+  using Action = SolriVan.Shared.iService.Objects.Action;
 
   /// <summary>Acting step closes chat.</summary><step-group>Chat</step-group><step-parameter>end: no parameters</step-parameter>
   public class ChatEnd : Base, Action.IActionStep
@@ -107,13 +106,13 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
           return true;
 
         string
-          pChatGuid,
-          pInteractionID;
+          pChatGuid = null,
+          pInteractionID = null;
         // Each field goes through form input resolution, so it may hold a form reference rather
         // than a literal; any failure stops the step before a chat is looked up.
-        if (!Forms.FormInputFinalize(chatGuid, inputs, results, out pChatGuid, ierror, context))
+        if (!Forms.FormInputFinalize(chatGuid, inputs, results, ref pChatGuid, ierror, context))
           return false;
-        if (!Forms.FormInputFinalize(interactionID, inputs, results, out pInteractionID, ierror, context))
+        if (!Forms.FormInputFinalize(interactionID, inputs, results, ref pInteractionID, ierror, context))
           return false;
 
         // Both values are made non-null and trimmed so the length checks below see an empty string
@@ -129,7 +128,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         // consulted, and this branch treats the closer as the customer.
         if (pChatGuid.Length > 0)
         {
-          if (!InteractionChat.FindChat(arguments, pChatGuid, out chat, ierror, context))
+          if (!InteractionChat.FindChat(arguments, pChatGuid, ref chat, ierror, context))
             return false;
           if (chat != null)
           {
@@ -146,7 +145,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         }
         else if (pInteractionID.Length > 0)
         {
-          if (!tenant.interactions.LookForInteraction(pInteractionID, out chat, ierror, context))
+          if (!tenant.interactions.LookForInteraction(pInteractionID, ref chat, ierror, context))
             return false;
           if (chat != null)
           {

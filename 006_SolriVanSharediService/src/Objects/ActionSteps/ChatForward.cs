@@ -1,14 +1,13 @@
 namespace SolriVan.Shared.iService.Objects.ActionSteps
 {
-  using AccessRights;
-  using SolriVan.Shared.iService.Builders;
-  using SolriVan.Shared.iService.Database.Procedures;
-  using SolriVan.Shared.iService.Database.Tables;
+  using static SolriVan.Shared.iService.Objects.AccessRights;
+  using static SolriVan.Shared.iService.Database.Procedures;
+  using static SolriVan.Shared.iService.Database.Tables;
   using SolriVan.Shared.iService.Objects.FormMaker;
-  using SolriVan.Shared.iService.Objects.SimpleActions;
   using System;
   using System.Collections.Generic;
   using System.Text;
+  using Action = SolriVan.Shared.iService.Objects.Action;
 
   /// <summary>Acting step performs chat forward action.</summary><step-group>Chat</step-group><step-parameter>forward: forwards chat</step-parameter>
   public class ChatForward : Base, Action.IActionStep
@@ -116,13 +115,13 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
           return true;
 
         string
-          pMode,
-          pAssignToID;
+          pMode = null,
+          pAssignToID = null;
         // Only mode and assignToID are resolved here; the interaction and topic go through their
         // own form helpers later.
-        if (!Forms.FormInputFinalize(mode, inputs, results, out pMode, ierror, context))
+        if (!Forms.FormInputFinalize(mode, inputs, results, ref pMode, ierror, context))
           return false;
-        if (!Forms.FormInputFinalize(assignToID, inputs, results, out pAssignToID, ierror, context))
+        if (!Forms.FormInputFinalize(assignToID, inputs, results, ref pAssignToID, ierror, context))
           return false;
 
         // Mode is trimmed so surrounding spaces do not turn a valid mode into the invalid action
@@ -130,10 +129,10 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         pMode = SolriVan.String.NotNull(pMode).Trim();
 
         Interaction
-          chat;
+          chat = null;
         // A chat that cannot be resolved surfaces as a user error, which is checked right after
         // and ends the step as handled.
-        if (!Forms.FormInputInteraction(interactionID, false, inputs, results, out chat, ierror, context))
+        if (!Forms.FormInputInteraction(interactionID, false, inputs, results, ref chat, ierror, context))
           return false;
         if (ierror.HaveUserError())
           return true;
@@ -154,10 +153,10 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
             return false;
 
           Contact
-            assignContact;
+            assignContact = null;
           // The agent ID is resolved from the finalized value, with the raw field passed along as
           // well.
-          if (!EvaluateContact(pAssignToID, assignToID, "Agent", out assignContact, ierror, context))
+          if (!EvaluateContact(pAssignToID, assignToID, "Agent", ref assignContact, ierror, context))
             return false;
           if (ierror.HaveUserError())
             return true;
@@ -170,7 +169,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
             // The contact type is loaded only for agents; a contact with no agent info is rejected
             // below without it, which keeps type from being dereferenced while null.
             if (assignContact.agentInfo != null)
-              if (!tenant.contactTypes.LoadContactType(assignContact.typeID, out type, ierror, context))
+              if (!tenant.contactTypes.LoadContactType(assignContact.typeID, ref type, ierror, context))
                 return false;
             // The target must be an agent whose type grants the chat-answer right and who is
             // currently available.
@@ -194,7 +193,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
             if (!chat.chat.answerTime.HasValue)
             {
               DateTime
-                answered = Time.CurrentTime();
+                answered = Sample.Time.CurrentTime();
               if (!iServiceInteractionsChatsAnswer.NoResult(context.connection, chat.interactionID, answered, ierror, context))
                 return false;
               chat.chat.answerTime = answered;
@@ -215,8 +214,8 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
             return false;
 
           string
-            newTopicID;
-          if (!Forms.FormInputTopic(topicID, inputs, results, out newTopicID, ierror, context))
+            newTopicID = null;
+          if (!Forms.FormInputTopic(topicID, inputs, results, ref newTopicID, ierror, context))
             return false;
           if (ierror.HaveUserError())
             return true;

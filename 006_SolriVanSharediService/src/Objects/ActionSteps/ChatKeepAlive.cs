@@ -4,16 +4,10 @@ using System.Collections.Generic;
 using System.Text;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService.Database;
-using SolriVan.Shared.iService.Database.Interactions;
-using SolriVan.Shared.iService.Database.AccessRights;
 using SolriVan.Shared.iService.Objects.FormMaker;
-using SolriVan.Shared.iService.CommunicationMedium.Email;
-using SolriVan.Shared.iService.iServices;
-using SolriVan.Shared.iService.iServices.ExternalComm;
-using SolriVan.Shared.iService.Database.Procedures;
-using Action;
+using static SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Objects.Action;
 using SolriVan;
-using SolriVan.Shared.iService.Database.Accounts;
 using System.Net.Mail;
 
 

@@ -2,6 +2,7 @@ using System;
 using System.Web.Script.Serialization;
 using System.Text;
 using SolriVan;
+using Sample;
 
 namespace SolriVan.Shared.iService.Objects.ActionSteps {
   /// <summary>

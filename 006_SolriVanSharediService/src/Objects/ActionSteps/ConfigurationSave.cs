@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Web.Script.Serialization;
-using AccessRights;
+using static SolriVan.Shared.iService.Objects.AccessRights;
 using SolriVan;
 using Sample;
 

@@ -162,7 +162,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps {
             return false;
         } else if (CompareID.NotEmpty(websiteID)) {
           Website webSite = null;
-          if (!context.tenant.websites.LoadWebsite(websiteID, out webSite, ierror, context))
+          if (!context.tenant.websites.LoadWebsite(websiteID, ref webSite, ierror, context))
             return false;
 
           accessibleSegmentIDs.Add(webSite.segmentIDs);
@@ -174,18 +174,18 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps {
         string idSearch = null;
         List<Properties.SetProperty> propertyList = null;
 
-        if (!Forms.FormInputFinalize(this.emailSearch, inputs, results, out emailSearch, ierror, context))
+        if (!Forms.FormInputFinalize(this.emailSearch, inputs, results, ref emailSearch, ierror, context))
           return false;
 
-        if (!Forms.FormInputFinalize(this.groupName, inputs, results, out groupName, ierror, context))
+        if (!Forms.FormInputFinalize(this.groupName, inputs, results, ref groupName, ierror, context))
           return false;
 
-        if (!Forms.FormInputFinalize(this.idSearch, inputs, results, out idSearch, ierror, context))
+        if (!Forms.FormInputFinalize(this.idSearch, inputs, results, ref idSearch, ierror, context))
           return false;
 
         // Properties are parsed only when the field is set; otherwise propertyList stays null
         // until the NotNull call below.
-        if (CompareID.NotEmpty(propertiesField) && !Forms.FormInputFinalizeObj<List<Properties.SetProperty>>(this.propertiesField, inputs, results, out propertyList, ierror, context))
+        if (CompareID.NotEmpty(propertiesField) && !Forms.FormInputFinalizeObj<List<Properties.SetProperty>>(this.propertiesField, inputs, results, ref propertyList, ierror, context))
           return false;
 
         emailSearch = Pointer.TrimOrNull(emailSearch);
@@ -211,7 +211,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps {
 
         // Attempt to lookup a contact object.
         Contact contact = null;
-        if (!context.tenant.contacts.LookForContact(contactID, out contact, ierror, context))
+        if (!context.tenant.contacts.LookForContact(contactID, ref contact, ierror, context))
           return false;
 
         // With no calling agent (for example a website form), the found contact acts as its own
@@ -224,7 +224,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps {
         // Add our website as a valid segment for the lookup contact if we can add the website to the contact.
         if (Object.ReferenceEquals(callingAgent, contact) && CompareID.NotEmpty(websiteID)) {
           Website webSite = null;
-          if (!context.tenant.websites.LoadWebsite(websiteID, out webSite, ierror, context))
+          if (!context.tenant.websites.LoadWebsite(websiteID, ref webSite, ierror, context))
             return false;
 
           accessibleSegmentIDs.Add(webSite.segmentIDs);
@@ -244,13 +244,13 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps {
         canModifyLogins = false;
         // Login edits need the caller's contact type to rank above the target's; IsGreaterThan
         // sets canModifyLogins to that result.
-        if (!context.tenant.contactTypes.LoadContactType(callingAgent.typeID, out callingContactType, ierror, context))
+        if (!context.tenant.contactTypes.LoadContactType(callingAgent.typeID, ref callingContactType, ierror, context))
           return false;
 
-        if (!context.tenant.contactTypes.LoadContactType(contact.typeID, out otherContactType, ierror, context))
+        if (!context.tenant.contactTypes.LoadContactType(contact.typeID, ref otherContactType, ierror, context))
           return false;
 
-        if (!callingContactType.IsGreaterThan(otherContactType, out canModifyLogins, ierror, context))
+        if (!callingContactType.IsGreaterThan(otherContactType, ref canModifyLogins, ierror, context))
           return false;
 
         canModifyLogins = canModifyLogins || Object.ReferenceEquals(callingAgent, contact); // Special case, it's you modifying your own contact, this is always allowed.
@@ -361,11 +361,11 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps {
           ContactType contactType = null;
 
           // Create.
-          if (!context.tenant.contactTypes.LoadContactTypeName(ContactType.contactTypeCustomer, out contactType, ierror, context))
+          if (!context.tenant.contactTypes.LoadContactTypeName(ContactType.contactTypeCustomer, ref contactType, ierror, context))
             return false;
 
           Contact contact = null;
-          if (!context.tenant.contacts.CreateContact(contactType, out contact, ierror, context))
+          if (!context.tenant.contacts.CreateContact(contactType, ref contact, ierror, context))
             return false;
 
           contactID = contact.contactID;
@@ -383,7 +383,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps {
         } else if (idSearch != null) {
           // Get supplied contact ID
           bool isValidID = false;
-          if (!context.tenant.contacts.CheckContactID(idSearch, out isValidID, ierror, context))
+          if (!context.tenant.contacts.CheckContactID(idSearch, ref isValidID, ierror, context))
             return false;
 
           // The message shows both the final ID and the configured search text, so form
@@ -413,7 +413,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps {
           Contact contact = null;
           // Only existing login emails are matched; when none matches, the code below creates a
           // new contact with that email.
-          if (!context.tenant.contacts.GetFromLoginEmail(emailSearch, out contact, ierror, context))
+          if (!context.tenant.contacts.GetFromLoginEmail(emailSearch, ref contact, ierror, context))
             return false;
 
           if (contact != null) {
@@ -423,10 +423,10 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps {
 
           // Create.
           ContactType contactType = null;
-          if (!context.tenant.contactTypes.LoadContactTypeName(ContactType.contactTypeCustomer, out contactType, ierror, context))
+          if (!context.tenant.contactTypes.LoadContactTypeName(ContactType.contactTypeCustomer, ref contactType, ierror, context))
             return false;
 
-          if (!context.tenant.contacts.CreateContact(contactType, out contact, ierror, context))
+          if (!context.tenant.contacts.CreateContact(contactType, ref contact, ierror, context))
             return false;
 
           contactID = contact.contactID;

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using SolriVan;
-using Shared.Database;
 using Sample;
-using AccessRights;
-using Shared.iService.Objects;
+using static SolriVan.Shared.iService.Objects.AccessRights;
 using SolriVan.Shared.iService.Database;
 using SolriVan.Shared.iService.Objects.ActionSteps;
 

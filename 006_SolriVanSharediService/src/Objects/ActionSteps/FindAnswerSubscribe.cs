@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using SolriVan;
-using Shared.Database;
 using Sample;
-using AccessRights;
-using Shared.iService.Objects;
+using static SolriVan.Shared.iService.Objects.AccessRights;
 using SolriVan.Shared.iService.Objects.FormMaker;
 using SolriVan.Shared.iService.Database;
 using SolriVan.Shared.iService.Objects.ActionSteps;
@@ -188,7 +186,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         if (!subscriptions.Has (entry))
         {
           List<ContactProperties.Value.Item> newSubscriptionsValue = new List<ContactProperties.Value.Item> (agent.properties.GetValueItems (subscriptionsProperty));
-          newSubscriptionsValue.Add (new SolriVan.Shared.ContactProperties.Value.Item() { value = entry });
+          newSubscriptionsValue.Add (new ContactProperties.Value.Item() { value = entry });
           if (!agent.properties.SetProperty(agent, subscriptionsProperty, newSubscriptionsValue, ierror, context)) return false;
         }
 

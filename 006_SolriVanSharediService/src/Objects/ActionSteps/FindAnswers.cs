@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using SolriVan;
-using Shared.Database;
 using Sample;
-using AccessRights;
-using Shared.iService.Objects;
+using static SolriVan.Shared.iService.Objects.AccessRights;
 using SolriVan.Shared.iService.Objects.AgentEmail;
 using SolriVan.Shared.iService.Objects.FormMaker;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Text.RegularExpressions;
 using Sample;
+using Regex = System.Text.RegularExpressions.Regex;
 using SolriVan.Shared.Database;
 
 namespace SolriVan.Shared.iService.Objects.ActionSteps

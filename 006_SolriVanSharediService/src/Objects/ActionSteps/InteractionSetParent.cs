@@ -14,6 +14,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
   public class InteractionSetParent : Base, Action.IActionStep
   {
     #region Static
+    const string nameSpace = "SolriVan.Shared.iService.Objects.ActionSteps";
     public static string memberName = "interactionSetParent";
     public static string stepParam = "interactionsetparent";
     public static string ngActionStepPartial =
@@ -241,7 +242,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         string parentInteractionID = null;
         // Looks for the oldest earlier interaction holding the same property value. No match
         // leaves parentInteractionID null, which ends the step without a change.
-        if(!Procedures.iServiceInteractionsPropertiesFindOldest.SingleOrNoResultString(context.connection, interaction, property, toInteractionID, ref parentInteractionID, ierror, context))
+        if(!Procedures.iServiceInteractionsPropertiesFindOldest.SingleOrNoResultString(context.connection, CompareID.StringID(interaction), CompareID.StringID(property), toInteractionID, ref parentInteractionID, ierror, context))
           return false;
 
         if(parentInteractionID == null)
@@ -253,7 +254,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
 
         // The database row is moved first; the in-memory parentID and threadID below are only
         // updated after that succeeds, so a failure leaves the cached object matching storage.
-        if(!Procedures.iServiceInteractionsSetParent.NoResult(context.connection, interaction, parentInteraction, parentInteraction.threadID, ierror, context))
+        if(!Procedures.iServiceInteractionsSetParent.NoResult(context.connection, CompareID.StringID(interaction), CompareID.StringID(parentInteraction), parentInteraction.threadID, ierror, context))
           return false;
 
         interaction.parentID = parentInteraction.interactionID;
@@ -280,13 +281,13 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
           // rewritten, and the cached subject is set after the stored one.
           if(interaction.composition != null)
           {
-            if(!Procedures.iServiceInteractionsCompositionsModify.NoResult(context.connection, interaction, subject, false, ierror, context))
+            if(!Procedures.iServiceInteractionsCompositionsModify.NoResult(context.connection, CompareID.StringID(interaction), subject, false, ierror, context))
               return false;
             interaction.composition.subject = subject;
           }
           else if(interaction.email != null)
           {
-            if(!Procedures.iServiceInteractionsEmailsModifySubject.NoResult(context.connection, interaction, subject, ierror, context))
+            if(!Procedures.iServiceInteractionsEmailsModifySubject.NoResult(context.connection, CompareID.StringID(interaction), subject, ierror, context))
               return false;
             interaction.email.subject = subject;
           }

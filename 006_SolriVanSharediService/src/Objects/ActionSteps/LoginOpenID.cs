@@ -152,14 +152,14 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         Properties.PropertyLogin                                        emailLogin = null;
         Contact                                                         callerContact = arguments.GetLocal<Contact>("callingAgent");
 
-        System.IdentityModel.Tokens.JwtSecurityTokenHandler             tokenReader = new System.IdentityModel.Tokens.JwtSecurityTokenHandler();
+        System.IdentityModel.Tokens.Jwt.JwtSecurityTokenHandler             tokenReader = new System.IdentityModel.Tokens.Jwt.JwtSecurityTokenHandler();
         // Parses the token before any validation, so malformed text throws here and is reported by
         // the outer catch as an exception error, not as a user error.
         tokenReader.ReadToken(idTokenString);
 
         // Stays null when the provider is neither "google" nor "windows". The token is then null,
         // no claims are read, and the step ends with "OAuth user ID not found."
-        System.IdentityModel.Tokens.SecurityToken                       validatedToken = null;
+        Microsoft.IdentityModel.Tokens.SecurityToken                       validatedToken = null;
 
         if (providerName.SameID("google"))
         {
@@ -181,14 +181,14 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
             return false;
           }
 
-          System.IdentityModel.Tokens.TokenValidationParameters         validationParameters;
+          Microsoft.IdentityModel.Tokens.TokenValidationParameters         validationParameters;
 
 
           // Both the bare host and the https form are accepted as the issuer.
           List<string> validIssuers = new List<string> { "accounts.google.com", "https://accounts.google.com"  };
 
 
-          validationParameters = new System.IdentityModel.Tokens.TokenValidationParameters
+          validationParameters = new Microsoft.IdentityModel.Tokens.TokenValidationParameters
           {
             ValidateActor = false, // check the profile ID
                                                     
@@ -200,24 +200,24 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
                                                     
             ValidateIssuerSigningKey = true,
             RequireSignedTokens = true,
-            CertificateValidator = System.IdentityModel.Selectors.X509CertificateValidator.None,
+            // Signing certificates are not chain-validated (the 4.x CertificateValidator = X509CertificateValidator.None; 6.x has no such setting).
                                                     
-            IssuerSigningKeyResolver = new System.IdentityModel.Tokens.IssuerSigningKeyResolver((s, securityToken, identifier, parameters) =>
+            IssuerSigningKeyResolver = new Microsoft.IdentityModel.Tokens.IssuerSigningKeyResolver((s, securityToken, identifier, parameters) =>
                                                       {
                                                         // Returns the first certificate whose key identifier
                                                         // is in the table. If none match, it returns null
                                                         // and signature validation fails.
-                                                        foreach (System.IdentityModel.Tokens.SecurityKeyIdentifierClause keyClause in identifier)                                                        
+                                                        foreach (string keyClause in new string[] { identifier })                                                        
                                                         {
                                                           // Here the identifier is not null-guarded, unlike
                                                           // the Azure resolver below. A clause with no Id
                                                           // throws inside ValidateToken and ends up in the
                                                           // catch, which reports it as a validation failure.
-                                                          string                                                                                                                                                                 idUpper = keyClause.Id.ToUpper();
+                                                          string                                                                                                                                                                 idUpper = keyClause.ToUpper();
                                                           System.Security.Cryptography.X509Certificates.X509Certificate2                                                                                                         certificate = certificates[idUpper];
                                                           if (certificate != null)                                                        
                                                           {
-                                                            return new System.IdentityModel.Tokens.X509SecurityKey(certificate);
+                                                            return new Microsoft.IdentityModel.Tokens.SecurityKey[] { new Microsoft.IdentityModel.Tokens.X509SecurityKey(certificate) };
                                                           }
                                                         }
                                                         
@@ -234,7 +234,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
             // ValidateToken throws on most failures. The null and type checks also cover a result
             // that is not a JWT, because the claims are read from validatedToken as a
             // JwtSecurityToken.
-            if (tokenReader.ValidateToken(idTokenString, validationParameters, out validatedToken) == null || !(validatedToken is System.IdentityModel.Tokens.JwtSecurityToken))
+            if (tokenReader.ValidateToken(idTokenString, validationParameters, out validatedToken) == null || !(validatedToken is System.IdentityModel.Tokens.Jwt.JwtSecurityToken))
             {
               return ierror.UserError(context, "Could not validate Google ID.");
             }
@@ -272,13 +272,13 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
             return false;
           }
 
-          System.IdentityModel.Tokens.TokenValidationParameters         validationParameters;
+          Microsoft.IdentityModel.Tokens.TokenValidationParameters         validationParameters;
 
 
           List<string> validIssuers = new List<string> { azureIssuer, azureIssuerAlso };
 
 
-          validationParameters = new System.IdentityModel.Tokens.TokenValidationParameters
+          validationParameters = new Microsoft.IdentityModel.Tokens.TokenValidationParameters
           {
             ValidateActor = false, // check the profile ID
                                                     
@@ -290,20 +290,20 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
                                                     
             ValidateIssuerSigningKey = true,
             RequireSignedTokens = true,
-            CertificateValidator = System.IdentityModel.Selectors.X509CertificateValidator.None,
+            // Signing certificates are not chain-validated (the 4.x CertificateValidator = X509CertificateValidator.None; 6.x has no such setting).
                                                     
-            IssuerSigningKeyResolver = new System.IdentityModel.Tokens.IssuerSigningKeyResolver((s, securityToken, identifier, parameters) =>
+            IssuerSigningKeyResolver = new Microsoft.IdentityModel.Tokens.IssuerSigningKeyResolver((s, securityToken, identifier, parameters) =>
                                                       {
-                                                        foreach (System.IdentityModel.Tokens.SecurityKeyIdentifierClause keyClause in identifier)                                                        
+                                                        foreach (string keyClause in new string[] { identifier })                                                        
                                                         {
                                                           // NotNull guards a clause with no Id before
                                                           // upper-casing, so the certificate lookup runs
                                                           // instead of throwing.
-                                                          string                                                                                                                                                                 idUpper = keyClause.Id.NotNull().ToUpper();
+                                                          string                                                                                                                                                                 idUpper = keyClause.NotNull().ToUpper();
                                                           System.Security.Cryptography.X509Certificates.X509Certificate2                                                                                                         certificate = certificates[idUpper];
                                                           if (certificate != null)                                                        
                                                           {
-                                                            return new System.IdentityModel.Tokens.X509SecurityKey(certificate);
+                                                            return new Microsoft.IdentityModel.Tokens.SecurityKey[] { new Microsoft.IdentityModel.Tokens.X509SecurityKey(certificate) };
                                                           }
                                                         }
                                                         
@@ -317,7 +317,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
                   
           try
           {
-            if (tokenReader.ValidateToken(idTokenString, validationParameters, out validatedToken) == null || !(validatedToken is System.IdentityModel.Tokens.JwtSecurityToken))
+            if (tokenReader.ValidateToken(idTokenString, validationParameters, out validatedToken) == null || !(validatedToken is System.IdentityModel.Tokens.Jwt.JwtSecurityToken))
             {
               return ierror.UserError(context, "Could not validate Azure ID.");
             }
@@ -329,7 +329,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
           }
         }
 
-        System.IdentityModel.Tokens.JwtSecurityToken                    token = validatedToken as System.IdentityModel.Tokens.JwtSecurityToken;
+        System.IdentityModel.Tokens.Jwt.JwtSecurityToken                    token = validatedToken as System.IdentityModel.Tokens.Jwt.JwtSecurityToken;
 
         // Contact property definitions must be current before their first and last name property
         // IDs are read.

@@ -3,9 +3,10 @@ using System.Collections.Generic;
 using System.Text;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.Shared.iService.Objects.Action;
+using static SolriVan.Shared.iService.Objects.Action;
 using Properties = SolriVan.Shared.iService.Objects.Properties;
 using SolriVan.Shared.iService.Objects.FormMaker;
+using Sample;
 
 namespace SolriVan.Shared.iService.Objects.ActionSteps
 {

@@ -14,6 +14,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
   public class Note : Base, Action.IActionStep
   {
     #region Static
+    const string nameSpace = "SolriVan.Shared.iService.Objects.ActionSteps";
     public static string memberName = "note";
     public static string stepParam = "note";
     public static string ngActionStepPartial =
@@ -213,7 +214,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
           return true;
 
 
-        AgentEmail.AgentEmailCreateDetails createDetails = new AgentEmail.AgentEmailCreateDetails();
+        Objects.AgentEmail.AgentEmailCreateDetails createDetails = new Objects.AgentEmail.AgentEmailCreateDetails();
         // The JSON details are applied first, and each single field below overwrites only what it
         // sets, so a filled-in form field takes precedence over the JSON.
         if(CompareID.NotEmpty(fullDetails) && !Forms.FormInputFinalizeObj(fullDetails, inputs, results, ref createDetails, ierror, context))
@@ -296,9 +297,9 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
 
         // An action named in the JSON details overrides the checkbox; this also changes the stored
         // step field for this instance.
-        if(createDetails.action == AgentEmail.AgentEmailAction.NOTE_PUBLIC)
+        if(createDetails.action == Objects.AgentEmail.AgentEmailAction.NOTE_PUBLIC)
           isPublic = true;
-        if(createDetails.action == AgentEmail.AgentEmailAction.NOTE_PRIVATE)
+        if(createDetails.action == Objects.AgentEmail.AgentEmailAction.NOTE_PRIVATE)
           isPublic = false;
 
         // A description code passed in by the caller is kept; only a missing one is chosen from
@@ -362,7 +363,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
           int open = 0;
           if(!context.connection.CheckRefresh(ierror, context, context.tenant.statuses, context.tenant.descriptionCodes))
             return false;
-          if(!Procedures.iServiceInteractionsCasesIsOpen.SingleResult(context.connection, threadID, context.tenant.statuses.statusUnassigned, context.tenant.statuses.statusQueued, null, ref open, ierror, context))
+          if(!Procedures.iServiceInteractionsCasesIsOpen.SingleResult(context.connection, threadID, CompareID.StringID(context.tenant.statuses.statusUnassigned), CompareID.StringID(context.tenant.statuses.statusQueued), null, ref open, ierror, context))
             return false;
           if(open > 0)
             createThread = false;

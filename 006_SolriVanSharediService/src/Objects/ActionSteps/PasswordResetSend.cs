@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using SolriVan.Shared;
-using SolriVan.Data;
-using SolriVan.Objects;
 using Sample;
 
 namespace SolriVan.Shared.iService.Objects.ActionSteps

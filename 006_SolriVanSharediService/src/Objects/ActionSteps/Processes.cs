@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using AccessRights;
+using static SolriVan.Shared.iService.Objects.AccessRights;
 using SolriVan;
 using SolriVan.Shared.iService.Objects.ActionSteps;
 using Sample;
@@ -166,7 +166,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         // entries.
         if (!Forms.FormInputFinalizeObj<List<Item>> (itemsField, inputs, results, ref items, ierror, context)) return false;
 
-        Tenants.Master iServiceTenantMaster = context.tenant.master;
+        Master iServiceTenantMaster = context.tenant.master;
 
         Shared.Database.Connection connection = null;
         if (!iServiceTenantMaster.GetConnection(ref connection, ierror, context)) return false;

@@ -1,7 +1,6 @@
 using SolriVan.Shared.Database;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
 using SolriVan.Shared.iService.Objects.FormMaker;
-using SolriVan.Shared.iService.Objects.OneOnOne;
 using Sample;
 using System;
 using System.Collections.Generic;

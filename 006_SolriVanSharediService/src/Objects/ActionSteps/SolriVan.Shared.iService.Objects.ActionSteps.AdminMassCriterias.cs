@@ -9,7 +9,6 @@ using SolriVan;
 using SolriVan.Shared;
 using SolriVan.Shared.iService.Objects;
 
-using Action = SolriVan.Shared.iService.Objects.ActionSteps.Action;
 
 // STEP
 // ==================================

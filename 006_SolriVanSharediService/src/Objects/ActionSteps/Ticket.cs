@@ -259,7 +259,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
 
         Contact callingContact = null;
 
-        if (!SolriVan.Shared.iService.Objects.ActionSteps.Base.EvaluateContact(ticketInteraction.contactID, ticketInteraction.contactID, "Contact", ref callingContact,
+        if (!EvaluateContact(ticketInteraction.contactID, ticketInteraction.contactID, "Contact", ref callingContact,
                                                                                 ierror, context))
           return (false);  // infrastructure error
 
@@ -374,7 +374,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
           // The assignee is checked only when an ID was given. The resolved contact is not passed
           // on; CreateTicket validates the ID again itself.
           if ((ticketInteraction.assignToAgentID != null)
-              && (!SolriVan.Shared.iService.Objects.ActionSteps.Base.EvaluateContact(ticketInteraction.assignToAgentID, ticketInteraction.assignToAgentID,
+              && (!EvaluateContact(ticketInteraction.assignToAgentID, ticketInteraction.assignToAgentID,
                                                                                      "Assign To Agent", ref assignTo, ierror, context)))
             return (false);  // infrastructure error
 

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using SolriVan;
 
 using Sample;
+using Regex = System.Text.RegularExpressions.Regex;
 using SolriVan.Shared.iService.Objects.FormMaker;
 using SolriVan.Shared.iService.Database;
 
@@ -43,19 +44,19 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         return ierror.ExceptionError(context, exec);
       }
     }
-    public bool Decode(String encoded, IError ierror, Context caller)
+    public bool Decode(string encoded, IError ierror, Context caller)
     {
       Context context = new Context(caller, ref nameDecode);
       try
       {
-        var names = new List<String>();
-        var values = new List<String>();
+        var names = new List<string>();
+        var values = new List<string>();
         Base.Decode(encoded, names, values);
         // Unknown names are ignored, and a name that repeats takes its last value.
         for(int i = 0, end = names.Count; i < end; ++i)
         {
-          String name = names[i];
-          String value = values[i];
+          string name = names[i];
+          string value = values[i];
 
           if(Compare.Comp(name, "propertyID"))
           {
@@ -82,7 +83,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
       }
     }
 
-    public bool Execute(SolriVan.Shared.iService.Objects.FormMaker.Block block, String descriptionCode, IError ierror, Context caller)
+    public bool Execute(SolriVan.Shared.iService.Objects.FormMaker.Block block, string descriptionCode, IError ierror, Context caller)
     {
       Context context = new Context(caller, ref nameExecute, "Set Interaction Property");
       try
@@ -102,8 +103,8 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         {
           return true;
         }
-        String value = this.value;
-        String description = this.description;
+        string value = this.value;
+        string description = this.description;
 
         if(!GetValue(block, this.value, ref value, ierror, context))
         {
@@ -209,7 +210,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
     private static string nameExecute = "Execute";
     
     private static string nameGetValue = "GetValue";
-    private bool GetValue(SolriVan.Shared.iService.Objects.FormMaker.Block block, String defValue, ref String value, IError ierror, Context caller)
+    private bool GetValue(SolriVan.Shared.iService.Objects.FormMaker.Block block, string defValue, ref string value, IError ierror, Context caller)
     {
       Context context = new Context(caller, ref nameGetValue);
       try
@@ -227,7 +228,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         {
           // The key may be a group name or a digit string; a named group is tried first, then a
           // numeric index, then an empty string.
-          String k = m.Groups[1].Value;
+          string k = m.Groups[1].Value;
           m = block.GetLocal<Match>();
           // The regex Match stored in the block is read here without a null check; a missing Match
           // would throw and be reported through ExceptionError.
@@ -401,9 +402,9 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
     /// </summary>
     public class ActionsActionInteractionPropertySet
     {
-      public String propertyID;
-      public String value;
-      public String description;
+      public string propertyID;
+      public string value;
+      public string description;
       public bool doAdd;
 
       public bool Wrap(InteractionPropertySet step, IError ierror, Context context)
@@ -450,7 +451,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         }
       }
     }
-    static public String ngActionStepPartial = @"
+    static public string ngActionStepPartial = @"
   <script type=""text/ng-template"" id=""interactionPropertySet.html"">
     <div class=""row formstep box-bg-white action-step-interactionpropertyset"" ng-controller=""ControllerStepInteractionPropertySet"">
       <div class=""col-md-12"">
@@ -471,7 +472,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
     public class DateMMMDDYY
     {
       public static Regex dateMMMDDYY = new Regex(@"(?<m>Jan|Feb|Mar|Apr|May|Jun|Jul|Aug|Sep|Oct|Nov|Dec)-(?<d>\d\d)-(?<y>\d\d)", RegexOptions.IgnoreCase);
-      public static bool TryParse(String value, ref DateTime date)
+      public static bool TryParse(string value, ref DateTime date)
       {
         try
         {
@@ -481,7 +482,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
             // The month is normalised to title case, for example "jAN" becomes "Jan", so it
             // matches the names below. Only these twelve can match the regex, so the fallback to
             // 12 means "Dec".
-            String leftmonth = m.Groups["m"].Value.Substring(0, 1).ToUpperInvariant() + m.Groups["m"].Value.Substring(1).ToLowerInvariant();
+            string leftmonth = m.Groups["m"].Value.Substring(0, 1).ToUpperInvariant() + m.Groups["m"].Value.Substring(1).ToLowerInvariant();
             int month = (
                 leftmonth.CompareTo("Jan") == 0 ? 1 :
                 leftmonth.CompareTo("Feb") == 0 ? 2 :
@@ -495,13 +496,13 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
                 leftmonth.CompareTo("Oct") == 0 ? 10 :
                 leftmonth.CompareTo("Nov") == 0 ? 11 :
                 12);
-            String leftday = m.Groups["d"].Value;
+            string leftday = m.Groups["d"].Value;
             int day = 0;
             if(!int.TryParse(leftday, out day))
             {
               return false;
             }
-            String leftyear = m.Groups["y"].Value;
+            string leftyear = m.Groups["y"].Value;
             int year = 0;
             if(!int.TryParse(leftyear, out year))
             {
@@ -560,18 +561,18 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         return ierror.ExceptionError(context, exec);
       }
     }
-    public bool Decode(String encoded, IError ierror, Context caller)
+    public bool Decode(string encoded, IError ierror, Context caller)
     {
       Context context = new Context(caller, ref nameDecode);
       try
       {
-        var names = new List<String>();
-        var values = new List<String>();
+        var names = new List<string>();
+        var values = new List<string>();
         Base.Decode(encoded, names, values);
         for(int i = 0, end = names.Count; i < end; ++i)
         {
-          String name = names[i];
-          String value = values[i];
+          string name = names[i];
+          string value = values[i];
 
           if(Compare.Comp(name, "interactionID"))
           {
@@ -597,14 +598,14 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
     private static string nameEncode = "Encode";
     private static string nameDecode = "Decode";
     private static string nameExecute = "Execute";
-    public bool Execute(SolriVan.Shared.iService.Objects.FormMaker.Block block, String descriptionCode, IError ierror, Context caller)
+    public bool Execute(SolriVan.Shared.iService.Objects.FormMaker.Block block, string descriptionCode, IError ierror, Context caller)
     {
       Context context = new Context(caller, ref nameExecute, "History Set Property");
       try
       {
         Tenant tenant = context.tenant;
-        StringTable<String> results = block.MakeValue<StringTable<String>>("results");
-        StringTable<String> inputs = block.MakeValue<StringTable<String>>("inputs");
+        StringTable<string> results = block.MakeValue<StringTable<string>>("results");
+        StringTable<string> inputs = block.MakeValue<StringTable<string>>("inputs");
         Contact agent = block.GetLocal<Contact>("callingAgent");
         AccessRights.Right.List accessRights = block.MakeValue<AccessRights.Right.List>("accessRights");
         StringSet accessibleSegmentIDs = block.MakeValue<StringSet>("accessibleSegmentIDs");
@@ -749,9 +750,9 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
     private static string nameValidate = "Validate";
     public class ActionsActionInteractionHistoryProperties
     {
-      public String interactionID;
-      public String propertyValue;
-      public String caseValue;
+      public string interactionID;
+      public string propertyValue;
+      public string caseValue;
 
       public bool Wrap(InteractionHistoryProperties step, IError ierror, Context context)
       {
@@ -784,7 +785,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         }
       }
     }
-    static public String ngActionStepPartial = @"
+    static public string ngActionStepPartial = @"
   <script type=""text/ng-template"" id=""interactionHistoryProperties.html"">
     <div class=""row formstep box-bg-white action-step-interaction-history-properties"" ng-controller=""ControllerStep"">
       <div class=""col-md-12"">
@@ -822,7 +823,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         return ierror.ExceptionError(context, exec);
       }
     }
-    public bool Decode(String encoded, IError ierror, Context caller)
+    public bool Decode(string encoded, IError ierror, Context caller)
     {
       Context context = new Context(caller, ref nameDecode);
       // This step has no parameters, so decoding has nothing to read.
@@ -836,7 +837,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
       }
     }
 
-    public bool Execute(SolriVan.Shared.iService.Objects.FormMaker.Block block, String descriptionCode, IError ierror, Context caller)
+    public bool Execute(SolriVan.Shared.iService.Objects.FormMaker.Block block, string descriptionCode, IError ierror, Context caller)
     {
       Context context = new Context(caller, ref nameExecute, "Resolve Interaction");
       try
@@ -868,7 +869,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
     private static string nameExecute = "Execute";
     
     private static string nameDoInteractions = "DoInteractions";
-    private bool DoInteractions(InteractionSearch.Row.List interactions, Contact agent, String descriptionCode, IError ierror, Context caller)
+    private bool DoInteractions(InteractionSearch.Row.List interactions, Contact agent, string descriptionCode, IError ierror, Context caller)
     {
       Context context = new Context(caller, ref nameDoInteractions);
       try
@@ -894,7 +895,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
     }
     
     private static string nameDoInteraction = "DoInteraction";
-    private bool DoInteraction(Interaction interaction, Contact agent, String descriptionCode, IError ierror, Context caller)
+    private bool DoInteraction(Interaction interaction, Contact agent, string descriptionCode, IError ierror, Context caller)
     {
       Context context = new Context(caller, ref nameDoInteraction, "Interaction " + interaction.interactionID);
       try
@@ -944,7 +945,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
       }
     }
 
-    static public String ngActionStepPartial = @"
+    static public string ngActionStepPartial = @"
   <script type=""text/ng-template"" id=""interactionResolve.html"">
     <div class=""row formstep box-bg-white action-step-interactionresolve"" ng-controller=""ControllerStep"">
       <div class=""col-md-12"">

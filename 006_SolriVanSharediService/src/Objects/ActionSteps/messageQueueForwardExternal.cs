@@ -8,7 +8,6 @@ using SolriVan.Shared.iService.Objects;
 using SolriVan.Shared.iService.Objects.ActionSteps;            // this file
 using Data = SolriVan.Shared.iService.Objects;                 // so all data objects can be references as Data.XXX
 using SolriVan.Shared.iService.Objects.FormMaker;
-using SolriVan.Shared.Model;
 
 namespace SolriVan.Shared.iService.Objects.ActionSteps
 {

@@ -2,19 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Data.SqlTypes;
-using MailBee;
-using MailBee.Mime;
-using MailBee.SmtpMail;
 using System.Web;
 using System.Web.Routing;
 using System.Xml;
 using System.Xml.Serialization;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService.Database;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
 using System.Text.RegularExpressions;
 using SolriVan.Shared.iService.Objects.FormMaker;
-using SolriVan.Web;
 
 namespace SolriVan.Shared.iService.Objects.AgentEmail
 {

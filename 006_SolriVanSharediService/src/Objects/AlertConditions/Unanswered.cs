@@ -1,8 +1,9 @@
 using System;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService.Database;
-using SolriVan.Shared.iService.Database.Master;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Master;
+using static SolriVan.Shared.iService.Database.Procedures;
+using Sample;
 
 namespace SolriVan.Shared.iService.Objects.AlertConditions
 {
@@ -68,7 +69,7 @@ namespace SolriVan.Shared.iService.Objects.AlertConditions
                 // before 10:30 count as unanswered.
                 DateTime critical = Time.CurrentTime() - TimeSpan.FromMinutes((double)this.ageMinutes);
 
-                InteractionSearch.SearchParam search = new InteractionSearch.SearchParam(InteractionSearch.SearchParam.SearchType.Full, null);
+                InteractionSearch.SearchParam search = new InteractionSearch.SearchParam(InteractionSearch.SearchParam.SearchType.Full, (Contact)null);
 
                 // All topic parts go into one OR group, so a match in any single topic is enough.
                 var part = new InteractionSearch.SearchParam.OrGroup();

@@ -4,9 +4,7 @@ using System.Text.RegularExpressions;
 using System.Web.Script.Serialization;
 
 using SolriVan;
-using SolriVan.Shared.Database.Defaults;
 using SolriVan.Shared.iService;
-using SolriVan.Shared.iService.FormMaker;
 using SolriVan.Shared.iService.Objects.FormMaker;
 
 namespace SolriVan.Shared.iService.Objects.FormMaker

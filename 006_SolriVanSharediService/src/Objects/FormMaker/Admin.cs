@@ -6,10 +6,9 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Web.Script.Serialization;
 
-using AngleSharp;
 using Sample;
 
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
 
 namespace SolriVan.Shared.iService.Objects.FormMaker {
 	public class AdminMailbox : IRepeat , IValue {
@@ -66,7 +65,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker {
 							sid=block.GetLocal<string>("repeatSegmentID");
 						}
 						else {
-							ArticleList.ParameterString(sid,block,ref sid);
+							ArticleList.ParameterString(sid,block,out sid);
 						}
 						if(!context.tenant.mailboxes.MailboxesIDSorted(sid,ref mailboxIDsSorted,ierror,context)) {
 							return false;

@@ -4,10 +4,9 @@ using SolriVan.Shared;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService;
 using SolriVan.Shared.iService.Database;
-using SolriVan.Shared.iService.Database.Master;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Master;
+using static SolriVan.Shared.iService.Database.Procedures;
 using SolriVan.Shared.iService.Objects.AlertConditions;
-using SolriVan.Shared.iService.Database.Log;
 using System.Text.RegularExpressions;
 using System.Web.Script.Serialization;
 

@@ -5,8 +5,8 @@ using SolriVan.Shared;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService;
 using SolriVan.Shared.iService.Database;
-using SolriVan.Shared.iService.Database.Master;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Master;
+using static SolriVan.Shared.iService.Database.Procedures;
 using System.Text.RegularExpressions;
 using System.Web.Script.Serialization;
 

@@ -7,6 +7,7 @@ using SolriVan;
 using SolriVan.Shared;
 using SolriVan.Shared.Database;
 using Sample;
+using Compare = SolriVan.Compare;
 using static SolriVan.Shared.iService.Objects.FormMaker.Block;
 
 /// <summary>

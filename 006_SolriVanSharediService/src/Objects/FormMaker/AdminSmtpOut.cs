@@ -5,12 +5,12 @@ using SolriVan.Shared;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService;
 using SolriVan.Shared.iService.Database;
-using SolriVan.Shared.iService.Database.Procedures;
-using SolriVan.Shared.iService.Database.Log;
-using SolriVan.Shared.iService.Database.Master;
+using static SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Master;
 using System.Text.RegularExpressions;
 using System.Web.Script.Serialization;
 using System.Xml.Serialization;
+using Sample;
 
 namespace SolriVan.Shared.iService.Objects.FormMaker
 {

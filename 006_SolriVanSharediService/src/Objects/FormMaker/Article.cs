@@ -6,10 +6,8 @@ using System.Web;
 using System.Web.Script.Serialization;
 using SolriVan.Shared;
 using SolriVan.Shared.Database;
-using SolriVan.Shared.Io;
 using SolriVan.Shared.iService;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.Shared.Text;
 
 namespace SolriVan.Shared.iService.Objects.FormMaker
 {
@@ -37,7 +35,7 @@ public class Article: IIf, IValue
 
 			Interaction interaction = source.interaction;
 			// An article the caller has no access to is treated exactly like a missing one.
-			if (source.accessLevel == Block.InteractionAccessLevel.None)
+			if (source.accessLevel == CheckAccess.AccessLevel.None)
 				interaction = null;
 
 			if (interaction == null)
@@ -76,7 +74,7 @@ public class Article: IIf, IValue
 				return false;
 
 			Interaction interaction = source.interaction;
-			if (source.accessLevel == Block.InteractionAccessLevel.None)
+			if (source.accessLevel == CheckAccess.AccessLevel.None)
 				interaction = null;
 
 			if (SolriVan.Compare.Comp(param, "id"))

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using SolriVan.Shared;
 using SolriVan.Shared.Database;
-using SolriVan.Shared.Io;
 using SolriVan.Shared.iService;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.Shared.Text;
 
 namespace SolriVan.Shared.iService.Objects.FormMaker
 {
@@ -36,7 +34,7 @@ public class ArticleList: IRepeat, IIf, IValue
 	/// Resolves input through form inputs first, then results; if neither has it, the literal text
 	/// is used as the value.
 	/// </summary>
-	public static void ParameterString(string input, Block block, ref string value)
+	public static void ParameterString(string input, Block block, out string value)
 	{
 		Sample.StringTable<string> inputs = block.MakeValue<Sample.StringTable<string>>("inputs");
 		Sample.StringTable<string> results = block.MakeValue<Sample.StringTable<string>>("results");
@@ -187,7 +185,7 @@ public class ArticleList: IRepeat, IIf, IValue
 			string topicSource = match.Groups[matchGroupName].Value.Trim();
 			if (!SolriVan.Compare.Empty(topicSource))
 			{
-				ParameterString(topicSource, block, ref topicID);
+				ParameterString(topicSource, block, out topicID);
 				int n = 0;
 				if (!int.TryParse(topicID, out n))
 					topicID = null;

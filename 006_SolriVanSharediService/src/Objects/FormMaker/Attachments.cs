@@ -2,10 +2,8 @@ using System;
 using System.Text.RegularExpressions;
 using SolriVan.Shared;
 using SolriVan.Shared.Database;
-using SolriVan.Shared.Io;
 using SolriVan.Shared.iService;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.Shared.Text;
 
 namespace SolriVan.Shared.iService.Objects.FormMaker
 {

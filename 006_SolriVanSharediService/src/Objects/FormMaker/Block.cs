@@ -106,6 +106,14 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 		}
 		
 		/// <summary>
+		/// Like MakeValue(name), matching by type alone; a new instance is stored without a name.
+		/// </summary>
+		public T MakeValue<T>() where T : class, new()
+		{
+			return MakeValue<T>(null);
+		}
+		
+		/// <summary>
 		/// Like MakeValue, but a newly created instance goes on the root so all blocks share it.
 		/// </summary>
 		public T MakeGlobal<T>(string name) where T : class, new()
@@ -178,7 +186,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 					if (interactionID != null)
 					{
 						Interaction interaction = null;
-						if (!context.tenant.interactions.LookForInteraction(interactionID, out interaction, ierror, context))
+						if (!context.tenant.interactions.LookForInteraction(interactionID, ref interaction, ierror, context))
 							return false;
 						if (interaction != null && interaction.Customer != null)
 						{
@@ -251,7 +259,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 					// Nothing to load is success, not an error; callers must check contact for
 					// null.
 					if (cID == null) return true;
-					if (!context.tenant.contacts.LookForContact(cID, out contact, ierror, context))
+					if (!context.tenant.contacts.LookForContact(cID, ref contact, ierror, context))
 						return false;
 					return true;
 				}
@@ -288,7 +296,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 					ArticleList.ParameterString(pidID, this, out pidID);
 					if (!IntStringID.Validate(pidID)) pidID = "";
 					Interaction interaction = null;
-					if (!context.tenant.interactions.LookForInteraction(pidID, out interaction, ierror, context))
+					if (!context.tenant.interactions.LookForInteraction(pidID, ref interaction, ierror, context))
 						return false;
 					// An unknown ID is not an error: the call succeeds and the source stays empty.
 					if (interaction == null)
@@ -296,7 +304,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 					// Fetched before the access check because the message-queue branch below needs
 					// it; MakeValue creates an empty list on this block if none exists yet.
 					AccessRights.Right.List accessRights = MakeValue<AccessRights.Right.List>("accessRights");
-					if (!CheckAccess.ToInteraction(this, interaction, out source.accessLevel, ierror, context))
+					if (!CheckAccess.ToInteraction(this, interaction, ref source.accessLevel, ierror, context))
 						return false;
 					
 					// store
@@ -315,11 +323,11 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 							        : "";
 							// An empty pidID here, from a row with no parent or thread, goes to
 							// the lookup as is; a null interaction then ends the call as success.
-							if (!context.tenant.interactions.LookForInteraction(pidID, out interaction, ierror, context))
+							if (!context.tenant.interactions.LookForInteraction(pidID, ref interaction, ierror, context))
 								return false;
 							if (interaction == null)
 								return true;
-							if (!CheckAccess.ToInteraction(this, interaction, out source.accessLevel, ierror, context))
+							if (!CheckAccess.ToInteraction(this, interaction, ref source.accessLevel, ierror, context))
 								return false;
 							// A customer-level result on the redirected interaction ends the call
 							// with nothing stored, even though the first interaction was
@@ -339,7 +347,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 							        : CompareID.SameID(parentThreadID, "threadID")
 							        ? interaction.threadID
 							        : "";
-							if (!context.tenant.interactions.LookForInteraction(pidID, out interaction, ierror, context))
+							if (!context.tenant.interactions.LookForInteraction(pidID, ref interaction, ierror, context))
 								return false;
 							if (interaction == null)
 								return true;
@@ -428,9 +436,9 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 					else if (interactionList   != null) iid = interactionList.id;
 					else if (historyRow        != null) iid = historyRow.interactionID;
 					if (iid == null) return true;
-					if (!context.tenant.interactions.LookForInteraction(iid, out interaction, ierror, context))
+					if (!context.tenant.interactions.LookForInteraction(iid, ref interaction, ierror, context))
 						return false;
-					if (interaction != null && !CheckAccess.ToInteraction(block, interaction, out accessLevel, ierror, context))
+					if (interaction != null && !CheckAccess.ToInteraction(block, interaction, ref accessLevel, ierror, context))
 						return false;
 					return true;
 				}
@@ -786,7 +794,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 					else if (interactionList   != null) tID = interactionList.topicID;
 					else if (superviseTopic    != null) tID = superviseTopic.topicID;
 					if (tID == null) return true;
-					if (!context.tenant.topics.LookForTopic(tID, out topic, ierror, context))
+					if (!context.tenant.topics.LookForTopic(tID, ref topic, ierror, context))
 						return false;
 					return true;
 				}
@@ -861,7 +869,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 					else if (serviceResult != null) fID = serviceResult.formID;
 					if (fID == null) return true;
 					// The extra true argument is passed to LookForForm on every load.
-					if (!context.tenant.forms.LookForForm(fID, true, out form, ierror, context))
+					if (!context.tenant.forms.LookForForm(fID, true, ref form, ierror, context))
 						return false;
 					return true;
 				}
@@ -923,7 +931,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 					string wID = null;
 					if (websiteID != null) wID = websiteID;
 					if (wID == null) return true;
-					if (!context.tenant.websites.LookForWebsite(wID, out website, ierror, context))
+					if (!context.tenant.websites.LookForWebsite(wID, ref website, ierror, context))
 						return false;
 					return true;
 				}
@@ -1108,7 +1116,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 					string uID = null;
 					if (usertypeID != null) uID = usertypeID;
 					if (uID == null) return true;
-					if (!context.tenant.contactTypes.LookForContactType(uID, out usertype, ierror, context))
+					if (!context.tenant.contactTypes.LookForContactType(uID, ref usertype, ierror, context))
 						return false;
 					return true;
 				}
@@ -1166,7 +1174,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 					string lID = null;
 					if (listID != null) lID = listID;
 					if (lID == null) return true;
-					if (!context.tenant.lists.LookForList(lID, out list, ierror, context))
+					if (!context.tenant.lists.LookForList(lID, ref list, ierror, context))
 						return false;
 					return true;
 				}
@@ -1290,11 +1298,11 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 				Context context = new Context(caller, ref nameCanRead);
 				try
 				{
-					string segmentID;
-					if (!context.tenant.stockResponses.GetStockResponseSegmentID(stockID, out segmentID, ierror, context))
+					string segmentID = null;
+					if (!context.tenant.stockResponses.GetStockResponseSegmentID(stockID, ref segmentID, ierror, context))
 						return false;
-					string ownerID;
-					if (!context.tenant.stockResponses.GetStockResponseOwnerID(stockID, out ownerID, ierror, context))
+					string ownerID = null;
+					if (!context.tenant.stockResponses.GetStockResponseOwnerID(stockID, ref ownerID, ierror, context))
 						return false;
 					Contact callingAgent = block.GetLocal<Contact>("callingAgent");
 					AccessRights.Right.List accessRights = block.MakeValue<AccessRights.Right.List>("accessRights");
@@ -1326,7 +1334,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 					string sID = null;
 					if (stockID != null) sID = stockID;
 					if (sID == null) return true;
-					if (!context.tenant.stockResponses.LookForStockResponse(sID, out stock, ierror, context))
+					if (!context.tenant.stockResponses.LookForStockResponse(sID, ref stock, ierror, context))
 						return false;
 					return true;
 				}
@@ -1397,7 +1405,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 					if      (segmentID       != null) sID = segmentID;
 					else if (repeatSegmentID != null) sID = repeatSegmentID;
 					if (sID == null) return true;
-					if (!context.tenant.segments.LookForSegment(sID, out segment, ierror, context))
+					if (!context.tenant.segments.LookForSegment(sID, ref segment, ierror, context))
 						return false;
 					return true;
 				}
@@ -1456,7 +1464,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 					if      (servicelevelID     != null) sID = servicelevelID;
 					else if (repeatServicelevel != null) sID = repeatServicelevel.serviceLevelID;
 					if (sID == null) return true;
-					if (!context.tenant.serviceLevels.LookForServicelevel(sID, out servicelevel, ierror, context))
+					if (!context.tenant.serviceLevels.LookForServicelevel(sID, ref servicelevel, ierror, context))
 						return false;
 					return true;
 				}
@@ -1519,7 +1527,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 					if      (departmentID       != null) dID = departmentID;
 					else if (repeatDepartmentID != null) dID = repeatDepartmentID;
 					if (dID == null) return true;
-					if (!context.tenant.departments.LookForDepartment(dID, out department, ierror, context))
+					if (!context.tenant.departments.LookForDepartment(dID, ref department, ierror, context))
 						return false;
 					return true;
 				}
@@ -1590,7 +1598,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 					if      (masslistID       != null) mID = masslistID;
 					else if (repeatMasslistID != null) mID = repeatMasslistID;
 					if (mID == null) return true;
-					if (!context.tenant.massMailing.LookForMassList(mID, out masslist, ierror, context))
+					if (!context.tenant.massMailing.LookForMassList(mID, ref masslist, ierror, context))
 						return false;
 					return true;
 				}
@@ -1657,7 +1665,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 					if      (massmessageID       != null) mID = massmessageID;
 					else if (repeatMassmessageID != null) mID = repeatMassmessageID;
 					if (mID == null) return true;
-					if (!context.tenant.massMailing.LookForMassMessage(mID, out massmessage, ierror, context))
+					if (!context.tenant.massMailing.LookForMassMessage(mID, ref massmessage, ierror, context))
 						return false;
 					return true;
 				}
@@ -1724,7 +1732,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 					if      (massmailingID       != null) mID = massmailingID;
 					else if (repeatMassmailingID != null) mID = repeatMassmailingID;
 					if (mID == null) return true;
-					if (!context.tenant.massMailing.LookForMassMailing(mID, out massmailing, ierror, context))
+					if (!context.tenant.massMailing.LookForMassMailing(mID, ref massmailing, ierror, context))
 						return false;
 					return true;
 				}
@@ -1791,7 +1799,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 					if      (masscriteriaID       != null) mID = masscriteriaID;
 					else if (repeatMasscriteriaID != null) mID = repeatMasscriteriaID;
 					if (mID == null) return true;
-					if (!context.tenant.massMailing.LookForMassCriteria(mID, out masscriteria, ierror, context))
+					if (!context.tenant.massMailing.LookForMassCriteria(mID, ref masscriteria, ierror, context))
 						return false;
 					return true;
 				}
@@ -1858,7 +1866,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 					if      (masscampaignID       != null) mID = masscampaignID;
 					else if (repeatMasscampaignID != null) mID = repeatMasscampaignID;
 					if (mID == null) return true;
-					if (!context.tenant.massMailing.LookForMassCampaign(mID, out masscampaign, ierror, context))
+					if (!context.tenant.massMailing.LookForMassCampaign(mID, ref masscampaign, ierror, context))
 						return false;
 					return true;
 				}
@@ -1926,7 +1934,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 					if      (mailboxID       != null) mID = mailboxID;
 					else if (repeatMailboxID != null) mID = repeatMailboxID;
 					if (mID == null) return true;
-					if (!context.tenant.mailboxes.LookForMailbox(mID, out mailbox, ierror, context))
+					if (!context.tenant.mailboxes.LookForMailbox(mID, ref mailbox, ierror, context))
 						return false;
 					return true;
 				}
@@ -1995,7 +2003,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 					if      (filterID       != null) fID = filterID;
 					else if (repeatFilterID != null) fID = repeatFilterID;
 					if (fID == null) return true;
-					if (!context.tenant.filters.LookForFilter(fID, out filter, ierror, context))
+					if (!context.tenant.filters.LookForFilter(fID, ref filter, ierror, context))
 						return false;
 					return true;
 				}

@@ -6,6 +6,8 @@ using SolriVan;
 using SolriVan.Shared;
 using SolriVan.Shared.Database;
 using Sample;
+using Compare = SolriVan.Compare;
+using Contact = SolriVan.Shared.iService.Objects.Contact;
 using static SolriVan.Shared.iService.Objects.FormMaker.Block;
 
 /// <summary>
@@ -42,7 +44,7 @@ public class Chat :IIf, IRepeat
                if (answerTopic!=null)
                   topicID=answerTopic.topicID;
                 else if (topicParam.Length>0)
-                  ArticleList.ParameterString(topicParam,block,ref topicID);
+                  ArticleList.ParameterString(topicParam,block,out topicID);
                // The counter is written back after each increment so the next call sees the new
                // count.
                timesAvailableCalled++;

@@ -6,6 +6,8 @@ using System.Text.RegularExpressions;
 using SolriVan;
 using SolriVan.Shared.Database;
 using Sample;
+using Compare = SolriVan.Compare;
+using Contact = SolriVan.Shared.iService.Objects.Contact;
 using static InteractionSearch;
 using static SolriVan.Shared.iService.Objects.FormMaker.Block;
 

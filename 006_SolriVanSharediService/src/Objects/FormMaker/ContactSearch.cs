@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using System.Text.RegularExpressions;
 using System.Web.UI;
 
-using AccessRights;
+using static SolriVan.Shared.iService.Objects.AccessRights;
 using Sample;
 
 using CompareID = SolriVan.CompareID;
@@ -52,7 +52,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
                 string Pparams = null;
                 ArticleList.ParameterString(
                     Pfields, block,
-                    ref Pparams);
+                    out Pparams);
 
                 // Results are cached per parameter string in the block's "messageSearches" table,
                 // so a loop and a count using the same parameters run the search only once.

@@ -8,12 +8,13 @@ using System.Web;
 using SolriVan;
 using SolriVan.Shared;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.Shared.iService.Objects.Website;
-using SolriVan.Shared.iService.Objects.Messaging;
+using static SolriVan.Shared.iService.Objects.Website;
 using SolriVan.Shared.iService.Objects.MyAccount;
 using SolriVan.Shared.iService.Database;
 using SolriVan.Shared.Database;
+using Procedures = SolriVan.Shared.iService.Database.Procedures;
 using Sample;
+using Pointer = Sample.Pointer;
 
 namespace SolriVan.Shared.iService.Objects.FormMaker
 {
@@ -707,7 +708,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 
                     FormRenderData renderData = block.GetLocal<FormRenderData>("renderData");
 
-                    StockResponse stock = null;
+                    Objects.StockResponse stock = null;
                     if (!GetStockResponse(block, stockID, stockName, ref stock, ierror, context))
                         return false;
                     // Stock replies use the same recursion guard as includes, keyed by
@@ -734,7 +735,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
         }
 
         private static string nameGetStockResponse = "SolriVan.Shared.Objects.FormMaker.FormMaker.GetStockResponse";
-        private bool GetStockResponse(Block block, string stockID, string stockName, ref StockResponse stock, IError ierror, Context caller)
+        private bool GetStockResponse(Block block, string stockID, string stockName, ref Objects.StockResponse stock, IError ierror, Context caller)
         {
             Context context = new Context(caller, ref nameGetStockResponse);
             try

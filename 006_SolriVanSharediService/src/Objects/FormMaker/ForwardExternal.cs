@@ -40,14 +40,14 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
                     if (searchRow != null)
                     {
                         if (!context.tenant.interactions.LookForInteraction(
-                            searchRow.interactionID, out question, ierror, context))
+                            searchRow.interactionID, ref question, ierror, context))
                             return false;
                     }
                     if (question != null)
                     {
                         if (!Database.Procedures.iServiceInteractionsForwardExternalGet.SingleOrNoResultString(
                                 context.connection, CompareID.StringID(question),
-                                out forwardGuid, ierror, context))
+                                ref forwardGuid, ierror, context))
                             return false;
                     }
                 }
@@ -101,7 +101,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
                         return true;
                     
                     string comment = null;
-                    if (!answer.composition.GetPrivateNote(out comment, ierror, context))
+                    if (!answer.composition.GetPrivateNote(ref comment, ierror, context))
                         return false;
                     value = parent.EncodePlain(comment);
 

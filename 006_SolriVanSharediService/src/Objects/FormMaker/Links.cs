@@ -47,7 +47,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
             try
             {
                 Website newWebsite = null;
-                if (!context.tenant.websites.LoadWebsite(websiteID, out newWebsite, ierror, context))
+                if (!context.tenant.websites.LoadWebsite(websiteID, ref newWebsite, ierror, context))
                     return false;
 
                 urlMailViewed = newWebsite.rootUrl + "images/blank.gif";
@@ -211,7 +211,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
                             CompareID.StringID(interaction),
                             link.name, link.destUrl,
                             link.salt, Magic.GetMagic(),
-                            out link.linkID,
+                            ref link.linkID,
                             ierror, context))
                             return false;
                     }
@@ -227,9 +227,9 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
                     if (encodedUrlFormat == null)
                     {
                         Website website = null;
-                        if (!context.tenant.websites.LoadWebsite(websiteID, out website, ierror, context))
+                        if (!context.tenant.websites.LoadWebsite(websiteID, ref website, ierror, context))
                             return false;
-                        if (!Websites.GetUrlLink(website, out encodedUrlFormat, ierror, context))
+                        if (!Websites.GetUrlLink(website, ref encodedUrlFormat, ierror, context))
                             return false;
                     }
 
@@ -264,7 +264,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
                     // do not allow client to chose a different url for a given linkSalt,linkID,contactID,value
                     //  by using the hash below
                     string hash = null;
-                    if (!Hash.ComputeMD5(hashText, out hash, ierror, context))
+                    if (!Hash.ComputeMD5(hashText, ref hash, ierror, context))
                         return false;
 
                     ierror.Trace(context, "final url");
@@ -277,7 +277,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 
                     // In HTML, "a" matches become anchors, "img" matches and "viewed" links become
                     // images, and anything else gets the bare URL.
-                    if (maker.Encoding == Encoding.html)
+                    if (maker.Encoding == FormMaker.OutputEncoding.Html)
                     {
                         ierror.Trace(context, "final html");
                         // create final html

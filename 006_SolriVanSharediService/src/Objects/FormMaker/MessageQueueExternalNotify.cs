@@ -3,13 +3,7 @@ using FM;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using SolriVan;
-using SolriVan.LocaleProcessor;
-using Webinterface = SolriVan.Webinterface;
-using Cookie = SolriVan.Cookie;
-using ExtensionMethods = SolriVan.ExtensionMethods;
-using TimeOut = SolriVan.TimeOut;
 using SolriVan.Shared.Database;
-using SolriVan.Web;
 
 namespace SolriVan.Shared.iService.Objects.FormMaker
 {

@@ -28,7 +28,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
                 string interactionID = match.Groups["Pid"].Value;
                 // The raw ID may itself be a template parameter and is replaced by its resolved
                 // value.
-                ArticleList.ParameterString(interactionID, block, ref interactionID);
+                ArticleList.ParameterString(interactionID, block, out interactionID);
 
                 // If interaction is forwarded, use the forwarding ID
                 Interaction forwardedTo = null;

@@ -66,7 +66,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
                 ArticleList.ParameterInteger(pagenum, block, ref pageNum);
                 ArticleList.ParameterInteger(perpage, block, ref perPage);
                 ArticleList.ParameterSort(sort, block, ref threadSorts);
-                ArticleList.ParameterString(fields, block, ref fieldsToDisplayJson);
+                ArticleList.ParameterString(fields, block, out fieldsToDisplayJson);
 
                 // Check parameters
                 if (perPage < 1 || perPage > 2500 || pageNum < 0)

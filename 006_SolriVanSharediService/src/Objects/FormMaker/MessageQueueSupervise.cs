@@ -3,11 +3,6 @@ using FM;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using SolriVan;
-using SolriVan.LocaleProcessor;
-using Webinterface = SolriVan.Webinterface;
-using Cookie = SolriVan.Cookie;
-using ExtensionMethods = SolriVan.ExtensionMethods;
-using TimeOut = SolriVan.TimeOut;
 using SolriVan.Shared.Database;
 
 namespace SolriVan.Shared.iService.Objects.FormMaker

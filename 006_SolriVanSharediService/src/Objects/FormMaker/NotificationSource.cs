@@ -48,7 +48,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
                 string id = match != null ? match.Groups["Pid"].Value : "";
                 if (id.Length > 0)
                 {
-                    ArticleList.ParameterString(id, block, ref id);
+                    ArticleList.ParameterString(id, block, out id);
                     // An ID that fails validation becomes empty, not null, so it is still stored
                     // and blocks the fallback search.
                     if (!IntStringID.Validate(id)) id = "";

@@ -52,16 +52,16 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
                     string quoteBody = "";
                     // The quote is taken in the encoding of the output, and stays empty when there
                     // is no question.
-                    if (parent.Encoding == Encoding.html)
+                    if (parent.Encoding == FormMaker.OutputEncoding.Html)
                     {
                         if (question != null
-                                && !question.GetHtmlBodyQuoted(out quoteBody, ierror, context))
+                                && !question.GetHtmlBodyQuoted(ref quoteBody, ierror, context))
                             return false;
                     }
                     else
                     {
                         if (question != null
-                                && !question.GetPlainBodyQuoted(out quoteBody, ierror, context))
+                                && !question.GetPlainBodyQuoted(ref quoteBody, ierror, context))
                             return false;
                     }
 
@@ -70,13 +70,13 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
                     if (Compare.Comp(param, "body"))
                     {
                         value = string.Format(
-                            parent.Encoding == Encoding.html
+                            parent.Encoding == FormMaker.OutputEncoding.Html
                                 ? answerHereHtml : answerHerePlain, guid, quoteBody);
                     }
                     else if (Compare.Comp(param, "bodyatstart"))
                     {
                         value = string.Format(
-                            parent.Encoding == Encoding.html
+                            parent.Encoding == FormMaker.OutputEncoding.Html
                                 ? answerStartHtml : answerStartPlain, guid, quoteBody);
                     }
                     else

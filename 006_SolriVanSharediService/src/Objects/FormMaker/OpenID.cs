@@ -1,5 +1,5 @@
 using SolriVan;
-using SolriVan.Shared.iService.Database.Procedures;
+using static SolriVan.Shared.iService.Database.Procedures;
 using SolriVan.Shared.iService.Objects;
 using System.Security.Cryptography.X509Certificates;
 using System.Net;

@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Web.Script.Serialization;
 using SolriVan;
-using SolriVan.Sample;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService.Objects;
 using SolriVan.Shared.iService.Objects.FormMaker;
+using Sample;
 
 namespace SolriVan.Shared.iService.Objects.FormMaker
 {

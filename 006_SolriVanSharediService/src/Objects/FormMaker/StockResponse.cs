@@ -3,14 +3,8 @@ using FM;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using SolriVan;
-using SolriVan.LocaleProcessor;
-using Webinterface = SolriVan.Webinterface;
-using Cookie = SolriVan.Cookie;
-using ExtensionMethods = SolriVan.ExtensionMethods;
-using TimeOut = SolriVan.TimeOut;
 using System.Linq;
 using SolriVan.Shared.Database;
-using SolriVan.Web;
 
 namespace SolriVan.Shared.iService.Objects.FormMaker
 {
@@ -202,7 +196,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 						return true;
 
 					// The preview is the body reduced to plain text, then HTML-encoded.
-					value = parent.EncodeHtml(iService.Message.CreatePlainBody(stockSource.stock.bodyHtml));
+					value = parent.EncodeHtml(Message.CreatePlainBody(stockSource.stock.bodyHtml));
 				}
 				else if (Compare.Comp(selector, "contactID"))
 				{

@@ -3,11 +3,9 @@ using System.Text.RegularExpressions;
 using System.Web;
 
 using SolriVan.Shared.Database;
-using SolriVan.Shared.iService.Database.Procedures;
-using SolriVan.Shared.iService.Objects.Messages;
+using static SolriVan.Shared.iService.Database.Procedures;
 using SolriVan.Shared.iService.Objects.FormMaker;
 using SolriVan.Shared.iService.Objects.MyAccount;
-using SolriVan.Shared.iService.Objects.ExchangeReconcile;
 
 using Sample;
 
@@ -73,7 +71,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
             {
                 if (assembly.GetName().FullName.IndexOf("SolriVan") > -1)
                 {
-                    value = Reflection.PrettyVersionString(assembly);
+                    value = Sample.Reflection.PrettyVersionString(assembly);
                     // URL encoding is applied only to the version; the other values go through the
                     // form's own encoding.
                     if (match.Groups["urlencode"].Value.Length > 0)

@@ -1,5 +1,4 @@
 using System;
-using SolriVan.Shared.Web.UI;
 
 namespace SolriVan.Shared.iService.Objects.FormMaker
 {
@@ -27,8 +26,8 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
                 string pguid = match.Groups["Pguid"].Value;
                 string pid = match.Groups["Pid"].Value;
 
-                ArticleList.ParameterString(pguid, block, ref pguid);
-                ArticleList.ParameterString(pid, block, ref pid);
+                ArticleList.ParameterString(pguid, block, out pguid);
+                ArticleList.ParameterString(pid, block, out pid);
                 if (pguid.Length > 0)
                 {
                     if (SolriVan.Compare.Comp(pguid, callingPguid))
@@ -37,7 +36,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
                         return true;
                     }
                     // is this chatGUID for one of our current assigned chats?
-                    if (!SolriVan.Shared.iService.InteractionChat.FindChat(block, pguid, ref chat, ierror, context))
+                    if (!SolriVan.Shared.iService.Objects.InteractionChat.FindChat(block, pguid, ref chat, ierror, context))
                         return false;
                     if (chat != null)
                     {
@@ -89,7 +88,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
             {
                 value = "";
                 Tenant tenant = block.GetLocal<Tenant>("tenant");
-                SolriVan.Shared.iService.InteractionChat.ChatMessage repeatChatMessage = block.GetLocal<SolriVan.Shared.iService.InteractionChat.ChatMessage>("repeatChatMessage");
+                SolriVan.Shared.iService.Objects.InteractionChat.ChatMessage repeatChatMessage = block.GetLocal<SolriVan.Shared.iService.Objects.InteractionChat.ChatMessage>("repeatChatMessage");
                 Interaction repeatChatMessageInteraction = block.GetLocal<Interaction>("repeatChatMessageInteraction");
                 SolriVan.Shared.Database.Connection connection = block.GetLocal<SolriVan.Shared.Database.Connection>("connection");
 
@@ -230,7 +229,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
                 {
                     if (repeatChatMessage != null)
                     {
-                        string plain = SolriVan.Shared.iService.Message.CreatePlainBody(repeatChatMessage.messageHtml);
+                        string plain = SolriVan.Shared.Message.CreatePlainBody(repeatChatMessage.messageHtml);
                         if (plain.Length > 30)
                             plain = plain.Substring(0, 30);
                         value = parent.EncodePlain(plain);
@@ -267,9 +266,9 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
                 string repeatprefix = SolriVan.String.TrimOrDefault(block.match.Groups["repeatprefix"].Value.ToLower(), "chat");
                 for (int i = 0, n = chat.chat.messages.Count; i < n; i++)
                 {
-                    SolriVan.Shared.iService.InteractionChat.ChatMessage message = chat.chat.messages[i];
+                    SolriVan.Shared.iService.Objects.InteractionChat.ChatMessage message = chat.chat.messages[i];
                     FormMaker item = new FormMaker(parent, block, repeatprefix, i, n);
-                    block.SetLocal<SolriVan.Shared.iService.InteractionChat.ChatMessage>("repeatChatMessage", message);
+                    block.SetLocal<SolriVan.Shared.iService.Objects.InteractionChat.ChatMessage>("repeatChatMessage", message);
                     block.SetLocal<Interaction>("repeatChatMessageInteraction", chat);
                     string repeatItem = "";
                     if (!item.Evaluate(body, ref repeatItem, ierror, context))
@@ -666,24 +665,24 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 						return false;
 					if ( contactSource.contact == null )
 						return true;
-					System.Collections.Generic.List<SolriVan.Shared.iService.Properties.PropertyLogin> logins = new System.Collections.Generic.List<SolriVan.Shared.iService.Properties.PropertyLogin>();
-					foreach (SolriVan.Shared.iService.Contact.Login login in contactSource.contact.logins.Values)
-						logins.Add(new SolriVan.Shared.iService.Properties.PropertyLogin() { name = login.name, type = login.type });
+					System.Collections.Generic.List<SolriVan.Shared.iService.Objects.Properties.PropertyLogin> logins = new System.Collections.Generic.List<SolriVan.Shared.iService.Objects.Properties.PropertyLogin>();
+					foreach (SolriVan.Shared.iService.Objects.Contact.Login login in contactSource.contact.logins.Values)
+						logins.Add(new SolriVan.Shared.iService.Objects.Properties.PropertyLogin() { name = login.name, type = login.type });
 					value = parent.EncodeJson(new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(logins));
 				}
 				else if ( SolriVan.Compare.Comp( customerparam, "myaccountproperties" ) )
 				{
 					Sample.StringSet accessibleSegmentIDs = block.MakeValue<Sample.StringSet>( "accessibleSegmentIDs" );
-					System.Collections.Generic.List<SolriVan.Shared.iService.Properties.PropertyGroup> groups = new System.Collections.Generic.List<SolriVan.Shared.iService.Properties.PropertyGroup>();
-					if ( !SolriVan.Shared.iService.Properties.CollectProperties( new SolriVan.Shared.iService.Properties.FilterMyAccount( null ), accessibleSegmentIDs, null, groups, callingAgent, ierror, context ) )
+					System.Collections.Generic.List<SolriVan.Shared.iService.Objects.Properties.PropertyGroup> groups = new System.Collections.Generic.List<SolriVan.Shared.iService.Objects.Properties.PropertyGroup>();
+					if ( !SolriVan.Shared.iService.Objects.Properties.CollectProperties( new SolriVan.Shared.iService.Objects.Properties.FilterMyAccount( null ), accessibleSegmentIDs, null, groups, callingAgent, ierror, context ) )
 						return false;
 					value = parent.EncodeJson( new System.Web.Script.Serialization.JavaScriptSerializer().Serialize( groups ) );
 				}
 				else if ( SolriVan.Compare.Comp( customerparam, "custinfoproperties" ) )
 				{
 					Sample.StringSet accessibleSegmentIDs = block.MakeValue<Sample.StringSet>( "accessibleSegmentIDs" );
-					System.Collections.Generic.List<SolriVan.Shared.iService.Properties.PropertyGroup> groups = new System.Collections.Generic.List<SolriVan.Shared.iService.Properties.PropertyGroup>( );
-					if ( !SolriVan.Shared.iService.Properties.CollectProperties( new SolriVan.Shared.iService.Properties.FilterCustInfo(true), accessibleSegmentIDs, null, groups, callingAgent, ierror, context ) )
+					System.Collections.Generic.List<SolriVan.Shared.iService.Objects.Properties.PropertyGroup> groups = new System.Collections.Generic.List<SolriVan.Shared.iService.Objects.Properties.PropertyGroup>( );
+					if ( !SolriVan.Shared.iService.Objects.Properties.CollectProperties( new SolriVan.Shared.iService.Objects.Properties.FilterCustInfo(true), accessibleSegmentIDs, null, groups, callingAgent, ierror, context ) )
 						return false;
 					value = parent.EncodeJson( new System.Web.Script.Serialization.JavaScriptSerializer().Serialize( groups ) );
 				}
@@ -692,8 +691,8 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 					Sample.StringSet accessibleSegmentIDs = block.MakeValue<Sample.StringSet>( "accessibleSegmentIDs" );
 					if ( !contactSource.LoadCustomer( block, ierror, context ) )
 						return false;
-					System.Collections.Generic.List<SolriVan.Shared.iService.Properties.SetProperty> set = new System.Collections.Generic.List<SolriVan.Shared.iService.Properties.SetProperty>( );
-					if ( !SolriVan.Shared.iService.Properties.CollectPropertySummary( new SolriVan.Shared.iService.Properties.FilterCustInfo(true), accessibleSegmentIDs, contactSource.contact, set, callingAgent, ierror, context ) )
+					System.Collections.Generic.List<SolriVan.Shared.iService.Objects.Properties.SetProperty> set = new System.Collections.Generic.List<SolriVan.Shared.iService.Objects.Properties.SetProperty>( );
+					if ( !SolriVan.Shared.iService.Objects.Properties.CollectPropertySummary( new SolriVan.Shared.iService.Objects.Properties.FilterCustInfo(true), accessibleSegmentIDs, contactSource.contact, set, callingAgent, ierror, context ) )
 						return false;
 					value = parent.EncodeJson( new System.Web.Script.Serialization.JavaScriptSerializer().Serialize( set ) );
 				}
@@ -705,7 +704,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 					if ( contactSource.contact == null )
 						return true;
 					Sample.StringSet accessibleSegmentIDs = block.MakeValue<Sample.StringSet>( "accessibleSegmentIDs" );
-					SolriVan.Shared.iService.Contact.CustomerInfoGetSubscriptionsResult subscriptions = new Shared.iService.Contact.CustomerInfoGetSubscriptionsResult();
+					SolriVan.Shared.iService.Objects.Contact.CustomerInfoGetSubscriptionsResult subscriptions = new Shared.iService.Objects.Contact.CustomerInfoGetSubscriptionsResult();
 					if ( !contactSource.contact.GetCustInfoSubscriptions( accessibleSegmentIDs, ref subscriptions, ierror, context ) )
 						return false;
 					value = parent.EncodeJson( new System.Web.Script.Serialization.JavaScriptSerializer().Serialize( subscriptions ) );

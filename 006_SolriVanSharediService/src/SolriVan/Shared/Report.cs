@@ -86,7 +86,7 @@ namespace SolriVan.Shared
 				{
 					// Details always draw with a bar because they hang below this message's
 					// branch.
-					String detStr = details.Display(prefix + (hasSibling ? "| " : "  "), true);
+					string detStr = details.Display(prefix + (hasSibling ? "| " : "  "), true);
 					s += detStr;
 				
 				}
@@ -170,7 +170,7 @@ namespace SolriVan.Shared
 				return "";
 			
 			// Root reports print their header unindented; children get a "+-" branch marker.
-			String s = String.Format("{0}{1}In: {2}\r\n", prefix, (isChild ? "+-" : ""), context.functionName);
+			string s = String.Format("{0}{1}In: {2}\r\n", prefix, (isChild ? "+-" : ""), context.functionName);
 
 			for (int i = 0; i < messages.Count-1; i++) 
 			{

@@ -170,7 +170,7 @@ namespace SolriVan.Shared
             // The search returns prioritised IDs for this agent, limited to rows in the
             // "can-get-approve" group.
             InteractionSearch.SearchParam  param   = new InteractionSearch.SearchParam(InteractionSearch.SearchParam.SearchType.PrioritizedIDs, cagent);
-            param.AddOrGroup(new InteractionSearch.SearchParam.Part("can-get-approve"));
+            param.AddOrGroup(new InteractionSearch.SearchParam.Part("can-get-approve", null));
             InteractionSearch.SearchResults results     = null;
             if (!ctenant.interactions.searches.Search(param, ref results, ierror, context))
               return false;

@@ -1,10 +1,10 @@
-namespace SampleProxy.talmeDor {
+namespace SampleProxy.iService {
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.8.4084.0")]
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/talmeDor")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
     public partial class ActionsActionStep {
         
         private ActionsActionAdminContactProperties adminContactPropertiesField;
@@ -848,7 +848,7 @@ namespace SampleProxy.talmeDor {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/talmeDor")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
     public partial class ActionsActionAdminContactProperties {
         
         private string modeField;
@@ -900,7 +900,7 @@ namespace SampleProxy.talmeDor {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/talmeDor")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
     public partial class ActionsActionAdminInteractionProperties {
         
         private string modeField;
@@ -952,7 +952,7 @@ namespace SampleProxy.talmeDor {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/talmeDor")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
     public partial class ActionsActionAdminServiceLevels {
         
         private string modeField;
@@ -1004,7 +1004,7 @@ namespace SampleProxy.talmeDor {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/talmeDor")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
     public partial class ActionsActionAdminAutoresponses {
         
         private string modeField;
@@ -1056,7 +1056,7 @@ namespace SampleProxy.talmeDor {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/talmeDor")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
     public partial class ActionsActionAdminTopics {
         
         private string modeField;
@@ -1108,7 +1108,7 @@ namespace SampleProxy.talmeDor {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/talmeDor")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
     public partial class ActionsActionAdminMailboxes {
         
         private string modeField;
@@ -1160,7 +1160,7 @@ namespace SampleProxy.talmeDor {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/talmeDor")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
     public partial class ActionsActionAdminAgents {
         
         private string modeField;
@@ -1234,7 +1234,7 @@ namespace SampleProxy.talmeDor {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/talmeDor")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
     public partial class ActionsActionAdminSegments {
         
         private string modeField;
@@ -1286,7 +1286,7 @@ namespace SampleProxy.talmeDor {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/talmeDor")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
     public partial class ActionsActionAdminSubscriptions {
         
         private string modeField;
@@ -1338,7 +1338,7 @@ namespace SampleProxy.talmeDor {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/talmeDor")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
     public partial class ActionsActionAdminMassMessages {
         
         private string modeField;
@@ -1390,7 +1390,7 @@ namespace SampleProxy.talmeDor {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/talmeDor")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
     public partial class ActionsActionAdminMassCampaigns {
         
         private string modeField;
@@ -1442,7 +1442,7 @@ namespace SampleProxy.talmeDor {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/talmeDor")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
     public partial class ActionsActionAdminMassMailings {
         
         private string modeField;
@@ -1494,7 +1494,7 @@ namespace SampleProxy.talmeDor {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/talmeDor")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://zendatra.com/iService")]
     public partial class ActionsActionAdminMassLists {
         
         private string modeField;

@@ -68,6 +68,26 @@ namespace SolriVan.Shared.IPC
 
                 BinaryServerFormatterSinkProvider sink = new BinaryServerFormatterSinkProvider();
 
+                // Mono has no IpcServerChannel constructor taking a security descriptor.
+                if (Type.GetType("Mono.Runtime") != null)
+                    channel = new IpcServerChannel(properties, sink);
+                else
+                    channel = CreateChannelWithAcl(properties, sink);
+                ChannelServices.RegisterChannel(channel, false);
+                return true;
+            }
+            catch (Exception e)
+            {
+                return ierror.ExceptionError(context, e);
+            }
+        }
+
+        /// <summary>
+        /// The channel, open to everyone. Kept in its own method, so that Mono, which lacks this
+        /// constructor, never compiles it.
+        /// </summary>
+        static IChannel CreateChannelWithAcl(IDictionary properties, BinaryServerFormatterSinkProvider sink)
+        {
                 CommonSecurityDescriptor sd = new CommonSecurityDescriptor(false, false, "");
                 sd.DiscretionaryAcl.AddAccess(
                             AccessControlType.Allow,
@@ -78,14 +98,7 @@ namespace SolriVan.Shared.IPC
                             InheritanceFlags.None,
                             PropagationFlags.None);
 
-                channel = new IpcServerChannel(properties, sink, sd);
-                ChannelServices.RegisterChannel(channel, false);
-                return true;
-            }
-            catch (Exception e)
-            {
-                return ierror.ExceptionError(context, e);
-            }
+                return new IpcServerChannel(properties, sink, sd);
         }
         #endregion
     }

@@ -1,6 +1,7 @@
 using SolriVan.Shared.iService.Objects;
 using System;
 using System.Windows.Forms;
+using Form = System.Windows.Forms.Form;
 
 namespace SolriVan.Shared.UI
 {

@@ -265,7 +265,7 @@ public class Tables
 			if (!context.connection.NonQueryCommand(command, true, ierror, context)) 
 				return false; 
 
-			if (table.fullTextIndexField != null && !SolriVan.FullTextSearch.IndexCreate(table.name, table.fullTextIndexField, table.fullTextKeyConstraintName, ierror, context)) 
+			if (table.fullTextIndexField != null && !SolriVan.Shared.Database.FullTextSearch.IndexCreate(table.name, table.fullTextIndexField, table.fullTextKeyConstraintName, ierror, context)) 
 				return false; 
 
 			if (table.indexes != null)

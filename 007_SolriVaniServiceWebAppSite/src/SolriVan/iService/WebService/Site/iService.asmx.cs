@@ -5,38 +5,38 @@ using System.Web.Services;
 using System.Web.Services.Protocols;
 using SolriVan.iService.WebService.Services;
 using SolriVan.iService.WebService.Services.Login;
-using SolriVan.Shared.iService.Objects.Contacts;
+using static SolriVan.Shared.iService.Objects.Contacts;
 using Sample;
 using SolriVan.Shared.iService.Objects;
-using SolriVan.Shared.iService.Objects.Contact;
-using SolriVan.Shared.iService.Objects.ContactPropertyDefinitions;
-using SolriVan.Shared.iService.Objects.AutoResponses;
-using SolriVan.Shared.iService.Objects.ContactTypes;
-using SolriVan.Shared.iService.Objects.ActionSteps.MessageQueue;
-using SolriVan.Shared.iService.Objects.MassMailingList;
-using SolriVan.Shared.iService.Objects.MassMailingCampaign;
-using SolriVan.Shared.iService.Objects.MassMailingMailing;
-using SolriVan.Shared.iService.Objects.Filters;
-using SolriVan.Shared.iService.Objects.Segments;
-using SolriVan.Shared.iService.Objects.Skills;
-using SolriVan.Shared.iService.Objects.FormMaker.AdminSmtpOut;
-using SolriVan.Shared.iService.Objects.FormMaker.MessageQueueSearch;
-using SolriVan.Shared.iService.Objects.Forms;
-using SolriVan.Shared.iService.Objects.MessageSearch;
-using SolriVan.Shared.iService.Objects.Lists;
-using SolriVan.Shared.iService.Objects.Agents;
-using SolriVan.Shared.iService.Objects.Topics;
-using SolriVan.Shared.iService.Objects.ServiceLevels;
-using SolriVan.Shared.iService.Objects.Departments;
-using SolriVan.Shared.iService.Objects.InteractionPropertyDefinitions;
+using static SolriVan.Shared.iService.Objects.Contact;
+using static SolriVan.Shared.iService.Objects.ContactPropertyDefinitions;
+using static SolriVan.Shared.iService.Objects.AutoResponses;
+using static SolriVan.Shared.iService.Objects.ContactTypes;
+using static SolriVan.Shared.iService.Objects.ActionSteps.MessageQueue;
+using static SolriVan.Shared.iService.Objects.MassMailingList;
+using static SolriVan.Shared.iService.Objects.MassMailingCampaign;
+using static SolriVan.Shared.iService.Objects.MassMailingMailing;
+using static SolriVan.Shared.iService.Objects.Filters;
+using static SolriVan.Shared.iService.Objects.Segments;
+using static SolriVan.Shared.iService.Objects.Skills;
+using static SolriVan.Shared.iService.Objects.FormMaker.AdminSmtpOut;
+using static SolriVan.Shared.iService.Objects.FormMaker.MessageQueueSearch;
+using static SolriVan.Shared.iService.Objects.Forms;
+using static SolriVan.Shared.iService.Objects.MessageSearch;
+using static SolriVan.Shared.iService.Objects.Lists;
+using static SolriVan.Shared.iService.Objects.Agents;
+using static SolriVan.Shared.iService.Objects.Topics;
+using static SolriVan.Shared.iService.Objects.ServiceLevels;
+using static SolriVan.Shared.iService.Objects.Departments;
+using static SolriVan.Shared.iService.Objects.InteractionPropertyDefinitions;
 using SolriVan.Shared.iService.Objects.MyAccount;
-using SolriVan.Shared.iService.Objects.Mailboxes;
-using SolriVan.Shared.iService.Objects.FindAnswers;
+using static SolriVan.Shared.iService.Objects.Mailboxes;
+using static SolriVan.Shared.iService.Objects.FindAnswers;
 using SolriVan.Shared.iService.Objects.AgentEmail;
-using SolriVan.Shared.iService.Objects.Alerts;
-using SolriVan.Shared.iService.Objects.Search;
-using SolriVan.Shared.iService.Objects.MyQueue;
-using SolriVan.Shared.iService.Objects.Properties;
+using static SolriVan.Shared.iService.Objects.Alerts;
+using static SolriVan.Shared.iService.Objects.Search;
+using static SolriVan.Shared.iService.Objects.MyQueue;
+using static SolriVan.Shared.iService.Objects.Properties;
 using SolriVan.iService.WebService.Services.CustomerInfo;
 using SolriVan.iService.WebService.Services.ForwardExternal;
 using SolriVan.iService.WebService.Services.FindAnswers;
@@ -48,11 +48,11 @@ using SolriVan.iService.WebService.Services.MessageQueue;
 using SolriVan.iService.WebService.Services.MessageSearch;
 using SolriVan.iService.WebService.Services.MessageQueueSupervise;
 using SolriVan.iService.WebService.Services.MyAccount;
-using SolriVan.Shared.iService.Objects.StockResponses;
+using static SolriVan.Shared.iService.Objects.StockResponses;
 
 namespace SolriVan.iService.WebService.Site
 {
-    [WebService(Namespace = "http://service.example/iService")]
+    [WebService(Namespace = "http://zendatra.com/iService")]
     [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
     [ToolboxItem(false)]
     public class iService: System.Web.Services.WebService , ISessionOwner
