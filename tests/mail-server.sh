@@ -6,11 +6,11 @@
 set -euo pipefail
 base=/tmp/popper-mail
 if [ "${1:-}" = stop ]; then
-  [ -f $base/run/master.pid ] && kill "$(cat $base/run/master.pid)" || true
+  [ -f $base/dovecot.conf ] && dovecot -c $base/dovecot.conf stop || true
   exit 0
 fi
 command -v dovecot >/dev/null || { apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq dovecot-pop3d dovecot-imapd >/dev/null; }
-[ -f $base/run/master.pid ] && kill -0 "$(cat $base/run/master.pid)" 2>/dev/null && exit 0
+(exec 3<>/dev/tcp/127.0.0.1/11110) 2>/dev/null && exit 0
 mkdir -p $base/run $base/popper/Maildir/{new,cur,tmp}
 chmod -R 0777 $base/popper
 uid=$(id -u nobody); gid=$(id -g nobody)

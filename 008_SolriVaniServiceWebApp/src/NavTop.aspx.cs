@@ -4,7 +4,6 @@ using System.Web.Security;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
-using SolriVan.iService.Core;
 
 namespace SolriVan.iService.WebApp
 {
@@ -16,7 +15,7 @@ namespace SolriVan.iService.WebApp
 	{
 		public enum NavTopTab
 		{
-			Default, CustomerInfo, MessageQueue, FindAnswers, AskAQuestion, MyAccount, Admin, None, Blank
+			Default, CustomerInfo, MessageQueue, FindAnswers, AskAQuestion, MyAccount, Admin, None, Blank, Home, Compose
 		}
 		public NavTopTab whichTab;
 		public bool showLogout;

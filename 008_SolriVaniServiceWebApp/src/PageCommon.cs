@@ -74,11 +74,11 @@ namespace SolriVan.iService.WebApp
 		/// null gives the general key "Topic--", which is the key ResetLists also runs when a
 		/// subset is given.
 		/// </summary>
-		public void ClearRegister(string setName, String subsetName, ClearListFunc callback)
+		public void ClearRegister(string setName, string subsetName, ClearListFunc callback)
 		{
 			clearSets.Add(setName.NotNull() + "-" + subsetName.NotNull() + "-", callback);
 		}
-		public void ResetLists(string setName, String subsetName)
+		public void ResetLists(string setName, string subsetName = null)
 		{
 			// With subsetName null the prefix is "Topic-", which matches every subset and the
 			// general key. With "42" it is "Topic-42-".
@@ -463,7 +463,7 @@ var o2o = {
 				// below fill in the missing tab URLs.
 				var result = proxy.FormsDisplay("urls", null);
 				var serializer = new JavaScriptSerializer();
-				var dict = serializer.Deserialize<Dictionary<String, String>>(result.body);
+				var dict = serializer.Deserialize<Dictionary<string, string>>(result.body);
                 tabUrls = new StringTable<string>(dict);
 			}
 			catch { }

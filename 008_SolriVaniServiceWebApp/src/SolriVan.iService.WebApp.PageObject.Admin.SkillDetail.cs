@@ -24,7 +24,7 @@ namespace SolriVan.iService.WebApp
 
 				public IContainer container;
 				public TextBox name;
-				public PageObject.Dropdown<InteractionPropertyDefinitionsList> property;
+				public Dropdown<InteractionPropertyDefinitionsList> property;
 				public TextBox value;
 				public Button save;
 				public ViewStateVar<bool> gotDetails;
@@ -52,7 +52,7 @@ namespace SolriVan.iService.WebApp
 												this,
 												"",
 												null);
-					property = new PageObject.Dropdown<InteractionPropertyDefinitionsList> (	ID + "Property",
+					property = new Dropdown<InteractionPropertyDefinitionsList> (	ID + "Property",
 																							this,
 																							null,
 																							"propertyID",

@@ -202,7 +202,7 @@ namespace SolriVan.iService.WebApp
 				public string MakeURL (ContactTypesList item)
 				{
 					// Builds a link that selects the given item, using its typeID.
-					List<object> arguments = Array.Make (	new UserType.QueryParameters (	item.typeID,
+					List<object> arguments = Array.Make<object> (	new UserType.QueryParameters (	item.typeID,
 																							this));
 
 					return this.container.MakeURL (arguments);
@@ -248,7 +248,7 @@ namespace SolriVan.iService.WebApp
 				{
 					// showNewItem true gives a URL with userTypeID=new. Otherwise the URL keeps
 					// the current selection.
-					return this.container.MakeURL (Array.Make (new UserType.QueryParameters (	showNewItem ? optionNewItem : this.selectedItemID.Get (),
+					return this.container.MakeURL (Array.Make<object> (new UserType.QueryParameters (	showNewItem ? optionNewItem : this.selectedItemID.Get (),
 																								this)));
 				}
 

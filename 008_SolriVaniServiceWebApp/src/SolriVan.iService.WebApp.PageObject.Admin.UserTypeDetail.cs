@@ -21,7 +21,7 @@ namespace SolriVan.iService.WebApp
 
 				public IContainer container;
 				public TextBox name;
-				public PageObject.CheckboxList<AccessRightsList> rights;
+				public CheckboxList<AccessRightsList> rights;
 				public Button save;
 				public ViewStateVar<bool> gotDetails;
 
@@ -42,7 +42,7 @@ namespace SolriVan.iService.WebApp
 													this,
 													"",
 													"small");
-					this.rights = new PageObject.CheckboxList<AccessRightsList> (	this.ID + "Rights",
+					this.rights = new CheckboxList<AccessRightsList> (	this.ID + "Rights",
 																							this,
 																							"user-type-rights",
 																							"rightID",

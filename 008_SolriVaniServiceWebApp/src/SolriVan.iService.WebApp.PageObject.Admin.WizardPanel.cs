@@ -60,7 +60,7 @@ namespace SolriVan.iService.WebApp
 			/// <summary>
 			/// Button that moves the wizard to nextStage once the optional check passes.
 			/// </summary>
-			public class ButtonWizardStage : PageObject.Button
+			public class ButtonWizardStage : Button
 			{
 				/// <summary>
 				/// The check can change the target stage through the ref argument. Returning false
@@ -181,7 +181,7 @@ namespace SolriVan.iService.WebApp
 
 					this.viewState.Set (state);
 
-					this.cancel = new PageObject.Button (	this.ID + "Cancel",
+					this.cancel = new Button (	this.ID + "Cancel",
 															this,
 															"Cancel",
 															"cancel-button",

@@ -369,6 +369,23 @@ namespace SolriVan.Shared.iService.Database
                     END"
             );
 
+        /// <summary>
+        /// <p>Type ID (InteractionTypes) of an interaction, compared with fn_GetTypeID by
+        /// fn_GetInteractionBody.</p>
+        /// </summary>
+        public static Function<int> fn_GetInteractionType = new Function<int>
+            (
+            "fn_GetInteractionType",
+            false,
+            "int",
+            Parameters("@interactionID int"),
+            @"BEGIN
+                    DECLARE @ReturnVal INT
+                    SELECT @ReturnVal = type FROM Interactions WHERE ID = @interactionID
+                    RETURN @ReturnVal
+                    END"
+            );
+
         public static Function<int> fn_GetParentStatusID = new Function<int>
             (
             "fn_GetParentStatusID",
@@ -416,6 +433,22 @@ namespace SolriVan.Shared.iService.Database
                     IF @Result IS NULL
                     SELECT @Result = ''
                     RETURN @Result
+                    END"
+            );
+
+        /// <summary>
+        /// <p>ID of the interaction status with the given name, as fn_GetTypeID does for types.</p>
+        /// </summary>
+        public static Function<string> fn_GetStatusID = new Function<string>
+            (
+            "fn_GetStatusID",
+            false,
+            "int",
+            Parameters("@label nvarchar(32)"),
+            @"BEGIN
+                    DECLARE @ReturnVal INT
+                    SELECT @ReturnVal = ID FROM Status WHERE name = @label
+                    RETURN @ReturnVal
                     END"
             );
 
@@ -482,6 +515,21 @@ namespace SolriVan.Shared.iService.Database
 		                set @result = 0
 	                end
 	                return @result
+                    END"
+            );
+
+        /// <summary>
+        /// <p>End of a report's date range: a report passes the last day as a date (midnight), so
+        /// the range runs to the last moment of that day, 23:59:59.997.</p>
+        /// </summary>
+        public static Function<System.DateTime> fn_SSRSEndDate = new Function<System.DateTime>
+            (
+            "fn_SSRSEndDate",
+            false,
+            "datetime",
+            Parameters("@EndDate datetime"),
+            @"BEGIN
+                    RETURN DATEADD(ms, -3, DATEADD(day, DATEDIFF(day, 0, @EndDate) + 1, 0))
                     END"
             );
 

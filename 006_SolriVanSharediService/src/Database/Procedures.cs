@@ -58,6 +58,23 @@ namespace SolriVan.Shared.iService.Database
             "INSERT INTO Actions(steps, magic) VALUES(NULL, @magic)\r\nSELECT ID FROM Actions WHERE magic = @magic"
             );
 
+        public static Procedure iServiceActionsCleanup = new Procedure
+            (
+            "iServiceActionsCleanup",
+            true,
+            @"DELETE FROM Actions WHERE ID NOT IN (SELECT actionID FROM Alerts) AND 
+                                              ID NOT IN (SELECT actionID FROM Filters) AND
+                                              ID NOT IN (SELECT actionID FROM FormsActions)"
+            );
+
+        public static Procedure<IntStringID> iServiceActionsDelete = new Procedure<IntStringID>
+            (
+            "iServiceActionsDelete",
+            true,
+            Parameters("@actionID int"),
+            @"DELETE FROM Actions WHERE ID = @actionID"
+            );
+
         public static Procedure<IntStringID> iServiceActionsGet = new Procedure<IntStringID>
             (
             "iServiceActionsGet",
@@ -4619,6 +4636,28 @@ namespace SolriVan.Shared.iService.Database
             false,
             @"SELECT a.interactionID FROM #AllIDs a, Interactions i WHERE a.interactionID = i.ID ORDER BY DATEADD(mi, [priorityMinutes], [timeStamp]) ASC
                     exec iService_SubInteractionSearchResultsCleanup"
+            );
+
+        public static Procedure<IntStringID, IntStringID, IntStringID, IntStringID> iService_SubMyAccountFilter = new Procedure<IntStringID, IntStringID, IntStringID, IntStringID>
+            (
+            "iService_SubMyAccountFilter",
+            false,
+            Parameters
+            (
+                "@statusSent int",
+                "@statusSentWaiting int",
+                "@statusPublicNote int",
+                "@statusPrivateNote int"
+            ),
+            @"CREATE TABLE #FilterIDs ( [interactionID] [int] )
+                    INSERT INTO #FilterIDs (interactionID) SELECT DISTINCT z.interactionID FROM #AllIDs z, InteractionsEmails e, Interactions i WHERE z.interactionID = e.interactionID AND e.interactionID = i.ID AND i.statusID <> @statusPrivateNote
+                    INSERT INTO #FilterIDs (interactionID) SELECT DISTINCT z.interactionID FROM #AllIDs z, InteractionsResponses r WHERE z.interactionID = r.interactionID AND r.wasToCustomer = 1
+                    INSERT INTO #FilterIDs (interactionID) SELECT DISTINCT z.interactionID FROM #AllIDs z, InteractionsQuestions q WHERE z.interactionID = q.interactionID
+                    INSERT INTO #FilterIDs (interactionID) SELECT DISTINCT z.interactionID FROM #AllIDs z, InteractionsChats c WHERE z.interactionID = c.interactionID
+                    INSERT INTO #FilterIDs (interactionID) SELECT DISTINCT z.interactionID FROM #AllIDs z, InteractionsCompositions c, Interactions i WHERE i.ID = z.interactionID AND i.ID = c.interactionID AND (i.statusID = @statusSent OR i.statusID = @statusSentWaiting OR i.statusID = @statusPublicNote) AND z.interactionID NOT IN (SELECT z.interactionID FROM #AllIDs z, InteractionsResponses r WHERE z.interactionID = r.interactionID AND r.wasToCustomer = 0)
+                    DELETE FROM #AllIDs
+                    INSERT INTO #AllIDs (interactionID) SELECT DISTINCT interactionID FROM #FilterIDs
+                    DROP TABLE #FilterIDs"
             );
     }
 }

@@ -67,7 +67,7 @@ namespace SolriVan.iService.WebApp.PageObject
 				input.Set("");
 			}
 		}
-		public string Html(bool enabled)
+		public string Html(bool enabled = true)
 		{
 			var css = (String.Format(" class=\"date-picker{0}\"", cssClass != null && cssClass != "" ? " " + cssClass : ""));
 			return "<span " + css + ">" + 

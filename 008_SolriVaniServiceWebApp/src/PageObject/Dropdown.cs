@@ -7,10 +7,9 @@ using System.Text;
 using System.Data;
 using System.Web;
 
-using SolriVan.iService.WebApp.WebReference;
 
 using Sample;
-using SampleCore;
+using Pointer = Sample.Pointer;
 
 namespace SolriVan.iService.WebApp.PageObject
 {
@@ -36,7 +35,7 @@ namespace SolriVan.iService.WebApp.PageObject
     private string eventName;
     private bool useAjax;
 
-    public Dropdown(String ID, PageObject owner, string cssClass, string idFieldName, string valueFieldName, string clearSet)
+    public Dropdown(string ID, PageObject owner, string cssClass, string idFieldName, string valueFieldName, string clearSet)
     {
       // The clearSet constructors store items in view state; the DataGet/DataSet constructors
       // leave storage to the caller and never register for clearing.
@@ -44,7 +43,11 @@ namespace SolriVan.iService.WebApp.PageObject
       ManageData();
     }
 
-    public Dropdown(String ID, PageObject owner, string cssClass, string idFieldName, string valueFieldName, string clearSet, string eventName, PageObject.EventFunc eventFunc, bool useAjax)
+    public Dropdown(string ID, PageObject owner, string cssClass) : this(ID, owner, cssClass, null, null, null)
+    {
+    }
+
+    public Dropdown(string ID, PageObject owner, string cssClass, string idFieldName, string valueFieldName, string clearSet, string eventName, PageObject.EventFunc eventFunc, bool useAjax)
     {
       Setup(ID, owner, cssClass, idFieldName, valueFieldName, clearSet);
       ManageData();
@@ -57,14 +60,14 @@ namespace SolriVan.iService.WebApp.PageObject
       owner.AddCallback(eventName, eventFunc);
     }
 
-    public Dropdown(String ID, PageObject owner, string cssClass, string idFieldName, string valueFieldName, DataGetFunc DataGet, DataSetFunc DataSet)
+    public Dropdown(string ID, PageObject owner, string cssClass, string idFieldName, string valueFieldName, DataGetFunc DataGet, DataSetFunc DataSet)
     {
       Setup(ID, owner, cssClass, idFieldName, valueFieldName, null);
       this.DataSet = DataSet;
       this.DataGet = DataGet;
     }
 
-    public Dropdown(String ID, PageObject owner, string cssClass, string idFieldName, string valueFieldName, DataGetFunc DataGet, DataSetFunc DataSet, string eventName, PageObject.EventFunc eventFunc, bool useAjax)
+    public Dropdown(string ID, PageObject owner, string cssClass, string idFieldName, string valueFieldName, DataGetFunc DataGet, DataSetFunc DataSet, string eventName, PageObject.EventFunc eventFunc, bool useAjax)
     {
       Setup(ID, owner, cssClass, idFieldName, valueFieldName, null);
       this.DataSet = DataSet;
@@ -90,7 +93,7 @@ namespace SolriVan.iService.WebApp.PageObject
 
     }
 
-    public void Setup(String ID, PageObject owner, string cssClass, string idFieldName, string valueFieldName, string clearSet)
+    public void Setup(string ID, PageObject owner, string cssClass, string idFieldName, string valueFieldName, string clearSet)
     {
       // State is loaded, defaulted when absent, then stored again so later changes to the shared
       // object reach view state.
@@ -191,7 +194,7 @@ namespace SolriVan.iService.WebApp.PageObject
       }
     }
 
-    public void AddData(T[] data)
+    public void AddData(params T[] data)
     {
       if(DataGet() == null)
       {
@@ -235,7 +238,7 @@ namespace SolriVan.iService.WebApp.PageObject
       DataSet(list.ToArray());
     }
 
-    public void RemoveItem(string itemID, string parentFieldName)
+    public void RemoveItem(string itemID, string parentFieldName = null)
     {
       var oldItems = Pointer.KeepNotNull(Get());
       // Clearing first means AddDataWithout rebuilds the list from oldItems alone, without the
@@ -244,18 +247,18 @@ namespace SolriVan.iService.WebApp.PageObject
       AddDataWithout(oldItems, itemID, parentFieldName);
     }
 
-    public void Select(String id)
+    public void Select(string id)
     {
       state.selected = id;
     }
 
-    public void EnsureExistsAndSelect(String id, string valuePrefix)
+    public void EnsureExistsAndSelect(string id, string valuePrefix)
     {
       EnsureExists(id, valuePrefix);
       Select(id);
     }
 
-    public T EnsureExists(String id, string valuePrefix)
+    public T EnsureExists(string id, string valuePrefix)
     {
       var list = Pointer.KeepNotNull(Get());
 
@@ -276,7 +279,7 @@ namespace SolriVan.iService.WebApp.PageObject
       return alloced[0];
     }
 
-    public T FindItem(String id)
+    public T FindItem(string id)
     {
       var list = Pointer.KeepNotNull(Get());
 
@@ -291,7 +294,7 @@ namespace SolriVan.iService.WebApp.PageObject
       return null;
     }
 
-    public String Selected()
+    public string Selected()
     {
       return state.selected;
     }
@@ -360,7 +363,7 @@ namespace SolriVan.iService.WebApp.PageObject
       }
     }
 
-    public string Html(bool isEnabled)
+    public string Html(bool isEnabled = true)
     {
       var data = Pointer.KeepNotNull(DataGet());
 

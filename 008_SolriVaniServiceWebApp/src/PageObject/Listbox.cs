@@ -4,6 +4,7 @@ using System.Reflection;
 using Sample;
 using System.Text;
 using System.Web;
+using Pointer = Sample.Pointer;
 
 namespace SolriVan.iService.WebApp.PageObject
 {
@@ -43,7 +44,7 @@ namespace SolriVan.iService.WebApp.PageObject
 		/// <param name="cssClass">The CSS class of the Listbox text box</param>
 		/// <param name="idFieldName">The name of the property that contains the 'id' of each item, or null.</param>
 		/// <param name="valueFieldName">The name of the property that contains the 'value' of each item, or null</param>
-		public Listbox(string ID, PageObject owner, int lineCount, string cssClass, string idFieldName, string valueFieldName)
+		public Listbox(string ID, PageObject owner, int lineCount, string cssClass, string idFieldName = null, string valueFieldName = null)
 		{
 			// The items live in view state under ID + "_Data", so they survive postbacks only
 			// while the page view state is kept.
@@ -113,7 +114,7 @@ namespace SolriVan.iService.WebApp.PageObject
 		}
 		/// <summary> Get the HTML for this listbox. This HTML must be embedded in a form element as a sinle unit. </summary>
 		/// <param name="isEnabled">false means the textbox is read only because the owner page does not support the user role of the current user.</param>
-		public string Html(bool isEnabled)
+		public string Html(bool isEnabled = true)
 		{
 			var items = Pointer.KeepNotNull(data.Get());
 			StringBuilder html = new StringBuilder();
@@ -161,7 +162,7 @@ namespace SolriVan.iService.WebApp.PageObject
 			data.Set(temp.ToArray());
 		}
 		/// <summary> Select the items that have the specified 'id's </summary>
-		public void Select(string[] IDs)
+		public void Select(params string[] IDs)
 		{
 			StringSet selectedIDs = new StringSet(Pointer.KeepNotNull(IDs));
 			selectedIDs.Add(Pointer.KeepNotNull(IDs));

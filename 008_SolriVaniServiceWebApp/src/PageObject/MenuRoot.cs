@@ -2,11 +2,9 @@ using System.Text;
 using System.Web;
 using System.Collections.Generic;
 using Sample;
-using j = SampleJson.JsonSupport;
 using JNode = System.Collections.Generic.Dictionary<string, object>;
 using JList = System.Collections.Generic.List<object>;
 
-using SolriVan.iService.WebApp.WebReference;
 
 namespace SolriVan.iService.WebApp.PageObject
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Sample;
+using Array = System.Array;
 
 namespace SolriVan.iService.WebApp.PageObject
 {

@@ -33,7 +33,7 @@ namespace SolriVan.iService.WebApp.PageObject
         public Sample.Hashtable<string, EventFunc<string>> prefixEvents = new Sample.Hashtable<string, EventFunc<string>>();
 
         /** A LIST OF ALL INSTANCES IN OUR SYSTEM, WE CAN INDEX THIS BY NAME */
-        public class List : SolriVan.Shared.ByIDList<PageObject>
+        public class List : SolriVan.Shared.iService.Objects.ByIDList<PageObject>
         {
             public override string GetID(PageObject obj){ return obj.ID; }
         }
@@ -94,7 +94,7 @@ namespace SolriVan.iService.WebApp.PageObject
             return visible;
         }
 
-        public void Show(bool showIt, System.Web.UI.ControlCollection spot)
+        public void Show(bool showIt, System.Web.UI.ControlCollection spot = null)
         {
             visible = showIt;
             // A second Show(true) after a first show returns early and leaves the panel in place.
@@ -626,7 +626,7 @@ namespace SolriVan.iService.WebApp.PageObject
         }
 
         /** LOAD OUR DATA INTO OUR VIEW STATE */
-        public void LoadItems(string clearSubset)
+        public void LoadItems(string clearSubset = null)
         {
             // Data loads only once. It reloads only after a registered clear sets rows back to
             // null.

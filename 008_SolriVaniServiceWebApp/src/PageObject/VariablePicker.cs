@@ -7,10 +7,10 @@ using System.Collections.Generic;
 using Sample;
 using System.Text;
 using SolriVan.Shared;
-using SolriVan.iService.Core;
 using static SolriVan.iService.WebApp.PageObject.PageObject;
 
 using proxy = SampleProxy.iService;
+using Reflection = SolriVan.Shared.Reflection;
 
 namespace SolriVan.iService.WebApp.PageObject
 {

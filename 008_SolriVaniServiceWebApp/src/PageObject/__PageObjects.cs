@@ -79,7 +79,7 @@ public class FileUpload {
 		}
 	}
 
-	public string Html(bool enabled) {
+	public string Html(bool enabled = true) {
 		string css = cssClass != null && cssClass != "" ? $" class=\"{cssClass}\"" : "";
 
 		string result = "<div id=\"" + ID + "\"" + css + ">\r\n";
@@ -290,7 +290,7 @@ public class CheckboxList <T> {
 		return split[split.Length-1];
 	}
 
-	public string Html(bool isEnabled) {
+	public string Html(bool isEnabled = true) {
 		if (!checkBoxesCreated) {
 			CreateCheckBoxes();
 		}
@@ -342,7 +342,7 @@ public class CheckBox {
 
 	string eventName;
 	bool useAjax;
-	public CheckBox(string id, PageObject owner, bool isChecked, string labelText) {
+	public CheckBox(string id, PageObject owner, bool isChecked, string labelText = null) {
 		Setup(id, owner, isChecked, labelText);
 	}
 	public CheckBox(string id, PageObject owner, bool isChecked, string labelText, string eventName, PageObject.EventFunc eventFunc, bool useAjax) {
@@ -382,7 +382,7 @@ public class CheckBox {
 	public void Set(bool isChecked) {
 		_checked.Set(isChecked);
 	}
-	public string Html(bool enabled) {
+	public string Html(bool enabled = true) {
 		visible.Set(owner.IsVisible());
 		string result = "";
 
@@ -436,7 +436,7 @@ public class Button {
 	/// <summary>
 	/// A null eventFunc registers no callback; the event name is still used in the rendered script.
 	/// </summary>
-	public Button(string ID, PageObject owner, string text, string cssClass, string eventName, PageObject.EventFunc eventFunc) {
+	public Button(string ID, PageObject owner, string text, string cssClass, string eventName, PageObject.EventFunc eventFunc = null) {
 		this.ID = ID;
 		this.text = text;
 		this.eventName = eventName;
@@ -451,7 +451,7 @@ public class Button {
 		this.text = text;
 	}
 
-	public string HtmlPost(bool enabled) {
+	public string HtmlPost(bool enabled = true) {
 		return HtmlPost(enabled, text, cssClass, owner.ID, ID, eventName);
 	}
 	public string HtmlPost(string url, bool enabled) {
@@ -470,14 +470,14 @@ public class Button {
 
 		return $"<input type=\"submit\" id=\"{ID}\" name=\"{ID}\" value=\"{HttpUtility.HtmlEncode(text)}\"{htmlOnclick}{htmlDisabled}{css} />";
 	}
-	public string HtmlLinkPost(bool enabled) {
+	public string HtmlLinkPost(bool enabled = true) {
 		if (enabled) {
 			return $"<a href=\"javascript:{PostbackToObj(owner.ID, eventName)};\">{HttpUtility.HtmlEncode(text)}</a>";
 		}
 		return HttpUtility.HtmlEncode(text);
 	}
 
-	public string HtmlLinkAjax(bool enabled) {
+	public string HtmlLinkAjax(bool enabled = true) {
 		return HtmlLink(enabled, true, text, cssClass, owner.PanelID, owner.ID, eventName);
 	}
 	public static string HtmlLink(bool enabled, bool ajax, string text, string cssClass, string panelID, string ID, string eventName) {
@@ -487,7 +487,7 @@ public class Button {
 		}
 		return HttpUtility.HtmlEncode(text);
 	}
-	public string HtmlLink(bool enabled, bool useAjax) {
+	public string HtmlLink(bool enabled = true, bool useAjax = false) {
 		if (!useAjax) {
 			return HtmlLinkPost(enabled);
 		}
@@ -516,7 +516,7 @@ public class Button {
 		return $"<input type=\"submit\" id=\"{ID}\" name=\"{ID}\" value=\"{HttpUtility.HtmlEncode(text)}\"{htmlOnclick}{htmlDisabled}{css} />";
 	}
 
-	public string HtmlImage(bool enabled) {
+	public string HtmlImage(bool enabled = true) {
 		string onclick = enabled ? $" onclick=\"javascript:{PostbackToObj(owner.ID, eventName)}\"" : "";
 		return HtmlImage(enabled, onclick, cssClass, ID, text, owner.Page.rootPath);
 	}
@@ -701,7 +701,7 @@ public class TextBox {
 	[NonSerializedAttribute]
 	public bool takeFocus;
 
-	public TextBox(string ID, PageObject owner, string initialValue, string cssClass) {
+	public TextBox(string ID, PageObject owner, string initialValue = "", string cssClass = null) {
 		this.ID = ID;
 		this.owner = owner;
 		this.cssClass = cssClass;
@@ -754,7 +754,7 @@ public class TextBox {
 		obj.GetType().GetProperty(propertyName).SetValue(obj, f, null);
 		return true;
 	}
-	public string Html(bool isEnabled) {
+	public string Html(bool isEnabled = true) {
 		string htmlDisabled = !isEnabled ? " disabled=\"disabled\"" : "";
 		string css = cssClass != null && cssClass != "" ? $" class=\"text {cssClass}\"" : " class=\"text\"";
 
@@ -768,7 +768,7 @@ public class TextBox {
 
 		return $"<input id=\"{ID}\" name=\"{ID}\" type=\"text\" value=\"{HttpUtility.HtmlEncode(value.Get())}\"{htmlDisabled}{css}{htmlEnter} />{elemFocusNow}";
 	}
-	public string HtmlPassword(bool isEnabled) {
+	public string HtmlPassword(bool isEnabled = true) {
 		string htmlDisabled = !isEnabled ? " disabled=\"disabled\"" : "";
 		string css = cssClass != null && cssClass != "" ? $" class=\"text {cssClass}\"" : " class=\"text\"";
 
@@ -782,6 +782,31 @@ public class TextBox {
 	}
 } // TextBox
 #endregion TextBox
+
+
+
+
+
+
+#region ClearData
+/// <summary>
+/// Names a clear set of PageCommon.ClearRegister/ResetLists and stands for that name wherever a
+/// clear set name is taken; T only records the item type of the list it clears.
+/// </summary>
+public class ClearData {
+	public string setName;
+	public ClearData(string setName) {
+		this.setName = setName;
+	}
+	public static implicit operator string(ClearData clearData) {
+		return clearData == null ? null : clearData.setName;
+	}
+}
+public class ClearData<T> : ClearData {
+	public ClearData(string setName) : base(setName) {
+	}
+}
+#endregion ClearData
 
 
 
@@ -810,14 +835,14 @@ public class TextArea {
 	public string Get() {
 		return value.Get();
 	}
-	public string Html(bool isEnabled) {
+	public string Html(bool isEnabled = true) {
 		string htmlDisabled = !isEnabled ? " disabled=\"disabled\"" : "";
 		string css = cssClass != null && cssClass != "" ? $" class=\"{cssClass}\"" : "";
 		// The newline after the opening tag is dropped by HTML parsing. Without it, a value
 		// starting with a newline would lose that line.
 		return $"<textarea id=\"{ID}\" name=\"{ID}\" type=\"text\"{htmlDisabled}{css} onblur=\"o2o.LoseFocus(this);\" onfocus=\"o2o.GotFocus(this);\">\r\n{HttpUtility.HtmlEncode(value.Get())}</textarea>";
 	}
-	public string HtmlEditor(bool isEnabled) {
+	public string HtmlEditor(bool isEnabled = true) {
 		return $"<div class=\"htmleditorborder\">{Html(isEnabled)}</div>";
 	}
 } // TextArea

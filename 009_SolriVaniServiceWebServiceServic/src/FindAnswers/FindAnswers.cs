@@ -15,6 +15,8 @@ using System.Xml.Serialization;
 using System.Collections.Generic;
 #pragma warning restore IDE1006
 namespace SolriVan.iService.WebService.Services.FindAnswers {
+	using Search = SolriVan.Shared.iService.Objects.Search;
+	using MessageSearch = SolriVan.Shared.iService.Objects.MessageSearch;
 	/// <summary>
 	/// The web service entry class for Find Answers. Each nested result class does the work for one
 	/// call, and the static helpers below run the read and write access checks. Topic, Interaction

@@ -12,6 +12,7 @@ using System.Web.Services;
 
 namespace SolriVan.iService.WebService.Services.InteractionHistory
 {
+	using MessageSearch = SolriVan.Shared.iService.Objects.MessageSearch;
 	/// <summary>
 	/// Web service for a contact's interaction history. It implements the two AccessControlHelper
 	/// interfaces so that access checks can store the interaction and segment set they resolve on

@@ -15,6 +15,7 @@ using Search = SolriVan.Shared.iService.Objects.Search;
 
 namespace SolriVan.iService.WebService.Services.MassMailing
 {
+	using Search = SolriVan.Shared.iService.Objects.Search;
 	/// <include file='MassMailing.xml' path='doc/MassMailing/*'/>
 	public class MassMailing : 
 		IMassMailing,

@@ -16,5 +16,27 @@ namespace SolriVan.iService.WebService.Services.Search
 		public DateTime? timeStart;
 		[XmlElement(IsNullable = true)]
 		public DateTime? timeEnd;
+
+		/// <summary>
+		/// With isAndNotOr each field gets its own group (AND); otherwise all fields share one
+		/// group (OR). No fields give no groups.
+		/// </summary>
+		public SearchAdvancedParameter ToAdvanced()
+		{
+			SearchAdvancedParameter advanced = new SearchAdvancedParameter();
+			SearchGroup group = null;
+			foreach (SearchParameterField field in Sample.Pointer.KeepNotNull(fields))
+			{
+				if (group == null || isAndNotOr)
+				{
+					group = new SearchGroup();
+					advanced.groups.Add(group);
+				}
+				group.fields.Add(field);
+			}
+			advanced.timeStart = timeStart;
+			advanced.timeEnd = timeEnd;
+			return advanced;
+		}
 	}
 }

@@ -346,7 +346,9 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
 
           if (colon != -1)
           {
-            string      name = line[i].Substring(0, colon);
+            // Trimmed because the step marker before the first line is written by AppendLine,
+            // which ends it with "\n" alone under Mono, and that "\n" then leads the first name.
+            string      name = line[i].Substring(0, colon).Trim();
 
             names.Add(name);
 

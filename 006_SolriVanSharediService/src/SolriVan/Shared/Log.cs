@@ -4,7 +4,7 @@ using System.IO;
 namespace SolriVan.Shared
 {
 	//
-	// Appends error reports to a log file (a relative name is taken from the program's directory).
+	// Appends error reports to a log file (a relative name is taken from the working directory).
 	//
 	public static class Log
 	{
@@ -16,9 +16,8 @@ namespace SolriVan.Shared
 				return;
 			try
 			{
-				string path = Path.IsPathRooted(fileName) ? fileName : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, fileName);
 				lock (fileLock)
-					File.AppendAllText(path, string.Format("{0:yyyy-MM-dd HH:mm:ss}\r\n{1}\r\n", DateTime.Now, report.Display()));
+					File.AppendAllText(fileName, string.Format("{0:yyyy-MM-dd HH:mm:ss}\r\n{1}\r\n", DateTime.Now, report.Display()));
 			}
 			catch (Exception)
 			{

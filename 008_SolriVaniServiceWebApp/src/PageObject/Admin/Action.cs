@@ -4,7 +4,6 @@ using System.Text;
 using System.Web;
 using SampleProxy.iService;
 using Sample;
-using WebApp;
 using System.Web.UI.WebControls;
 using SolriVan.iService.WebApp.PageObject.Admin;
 using SolriVan.iService.WebApp.PageObject.MyAccount;

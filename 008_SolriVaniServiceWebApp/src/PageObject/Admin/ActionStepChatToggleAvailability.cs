@@ -1,8 +1,6 @@
 using SampleProxy.iService;
-using FM.HTML;
 using Shared;
 using SolriVan.Shared;
-using SolriVan.iService.Core;
 
 namespace SolriVan.iService.WebApp.PageObject.Admin
 {

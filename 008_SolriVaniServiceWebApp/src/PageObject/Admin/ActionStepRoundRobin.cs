@@ -4,9 +4,6 @@ using System.Text;
 using System.Web;
 using Sample;
 using SampleProxy.iService;
-using SolriVan.iService.Core;
-using WebApp.Core;
-using Util;
 using MatchList = System.Collections.Generic.List<System.Collections.Generic.Dictionary <string,object>>;
 
 namespace SolriVan.iService.WebApp.PageObject.Admin {

@@ -4,10 +4,8 @@ using System.Text;
 using System.Web;
 using Sample;
 using SampleProxy.iService;
-using SolriVan.iService.Core;
-using WebApp.Core;
-using Util;
 using MatchList = System.Collections.Generic.List<System.Collections.Generic.Dictionary <string,object>>;
+using static SolriVan.iService.WebApp.Util;
 
 namespace SolriVan.iService.WebApp.PageObject.Admin {
 	/// <summary>

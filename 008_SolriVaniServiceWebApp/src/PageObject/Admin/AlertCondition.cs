@@ -115,7 +115,7 @@ namespace SolriVan.iService.WebApp.PageObject.Admin {
         /// Maps the picked display name back to its enum value; with no match it returns none.
         /// </summary>
         private Type SelectedType() {
-            foreach (var kvp in typeNames) {
+            foreach (System.Collections.Generic.KeyValuePair<Type, string> kvp in typeNames) {
                 if (Compare.Comp(kvp.Value, typePicker.Selected())) {
                     return kvp.Key;
                 }

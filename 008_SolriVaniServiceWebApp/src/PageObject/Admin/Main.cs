@@ -8,6 +8,7 @@ using Sample;
 
 //========================================
 using F=SolriVan.iService.WebApp.PageObject;
+using Reflection = SolriVan.Shared.Reflection;
 //========================================
 namespace SolriVan.iService.WebApp.PageObject.Admin
 {
@@ -62,7 +63,7 @@ public AdditionalDetail panelAdditionalDetail;
 public Alert panelAlert;
 public SmtpOut panelSmtpOut;
 
-public F.ViewStateVar<Tab> selectedTab;
+public ViewStateVar<Tab> selectedTab;
 public F.ButtonTab<Tab> tabSegment;
 public F.ButtonTab<Tab> tabSkill;
 public F.ButtonTab<Tab> tabUserType;
@@ -73,7 +74,7 @@ public F.ButtonTab<Tab> tabOpenID;
 
 public Main(
 	string ID,
-	F.PageCommon Page,
+	PageCommon Page,
 	IContainer container
 ) : base(ID, Page)
 {
@@ -85,7 +86,7 @@ public override void Page_Load()
 	base.Page_Load();
 
 	// Defaults to segments; on the first GET the admin parameter replaces it.
-	selectedTab = new F.ViewStateVar<Tab>(
+	selectedTab = new ViewStateVar<Tab>(
 		ID + "Mode",
 		Tab.segment,
 		Page
@@ -285,7 +286,7 @@ public string MakeURL(Tab whichTab)
 {
 	string tokenKey = "admin-" + whichTab.ToString();
 
-	if(Sample.String.NotNull(Page.tabUrls[tokenKey]).Length>0)
+	if(SolriVan.String.NotNull(Page.tabUrls[tokenKey]).Length>0)
 		return Page.tabUrls[tokenKey];
 		
 	var a = Sample.Array.Make<object>(

@@ -4,6 +4,7 @@ using System.Text;
 using SolriVan.Shared;
 using Sample;
 using SampleProxy.iService;
+using Reflection = SolriVan.Shared.Reflection;
 
 
 namespace SolriVan.iService.WebApp.PageObject.Admin

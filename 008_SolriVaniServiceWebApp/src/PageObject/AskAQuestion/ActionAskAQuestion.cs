@@ -3,7 +3,6 @@ using System.Text;
 using System.Web;
 using SampleProxy.iService;
 using Sample;
-using WebApp;
 using System.Web.UI.WebControls;
 using SolriVan.iService.WebApp.PageObject.MyAccount;
 using SolriVan.iService.WebApp.PageObject.MessageQueue;
@@ -153,7 +152,7 @@ namespace SolriVan.iService.WebApp.PageObject.AskAQuestion
                 }
             }
             sendInformation.property = this.container.AssembleAnswerValues(this);
-            sendInformation.action = AgentEmailAction.AskAQuestionNotActual;
+            sendInformation.action = AgentEmailAction.ASK_A_QUESTION;
             BoolWithErrorsResult result = Page.proxy.AskAQuestionSubmit(sendInformation);
             // Errors are shown whether or not the call succeeded; fields are cleared only on
             // success so a failed submit keeps the user's text.

@@ -4,14 +4,11 @@ using System.Text;
 using System.Web;
 using SampleProxy.iService;
 using Sample;
-using WebApp;
 using FM;
 using System.Web.UI.WebControls;
-using SolriVan.iService.WebApp.PageObject.Top;
 using SolriVan.iService.WebApp.PageObject.MyAccount;
 using SolriVan.iService.WebApp.PageObject.MessageQueue;
 using Shared;
-using SolriVan.iService.WebApp.PageObject.StockResponse;
 
 namespace SolriVan.iService.WebApp.PageObject.AskAQuestion
 {
@@ -207,6 +204,10 @@ namespace SolriVan.iService.WebApp.PageObject.AskAQuestion
 		public bool ShowStockResponses()
 		{
 			return false;
+		}
+
+		public interface IContainer
+		{
 		}
     }
 }

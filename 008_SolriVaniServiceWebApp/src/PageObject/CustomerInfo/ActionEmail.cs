@@ -43,7 +43,7 @@ namespace SolriVan.iService.WebApp.PageObject.CustomerInfo
                 string segment = Pointer.KeepNotNull(container.GetSegmentID(this));
                 // The empty-key entry comes first and is selected, so sending without a choice
                 // passes an empty mailbox ID rather than one of the segment's mailboxes.
-                fromMailboxes.SetData(fromMailboxes.Alloc("", "-- Default Mailbox --"), new String[] { segment });
+                fromMailboxes.SetData(fromMailboxes.Alloc("", "-- Default Mailbox --"), new string[] { segment });
                 fromMailboxes.AddData(Pointer.KeepNotNull(Page.proxy.MailboxesGetAll(segment)));
                 fromMailboxes.Select("");
             }
@@ -86,7 +86,7 @@ namespace SolriVan.iService.WebApp.PageObject.CustomerInfo
             details.addSubjectRefNum = new bool?(!base.Page.accessRights.Has("Tab.MessageQueue.SuppressRef") || !this.suppressRefNum.Get());
             details.expectingResponse = this.expectReply.Get();
             details.property = this.container.AssembleAnswerValues(this);
-            details.action = AgentEmailAction.Send;
+            details.action = AgentEmailAction.SEND_EMAIL;
             BoolWithErrorsResult result = base.Page.proxy.AgentEmailCreate(details);
             base.Page.ShowErrors(result.errors);
             if (result.success)
@@ -126,7 +126,7 @@ namespace SolriVan.iService.WebApp.PageObject.CustomerInfo
             details.addSubjectRefNum = new bool?(!base.Page.accessRights.Has("Tab.MessageQueue.SuppressRef") || !this.suppressRefNum.Get());
             details.notificationID = this.notifications.Selected();
             details.property = this.container.AssembleAnswerValues(this);
-            details.action = AgentEmailAction.SendSecure;
+            details.action = AgentEmailAction.SEND_SECURE;
             BoolWithErrorsResult result = base.Page.proxy.AgentEmailCreate(details);
             base.Page.ShowErrors(result.errors);
             if (result.success)
@@ -184,7 +184,7 @@ namespace SolriVan.iService.WebApp.PageObject.CustomerInfo
         protected override void RenderSubject(ref StringBuilder html)
         {
             FormatLine(html, "            {0}", new object[] { base.RenderHeaderLineLabel("Subject:") });
-            FormatLine(html, "            <td class=\"data\">{0}</td>", new object[] { this.subject.Html(true, null) });
+            FormatLine(html, "            <td class=\"data\">{0}</td>", new object[] { this.subject.Html(true) });
         }
 
         /// <summary>

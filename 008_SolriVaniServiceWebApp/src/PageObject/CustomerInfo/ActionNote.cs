@@ -40,7 +40,7 @@ namespace SolriVan.iService.WebApp.PageObject.CustomerInfo
             details.bodyHtml = this.bodyHtml.Get();
             details.note = this.notes.Get();
             details.property = this.container.AssembleAnswerValues(this);
-            details.action = AgentEmailAction.SavePrivate;
+            details.action = AgentEmailAction.NOTE_PRIVATE;
             BoolWithErrorsResult result = base.Page.proxy.AgentEmailCreate(details);
             base.Page.ShowErrors(result.errors);
             // Unlike the e-mail panel, no Update is called here, so errors show without this panel
@@ -69,7 +69,7 @@ namespace SolriVan.iService.WebApp.PageObject.CustomerInfo
             details.bodyHtml = this.bodyHtml.Get();
             details.note = this.notes.Get();
             details.property = this.container.AssembleAnswerValues(this);
-            details.action = AgentEmailAction.SavePublic;
+            details.action = AgentEmailAction.NOTE_PUBLIC;
             BoolWithErrorsResult result = base.Page.proxy.AgentEmailCreate(details);
             base.Page.ShowErrors(result.errors);
             if (result.success)
@@ -113,7 +113,7 @@ namespace SolriVan.iService.WebApp.PageObject.CustomerInfo
         protected override void RenderSubject(ref StringBuilder html)
         {
             FormatLine(html, "            {0}", new object[] { base.RenderHeaderLineLabel("Subject:") });
-            FormatLine(html, "            <td class=\"data\">{0}</td>", new object[] { this.subject.Html(true, null) });
+            FormatLine(html, "            <td class=\"data\">{0}</td>", new object[] { this.subject.Html(true) });
         }
 
         public interface IContainer : MessageQueue.MessageAction.IContainer

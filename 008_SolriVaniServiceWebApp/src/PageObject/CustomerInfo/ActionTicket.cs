@@ -38,7 +38,7 @@ namespace SolriVan.iService.WebApp.PageObject.CustomerInfo
             details.destEmail = this.from.Selected();
             details.property = this.container.AssembleAnswerValues(this);
             details.assignToAgentID = this.container.GetAssignToAgent(this);
-            details.action = AgentEmailAction.CreateTicket;
+            details.action = AgentEmailAction.TICKET;
             BoolWithErrorsResult result = base.Page.proxy.AgentEmailCreate(details);
             base.Page.ShowErrors(result.errors);
             if (result.success)
@@ -98,7 +98,7 @@ namespace SolriVan.iService.WebApp.PageObject.CustomerInfo
         protected override void RenderSubject(ref StringBuilder html)
         {
             FormatLine(html, "            {0}", new object[] { base.RenderHeaderLineLabel("Subject:") });
-            FormatLine(html, "            <td class=\"data\">{0}</td>", new object[] { this.subject.Html(true, null) });
+            FormatLine(html, "            <td class=\"data\">{0}</td>", new object[] { this.subject.Html(true) });
         }
 
         public interface IContainer : MessageQueue.MessageAction.IContainer

@@ -78,11 +78,11 @@ namespace SolriVan.iService.WebApp.PageObject.CustomerInfo
                 if (this.showSegments)
                 {
                     AppendLine(html, "    </td><td class=\"contact-details-right\">");
-                    FormatLine(html, "        Segment Membership:<br />{0}", new object[] { this.segments.Html(true, null) });
+                    FormatLine(html, "        Segment Membership:<br />{0}", new object[] { this.segments.Html(true) });
                     AppendLine(html, "    </td></tr></table>");
                 }
                 AppendLine(html, "    <div class=\"save-button\">");
-                FormatLine(html, "        {0}", new object[] { this.save.HtmlPost(true, null) });
+                FormatLine(html, "        {0}", new object[] { this.save.HtmlPost(true) });
                 AppendLine(html, "    </div>");
                 AppendLine(html, "</div>");
                 this.WriteHtml(ref html);

@@ -267,7 +267,7 @@ namespace SolriVan.iService.WebApp.PageObject.CustomerInfo
             /// <summary>
             /// Default thread sort is by date. It is sent to the service on every GetThreads call.
             /// </summary>
-            public ThreadSortColumn[] sortOrder = new ThreadSortColumn[] { ThreadSortColumn.Date };
+            public ThreadSortColumn[] sortOrder = new ThreadSortColumn[] { ThreadSortColumn.DATE };
 
             public void Page_Load(History owner)
             {
@@ -1000,7 +1000,7 @@ namespace SolriVan.iService.WebApp.PageObject.CustomerInfo
         }
 
         //MessageInfo.IEditProperties
-        public PropertyGroup[] EditableProperties(MessageInfo messageInfo)
+        public iSvc.PropertyGroup[] EditableProperties(MessageInfo messageInfo)
         {
             ViewState.Message message = GetMessage(messageInfo);
             if (message != null)

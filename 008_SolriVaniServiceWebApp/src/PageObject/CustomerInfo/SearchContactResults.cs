@@ -192,7 +192,7 @@ namespace SolriVan.iService.WebApp.PageObject.CustomerInfo
                 // and restored afterwards. Setting the default sort is not a user sort change and
                 // should not make the next search use the cache.
                 var oldUseCached = useCached; // If we only prepare for the real search, don't tell it to use its cache
-                ChangeSort(SampleProxy.iService.ContactSortColumn.Email, SampleProxy.iService.ContactSortColumn.Email_Reverse);
+                ChangeSort(SampleProxy.iService.ContactSortColumn.EMAIL, SampleProxy.iService.ContactSortColumn.EMAIL_REVERSE);
                 useCached = oldUseCached;
             }
         }
@@ -276,11 +276,11 @@ namespace SolriVan.iService.WebApp.PageObject.CustomerInfo
                 // Each header is followed by the sort labels for its forward and reverse columns.
                 // Those labels are filled in by ColumnSort.MakeLabels during Page_LoadComplete,
                 // which therefore has to run before rendering.
-                PageObject.FormatLine(sb, "            <td class=\"name\">{0} {1}{2}</td>", headerName.HtmlLinkAjax(true), sortMessages[SampleProxy.iService.ContactSortColumn.First_Name], sortMessages[SampleProxy.iService.ContactSortColumn.Last_Name]);
-                PageObject.FormatLine(sb, "            <td class=\"email\">{0} {1}{2}</td>", headerEmail.HtmlLinkAjax(true), sortMessages[SampleProxy.iService.ContactSortColumn.Email], sortMessages[SampleProxy.iService.ContactSortColumn.Email_Reverse]);
-                PageObject.FormatLine(sb, "            <td class=\"company\">{0} {1}{2}</td>", headerCompany.HtmlLinkAjax(true), sortMessages[SampleProxy.iService.ContactSortColumn.Company], sortMessages[SampleProxy.iService.ContactSortColumn.Company_Reverse]);
-                PageObject.FormatLine(sb, "            <td class=\"address\">{0} {1}{2}</td>", headerAddress.HtmlLinkAjax(true), sortMessages[SampleProxy.iService.ContactSortColumn.Address], sortMessages[SampleProxy.iService.ContactSortColumn.Address_Reverse]);
-                PageObject.FormatLine(sb, "            <td class=\"phone\">{0} {1}{2}</td>", headerPhone.HtmlLinkAjax(true), sortMessages[SampleProxy.iService.ContactSortColumn.Phone], sortMessages[SampleProxy.iService.ContactSortColumn.Phone_Reverse]);
+                PageObject.FormatLine(sb, "            <td class=\"name\">{0} {1}{2}</td>", headerName.HtmlLinkAjax(true), sortMessages[SampleProxy.iService.ContactSortColumn.NAME], sortMessages[SampleProxy.iService.ContactSortColumn.NAME_REVERSE]);
+                PageObject.FormatLine(sb, "            <td class=\"email\">{0} {1}{2}</td>", headerEmail.HtmlLinkAjax(true), sortMessages[SampleProxy.iService.ContactSortColumn.EMAIL], sortMessages[SampleProxy.iService.ContactSortColumn.EMAIL_REVERSE]);
+                PageObject.FormatLine(sb, "            <td class=\"company\">{0} {1}{2}</td>", headerCompany.HtmlLinkAjax(true), sortMessages[SampleProxy.iService.ContactSortColumn.COMPANY], sortMessages[SampleProxy.iService.ContactSortColumn.COMPANY_REVERSE]);
+                PageObject.FormatLine(sb, "            <td class=\"address\">{0} {1}{2}</td>", headerAddress.HtmlLinkAjax(true), sortMessages[SampleProxy.iService.ContactSortColumn.ADDRESS], sortMessages[SampleProxy.iService.ContactSortColumn.ADDRESS_REVERSE]);
+                PageObject.FormatLine(sb, "            <td class=\"phone\">{0} {1}{2}</td>", headerPhone.HtmlLinkAjax(true), sortMessages[SampleProxy.iService.ContactSortColumn.PHONE], sortMessages[SampleProxy.iService.ContactSortColumn.PHONE_REVERSE]);
                 PageObject.AppendLine(sb, "        </tr>");
 
                 // Rows are striped odd, even, odd and so on, starting with odd. When there are no
@@ -334,25 +334,25 @@ namespace SolriVan.iService.WebApp.PageObject.CustomerInfo
 
         protected void Sort_Name()
         {
-            ChangeSort(SampleProxy.iService.ContactSortColumn.First_Name, SampleProxy.iService.ContactSortColumn.Last_Name);
+            ChangeSort(SampleProxy.iService.ContactSortColumn.NAME, SampleProxy.iService.ContactSortColumn.NAME_REVERSE);
         }
 
         protected void Sort_Email()
         {
-            ChangeSort(SampleProxy.iService.ContactSortColumn.Email, SampleProxy.iService.ContactSortColumn.Email_Reverse);
+            ChangeSort(SampleProxy.iService.ContactSortColumn.EMAIL, SampleProxy.iService.ContactSortColumn.EMAIL_REVERSE);
         }
 
         protected void Sort_Company()
         {
-            ChangeSort(SampleProxy.iService.ContactSortColumn.Company, SampleProxy.iService.ContactSortColumn.Company_Reverse);
+            ChangeSort(SampleProxy.iService.ContactSortColumn.COMPANY, SampleProxy.iService.ContactSortColumn.COMPANY_REVERSE);
         }
         protected void Sort_Address()
         {
-            ChangeSort(SampleProxy.iService.ContactSortColumn.Address, SampleProxy.iService.ContactSortColumn.Address_Reverse);
+            ChangeSort(SampleProxy.iService.ContactSortColumn.ADDRESS, SampleProxy.iService.ContactSortColumn.ADDRESS_REVERSE);
         }
         protected void Sort_Phone()
         {
-            ChangeSort(SampleProxy.iService.ContactSortColumn.Phone, SampleProxy.iService.ContactSortColumn.Phone_Reverse);
+            ChangeSort(SampleProxy.iService.ContactSortColumn.PHONE, SampleProxy.iService.ContactSortColumn.PHONE_REVERSE);
         }
 
         private void ChangeSort(SampleProxy.iService.ContactSortColumn sort, SampleProxy.iService.ContactSortColumn reverse)

@@ -2,7 +2,6 @@ using System.Text;
 using System.Web;
 using SampleProxy.iService;
 using Sample;
-using WebApp;
 using System.Web.UI.WebControls;
 using System.Web.UI;
 using System.Data;

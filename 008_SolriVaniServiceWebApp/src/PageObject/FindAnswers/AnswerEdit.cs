@@ -1,4 +1,3 @@
-using Sample.iService.PageObject;
 using SampleProxy.iService;
 using System.Text;
 

@@ -80,7 +80,7 @@ namespace SolriVan.iService.WebApp.PageObject.FindAnswers
 		{
 			if (state.sortOrder == null)
 			{
-				ChangeSort(ThreadSortColumn.DateReverse, ThreadSortColumn.Date);
+				ChangeSort(ThreadSortColumn.DATE_REVERSE, ThreadSortColumn.DATE);
 			}
 
 			if (state.data == null)
@@ -134,14 +134,12 @@ namespace SolriVan.iService.WebApp.PageObject.FindAnswers
 				for (int i = 0; i < sortOrder.Length; ++i)
 				{
 					ThreadSortColumn column = sortOrder[i];
-					bool ascending = column == ThreadSortColumn.Date
-						|| column == ThreadSortColumn.Replies
-						|| column == ThreadSortColumn.Author
-						|| column == ThreadSortColumn.LastPost
-						|| column == ThreadSortColumn.Subject
-						|| column == ThreadSortColumn.Rating
-						|| column == ThreadSortColumn.Topic
-						|| column == ThreadSortColumn.Count;
+					bool ascending = column == ThreadSortColumn.DATE
+						|| column == ThreadSortColumn.FROM
+						|| column == ThreadSortColumn.SUBJECT
+						|| column == ThreadSortColumn.RATING
+						|| column == ThreadSortColumn.TOPIC
+						|| column == ThreadSortColumn.COUNT;
 					string label = ascending ? "- ASC" : "- DESC";
 					if (sortOrder.Length > 1)
 					{
@@ -172,16 +170,16 @@ namespace SolriVan.iService.WebApp.PageObject.FindAnswers
 
 			PageObject.AppendLine(html, "<div class=\"answer-list\">");
 
-			RenderTabs12Open(ref html, null, null, tabList.HtmlPageTab(p:null, id:Tab.list));
+			RenderTabs12Open(ref html, null, null, tabList.HtmlPageTab(null, Tab.list));
 			PageObject.AppendLine(html, resultsPageLinks.Html(container.TotalPageCount(), this.MakeURL));
 			PageObject.AppendLine(html, "    <table class=\"answers\">");
 
 			PageObject.AppendLine(html, "        <tr class=\"header\">");
-			PageObject.FormatLine(html, "            <td class=\"subject\">{0} {1}{2}</td>" , headerSubject.HtmlLinkAjax(true), sortLabels[ThreadSortColumn.Subject], sortLabels[ThreadSortColumn.SubjectReverse]);
-			PageObject.FormatLine(html, "            <td class=\"date\">{0} {1}{2}</td>"    , headerDate.HtmlLinkAjax(true),    sortLabels[ThreadSortColumn.Date],    sortLabels[ThreadSortColumn.DateReverse]);
-			PageObject.FormatLine(html, "            <td class=\"rating\">{0} {1}{2}</td>"  , headerRating.HtmlLinkAjax(true),  sortLabels[ThreadSortColumn.Rating],  sortLabels[ThreadSortColumn.RatingReverse]);
-			PageObject.FormatLine(html, "            <td class=\"count\">{0} {1}{2}</td>"   , headerCount.HtmlLinkAjax(true),   sortLabels[ThreadSortColumn.Count],   sortLabels[ThreadSortColumn.CountReverse]);
-			PageObject.FormatLine(html, "            <td class=\"topic\">{0} {1}{2}</td>"   , headerTopic.HtmlLinkAjax(true),   sortLabels[ThreadSortColumn.Topic],   sortLabels[ThreadSortColumn.TopicReverse]);
+			PageObject.FormatLine(html, "            <td class=\"subject\">{0} {1}{2}</td>" , headerSubject.HtmlLinkAjax(true), sortLabels[ThreadSortColumn.SUBJECT], sortLabels[ThreadSortColumn.SUBJECT_REVERSE]);
+			PageObject.FormatLine(html, "            <td class=\"date\">{0} {1}{2}</td>"    , headerDate.HtmlLinkAjax(true),    sortLabels[ThreadSortColumn.DATE],    sortLabels[ThreadSortColumn.DATE_REVERSE]);
+			PageObject.FormatLine(html, "            <td class=\"rating\">{0} {1}{2}</td>"  , headerRating.HtmlLinkAjax(true),  sortLabels[ThreadSortColumn.RATING],  sortLabels[ThreadSortColumn.RATING_REVERSE]);
+			PageObject.FormatLine(html, "            <td class=\"count\">{0} {1}{2}</td>"   , headerCount.HtmlLinkAjax(true),   sortLabels[ThreadSortColumn.COUNT],   sortLabels[ThreadSortColumn.COUNT_REVERSE]);
+			PageObject.FormatLine(html, "            <td class=\"topic\">{0} {1}{2}</td>"   , headerTopic.HtmlLinkAjax(true),   sortLabels[ThreadSortColumn.TOPIC],   sortLabels[ThreadSortColumn.TOPIC_REVERSE]);
 			PageObject.AppendLine(html, "        </tr>");
 
 			if (data.answers != null && (data.answers.Length > 0 || data.display != null))
@@ -609,31 +607,31 @@ namespace SolriVan.iService.WebApp.PageObject.FindAnswers
 
 		protected void Sort_Subject()
 		{
-			ChangeSort(ThreadSortColumn.Subject, ThreadSortColumn.SubjectReverse);
+			ChangeSort(ThreadSortColumn.SUBJECT, ThreadSortColumn.SUBJECT_REVERSE);
 			useCached = true;
 		}
 
 		protected void Sort_Rating()
 		{
-			this.ChangeSort(ThreadSortColumn.RatingReverse, ThreadSortColumn.Rating);
+			this.ChangeSort(ThreadSortColumn.RATING_REVERSE, ThreadSortColumn.RATING);
 			useCached = true;
 		}
 
 		protected void Sort_Date()
 		{
-			this.ChangeSort(ThreadSortColumn.Date, ThreadSortColumn.DateReverse);
+			this.ChangeSort(ThreadSortColumn.DATE, ThreadSortColumn.DATE_REVERSE);
 			useCached = true;
 		}
 
 		protected void Sort_Count()
 		{
-			this.ChangeSort(ThreadSortColumn.CountReverse, ThreadSortColumn.Count);
+			this.ChangeSort(ThreadSortColumn.COUNT_REVERSE, ThreadSortColumn.COUNT);
 			useCached = true;
 		}
 
 		protected void Sort_Topic()
 		{
-			this.ChangeSort(ThreadSortColumn.Topic, ThreadSortColumn.TopicReverse);
+			this.ChangeSort(ThreadSortColumn.TOPIC, ThreadSortColumn.TOPIC_REVERSE);
 			useCached = true;
 		}
 

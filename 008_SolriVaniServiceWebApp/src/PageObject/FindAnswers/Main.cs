@@ -2,8 +2,7 @@ using System.Collections.Generic;
 using System.Text;
 using SampleProxy;
 using SampleProxy.iService;
-using SampleProxy.Sample;
-using Sample = SampleProxy.Sample;
+using Sample;
 
 namespace SolriVan.iService.WebApp.PageObject.FindAnswers
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
 using SampleProxy.iService;
-using SampleProxy.Sample;
 
 namespace SolriVan.iService.WebApp.PageObject.FindAnswers
 {

@@ -1,8 +1,8 @@
 using System.Text;
-using SampleProxy = SampleProxy.iService;
 
 namespace SolriVan.iService.WebApp.PageObject.Forward
 {
+    using SampleProxy = SampleProxy.iService;
     /// <summary>
     /// Forward action for a message: sends the answer to the signed-in customer's own email
     /// addresses, with the BCC and From fields hidden.
@@ -69,7 +69,7 @@ namespace SolriVan.iService.WebApp.PageObject.Forward
             answer.note                                 = notes.Get();
             answer.subject                              = subject.Get();
             answer.destEmail                            = to.Selected();
-            answer.action                               = SampleProxy.MessageQueueAnswerAction.send_forward;
+            answer.action                               = SampleProxy.MessageQueueAnswerAction.SEND_RESOLVE;
             answer.answerProperty                       = container.AssembleAnswerValues(this);
             SampleProxy.BoolWithErrorsResult    results = container.SubmitAnswer(answer);
             // Errors are shown whether or not the submit succeeds; the fields are cleared only on

@@ -1,4 +1,3 @@
-using Sample.iService.PageObject;
 using SampleProxy.iService;
 using System;
 using System.Text;
@@ -214,5 +213,8 @@ namespace SolriVan.iService.WebApp.PageObject.Forward {
 
         public string GetForwardExternalGuid() { return messageGuid.Get(); }
         public bool ShowStockResponses() { return false; }
+
+        public interface IContainer {
+        }
     }
 }

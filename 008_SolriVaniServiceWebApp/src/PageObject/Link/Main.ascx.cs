@@ -7,6 +7,7 @@ using System.Text;
 using System.Reflection;
 using System.Web.Security;
 using Sample;
+using Pointer = Sample.Pointer;
 
 namespace SolriVan.iService.WebApp.PageObject.Link
 {

@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using SampleProxy;
 using SampleProxy.iService;
-using SampleProxy.Sample;
-using Sample = SampleProxy.Sample;
+using Sample;
 
 
 namespace SolriVan.iService.WebApp.PageObject.MessageQueue

@@ -1,6 +1,5 @@
 using SampleProxy.iService;
-using SampleProxy.Sample;
-using Sample = SampleProxy.Sample;
+using Sample;
 
 
 namespace SolriVan.iService.WebApp.PageObject.MessageQueue

@@ -8,6 +8,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using SolriVan.Shared;
+using Regex = System.Text.RegularExpressions.Regex;
 
 namespace SolriVan.iService.WebApp.PageObject.MessageQueue
 {
@@ -767,10 +768,10 @@ namespace SolriVan.iService.WebApp.PageObject.MessageQueue
             // A missing HTML body falls back to HTML built from the plain text, so a plain-only
             // message can still be quoted.
             if (bodyHtml == null || bodyHtml.Length < 1)
-                bodyHtml = Message.CreateHtmlBody(bodyPlain);
+                bodyHtml = SolriVan.Shared.Message.CreateHtmlBody(bodyPlain);
 
             // Two leading line breaks leave room above the quoted text for the agent's reply.
-            return "<br/><br/>" + Message.QuoteBodyHtml(bodyHtml, authorName, timeStamp.ToString());
+            return "<br/><br/>" + SolriVan.Shared.Message.QuoteBodyHtml(bodyHtml, authorName, timeStamp.ToString());
         }
 
         #endregion

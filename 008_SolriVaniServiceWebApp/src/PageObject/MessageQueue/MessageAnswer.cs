@@ -564,7 +564,7 @@ namespace SolriVan.iService.WebApp.PageObject.MessageQueue
             answer.bodyHtml = bodyHtml.Get();
             answer.note = notes.Get();
             answer.subject = subject.Get();
-            answer.action = MessageQueueAnswerAction.ChangeTopic;
+            answer.action = MessageQueueAnswerAction.CHANGE_TOPIC;
             answer.changeTopicID = topicID;
             answer.answerProperty = container.AssembleAnswerValues(this);
             container.SendAnswer(answer, this);
@@ -584,7 +584,7 @@ namespace SolriVan.iService.WebApp.PageObject.MessageQueue
             answer.bodyHtml = bodyHtml.Get();
             answer.note = notes.Get();
             answer.subject = subject.Get();
-            answer.action = MessageQueueAnswerAction.MarkAsSpam;
+            answer.action = MessageQueueAnswerAction.MARK_AS_SPAM;
             answer.answerProperty = container.AssembleAnswerValues(this);
             if (container.SendAnswer(answer, this).success)
             {
@@ -602,7 +602,7 @@ namespace SolriVan.iService.WebApp.PageObject.MessageQueue
             answer.bodyHtml = bodyHtml.Get();
             answer.note = notes.Get();
             answer.subject = subject.Get();
-            answer.action = MessageQueueAnswerAction.None;
+            answer.action = MessageQueueAnswerAction.NOSEND;
             answer.answerProperty = container.AssembleAnswerValues(this);
             // A plain save ignores the result and refreshes the interaction either way.
             container.SendAnswer(answer, this);
@@ -621,7 +621,7 @@ namespace SolriVan.iService.WebApp.PageObject.MessageQueue
             answer.bodyHtml = bodyHtml.Get();
             answer.note = notes.Get();
             answer.subject = subject.Get();
-            answer.action = MessageQueueAnswerAction.SaveNotePrivate;
+            answer.action = MessageQueueAnswerAction.NOSEND_MAKE_NOTE_PRIVATE;
             answer.answerProperty = container.AssembleAnswerValues(this);
             if (container.SendAnswer(answer, this).success)
             {
@@ -638,7 +638,7 @@ namespace SolriVan.iService.WebApp.PageObject.MessageQueue
             answer.bodyHtml = bodyHtml.Get();
             answer.note = notes.Get();
             answer.subject = subject.Get();
-            answer.action = MessageQueueAnswerAction.SaveNotePublic;
+            answer.action = MessageQueueAnswerAction.NOSEND_MAKE_NOTE_PUBLIC;
             answer.answerProperty = container.AssembleAnswerValues(this);
             if (container.SendAnswer(answer, this).success)
             {
@@ -653,7 +653,7 @@ namespace SolriVan.iService.WebApp.PageObject.MessageQueue
             answer.bodyHtml = bodyHtml.Get();
             answer.note = notes.Get();
             answer.subject = subject.Get();
-            answer.action = MessageQueueAnswerAction.SaveResolve;
+            answer.action = MessageQueueAnswerAction.NOSEND_SAVE_RESOLVE;
             answer.answerProperty = container.AssembleAnswerValues(this);
             if (container.SendAnswer(answer, this).success)
             {
@@ -671,7 +671,7 @@ namespace SolriVan.iService.WebApp.PageObject.MessageQueue
             answer.bodyHtml = bodyHtml.Get();
             answer.note = notes.Get();
             answer.subject = subject.Get();
-            answer.action = MessageQueueAnswerAction.ResetUnqueue;
+            answer.action = MessageQueueAnswerAction.UNQUEUE;
             answer.answerProperty = container.AssembleAnswerValues(this);
             if (container.SendAnswer(answer, this).success)
             {
@@ -696,7 +696,7 @@ namespace SolriVan.iService.WebApp.PageObject.MessageQueue
             answer.bodyHtml = bodyHtml.Get();
             answer.note = notes.Get();
             answer.subject = subject.Get();
-            answer.action = MessageQueueAnswerAction.ResetForwardAssign;
+            answer.action = MessageQueueAnswerAction.UNQUEUE_REASSIGN;
             answer.reassignAgentID = agents.Selected();
             answer.answerProperty = container.AssembleAnswerValues(this);
             if (container.SendAnswer(answer, this).success)
@@ -713,7 +713,7 @@ namespace SolriVan.iService.WebApp.PageObject.MessageQueue
             answer.bodyHtml = bodyHtml.Get();
             answer.note = notes.Get();
             answer.subject = subject.Get();
-            answer.action = MessageQueueAnswerAction.ResetForwardSegment;
+            answer.action = MessageQueueAnswerAction.FORWARD_TO_SEGMENT;
             answer.forwardMailboxID = mailboxID;
             answer.forwardSegmentID = segmentID;
             answer.answerProperty = container.AssembleAnswerValues(this);
@@ -740,17 +740,17 @@ namespace SolriVan.iService.WebApp.PageObject.MessageQueue
             if (menuSend.leaveOpen.Get())
             {
                 answer.action =
-                    MessageQueueAnswerAction.ResetLeaveOpen;
+                    MessageQueueAnswerAction.SEND_LEAVE_OPEN;
             }
             else if (menuSend.expectReply.Get())
             {
                 answer.action =
-                    MessageQueueAnswerAction.ResetExpectReply;
+                    MessageQueueAnswerAction.SEND_RESOLVE_EXPECT_REPLY;
             }
             else
             {
                 answer.action =
-                    MessageQueueAnswerAction.Reset;
+                    MessageQueueAnswerAction.SEND_RESOLVE;
             }
             answer.answerProperty = container.AssembleAnswerValues(this);
             if (container.SendAnswer(answer, this).success)
@@ -783,7 +783,7 @@ namespace SolriVan.iService.WebApp.PageObject.MessageQueue
             answer.destEmail = to.Selected();
             answer.destCC = cc.Get();
             answer.destBCC = bcc.Get();
-            answer.action = MessageQueueAnswerAction.Reset;
+            answer.action = MessageQueueAnswerAction.SEND_RESOLVE;
             answer.answerProperty = container.AssembleAnswerValues(this);
             if (container.SendAnswer(answer, this).success)
             {
@@ -803,7 +803,7 @@ namespace SolriVan.iService.WebApp.PageObject.MessageQueue
             answer.destEmail = to.Selected();
             answer.destCC = cc.Get();
             answer.destBCC = bcc.Get();
-            answer.action = MessageQueueAnswerAction.Reject;
+            answer.action = MessageQueueAnswerAction.QA_REJECT;
             answer.answerProperty = container.AssembleAnswerValues(this);
             if (container.SendAnswer(answer, this).success)
             {
@@ -827,12 +827,12 @@ namespace SolriVan.iService.WebApp.PageObject.MessageQueue
             if (menuSend.expectReply.Get())
             {
                 answer.action =
-                    MessageQueueAnswerAction.ResetSendExpectReply;
+                    MessageQueueAnswerAction.RESOLVE_RESPONSE_IN_MYACCOUNT_SEND_NOTIFY_EXPECT_REPLY;
             }
             else
             {
                 answer.action =
-                    MessageQueueAnswerAction.ResetSend;
+                    MessageQueueAnswerAction.RESOLVE_RESPONSE_IN_MYACCOUNT_SEND_NOTIFY;
             }
             answer.answerProperty = container.AssembleAnswerValues(this);
             if (container.SendAnswer(answer, this).success)
@@ -850,8 +850,8 @@ namespace SolriVan.iService.WebApp.PageObject.MessageQueue
             answer.note = notes.Get();
             answer.subject = subject.Get();
             answer.action = isHtmlNotPlain
-                ? MessageQueueAnswerAction.FinalizeHtml
-                : MessageQueueAnswerAction.FinalizePlainText;
+                ? MessageQueueAnswerAction.CHECK_FINALIZED_HTML
+                : MessageQueueAnswerAction.CHECK_FINALIZED_TEXT;
             answer.answerProperty = container.AssembleAnswerValues(this);
             // A preview is a round trip with a Finalize action. The server returns the finished
             // draft text in result.
@@ -958,7 +958,7 @@ namespace SolriVan.iService.WebApp.PageObject.MessageQueue
             answer.subject =
                 subject.Get();
             answer.action =
-                MessageQueueAnswerAction.ResetForwardExternal;
+                MessageQueueAnswerAction.FORWARD_EXTERNAL;
             answer.forwardExternalAddress = agentAddress;
             answer.notificationID = notifyID;
             answer.answerProperty =

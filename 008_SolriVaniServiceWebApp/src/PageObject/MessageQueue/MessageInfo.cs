@@ -5,6 +5,8 @@ using Sample;
 using SampleProxy.iService;
 using SolriVan.iService.WebApp.PageObject.CustomerInfo;
 using SolriVan.iService.WebApp.Pages;
+using PropertyGroup = SampleProxy.iService.PropertyGroup;
+using Property = SampleProxy.iService.Property;
 
 namespace SolriVan.iService.WebApp.PageObject.MessageQueue
 {
@@ -300,7 +302,7 @@ namespace SolriVan.iService.WebApp.PageObject.MessageQueue
             return block;
         }
 
-        public void ShowProperties(string blockName, PropertyGroup[] properties, string heading, bool canEdit)
+        public void ShowProperties(string blockName, PropertyGroup[] properties, string heading, bool canEdit = false)
         {
             PropertyBlock block = this.GetOrCreatePropertyBlock(blockName, canEdit);
             // Old controls are dropped, and the new ones are numbered again from zero, so their

@@ -3,12 +3,13 @@ using System.Collections.Generic;
 using Sample;
 using System.Text;
 using System.Web;
-using SampleProxy = SampleProxy.iService;
 using SolriVan.Shared;
 using SolriVan.iService.WebApp.PageObject.CustomerInfo;
+using Reflection = SolriVan.Shared.Reflection;
 
 namespace SolriVan.iService.WebApp.PageObject.MyAccount
 {
+    using SampleProxy = SampleProxy.iService;
     /// <summary>
     /// Subscriptions tab panel: lists mailing lists, campaigns and subscribed articles, each row
     /// with a checkbox, and saves all checked items in one call.
@@ -242,6 +243,9 @@ namespace SolriVan.iService.WebApp.PageObject.MyAccount
         public void ViewNewContact()
         {
             details.Set(null);
+        }
+        public interface IContainer
+        {
         }
     }
 

@@ -5,8 +5,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Text;
 
-using SolriVan.iService.Core;
-using Common = SolriVan.iService.Core.Common;
 using SolriVan.Shared;
 using System.Net.Mail;
 using SampleProxy.iService;

@@ -15,6 +15,7 @@ using SolriVan.Shared.iService.Database;
 using SolriVan.iService.WebService.Services;
 
 using IsolationLevel = System.Data.IsolationLevel;
+using Tenant = SolriVan.Shared.iService.Objects.Tenant;
 
 namespace SolriVan.iService.WebService
 {

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="SolriVan.iService.WebApp.Site.File" %>

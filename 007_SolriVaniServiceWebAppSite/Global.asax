@@ -1,0 +1,1 @@
+<%@ Application Language="C#" Inherits="SolriVan.iService.WebApp.Site.Global" %>

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="SolriVan.iService.WebService.Site.iService" %>
