@@ -9,6 +9,7 @@ using SolriVan.Shared.iService.Objects;
 using static SolriVan.Shared.iService.Objects.ContactPropertyDefinitions;
 
 using Sample;
+using Procedures = SolriVan.Shared.iService.Database.Procedures;
 
 namespace SolriVan.iService.WebService.Services
 {

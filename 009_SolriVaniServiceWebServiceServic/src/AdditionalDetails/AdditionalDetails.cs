@@ -7,6 +7,7 @@ using static SolriVan.Shared.iService.Objects.Lists;
 
 namespace SolriVan.iService.WebService.Services.AdditionalDetails
 {
+	using AccessRights = SolriVan.Shared.iService.Objects.AccessRights;
 	/// <summary>
 	/// Service object for the additional details lists. It follows the same helper and session
 	/// pattern as the skill service; changes go through the list admin action step.

@@ -51,7 +51,7 @@ namespace SolriVan.iService.WebService.Services.AgentEmail
 					// Trimming first means an ID with stray spaces still validates, and a null ID
 					// fails validation with a user error.
 					topicID = String.TrimOrNull(topicID);
-					if (!Shared.IntStringID.Validate(topicID))
+					if (!IntStringID.Validate(topicID))
 					{
 						return ierror.UserError(context, "Invalid topic ID specified.");
 					}
@@ -97,7 +97,7 @@ namespace SolriVan.iService.WebService.Services.AgentEmail
 						return false;
 					}
 
-					Shared.iService.Objects.Interaction.Kind kind = isQuestionNotAnswer ? Shared.iService.Objects.Interaction.Kind.question : Shared.iService.Objects.Interaction.Kind.answer;
+					Shared.iService.Objects.Interaction.Kind kind = isQuestionNotAnswer ? Shared.iService.Objects.Interaction.Kind.Question : Shared.iService.Objects.Interaction.Kind.Answer;
 					// Get the properties
 					if (!SolriVan.Shared.iService.Objects.Properties.GetTopicInteractionProperties(topic.topicID, SolriVan.Shared.iService.Objects.InteractionPropertyDefinition.MatchFunc(kind), null, agentSegmentAccess, isStandard, result.answerProperties, ierror, context))
 					{
@@ -255,23 +255,23 @@ namespace SolriVan.iService.WebService.Services.AgentEmail
 
 							switch (details.action)
 							{
-								case SolriVan.Shared.iService.Objects.AgentEmail.AgentEmailAction.sendEmail:
+								case SolriVan.Shared.iService.Objects.AgentEmail.AgentEmailAction.SEND_EMAIL:
 									if (!SolriVan.Shared.iService.Objects.ActionSteps.AgentEmail.SendAgentEmail(scope, websiteID, details.contactID, details.destEmail, details.cc, details.bcc, inResponseToInteraction, segmentID, topicID, details.tags, details.subject, BoolQ.TrueOrNone(details.addSubjectRefNum), details.body, details.bodyHtml, doNotAutoGenHtml, details.note, details.properties, details.caseProperties, details.uploads, details.attachments, details.expectingResponse, tenant.descriptionCodes.codeSendAgentEmail.codeID, details.magic, mailbox, callingAgent, agentSegmentAccess, accessRights, ref interaction, ierror, context))
 									{ return false; }
 									break;
-								case SolriVan.Shared.iService.Objects.AgentEmail.AgentEmailAction.sendEmailSecure:
+								case SolriVan.Shared.iService.Objects.AgentEmail.AgentEmailAction.SEND_SECURE:
 									if (!SolriVan.Shared.iService.Objects.ActionSteps.AgentEmail.SendAgentEmailSecure(scope, websiteID, details.contactID, details.destEmail, inResponseToInteraction, segmentID, topicID, details.notificationID, details.tags, details.subject, BoolQ.TrueOrNone(details.addSubjectRefNum), details.body, details.bodyHtml, doNotAutoGenHtml, details.note, details.properties, details.caseProperties, details.uploads, details.attachments, details.expectingResponse, tenant.descriptionCodes.codeSendAgentEmailSecure.codeID, details.magic, mailbox, callingAgent, agentSegmentAccess, accessRights, ref interaction, ierror, context))
 									{ return false; }
 									break;
-								case SolriVan.Shared.iService.Objects.AgentEmail.AgentEmailAction.saveNote:
-								case SolriVan.Shared.iService.Objects.AgentEmail.AgentEmailAction.savePrivateNote:
-									string typeID = details.action == SolriVan.Shared.iService.Objects.AgentEmail.AgentEmailAction.savePrivateNote ? tenant.descriptionCodes.codeSavePrivateNote.codeID : tenant.descriptionCodes.codeSavePublicNote.codeID;
+								case SolriVan.Shared.iService.Objects.AgentEmail.AgentEmailAction.NOTE_PUBLIC:
+								case SolriVan.Shared.iService.Objects.AgentEmail.AgentEmailAction.NOTE_PRIVATE:
+									string typeID = details.action == SolriVan.Shared.iService.Objects.AgentEmail.AgentEmailAction.NOTE_PRIVATE ? tenant.descriptionCodes.codeSavePrivateNote.codeID : tenant.descriptionCodes.codeSavePublicNote.codeID;
 									// Every note action except savePrivateNote passes true here,
 									// so saveNote creates a public note.
-									if (!SolriVan.Shared.iService.Objects.ActionSteps.Note.CreateNote(scope, websiteID, details.contactID, inResponseToInteraction, details.action != SolriVan.Shared.iService.Objects.AgentEmail.AgentEmailAction.savePrivateNote, segmentID, topicID, details.tags, details.subject, details.body, details.bodyHtml, doNotAutoGenHtml, details.note, details.properties, details.caseProperties, details.uploads, typeID, details.magic, callingAgent, agentSegmentAccess, accessRights, ref interaction, ierror, context))
+									if (!SolriVan.Shared.iService.Objects.ActionSteps.Note.CreateNote(scope, websiteID, details.contactID, inResponseToInteraction, details.action != SolriVan.Shared.iService.Objects.AgentEmail.AgentEmailAction.NOTE_PRIVATE, segmentID, topicID, details.tags, details.subject, details.body, details.bodyHtml, doNotAutoGenHtml, details.note, details.properties, details.caseProperties, details.uploads, typeID, details.magic, callingAgent, agentSegmentAccess, accessRights, ref interaction, ierror, context))
 									{ return false; }
 									break;
-								case SolriVan.Shared.iService.Objects.AgentEmail.AgentEmailAction.createTicket:
+								case SolriVan.Shared.iService.Objects.AgentEmail.AgentEmailAction.TICKET:
 									if (!SolriVan.Shared.iService.Objects.ActionSteps.Ticket.CreateTicket(scope, websiteID, details.contactID, details.destEmail, inResponseToInteraction, segmentID, topicID, details.tags, details.subject, BoolQ.TrueOrNone(details.addSubjectRefNum), details.body, details.bodyHtml, doNotAutoGenHtml, details.note, details.properties, details.caseProperties, details.uploads, details.assignToAgentID, true, tenant.descriptionCodes.codeCreateTicket.codeID, details.magic, callingAgent, agentSegmentAccess, accessRights, ref interaction, ierror, context))
 									{ return false; }
 									break;

@@ -182,7 +182,7 @@ namespace SolriVan.iService.WebService.Services.Agents
 					return Shared.iService.Objects.Agents.AgentsGetAll(
 							websiteID, callingAgent, accessRights,
 							null,
-							out result,
+							ref result,
 							ierror, context);
 				}
 				catch(Exception err)
@@ -244,7 +244,7 @@ namespace SolriVan.iService.WebService.Services.Agents
 
 					List<string> contactTypeIDs = new List<string>();
 					if( !context.tenant.contactTypes.ContactTypeIDsSorted(
-								out contactTypeIDs,
+								ref contactTypeIDs,
 								ierror, context) )
 					{
 						return false;
@@ -265,7 +265,7 @@ namespace SolriVan.iService.WebService.Services.Agents
 							// agent cannot assign a type equal to or higher than their own.
 							if( !callingAgentType.IsGreaterThan(
 										contactType,
-										out include,
+										ref include,
 										ierror, context) )
 							{
 								return false;
@@ -278,7 +278,7 @@ namespace SolriVan.iService.WebService.Services.Agents
 								{
 									bool IsAgentType = false;
 									if( !contactType.IsAgentType(
-												out IsAgentType,
+												ref IsAgentType,
 												ierror, context) )
 									{
 										return false;
@@ -351,8 +351,8 @@ namespace SolriVan.iService.WebService.Services.Agents
 					// contact outside those segments is reported as a user error.
 					if( !AccessControlHelper.CanAccessContactID(
 								this, contactID,
-								out contact,
-								out accessibleSegmentIDs,
+								ref contact,
+								ref accessibleSegmentIDs,
 								ierror, context
 							) )
 					{
@@ -514,7 +514,7 @@ namespace SolriVan.iService.WebService.Services.Agents
 					// This call does not check admin access rights. Any agent may list the
 					// segments they can see, and non-agents are refused.
 					bool IsAgent = false;
-					if( !Contact.IsAgent(callingAgent, out IsAgent,ierror, context) )
+					if( !Contact.IsAgent(callingAgent, ref IsAgent,ierror, context) )
 						return false;
 					if( !IsAgent )
 					{
@@ -534,7 +534,7 @@ namespace SolriVan.iService.WebService.Services.Agents
 					// to it.
 					string hiddenSegmentID = null;
 					if( !context.tenant.segments.GetHiddenSegmentID(
-								out hiddenSegmentID,
+								ref hiddenSegmentID,
 								ierror, context) )
 					{
 						return false;
@@ -542,7 +542,7 @@ namespace SolriVan.iService.WebService.Services.Agents
 					if( !SolriVan.Shared.iService.Objects.Segments.SegmentsList.AllSegmentsSortedTree(
 								new Sample.Array.Filter<string>(
 										delegate(string ID,
-													out bool include)
+													ref bool include)
 											{
 												// A segment is kept only if it is not the hidden
 												// segment and the caller can access it. Returning

@@ -13,6 +13,7 @@ using IAlert = SolriVan.Shared.iService.Objects.Alert.ICondition;
 
 namespace SolriVan.iService.WebService.Services.Alerts
 {
+    using AccessRights = SolriVan.Shared.iService.Objects.AccessRights;
     /// <summary>
     /// Serialization wrapper for the list of alerts; the public parameterless constructor is what
     /// XmlSerializer needs to build it.
@@ -276,7 +277,7 @@ namespace SolriVan.iService.WebService.Services.Alerts
                     if (tenant.alerts.alertsByName[name] != null)
                         return ierror.UserError(context, "Alert name '{0}' is already in use.", name);
                     Alert alert = null;
-                    if (!tenant.alerts.CreateAlert(name, out alert, ierror, context))
+                    if (!tenant.alerts.CreateAlert(name, ref alert, ierror, context))
                         return false;
                     result.success = true;
                     result.result = alert.alertID;
@@ -348,11 +349,11 @@ namespace SolriVan.iService.WebService.Services.Alerts
                     // Reaction.
                     SolriVan.Shared.iService.Objects.Action reaction = null;
                     // An alert may have no action. In that case result.action is not set.
-                    if (!context.tenant.actions.LookForAction(alert.actionID, out reaction, ierror, context)) return false;
+                    if (!context.tenant.actions.LookForAction(alert.actionID, ref reaction, ierror, context)) return false;
                     // Empty is allowed.
                     if (reaction != null)
                     {
-                        if (!reaction.Wrap(out result.action, ierror, context)) return false;
+                        if (!reaction.Wrap(ref result.action, ierror, context)) return false;
                     }
 
                     return true;
@@ -458,7 +459,7 @@ namespace SolriVan.iService.WebService.Services.Alerts
                     var segments = new Sample.StringSet();
                     if (!callingAgent.GetAllSegmentAccess(segments, ierror, context)) return false;
                     var allSegments = new List<string>();
-                    if (!context.tenant.segments.SegmentIDsSorted(out allSegments, ierror, context)) return false;
+                    if (!context.tenant.segments.SegmentIDsSorted(ref allSegments, ierror, context)) return false;
                     foreach (var segmentID in allSegments)
                     {
                         // Segments come from the tenant's sorted list and are filtered by the
@@ -466,7 +467,7 @@ namespace SolriVan.iService.WebService.Services.Alerts
                         // order of the access set.
                         if (!segments.Has(segmentID)) continue;
                         bool isStandard = false;
-                        if (!tenant.segments.GetSegmentIsStandard(segmentID, out isStandard, ierror, context)) return false;
+                        if (!tenant.segments.GetSegmentIsStandard(segmentID, ref isStandard, ierror, context)) return false;
                         if (!isStandard) continue;
                         var unsorted = new List<string>();
                         // The delegate leaves out deleted topics from the tree. It returns false
@@ -474,10 +475,10 @@ namespace SolriVan.iService.WebService.Services.Alerts
                         if (!context.tenant.topics.TopicsIDSortedTree(segmentID, delegate(string topicID, ref bool include)
                         {
                             bool deleted = false;
-                            if (!context.tenant.topics.GetTopicIsDeleted(topicID, out deleted, ierror, context)) return false;
+                            if (!context.tenant.topics.GetTopicIsDeleted(topicID, ref deleted, ierror, context)) return false;
                             include = !deleted;
                             return true;
-                        }, out unsorted, ierror, context)) return false;
+                        }, ref unsorted, ierror, context)) return false;
                         if (!SolriVan.Shared.iService.Objects.Topics.TopicsList.TopicList(unsorted, this.result.topics, ierror, context)) return false;
                     }
 

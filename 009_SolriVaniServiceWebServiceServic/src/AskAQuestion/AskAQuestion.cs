@@ -9,8 +9,10 @@ using static SolriVan.Shared.iService.Database.Procedures;
 using AgentEmailCreateDetails = SolriVan.Shared.iService.Objects.AgentEmail.AgentEmailCreateDetails;
 using AgentEmailAction = SolriVan.Shared.iService.Objects.AgentEmail.AgentEmailAction;
 using EmailAddresses = SolriVan.Shared.iService.MessageParse.EmailAddresses;
+using ActionSteps = SolriVan.Shared.iService.Objects.ActionSteps;
 
 namespace SolriVan.iService.WebService.Services.AskAQuestion {
+  using Topics = SolriVan.Shared.iService.Objects.Topics;
   public class AskAQuestion : IAskAQuestion {
     string domainURL;
     ISessionOwner sessionID;
@@ -67,11 +69,11 @@ namespace SolriVan.iService.WebService.Services.AskAQuestion {
             return ierror.UserError(gContext, "Use of mailbox ID not allowed.");
           if (details.notificationID != null)
             return ierror.UserError(gContext, "Use of notification not allowed.");
-          if (details.action != AgentEmailAction.AskAQuestion)
+          if (details.action != AgentEmailAction.ASK_A_QUESTION)
             return ierror.UserError(gContext, "Invalid action specified.");
 
           // have we done this before
-          String magicDoublePost = null;
+          string magicDoublePost = null;
           // The submit's magic value is looked up among stored interactions, so a form sent twice
           // becomes one ticket.
           if (!iServiceInteractionsFindMagic.SingleOrNoResultString(gContext.connection, CompareID.StringID(details.magic), ref magicDoublePost, ierror, gContext))
@@ -146,7 +148,7 @@ namespace SolriVan.iService.WebService.Services.AskAQuestion {
           Sample.StringSet accessibleSegmentIDs = new Sample.StringSet();
           // Property checks are limited to segments of the website the question came from.
           accessibleSegmentIDs.Add(website.segmentIDs);
-          if (!InteractionProperties.CheckMessageProperties(null, topic.topicID, contact.contactID, callingAgent, Interaction.Kind.Email, true, details.properties, accessibleSegmentIDs, ierror, gContext))
+          if (!InteractionProperties.CheckMessageProperties(null, topic.topicID, contact.contactID, callingAgent, Interaction.Kind.Question, true, details.properties, accessibleSegmentIDs, ierror, gContext))
             return false;
           // Inline images are moved out of the HTML body into uploads before the ticket is
           // created.
@@ -158,7 +160,7 @@ namespace SolriVan.iService.WebService.Services.AskAQuestion {
             return false;
 
           // do it
-          if (details.action == AgentEmailAction.AskAQuestion) {
+          if (details.action == AgentEmailAction.ASK_A_QUESTION) {
             Interaction interaction = null;
             if (!ActionSteps.Ticket.CreateAskAQuestion(scope, websiteID, topic.segmentID, topic.topicID, details.destEmail, null, null,
                                details.subject, details.bodyHtml, null, details.properties, details.caseProperties, details.uploads,

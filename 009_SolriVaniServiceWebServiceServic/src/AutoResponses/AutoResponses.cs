@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SolriVan.Shared;
 using SolriVan.iService.WebService.Services.Alerts;
+using AccessControl = SolriVan.iService.WebService;
 
 namespace SolriVan.iService.WebService.Services.AutoResponses
 {

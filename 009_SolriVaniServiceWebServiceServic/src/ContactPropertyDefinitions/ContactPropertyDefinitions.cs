@@ -13,6 +13,10 @@ using ObjectDefinitions = SolriVan.Shared.iService.Objects.ContactPropertyDefini
 
 namespace SolriVan.iService.WebService.Services.ContactPropertyDefinitions
     {
+    using AccessRights = SolriVan.Shared.iService.Objects.AccessRights;
+    using InteractionPropertyDefinitions = SolriVan.Shared.iService.Objects.InteractionPropertyDefinitions;
+    using Segments = SolriVan.Shared.iService.Objects.Segments;
+    using ServiceLevels = SolriVan.Shared.iService.Objects.ServiceLevels;
     /// <summary>
     /// Web service for contact property definitions. Each public method builds a WebServiceHelper
     /// that verifies the session and then runs the matching nested Work method, whose result object

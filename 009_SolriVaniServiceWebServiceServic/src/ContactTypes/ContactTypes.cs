@@ -5,11 +5,13 @@ using SolriVan.Shared;
 using SolriVan.Shared.Database;
 using SolriVan.Shared.iService.Objects;
 using Sample;
+using Objects = SolriVan.Shared.iService.Objects;
 
 
 
 namespace SolriVan.iService.WebService.Services.ContactTypes
 {
+	using AccessRights = SolriVan.Shared.iService.Objects.AccessRights;
 	public class ContactTypesList
 	{
 	  public string typeID;

@@ -174,9 +174,9 @@ namespace SolriVan.iService.WebService.Services.Contacts
                         return false;
 
                     bool sharesSegment = false;
-                    foreach (string memberSegmentID in ((SolriVan.Shared.iService.Objects.Contact)contact).segmentIDs)
+                    foreach (string memberSegmentID in ((SolriVan.Shared.iService.Objects.Contact)contact).segmentIDs.Values)
                     {
-                        if (agentSegmentIDs.Contains(memberSegmentID))
+                        if (agentSegmentIDs.Has(memberSegmentID))
                         {
                             sharesSegment = true;
                             break;
@@ -196,7 +196,7 @@ namespace SolriVan.iService.WebService.Services.Contacts
 
                         // A segment counts as valid only if it exists and the agent has access to
                         // it. Returning false signals a lookup failure, not an invalid ID.
-                        valid = segment != null && agentSegmentIDs.Contains(ID);
+                        valid = segment != null && agentSegmentIDs.Has(ID);
 
                         return true;
                     };

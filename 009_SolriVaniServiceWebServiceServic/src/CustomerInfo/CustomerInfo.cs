@@ -15,9 +15,11 @@ using SolriVan.Shared.iService.Objects.FormMaker;
 using SolriVan.Shared.Database;
 using static SolriVan.Shared.iService.Objects.Properties;
 using static SolriVan.Shared.iService.Objects.Search;
+using Array = System.Array;
 
 namespace SolriVan.iService.WebService.Services.CustomerInfo
 {
+    using Agents = SolriVan.Shared.iService.Objects.Agents;
     /// <summary>
     /// Web service impl. Created per web service call.
     /// Verify correct session ownership before calling interface calls.

@@ -10,6 +10,7 @@ using System.Xml.Serialization;
 
 namespace SolriVan.iService.WebService.Services.Departments
 {
+    using AccessRights = SolriVan.Shared.iService.Objects.AccessRights;
     /// <summary>
     /// Serialized wrapper. Each list entry is written as a "department" element, and null entries
     /// are not emitted as nil.

@@ -10,9 +10,12 @@ using System.Text.RegularExpressions;
 using System.Web.Script.Serialization;
 using System.Web.Services;
 using System.Xml.Serialization;
+using Regex = System.Text.RegularExpressions.Regex;
 
 namespace SolriVan.iService.WebService.Services.Filters
 {
+    using AccessRights = SolriVan.Shared.iService.Objects.AccessRights;
+    using Segments = SolriVan.Shared.iService.Objects.Segments;
     /// <summary>
     /// Service calls for listing, viewing, creating, changing and deleting mail filters. Each
     /// public call builds a WebServiceHelper, which runs the session check before the matching Work

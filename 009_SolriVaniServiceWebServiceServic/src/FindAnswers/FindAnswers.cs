@@ -15,6 +15,7 @@ using System.Xml.Serialization;
 using System.Collections.Generic;
 #pragma warning restore IDE1006
 namespace SolriVan.iService.WebService.Services.FindAnswers {
+	using AccessRights = SolriVan.Shared.iService.Objects.AccessRights;
 	using Search = SolriVan.Shared.iService.Objects.Search;
 	using MessageSearch = SolriVan.Shared.iService.Objects.MessageSearch;
 	/// <summary>
@@ -135,7 +136,7 @@ namespace SolriVan.iService.WebService.Services.FindAnswers {
 									// added afterwards when recursive is set.
 									InteractionSearch.SearchParam param=new 
 											InteractionSearch.SearchParam(InteractionSearch.SearchParam.
-											SearchType.Agent, this.callingAgent);
+											SearchType.Full, this.callingAgent);
 									InteractionSearch.SearchParam.OrGroup group=new InteractionSearch.SearchParam.OrGroup();
 									param.andGroups.Add(group);
 									group.parts.Add(new InteractionSearch.SearchParam.Part("find-answer", topID));
@@ -235,10 +236,10 @@ namespace SolriVan.iService.WebService.Services.FindAnswers {
 					InteractionSearch.SearchParam param;
 					if(agent)
 						param=new InteractionSearch.SearchParam(InteractionSearch.SearchParam.SearchType.
-								Agent, this.callingAgent);
+								Full, this.callingAgent);
 					else
 						param=new InteractionSearch.SearchParam(InteractionSearch.SearchParam.SearchType.
-								Agent, this.websiteID);
+								Full, this.websiteID);
 
 					if(!MessageSearch.ConvertSearchParameter(parameter, param, ierror, context))
 						return false;
@@ -273,7 +274,7 @@ namespace SolriVan.iService.WebService.Services.FindAnswers {
 
 							// Any visibility other than Public hides every row of that topic from
 							// non-agents, including Public-flagged articles inside it.
-							if(visibility!=Topic.Visibility.Public)
+							if(visibility!=Topic.Visibility.PUBLIC)
 							{
 								privateTopics.Add(row.topicID);
 								results.rows.Remove(row);
@@ -708,7 +709,7 @@ namespace SolriVan.iService.WebService.Services.FindAnswers {
 								promotionTopicC.topicID, 
 								null, //  no assigned to for articles
 								this.callingAgent, 
-								Interaction.Kind.Composition, 
+								Interaction.Kind.FindAnswer, 
 								true, //  is modify
 								details.properties, 
 								accessibleSegmentIDsA, 

@@ -417,11 +417,11 @@ namespace SolriVan.iService.WebService.Services.Forms
                                 // Create a new session
 
                                 if (!SessionManager.CreateSession(registeredContact,
-                                                      domain: webService.domainURL,
+                                                      domainURL: webService.domainURL,
                                                       ipAddress: webService.ipAddress,
-                                                      session: webService.sessionID.Session,
+                                                      sessionID: webService.sessionID.Session,
                                                       ierror: ierror,
-                                                      context: context))
+                                                      caller: context))
                                     return false;
 
                                 string sessionID = null;

@@ -273,7 +273,7 @@ namespace SolriVan.iService.WebService.Services.ForwardExternal
 						// Resolve is the only action accepted; any other value is a user error.
 						switch (answer.action)
 							{
-							case MessageQueueAnswerAction.Resolve:
+							case MessageQueueAnswerAction.SEND_RESOLVE:
 								return SendResolve(interaction, answer, descriptionCode, accessibleSegmentIDs, ierror, context);
 							}
 
@@ -305,7 +305,7 @@ namespace SolriVan.iService.WebService.Services.ForwardExternal
 						return false;
 					if (ierror.HaveUserError())
 						return true;
-					if (!InteractionProperties.CheckMessageProperties(null, interaction.topicID, interaction.Customer.contactID, this.callingAgent, Interaction.Kind.email, true, answer.answerProperties, accessibleSegmentIDs, ierror, context))
+					if (!InteractionProperties.CheckMessageProperties(null, interaction.topicID, interaction.Customer.contactID, this.callingAgent, Interaction.Kind.Answer, true, answer.answerProperties, accessibleSegmentIDs, ierror, context))
 						return false;
 					if (ierror.HaveUserError())
 						return true;

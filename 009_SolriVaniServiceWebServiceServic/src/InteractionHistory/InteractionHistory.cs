@@ -12,6 +12,8 @@ using System.Web.Services;
 
 namespace SolriVan.iService.WebService.Services.InteractionHistory
 {
+	using AccessRights = SolriVan.Shared.iService.Objects.AccessRights;
+	using FindAnswers = SolriVan.Shared.iService.Objects.FindAnswers;
 	using MessageSearch = SolriVan.Shared.iService.Objects.MessageSearch;
 	/// <summary>
 	/// Web service for a contact's interaction history. It implements the two AccessControlHelper
@@ -148,10 +150,10 @@ namespace SolriVan.iService.WebService.Services.InteractionHistory
 				
 				// Defaults to hide, so the route grants nothing if the lookup leaves the value
 				// unset.
-				Topic.Visibility topicVisibility = Topic.Visibility.hide;
+				Topic.Visibility topicVisibility = Topic.Visibility.PRIVATE;
 				if (!c.tenant.topics.GetTopicTreeVisibility(interaction.topicID, ref topicVisibility, ierror, c))
 					return false;
-				if (topicVisibility != Topic.Visibility.show)
+				if (topicVisibility != Topic.Visibility.PUBLIC)
 					return true;
 				
 				accessGranted = true;
@@ -317,7 +319,7 @@ namespace SolriVan.iService.WebService.Services.InteractionHistory
 						return true;
 					
 					// When no sort is given, rows are ordered newest first.
-					sort = Sample.Pointer.KeepNotNull(sort, new MessageSearch.ThreadSortColumn[] {MessageSearch.ThreadSortColumn.interactionDateDescending});
+					sort = Sample.Pointer.KeepNotNull(sort, new MessageSearch.ThreadSortColumn[] {MessageSearch.ThreadSortColumn.DATE_REVERSE});
 					contactID = Sample.Pointer.KeepNotNull(contactID).Trim();
 					
 					Contact customer = null;
@@ -503,44 +505,20 @@ namespace SolriVan.iService.WebService.Services.InteractionHistory
 					int cmp;
 					switch (col)
 					{
-						case MessageSearch.ThreadSortColumn.interactionDateDescending:
+						case MessageSearch.ThreadSortColumn.DATE_REVERSE:
 							cmp = right.timeStamp.CompareTo(left.timeStamp);
 							break;
 
-						case MessageSearch.ThreadSortColumn.interactionDateAscending:
+						case MessageSearch.ThreadSortColumn.DATE:
 							cmp = left.timeStamp.CompareTo(right.timeStamp);
 							break;
 
-						case MessageSearch.ThreadSortColumn.statusAscending:
-							cmp = 0;
-							break;
-
-						case MessageSearch.ThreadSortColumn.statusDescending:
-							cmp = 0;
-							break;
-
-						case MessageSearch.ThreadSortColumn.typeDescending:
-							cmp = 0;
-							break;
-
-						case MessageSearch.ThreadSortColumn.typeAscending:
-							cmp = 0;
-							break;
-
-						case MessageSearch.ThreadSortColumn.interactionIDDescending:
-							cmp = 0;
-							break;
-
-						case MessageSearch.ThreadSortColumn.interactionIDAscending:
-							cmp = 0;
-							break;
-
-						case MessageSearch.ThreadSortColumn.subjectDescending:
+						case MessageSearch.ThreadSortColumn.SUBJECT_REVERSE:
 							// Subjects are compared ignoring case.
 							cmp = string.Compare(right.subject, left.subject, true);
 							break;
 
-						case MessageSearch.ThreadSortColumn.subjectAscending:
+						case MessageSearch.ThreadSortColumn.SUBJECT:
 							cmp = string.Compare(left.subject, right.subject, true);
 							break;
 

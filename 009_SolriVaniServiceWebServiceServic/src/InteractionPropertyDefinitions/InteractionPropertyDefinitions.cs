@@ -10,6 +10,11 @@ using Sample;
 
 namespace SolriVan.iService.WebService.Services.InteractionPropertyDefinitions
 {
+    using AccessRights = SolriVan.Shared.iService.Objects.AccessRights;
+    using Alerts = SolriVan.Shared.iService.Objects.Alerts;
+    using Segments = SolriVan.Shared.iService.Objects.Segments;
+    using Skills = SolriVan.Shared.iService.Objects.Skills;
+    using Topics = SolriVan.Shared.iService.Objects.Topics;
     public class InteractionPropertyDefinitions : IInteractionPropertyDefinitions, AccessControlHelper.IInteractionPropertyDefinition, AccessControlHelper.IAccessibleSegmentIDs
     {
         public class InteractionPropertyDefinitionsGetAllResult : ServiceResultImpl<SolriVan.Shared.iService.Objects.InteractionPropertyDefinitions.InteractionPropertyDefinitionsGetAllResult>

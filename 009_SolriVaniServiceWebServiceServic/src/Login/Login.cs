@@ -172,7 +172,7 @@ namespace SolriVan.iService.WebService.Services.Login
 				Context context = new Context(caller, ref nameLoginLoggedInWork);
 				try
 				{
-					return Contacts.LoginLoggedIn(scope, ref result, ierror, context);
+					return SolriVan.Shared.iService.Objects.Contacts.LoginLoggedIn(scope, ref result, ierror, context);
 				}
 				catch (Exception exception)
 				{

@@ -9,6 +9,7 @@ using static SolriVan.Shared.iService.Objects.ContactSearch;
 using SolriVan.Shared.iService.Objects.FormMaker;
 using SolriVan.Shared.iService.MessageParse;
 using System.Collections.Generic;
+using Procedures = SolriVan.Shared.iService.Database.Procedures;
 
 namespace SolriVan.iService.WebService.Services.MailProcessor
 {

@@ -42,7 +42,7 @@ namespace SolriVan.iService.WebService.Services.Mailboxes {
           if (!admin) {
             return ierror.UserError(cntx, "Access denied.");
           }
-          segmentID = String.NotNull(segmentID).Trim();
+          segmentID = SolriVan.String.NotNull(segmentID).Trim();
           Shared.iService.Objects.Segment segment = null;
           if (!cntx.tenant.segments.LookForSegment(segmentID, ref segment, ierror, cntx)) {
             return false;
@@ -92,7 +92,7 @@ namespace SolriVan.iService.WebService.Services.Mailboxes {
           if (ierror.HaveUserError()) {
             return true;
           }
-          mailboxID = String.NotNull(mailboxID).Trim();
+          mailboxID = SolriVan.String.NotNull(mailboxID).Trim();
           Shared.iService.Objects.Mailbox mailbox = null;
           if (!tenant.mailboxes.LookForMailbox(mailboxID, ref mailbox, ierror, cntx)) {
             return false;

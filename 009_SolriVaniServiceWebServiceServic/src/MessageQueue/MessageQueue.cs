@@ -12,9 +12,11 @@ using static SolriVan.Shared.iService.Objects.StockResponses;
 using static SolriVan.Shared.iService.Objects.MyQueue;
 using Answer = SolriVan.Shared.iService.Objects.ActionSteps.MessageQueue.MessageQueueAnswer;
 using AnswerAction = SolriVan.Shared.iService.Objects.ActionSteps.MessageQueue.MessageQueueAnswerAction;
+using InteractionSearch = SolriVan.Shared.iService.Objects.InteractionSearch;
 
 namespace SolriVan.iService.WebService.Services.MessageQueue
 {
+	using AccessRights = SolriVan.Shared.iService.Objects.AccessRights;
 	/// <summary>
 	/// Service object for the calling agent's work queue. It follows the same helper and session
 	/// pattern as the skill service; answers are applied by the message queue action steps.
@@ -80,7 +82,7 @@ namespace SolriVan.iService.WebService.Services.MessageQueue
 					return false;
 				result.totalCount = searchResults.rows.Count;
 				InteractionSearch.Row[] rows = searchResults.rows.Items;
-				Array.Sort(rows, new ListComparer(Pointer.KeepNotNull(sort, new ThreadSortColumn[] { ThreadSortColumn.DATE })));
+				System.Array.Sort(rows, new ListComparer(Pointer.KeepNotNull(sort, new ThreadSortColumn[] { ThreadSortColumn.DATE })));
 				foreach (InteractionSearch.Row row in rows)
 				{
 					InteractionList item = new InteractionList();
@@ -176,7 +178,7 @@ namespace SolriVan.iService.WebService.Services.MessageQueue
 						return true;
 
 					Interaction interaction = null;
-					if (!MessageQueueGetNext.GetNext(scope, ref interaction, ierror, context))
+					if (!SolriVan.Shared.iService.Objects.ActionSteps.MessageQueueGetNext.GetNext(scope, ref interaction, ierror, context))
 						return false;
 					result.success = interaction != null;
 					result.result = interaction == null ? null : interaction.interactionID;
@@ -507,7 +509,7 @@ namespace SolriVan.iService.WebService.Services.MessageQueue
 						if (!CheckIDs(stockID, ref stock, ierror, context))
 							return false;
 						bool canAccess = false;
-						if (!CheckAccess.ToStockResponse(stock, callingAgent, accessRights, scope.MakeValue<StringSet>("accessibleSegmentIDs"), ref canAccess, ierror, context))
+						if (!SolriVan.Shared.iService.CheckAccess.ToStockResponse(stock, callingAgent, accessRights, scope.MakeValue<StringSet>("accessibleSegmentIDs"), ref canAccess, ierror, context))
 							return false;
 						if (!canAccess || (CompareID.NotEmpty(stock.segmentID) && CompareID.DiffID(stock.segmentID, interaction.segmentID)))
 							continue;

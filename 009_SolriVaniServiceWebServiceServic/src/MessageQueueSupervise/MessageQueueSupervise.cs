@@ -13,6 +13,7 @@ using StringSet = Sample.StringSet;
 
 namespace SolriVan.iService.WebService.Services.MessageQueueSupervise
 {
+    using Topics = SolriVan.Shared.iService.Objects.Topics;
     public class MessageQueueSupervise : IMessageQueueSupervise
     {
         /// <summary>
@@ -167,7 +168,7 @@ namespace SolriVan.iService.WebService.Services.MessageQueueSupervise
                     if (ierror.HaveUserError())
                         return true;
 
-                    topicID = SolriVan.Shared.String.NotNull(topicID).Trim();
+                    topicID = SolriVan.String.NotNull(topicID).Trim();
                     sort = Sample.Pointer.KeepNotNull(sort);
 
                     // The page size must be between 1 and 2500 and the page number is zero-based.
@@ -198,7 +199,7 @@ namespace SolriVan.iService.WebService.Services.MessageQueueSupervise
                         return false;
 
                     // initialize the search params
-                    SearchParam param = new SearchParam(SearchParam.SearchType.unlimited, callingAgent);
+                    SearchParam param = new SearchParam(SearchParam.SearchType.Full, callingAgent);
                     SearchParam.OrGroup or = new SearchParam.OrGroup();
                     param.andGroups.Add(or);
 
@@ -331,7 +332,7 @@ namespace SolriVan.iService.WebService.Services.MessageQueueSupervise
                     if (!accessGranted)
                         return ierror.UserError(call, "Access denied.");
 
-                    topicID = SolriVan.Shared.String.NotNull(topicID).Trim();
+                    topicID = SolriVan.String.NotNull(topicID).Trim();
                     if (!Topics.ValidateTopicID(topicID, false, ierror, call))
                         return false;
                     if (ierror.HaveUserError())
@@ -439,8 +440,8 @@ namespace SolriVan.iService.WebService.Services.MessageQueueSupervise
         /// </summary>
         internal static int CompareAgentsList(AgentsList left, AgentsList right)
         {
-            left.emailAddress = SolriVan.Shared.String.NotNull(left.emailAddress);
-            right.emailAddress = SolriVan.Shared.String.NotNull(right.emailAddress);
+            left.emailAddress = SolriVan.String.NotNull(left.emailAddress);
+            right.emailAddress = SolriVan.String.NotNull(right.emailAddress);
             // Text after the last ") " is used, and 2 skips the parenthesis and the space. An
             // address that itself contains ") " is trimmed at that point too.
             string leftName = left.emailAddress.LastIndexOf(") ") == -1 ? left.emailAddress : left.emailAddress.Substring(left.emailAddress.LastIndexOf(") ") + 2);

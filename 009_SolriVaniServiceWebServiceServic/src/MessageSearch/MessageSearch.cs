@@ -9,6 +9,7 @@ using SearchFields = SolriVan.Shared.iService.Objects.FormMaker.MessageQueueSear
 
 namespace SolriVan.iService.WebService.Services.MessageSearch
 {
+	using AccessRights = SolriVan.Shared.iService.Objects.AccessRights;
 	/// <summary>
 	/// Serialisable payload returned by MessageSearchGetStatuses; each entry is written as a
 	/// repeated "status" element.

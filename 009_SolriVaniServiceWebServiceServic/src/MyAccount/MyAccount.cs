@@ -14,6 +14,9 @@ using static Sample.Pointer;
 
 namespace SolriVan.iService.WebService.Services.MyAccount
 {
+    using AccessRights = SolriVan.Shared.iService.Objects.AccessRights;
+    using Agents = SolriVan.Shared.iService.Objects.Agents;
+    using MessageSearch = SolriVan.Shared.iService.Objects.MessageSearch;
     /// <summary>
     /// Web service entry point for the customer's own account. Each public method builds a
     /// WebServiceHelper over a nested result class, runs that class's Work method after
@@ -210,7 +213,7 @@ namespace SolriVan.iService.WebService.Services.MyAccount
                     #endregion
 
                     // A null sort means newest first.
-                    sort = KeepNotNull(sort, new[] {ThreadSortColumn.timeStampDescending});
+                    sort = KeepNotNull(sort, new[] {ThreadSortColumn.DATE_REVERSE});
 
                     // Do the look-up only.
                     ThreadsParam param = new ThreadsParam(callingAgent, true, null);

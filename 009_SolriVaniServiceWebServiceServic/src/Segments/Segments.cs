@@ -6,6 +6,7 @@ using Sample;
 
 namespace SolriVan.iService.WebService.Services.Segments
 {
+    using AccessRights = SolriVan.Shared.iService.Objects.AccessRights;
     /// <summary>
     /// Service object for reading segments. It follows the same helper and session pattern as the
     /// skill service.

@@ -9,6 +9,7 @@ using static Sample.Pointer;
 
 namespace SolriVan.iService.WebService.Services.Skills
 {
+	using AccessRights = SolriVan.Shared.iService.Objects.AccessRights;
 	/// <summary>
 	/// Service object for skill administration. Each public operation builds a context, hands a
 	/// nested result class's work method to the helper together with the session check, and returns

@@ -10,6 +10,8 @@ using System.Web;
 using System.Web.Services;
 using System.Web.Script.Serialization;
 using System.Xml.Serialization;
+using Procedures = SolriVan.Shared.iService.Database.Procedures;
+using Time = Sample.Time;
 
 namespace SolriVan.iService.WebService.Services.SmtpOut
 {

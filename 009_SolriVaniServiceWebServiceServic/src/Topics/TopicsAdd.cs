@@ -6,6 +6,7 @@ using SolriVan.Shared.iService.Objects;
 
 namespace SolriVan.iService.WebService.Services.Topics
 {
+    using AccessRights = SolriVan.Shared.iService.Objects.AccessRights;
     /// <summary>
     /// Interface to the one.iService web service for topics.
     /// </summary>
@@ -33,7 +34,7 @@ namespace SolriVan.iService.WebService.Services.Topics
                         return ierror.UserError(C, "Topic name can not be blank.");
 
                     Segment segment = null;
-                    if (!SolriVan.Shared.iService.Objects.Segments.ValidateSegmentID(segmentID, false, out segment, ierror, C)) return false;
+                    if (!SolriVan.Shared.iService.Objects.Segments.ValidateSegmentID(segmentID, false, ref segment, ierror, C)) return false;
                     if (ierror.HaveUserError()) return true;
                     // Checks the admin right on the segment ID as it was passed in, not on the ID
                     // read back from the segment.
@@ -51,7 +52,7 @@ namespace SolriVan.iService.WebService.Services.Topics
                     Topic newTopic = null;
                     // The new topic's ID is returned as the result text so the client can open it
                     // straight away.
-                    if (!C.tenant.topics.CreateTopic(segmentID, topicName, parentID, out newTopic, ierror, C)) return false;
+                    if (!C.tenant.topics.CreateTopic(segmentID, topicName, parentID, ref newTopic, ierror, C)) return false;
                     result.success = true;
                     result.result = newTopic.topicID;
                     return true;

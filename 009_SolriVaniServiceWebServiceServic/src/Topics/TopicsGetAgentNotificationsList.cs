@@ -7,6 +7,7 @@ using SolriVan.iService.WebService.Services.AutoResponses;
 
 namespace SolriVan.iService.WebService.Services.Topics
 {
+    using AccessRights = SolriVan.Shared.iService.Objects.AccessRights;
     /// <summary>
     /// Interface to the one.iService web service for topics.
     /// </summary>
@@ -28,7 +29,7 @@ namespace SolriVan.iService.WebService.Services.Topics
                     SolriVan.Shared.iService.Objects.Segment segment = null;
                     // Same validation and segment admin check as the auto-response list, so both
                     // lists apply the same access rules.
-                    if (!SolriVan.Shared.iService.Objects.Segments.ValidateSegmentID(segmentID, false, out segment, ierror, C)) return false;
+                    if (!SolriVan.Shared.iService.Objects.Segments.ValidateSegmentID(segmentID, false, ref segment, ierror, C)) return false;
                     if (ierror.HaveUserError()) return true;
                     if (!AccessControlHelper.CanAdminSegment(callingAgent, segment.segmentID, ierror, C)) return false;
                     if (ierror.HaveUserError()) return true;
@@ -38,7 +39,7 @@ namespace SolriVan.iService.WebService.Services.Topics
                     foreach (string entry in segment._autoResponseIDForName.ItemsSortedByKey())
                     {
                         AutoResponse autoResponse = null;
-                        if (!tenant.autoResponses.LoadAutoResponse(entry, out autoResponse, ierror, C))
+                        if (!tenant.autoResponses.LoadAutoResponse(entry, ref autoResponse, ierror, C))
                             return false;
                         // A response can carry several list names, so the same entry may appear in
                         // both this list and the auto-response list.

@@ -7,6 +7,7 @@ using SolriVan.Shared.iService.Objects;
 
 namespace SolriVan.iService.WebService.Services.Topics
 {
+    using AccessRights = SolriVan.Shared.iService.Objects.AccessRights;
     /// <summary>
     /// Interface to the one.iService web service for topics.
     /// </summary>
@@ -28,7 +29,7 @@ namespace SolriVan.iService.WebService.Services.Topics
                         string segmentName = null;
                         // A false return means a system failure; a null name with a true return
                         // means the segment ID is unknown.
-                        if (!C.tenant.segments.GetSegmentName(segmentID, out segmentName, ierror, C))
+                        if (!C.tenant.segments.GetSegmentName(segmentID, ref segmentName, ierror, C))
                             return false;
                         if (segmentName == null)
                             return ierror.UserError(C, "Invalid segment ID specified.");
@@ -38,15 +39,15 @@ namespace SolriVan.iService.WebService.Services.Topics
                         // Each check overwrites haveAccess, so only the last check's answer
                         // reaches the test below. Any of the three returning false is a system
                         // failure.
-                        if (!AccessRights.HaveAllAccessRights(out haveAccess, accessRights, ierror, C, tenant.accessRights.rightTabTopAdminTools, tenant.accessRights.rightTabAdminSegments, tenant.accessRights.rightTabSegmentsTopics) ||
-                            !AccessRights.HaveAllAccessRights(out haveAccess, accessRights, ierror, C, tenant.accessRights.rightTabTopAdminTools, tenant.accessRights.rightTabAdminSegments, tenant.accessRights.rightTabSegmentsFilters) ||
-                            !AccessRights.HaveAllAccessRights(out haveAccess, accessRights, ierror, C, tenant.accessRights.rightTabTopAdminTools, tenant.accessRights.rightTabAdminSegments, tenant.accessRights.rightTabSegmentsMailboxes)) return false;
+                        if (!AccessRights.HaveAllAccessRights(ref haveAccess, accessRights, ierror, C, tenant.accessRights.rightTabTopAdminTools, tenant.accessRights.rightTabAdminSegments, tenant.accessRights.rightTabSegmentsTopics) ||
+                            !AccessRights.HaveAllAccessRights(ref haveAccess, accessRights, ierror, C, tenant.accessRights.rightTabTopAdminTools, tenant.accessRights.rightTabAdminSegments, tenant.accessRights.rightTabSegmentsFilters) ||
+                            !AccessRights.HaveAllAccessRights(ref haveAccess, accessRights, ierror, C, tenant.accessRights.rightTabTopAdminTools, tenant.accessRights.rightTabAdminSegments, tenant.accessRights.rightTabSegmentsMailboxes)) return false;
                         // A caller without the admin rights is still let in if they are an agent
                         // with access to this segment.
                         if (!haveAccess)
                         {
-                            bool isAgent;
-                            if (!Contact.IsAgent(callingAgent, out isAgent, ierror, C)) return false;
+                            bool isAgent = false;
+                            if (!Contact.IsAgent(callingAgent, ref isAgent, ierror, C)) return false;
                             if (isAgent)
                             {
                                 Sample.StringSet segs = new Sample.StringSet();
@@ -58,8 +59,8 @@ namespace SolriVan.iService.WebService.Services.Topics
                                 return ierror.UserError(C, "Access denied.");
                         }
 
-                        bool segmentIsStandard;
-                        if (!C.tenant.segments.GetSegmentIsStandard(segmentID, out segmentIsStandard, ierror, C))
+                        bool segmentIsStandard = false;
+                        if (!C.tenant.segments.GetSegmentIsStandard(segmentID, ref segmentIsStandard, ierror, C))
                             return false;
                         // Topics exist only in standard segments, so listing them is refused for
                         // any other kind.
@@ -71,7 +72,7 @@ namespace SolriVan.iService.WebService.Services.Topics
                         Sample.Array.Filter<string> includeTopic = (string topicID, ref bool include) =>
                         {
                             bool deleted = false;
-                            if (!C.tenant.topics.GetTopicIsDeleted(topicID, out deleted, ierror, C)) return false;
+                            if (!C.tenant.topics.GetTopicIsDeleted(topicID, ref deleted, ierror, C)) return false;
                             include = !deleted || includeDeleted;
                             return true;
                         };
@@ -79,7 +80,7 @@ namespace SolriVan.iService.WebService.Services.Topics
                         List<string> topicIDs = new List<string>();
                         // Topic IDs come back in tree order, and TopicList keeps that order in the
                         // result.
-                        if (!C.tenant.topics.TopicsIDSortedTree(segmentID, includeTopic, out topicIDs, ierror, C)) return false;
+                        if (!C.tenant.topics.TopicsIDSortedTree(segmentID, includeTopic, ref topicIDs, ierror, C)) return false;
                         if (!SolriVan.Shared.iService.Objects.Topics.TopicsList.TopicList(topicIDs, result.topics, ierror, C)) return false;
                         return true;
 

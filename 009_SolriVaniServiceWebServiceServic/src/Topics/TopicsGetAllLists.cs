@@ -6,6 +6,7 @@ using SolriVan.Shared;
 
 namespace SolriVan.iService.WebService.Services.Topics
 {
+    using AccessRights = SolriVan.Shared.iService.Objects.AccessRights;
     /// <summary>
     /// Interface to the one.iService web service for topics.
     /// </summary>

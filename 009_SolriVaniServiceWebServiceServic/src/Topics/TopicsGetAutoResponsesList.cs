@@ -7,6 +7,7 @@ using SolriVan.iService.WebService.Services.AutoResponses;
 
 namespace SolriVan.iService.WebService.Services.Topics
 {
+    using AccessRights = SolriVan.Shared.iService.Objects.AccessRights;
     /// <summary>
     /// Interface to the one.iService web service for topics.
     /// </summary>
@@ -28,7 +29,7 @@ namespace SolriVan.iService.WebService.Services.Topics
                     SolriVan.Shared.iService.Objects.Segment segment = null;
                     // Returns false on a system failure; an unknown or empty segment ID is
                     // reported as a user error.
-                    if (!SolriVan.Shared.iService.Objects.Segments.ValidateSegmentID(segmentID, false, out segment, ierror, C)) return false;
+                    if (!SolriVan.Shared.iService.Objects.Segments.ValidateSegmentID(segmentID, false, ref segment, ierror, C)) return false;
                     if (ierror.HaveUserError()) return true;
                     if (!AccessControlHelper.CanAdminSegment(callingAgent, segment.segmentID, ierror, C)) return false;
                     if (ierror.HaveUserError()) return true;
@@ -38,7 +39,7 @@ namespace SolriVan.iService.WebService.Services.Topics
                     foreach (string entry in segment._autoResponseIDForName.ItemsSortedByKey())
                     {
                         AutoResponse autoResponse = null;
-                        if (!tenant.autoResponses.LoadAutoResponse(entry, out autoResponse, ierror, C))
+                        if (!tenant.autoResponses.LoadAutoResponse(entry, ref autoResponse, ierror, C))
                             return false;
                         // Only responses flagged for topic use are listed; the same set is
                         // filtered by agent-notification flag in TopicsGetAgentNotificationsList.

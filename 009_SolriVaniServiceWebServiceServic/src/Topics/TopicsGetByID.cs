@@ -7,6 +7,7 @@ using SolriVan.Shared.iService.Objects;
 
 namespace SolriVan.iService.WebService.Services.Topics
 {
+    using AccessRights = SolriVan.Shared.iService.Objects.AccessRights;
     /// <summary>
     /// Interface to the one.iService web service for topics.
     /// </summary>
@@ -31,7 +32,7 @@ namespace SolriVan.iService.WebService.Services.Topics
                     SolriVan.Shared.iService.Objects.Topic topic = null;
                     // The false argument passes on an empty topic ID as not allowed, as it does in
                     // TopicsAdd for parentID.
-                    if (!SolriVan.Shared.iService.Objects.Topics.ValidateTopicID(topicID, false, out topic, ierror, C)) return false;
+                    if (!SolriVan.Shared.iService.Objects.Topics.ValidateTopicID(topicID, false, ref topic, ierror, C)) return false;
                     if (ierror.HaveUserError()) return true;
                     // The tab rights alone are not enough; the caller must also be able to
                     // administer the topic's own segment.

@@ -6,6 +6,7 @@ using SolriVan.Shared.iService.Objects;
 
 namespace SolriVan.iService.WebService.Services.Topics
 {
+    using AccessRights = SolriVan.Shared.iService.Objects.AccessRights;
     /// <summary>
     /// Interface to the one.iService web service for topics.
     /// </summary>
@@ -27,7 +28,7 @@ namespace SolriVan.iService.WebService.Services.Topics
                     Topic topic = null;
                     // Unlike the other topic calls, this one does not check that the caller can
                     // administer the topic's segment.
-                    if (!SolriVan.Shared.iService.Objects.Topics.ValidateTopicID(topicID, false, out topic, ierror, C)) return false;
+                    if (!SolriVan.Shared.iService.Objects.Topics.ValidateTopicID(topicID, false, ref topic, ierror, C)) return false;
                     if (ierror.HaveUserError()) return true;
                     if (!C.connection.CheckRefresh(ierror, C, tenant.interactionPropertyDefinitions))
                         return false;
@@ -51,7 +52,7 @@ namespace SolriVan.iService.WebService.Services.Topics
                                     found = true;
                                     break;
                                 }
-                                if (!tenant.segments.GetSegmentParentID(segmentID, out segmentID, ierror, C))
+                                if (!tenant.segments.GetSegmentParentID(segmentID, ref segmentID, ierror, C))
                                     return false;
                             }
                             if (!found)
@@ -61,7 +62,7 @@ namespace SolriVan.iService.WebService.Services.Topics
                         if (!CompareID.SameID(prop.purpose, InteractionPropertyDefinition.typePropertyTypeFindAnswer))
                         {
                             SolriVan.Shared.iService.Objects.InteractionPropertyDefinitions.InteractionPropertyDefinitionsList record = null;
-                            if (!SolriVan.Shared.iService.Objects.InteractionPropertyDefinitions.InteractionPropertyDefinitionsList.ForProperty(prop, out record, ierror, C))
+                            if (!SolriVan.Shared.iService.Objects.InteractionPropertyDefinitions.InteractionPropertyDefinitionsList.ForProperty(prop, ref record, ierror, C))
                                 return false;
                             // The purpose is appended to the name, for example "Priority (X)", to
                             // tell apart definitions that share a name.

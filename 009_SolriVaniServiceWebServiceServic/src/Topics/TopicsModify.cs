@@ -6,6 +6,7 @@ using SolriVan.Shared.iService.Objects;
 
 namespace SolriVan.iService.WebService.Services.Topics
 {
+    using AccessRights = SolriVan.Shared.iService.Objects.AccessRights;
     /// <summary>
     /// Interface to the one.iService web service for topics.
     /// </summary>
@@ -46,7 +47,7 @@ namespace SolriVan.iService.WebService.Services.Topics
                         return false;
 
                     SolriVan.Shared.iService.Objects.Topic topic = null;
-                    if (!SolriVan.Shared.iService.Objects.Topics.ValidateTopicID(topicID, false, out topic, ierror, C)) return false;
+                    if (!SolriVan.Shared.iService.Objects.Topics.ValidateTopicID(topicID, false, ref topic, ierror, C)) return false;
                     if (ierror.HaveUserError()) return true;
                     if (!AccessControlHelper.CanAdminSegment(callingAgent, topic.segmentID, ierror, C)) return false;
                     if (ierror.HaveUserError()) return true;
@@ -121,7 +122,7 @@ namespace SolriVan.iService.WebService.Services.Topics
                             if (CompareID.SameID(ancestorID, topicID))
                                 return ierror.UserError(C, "Topic can not be a child of one of its child topics.");
 
-                            if (!tenant.topics.GetTopicParentID(ancestorID, out ancestorID, ierror, C))
+                            if (!tenant.topics.GetTopicParentID(ancestorID, ref ancestorID, ierror, C))
                                 return false;
                         }
                     }
@@ -132,7 +133,7 @@ namespace SolriVan.iService.WebService.Services.Topics
                     (string ID, ref bool valid) =>
                     {
                         Skill skill = null;
-                        if (!tenant.skills.GetSkill(ID, out skill, ierror, C))
+                        if (!tenant.skills.GetSkill(ID, ref skill, ierror, C))
                             return false;
                         valid = (skill != null);
                         return true;
@@ -148,7 +149,7 @@ namespace SolriVan.iService.WebService.Services.Topics
                      (string ID, ref bool valid) =>
                      {
                          InteractionPropertyDefinition def = null;
-                         if (!tenant.interactionPropertyDefinitions.GetDefinition(ID, out def, ierror, C))
+                         if (!tenant.interactionPropertyDefinitions.GetDefinition(ID, ref def, ierror, C))
                              return false;
                          valid = (def != null);
                          return true;

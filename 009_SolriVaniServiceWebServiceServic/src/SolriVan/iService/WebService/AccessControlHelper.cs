@@ -1288,9 +1288,9 @@ namespace SolriVan.iService.WebService
                     if (!AccessibleSegmentIDs.AccessibleSegmentIDs.Has(interaction.segmentID)) return Failed(ref passed);
                     // Starts as Forbidden, so anything but an explicit Public result denies
                     // access.
-                    var visibility = Objects.Topic.Visibility.Forbidden;
+                    var visibility = Objects.Topic.Visibility.PRIVATE;
                     if (!context.tenant.topics.GetTopicTreeVisibility(interaction.topicID, ref visibility, ierror, context)) return false;
-                    if (visibility != Objects.Topic.Visibility.Public) return Failed(ref passed);
+                    if (visibility != Objects.Topic.Visibility.PUBLIC) return Failed(ref passed);
                     return Passed(ref passed);
                 }
                 catch (Exception e) { return ierror.ExceptionError(context, e); }

@@ -291,7 +291,7 @@ namespace SolriVan.iService.WebService
 							{
 								string sessionGuid = null;
 
-								if (!Procedures.iServiceContactsSessionsPing.SingleResultString(context.connection, CompareID.StringID(result.callingAgent), Shared.Time.CurrentTime(), CompareID.StringID(result.callingAgent), ref sessionGuid, ierror, context)) return false;
+								if (!Procedures.iServiceContactsSessionsPing.SingleResultString(context.connection, CompareID.StringID(result.callingAgent), Sample.Time.CurrentTime(), CompareID.StringID(result.callingAgent), ref sessionGuid, ierror, context)) return false;
 
 								// The cached session info is now stale after the ping, so it is
 								// dropped and reloaded on next use.

@@ -95,25 +95,37 @@ namespace SolriVan.iService.WebService.Site
         [WebMethod, SoapHeader("sessionID", Direction = SoapHeaderDirection.Out), SoapHeader("userSpecifiedDomainURL", Direction = SoapHeaderDirection.In), SoapHeader("userSpecifiedHostAddress", Direction = SoapHeaderDirection.In)]
         public LoginContactResult LoginContact(string contactEmail, string givenPassword)
         {
-            return new Login(Host(), this, Address(), Server.MapPath("iService.asmx") + ".LoginContact.log").LoginContact(contactEmail, givenPassword);
+            return new Services.Login.Login(Host(), this, Address(), Server.MapPath("iService.asmx") + ".LoginContact.log").LoginContact(contactEmail, givenPassword);
         }
 
         [WebMethod, SoapHeader("sessionID"), SoapHeader("userSpecifiedDomainURL", Direction = SoapHeaderDirection.In), SoapHeader("userSpecifiedHostAddress", Direction = SoapHeaderDirection.In)]
         public LoginLoggedInResult LoginLoggedIn()
         {
-            return new Login(Host(), this, Address(), Server.MapPath("iService.asmx") + ".LoginLoggedIn.log").LoginLoggedIn();
+            return new Services.Login.Login(Host(), this, Address(), Server.MapPath("iService.asmx") + ".LoginLoggedIn.log").LoginLoggedIn();
         }
 
         [WebMethod, SoapHeader("sessionID"), SoapHeader("userSpecifiedDomainURL", Direction = SoapHeaderDirection.In), SoapHeader("userSpecifiedHostAddress", Direction = SoapHeaderDirection.In)]
         public bool LoginLogout()
         {
-            return new Login(Host(), this, Address(), Server.MapPath("iService.asmx") + ".LoginLogout.log").LoginLogout();
+            return new Services.Login.Login(Host(), this, Address(), Server.MapPath("iService.asmx") + ".LoginLogout.log").LoginLogout();
         }
 
         [WebMethod, SoapHeader("sessionID", Direction = SoapHeaderDirection.Out), SoapHeader("userSpecifiedDomainURL", Direction = SoapHeaderDirection.In), SoapHeader("userSpecifiedHostAddress", Direction = SoapHeaderDirection.In)]
         public BoolWithErrorsResult LoginRegister(StringTable<string>.KeyValue[] inputs)
         {
-            return new Login(Host(), this, Address(), Server.MapPath("iService.asmx") + ".LoginRegister.log").LoginRegister(new StringTable<string>(inputs));
+            return new Services.Login.Login(Host(), this, Address(), Server.MapPath("iService.asmx") + ".LoginRegister.log").LoginRegister(new StringTable<string>(inputs));
+        }
+
+        [WebMethod, SoapHeader("sessionID"), SoapHeader("userSpecifiedDomainURL", Direction = SoapHeaderDirection.In), SoapHeader("userSpecifiedHostAddress", Direction = SoapHeaderDirection.In)]
+        public BoolWithErrorsResult PasswordRe_setSubmit(string loginEmailAddress, string linkUrl)
+        {
+            return new Services.Login.Login(Host(), this, Address(), Server.MapPath("iService.asmx") + ".PasswordRe_setSubmit.log").PasswordRe_setSubmit(loginEmailAddress, linkUrl);
+        }
+
+        [WebMethod, SoapHeader("sessionID"), SoapHeader("userSpecifiedDomainURL", Direction = SoapHeaderDirection.In), SoapHeader("userSpecifiedHostAddress", Direction = SoapHeaderDirection.In)]
+        public BoolWithErrorsResult PasswordRe_setConfirm(string confirmGuid, string newPassword)
+        {
+            return new Services.Login.Login(Host(), this, Address(), Server.MapPath("iService.asmx") + ".PasswordRe_setConfirm.log").PasswordRe_setConfirm(confirmGuid, newPassword);
         }
 
         [WebMethod, SoapHeader("sessionID"), SoapHeader("userSpecifiedDomainURL", Direction = SoapHeaderDirection.In), SoapHeader("userSpecifiedHostAddress", Direction = SoapHeaderDirection.In)]
