@@ -174,11 +174,9 @@ namespace SolriVan.iService.UpdateApp.Tenant
                     return false;
 
                 if (!Procedures.DoUpdateStoredProcedures("Multi-Action Forms", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new ProcedureBase[] {
-                    new Procedure<IntStringID>("iServiceActionsDelete", true, Parameters("@actionID int"), @"DELETE FROM Actions WHERE ID = @actionID"),
+                    Shared.iService.Database.Procedures.iServiceActionsDelete,
                     Shared.iService.Database.Procedures.iServiceActionsGet,
-                    new Procedure("iServiceActionsCleanup", true, @"DELETE FROM Actions WHERE ID NOT IN (SELECT actionID FROM Alerts) AND 
-                                              ID NOT IN (SELECT actionID FROM Filters) AND
-                                              ID NOT IN (SELECT actionID FROM FormsActions)"),
+                    Shared.iService.Database.Procedures.iServiceActionsCleanup,
                     new Procedure<IntStringID>("iServiceFormsGetByID", false, Parameters("@formID int"), @"SELECT name, description, body, isRegistration, isFullPage, successRedirectUrl FROM Forms WHERE ID = @formID
                     SELECT actionID, checkInputID, checkValue FROM FormsActions WHERE formID = @formID ORDER BY ID ASC"),
                     Shared.iService.Database.Procedures.iServiceFormsActionAdd,

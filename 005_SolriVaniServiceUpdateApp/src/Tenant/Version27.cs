@@ -142,23 +142,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
                     @"SELECT name, description, subject, bodyHtml, noReply FROM AutoResponses WHERE ID = @responseID
                     SELECT listName FROM AutoResponsesIncludeList WHERE responseID = @responseID"),
                     Shared.iService.Database.Procedures.iServiceInteractionsChatsMessage,
-                    new Procedure<IntStringID, IntStringID, IntStringID, IntStringID>("iService_SubMyAccountFilter", false,
-                        Parameters
-                        (
-                            "@statusSent int",
-                            "@statusSentWaiting int",
-                            "@statusPublicNote int",
-                            "@statusPrivateNote int"
-                        ),
-                    @"CREATE TABLE #FilterIDs ( [interactionID] [int] )
-                    INSERT INTO #FilterIDs (interactionID) SELECT DISTINCT z.interactionID FROM #AllIDs z, InteractionsEmails e, Interactions i WHERE z.interactionID = e.interactionID AND e.interactionID = i.ID AND i.statusID <> @statusPrivateNote
-                    INSERT INTO #FilterIDs (interactionID) SELECT DISTINCT z.interactionID FROM #AllIDs z, InteractionsResponses r WHERE z.interactionID = r.interactionID AND r.wasToCustomer = 1
-                    INSERT INTO #FilterIDs (interactionID) SELECT DISTINCT z.interactionID FROM #AllIDs z, InteractionsQuestions q WHERE z.interactionID = q.interactionID
-                    INSERT INTO #FilterIDs (interactionID) SELECT DISTINCT z.interactionID FROM #AllIDs z, InteractionsChats c WHERE z.interactionID = c.interactionID
-                    INSERT INTO #FilterIDs (interactionID) SELECT DISTINCT z.interactionID FROM #AllIDs z, InteractionsCompositions c, Interactions i WHERE i.ID = z.interactionID AND i.ID = c.interactionID AND (i.statusID = @statusSent OR i.statusID = @statusSentWaiting OR i.statusID = @statusPublicNote) AND z.interactionID NOT IN (SELECT z.interactionID FROM #AllIDs z, InteractionsResponses r WHERE z.interactionID = r.interactionID AND r.wasToCustomer = 0)
-                    DELETE FROM #AllIDs
-                    INSERT INTO #AllIDs (interactionID) SELECT DISTINCT interactionID FROM #FilterIDs
-                    DROP TABLE #FilterIDs"),
+                    Shared.iService.Database.Procedures.iService_SubMyAccountFilter,
                     Shared.iService.Database.Procedures.iServiceAgentsOptionsSetAvailable
                 })) return false;
                 if (!Actions.Procedures.DoUpdateStoredProceduresDelete("Chat", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context, new string[]

@@ -401,9 +401,7 @@ UPDATE ContactsLogins SET type = 'Bounced' WHERE isBounced = 1";
         if(!Procedures.DoUpdateStoredProcedures("Raw message reprocessing", action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context,
 
           Shared.iService.Database.Procedures.iServiceRawMessagesGetIDs,  
-          new Procedure<IntStringID, IntStringID, DateTime>("iServiceRawMessagesInsert", true, Parameters("@textFileID int", "@mailboxID int", "@timeInsert datetime2"),
-                    @"INSERT INTO RawMessages(textFileID, mailboxID, timeInsert) VALUES(@textFileID, @mailboxID, @timeInsert)
-                    SELECT SCOPE_IDENTITY()"), 
+          Shared.iService.Database.Procedures.iServiceRawMessagesInsert, 
           Shared.iService.Database.Procedures.iServiceRawMessagesDataError))
          return false;
 
