@@ -33,12 +33,14 @@ o2o.postbackToObjUrl = function (ownerID, eventName, url) {
 	o2o.postbackToObj(ownerID, eventName);
 };
 
-// partial postback: the ScriptManager posts the form and redraws the UpdatePanel panelID
-// (its UniqueID); without the AJAX client library it falls back to a full postback
+// partial postback: the ScriptManager posts the form and redraws the page's UpdatePanel1, which
+// holds every panel, panelID among them. (Mono's UpdatePanel drops the output of a nested panel
+// whose parent panel is not redrawn, and every page-object panel is nested.) Without the AJAX
+// client library it falls back to a full postback.
 o2o.ajaxToObj = function (panelID, ownerID, eventName) {
 	if (typeof __doPostBack == 'function' && window.Sys && Sys.WebForms && Sys.WebForms.PageRequestManager) {
 		o2o.setEvent(ownerID, eventName);
-		__doPostBack(panelID, '');
+		__doPostBack(o2o.element('UpdatePanel1') ? 'UpdatePanel1' : panelID, '');
 	}
 	else
 		o2o.postbackToObj(ownerID, eventName);

@@ -49,7 +49,11 @@ namespace SolriVan
 				if (intStringID == null || string.IsNullOrEmpty(intStringID.id))
 					return true;
 				if (!Validate(intStringID.id))
-					return ierror.UserError(context, "Invalid ID specified: {0}", intStringID.id);
+				{
+					// A bad ID is the user's error, and the procedure is not called with it.
+					ierror.UserError(context, "Invalid ID specified: {0}", intStringID.id);
+					return false;
+				}
 				converted = int.Parse(intStringID.id, NumberStyles.None, CultureInfo.InvariantCulture);
 				return true;
 			}

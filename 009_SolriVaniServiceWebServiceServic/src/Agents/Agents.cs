@@ -14,6 +14,7 @@ using SolriVan.iService.WebService.Services.Segments;
 using SolriVan.iService.WebService.Services.ContactTypes;
 using static SolriVan.Shared.iService.Objects.Segments;
 using static SolriVan.Shared.iService.Objects.AccessRights;
+using Contact = SolriVan.Shared.iService.Objects.Contact;
 
 namespace SolriVan.iService.WebService.Services.Agents
 {

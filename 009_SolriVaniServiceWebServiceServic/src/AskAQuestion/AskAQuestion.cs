@@ -10,6 +10,8 @@ using AgentEmailCreateDetails = SolriVan.Shared.iService.Objects.AgentEmail.Agen
 using AgentEmailAction = SolriVan.Shared.iService.Objects.AgentEmail.AgentEmailAction;
 using EmailAddresses = SolriVan.Shared.iService.MessageParse.EmailAddresses;
 using ActionSteps = SolriVan.Shared.iService.Objects.ActionSteps;
+using Contact = SolriVan.Shared.iService.Objects.Contact;
+using Interaction = SolriVan.Shared.iService.Objects.Interaction;
 
 namespace SolriVan.iService.WebService.Services.AskAQuestion {
   using Topics = SolriVan.Shared.iService.Objects.Topics;

@@ -20,6 +20,7 @@ using Array = System.Array;
 namespace SolriVan.iService.WebService.Services.CustomerInfo
 {
     using Agents = SolriVan.Shared.iService.Objects.Agents;
+    using Contact = SolriVan.Shared.iService.Objects.Contact;
     /// <summary>
     /// Web service impl. Created per web service call.
     /// Verify correct session ownership before calling interface calls.

@@ -18,6 +18,8 @@ namespace SolriVan.iService.WebService.Services.FindAnswers {
 	using AccessRights = SolriVan.Shared.iService.Objects.AccessRights;
 	using Search = SolriVan.Shared.iService.Objects.Search;
 	using MessageSearch = SolriVan.Shared.iService.Objects.MessageSearch;
+	using Interaction = SolriVan.Shared.iService.Objects.Interaction;
+	using Contact = SolriVan.Shared.iService.Objects.Contact;
 	/// <summary>
 	/// The web service entry class for Find Answers. Each nested result class does the work for one
 	/// call, and the static helpers below run the read and write access checks. Topic, Interaction

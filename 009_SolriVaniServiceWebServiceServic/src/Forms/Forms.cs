@@ -8,6 +8,7 @@ using SolriVan.Shared.iService.Database;
 using SolriVan.Shared.iService.Objects;
 using FormMaker = SolriVan.Shared.iService.Objects.FormMaker.FormMaker;
 using Block = SolriVan.Shared.iService.Objects.FormMaker.Block;
+using Contact = SolriVan.Shared.iService.Objects.Contact;
 
 namespace SolriVan.iService.WebService.Services.Forms
 {

@@ -5,6 +5,8 @@ using SolriVan.Shared.iService.Objects;
 using static SolriVan.Shared.iService.Objects.ActionSteps.MessageQueue;
 using static SolriVan.Shared.iService.Objects.MyQueue;
 using Sample;
+using Interaction = SolriVan.Shared.iService.Objects.Interaction;
+using Contact = SolriVan.Shared.iService.Objects.Contact;
 
 namespace SolriVan.iService.WebService.Services.ForwardExternal
 	{

@@ -12,6 +12,7 @@ using PropertyValue = SolriVan.Shared.iService.Objects.Properties.PropertyValue;
 using PropertyLogin = SolriVan.Shared.iService.Objects.Properties.PropertyLogin;
 using CustomerInfoSetDetailsAdvancedParameter = SolriVan.Shared.iService.Objects.Properties.CustomerInfoSetDetailsAdvancedParameter;
 using CustomerInfoSetDetailsParameter = SolriVan.iService.WebService.Services.CustomerInfo.CustomerInfoSetDetailsParameter;
+using Contact = SolriVan.Shared.iService.Objects.Contact;
 
 namespace SolriVan.iService.WebService.Services.Implementation {
 

@@ -4,6 +4,7 @@ using SolriVan.Shared.iService.Database;
 using SolriVan.Shared.iService.Objects;
 using SolriVan.Shared.iService.Objects.ActionSteps;
 using Sample;
+using Contact = SolriVan.Shared.iService.Objects.Contact;
 
 namespace SolriVan.iService.WebService.Services.Login
 {

@@ -10,6 +10,7 @@ using SolriVan.Shared.iService.Objects.FormMaker;
 using SolriVan.Shared.iService.MessageParse;
 using System.Collections.Generic;
 using Procedures = SolriVan.Shared.iService.Database.Procedures;
+using Contact = SolriVan.Shared.iService.Objects.Contact;
 
 namespace SolriVan.iService.WebService.Services.MailProcessor
 {

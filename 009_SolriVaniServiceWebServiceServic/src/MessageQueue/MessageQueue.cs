@@ -6,6 +6,8 @@ using SolriVan.Shared.iService.Objects;
 using SolriVan.Shared.iService.Objects.ActionSteps;
 using SolriVan.iService.WebService.Services.MessageQueueSupervise;
 using Sample;
+using Contact = SolriVan.Shared.iService.Objects.Contact;
+using Interaction = SolriVan.Shared.iService.Objects.Interaction;
 using static SolriVan.Shared.iService.Objects.MessageSearch;
 using static SolriVan.Shared.iService.Objects.Agents;
 using static SolriVan.Shared.iService.Objects.StockResponses;
@@ -559,6 +561,8 @@ namespace SolriVan.iService.WebService.Services.MessageQueue
 						return true;
 					answer = Pointer.KeepNotNull(answer);
 					answer.isMassUpdate = interactionIDs != null && interactionIDs.Length > 1;
+					// The steps take the uploads from the scope, not from the answer's text.
+					scope.SetLocal("uploads", Pointer.KeepNotNull(answer.uploads));
 
 					string ids = FM.Json.Serialize(Pointer.KeepNotNull(interactionIDs));
 					const string resultName = "result";

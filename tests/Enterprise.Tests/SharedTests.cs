@@ -1,0 +1,362 @@
+// Tests of 006, the shared server library, run without a database: the FormMaker template engine,
+// the action-step encoding that stores form actions, MIME mail parsing, the text of the database
+// build, and the base rules these jobs rest on.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Sample;
+using SolriVan;
+using SolriVan.Shared;
+using SolriVan.Shared.Database;
+using SolriVan.Shared.iService.MessageParse;
+using SolriVan.Shared.iService.Objects;
+using SolriVan.Shared.iService.Objects.FormMaker;
+using Xunit;
+using Action = SolriVan.Shared.iService.Objects.Action;
+using Attachment = SolriVan.Shared.iService.MessageParse.Attachment;
+using Block = SolriVan.Shared.iService.Objects.FormMaker.Block;
+using Build = SolriVan.Shared.Database.Build;
+using Db = SolriVan.Shared.iService.Database;
+using Message = SolriVan.Shared.iService.MessageParse.Message;
+using Reflection = SolriVan.Shared.Reflection;
+
+namespace Enterprise.Tests
+{
+    public class SharedTests
+    {
+        readonly Report report = Report.CreateReport(new Context());
+        readonly UserErrorImpl ierror;
+
+        public SharedTests() { ierror = new UserErrorImpl(report); }
+
+        // A tenant as the web service holds it, with no database behind it: objects it already
+        // loaded sit in its caches.
+        static Tenant NewTenant() { return new Tenant(null, "acme", "localhost", "main", "sa", "pw"); }
+
+        void AssertNoErrors()
+        {
+            Assert.Null(ierror.userErrorMessage);
+            Assert.False(report.HasError(), report.Display());
+        }
+
+        // ---- jobs ----
+
+        // Job: FormMaker renders a form template: $repeat$ over the posted inputs with $if -more$,
+        // $if$/$else$ on a field regex, $include$ of a form the tenant has loaded (nested
+        // statements and the indent), $input$ fields filled from the post, and $form$ values.
+        [Fact]
+        public void FormMakerRendersRepeatIfIncludeAndInputs()
+        {
+            Tenant tenant = NewTenant();
+            Form included = new Form(false);
+            included.formID = "7";
+            included.body = "<b>$if -fieldregex 'color' = '^BL'$$form -id 'size' -Phtml$$endif$</b>\r\nsecond";
+            tenant.forms._forms.Add(included);
+            Block scope = new Block(null);
+            StringTable<string> inputs = new StringTable<string>();
+            inputs["color"] = "blue";
+            inputs["size"] = "L<XL";
+            inputs["email"] = "ann@example.com";
+            scope.SetLocal("inputs", inputs);
+            string body =
+                "<ul>$repeat -diag(inputs)$<li>$value -diaginput(name)$=$value -diaginput(value)$$if -more$;$endif$</li>$endrepeat$</ul>\r\n" +
+                "$if -fieldregex 'size' = '^X'$big$else$small$endif$\r\n" +
+                "  $include -formID '7' -indent '  '$\r\n" +
+                "$input -id 'Name' -required$|$input -email -id 'email'$|$input -password -id 'pw'$|$form -id 'color' -Pjs$";
+            string html = null;
+            List<Forms.FormsHeader> headers = new List<Forms.FormsHeader>();
+
+            Assert.True(FormMaker.Evaluate(body, true, ref html, headers, scope, ierror, new Context { tenant = tenant }), report.Display());
+
+            AssertNoErrors();
+            Assert.Equal(
+                "<ul><li>color=blue;</li><li>size=L&lt;XL;</li><li>email=ann@example.com</li></ul>\r\n" +
+                "small\r\n" +
+                "  <b>L&lt;XL</b>\r\n  second\r\n" +
+                "<input id=\"name\" name=\"name\" type=\"text\" value=\"\" class=\"text\" />|" +
+                "<input id=\"email\" name=\"email\" type=\"text\" value=\"ann@example.com\" class=\"text\" />|" +
+                "<input id=\"pw\" name=\"pw\" type=\"password\" value=\"\" class=\"text\" />|blue", html);
+            // Framing is denied unless the form allows it.
+            Assert.Equal("DENY", headers.Single(h => string.Equals(h.name, "X-Frame-Options", StringComparison.OrdinalIgnoreCase)).value);
+        }
+
+        // Job: every registered action step is written by Encode and read back by the parser that
+        // loads stored actions (Actions.LookForAction), in order and with every field intact. The
+        // first field of each step was lost under Mono before Base.Decode trimmed the name.
+        [Fact]
+        public void EveryActionStepEncodesAndDecodes()
+        {
+            Assert.Equal(80, Action.actionInfo.Length);
+            Assert.Equal(80, Action.actionInfo.Select(i => i.stepParam.ToLowerInvariant()).Distinct().Count());
+            StringBuilder encoded = new StringBuilder();
+            List<Action.IActionStep> steps = new List<Action.IActionStep>();
+            Context context = new Context();
+            foreach (Action.ActionInfo info in Action.actionInfo)
+            {
+                Assert.True(info.wrapperMember != null && info.wrapFunc != null && info.validateFunc != null, info.stepParam);
+                Action.IActionStep step = (Action.IActionStep)Activator.CreateInstance(info.actionType);
+                foreach (FieldInfo field in StepFields(step))
+                    if (field.FieldType == typeof(string))
+                        field.SetValue(step, info.stepParam + "." + field.Name + " a\\b&amp;c\r\n$x");
+                    else if (field.FieldType == typeof(bool))
+                        field.SetValue(step, true);
+                    else if (field.FieldType == typeof(List<string>))
+                        field.SetValue(step, new List<string> { "3", "14" });
+                Assert.True(step.Encode(encoded, ierror, context), info.stepParam);
+                steps.Add(step);
+            }
+
+            ActionParse parse = new ActionParse();
+            Assert.True(parse.Evaluate(encoded.ToString(), ierror, context), report.Display());
+
+            AssertNoErrors();
+            List<Action.IActionStep> decoded = parse.actions.Single().steps;
+            Assert.Equal(steps.Select(s => s.GetType()), decoded.Select(s => s.GetType()));
+            for (int i = 0; i < steps.Count; i++)
+                foreach (FieldInfo field in StepFields(steps[i]))
+                    Assert.True(Same(field.GetValue(steps[i]), field.GetValue(decoded[i])),
+                        steps[i].GetType().Name + "." + field.Name + " came back as " + field.GetValue(decoded[i]));
+        }
+
+        static IEnumerable<FieldInfo> StepFields(object step)
+        {
+            return step.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance).Where(f => f.Name != "stepIndex");
+        }
+
+        static bool Same(object left, object right)
+        {
+            if (left is List<string>)
+                return ((List<string>)left).SequenceEqual((List<string>)right);
+            return Equals(left, right);
+        }
+
+        // Job: a raw multipart mail (alternative text + html in quoted-printable, a base64
+        // attachment, RFC 2047 encoded subject and sender) is split into headers, body parts and
+        // fragments; the sender's address list and name parts, and the subject's reference, are
+        // read the way mail processing reads them.
+        [Fact]
+        public void MessageParseSplitsMultipartMail()
+        {
+            string raw = string.Join("\r\n", new[] {
+                "From: =?utf-8?Q?J=C3=BCrgen_M=C3=BCller?= <jm@example.com>",
+                "To: help@example.com, \"Sales, EU\" <sales@example.com>, Ann Beth Lee <ann@example.com>",
+                "Subject: =?utf-8?B?" + Convert.ToBase64String(Encoding.UTF8.GetBytes("Grüße [Ref #:12-34]")) + "?=",
+                "Content-Type: multipart/mixed; boundary=\"outer\"",
+                "",
+                "preamble",
+                "--outer",
+                "Content-Type: multipart/alternative; boundary=\"inner\"",
+                "",
+                "--inner",
+                "Content-Type: text/plain; charset=utf-8",
+                "Content-Transfer-Encoding: quoted-printable",
+                "",
+                "Caf=C3=A9 au lait, soft=",
+                " broken.",
+                "--inner",
+                "Content-Type: text/html; charset=utf-8",
+                "Content-Transfer-Encoding: quoted-printable",
+                "",
+                "<p>Caf=C3=A9=C2=A0</p>",
+                "--inner--",
+                "--outer",
+                "Content-Type: application/octet-stream; name=\"r.bin\"",
+                "Content-Disposition: attachment; filename=\"r.bin\"",
+                "Content-Transfer-Encoding: base64",
+                "",
+                Convert.ToBase64String(new byte[] { 1, 2, 3, 250 }),
+                "--outer--",
+                "" });
+            Context context = new Context();
+            BodyPart top = new BodyPart(0, raw.Length);
+            Assert.True(top.Parse_(raw, ierror, context), report.Display());
+            Message message = new Message();
+            message.rawMessage = raw;
+            // Body is internal; mail processing reaches it through the part tree parsed above.
+            MethodInfo parseBody = typeof(BodyPart).Assembly.GetType("SolriVan.Shared.iService.MessageParse.Body").GetMethod("Parse_");
+            Assert.True((bool)parseBody.Invoke(null, new object[] { message, top, raw, ierror, context }), report.Display());
+
+            AssertNoErrors();
+            Assert.Equal("multipart/mixed", top.mimeType);
+            Assert.Equal(2, top.childParts.Count);
+            Assert.Equal(2, ((BodyPart)top.childParts[0]).childParts.Count);
+            string subject = top.headers.FindWholeKeyValue("Subject").Trim();
+            Assert.Equal("Grüße [Ref #:12-34]", subject);
+            bool removed = false;
+            Assert.True(Subject.RemoveReference(ref subject, ref removed, ierror, context));
+            Assert.True(removed);
+            Assert.Equal("Grüße", subject.Trim());
+            Assert.Equal("Café au lait, soft broken.\r\n", message.bodiesPlain.Single());
+            Assert.Equal("<p>Café&nbsp;</p>\r\n", message.bodiesHtml.Single());
+            Attachment attachment = message.attachments.Single();
+            Assert.Equal(new[] { "r.bin", "r.bin", "application/octet-stream" }, new[] { attachment.name, attachment.fileName, attachment.mimeType });
+            Assert.True(attachment.fragment.isAttachment);
+            byte[] data = null;
+            Assert.True(attachment.fragment.GetBinaryData(raw, ref data, ierror, context));
+            Assert.Equal(new byte[] { 1, 2, 3, 250 }, data);
+
+            Assert.Equal("Jürgen Müller <jm@example.com>", top.headers.FindWholeKeyValue("From").Trim());
+            List<EmailAddress> to = new List<EmailAddress>();
+            Assert.True(EmailAddresses.ParseAddresses(top.headers.FindWholeKeyValue("To"), to, ierror, context));
+            AssertNoErrors();
+            Assert.Equal(new[] { "help@example.com", "sales@example.com", "ann@example.com" }, to.Select(a => a.address));
+            string first = null, last = null, middle = null;
+            Text.ParseNames(to[2].name, ref first, ref last, ref middle);
+            Assert.Equal(new[] { "Ann", "Lee", "Beth" }, new[] { first, last, middle });
+            // A malformed list is the user's error, not the program's.
+            Assert.True(EmailAddresses.ParseAddresses("ann@@example.com", new List<EmailAddress>(), ierror, context));
+            Assert.NotNull(ierror.userErrorMessage);
+            Assert.False(report.HasError());
+        }
+
+        // Job: the database build holds the CREATE text of every master and tenant procedure,
+        // function and view (MakeCreateCommandText, as Build.Procedure/Function/Views send it), and
+        // every table definition that Build.Tables.CreateDatabaseTables creates before adding the
+        // foreign keys, which must name defined tables and columns.
+        [Fact]
+        public void DatabaseBuildDefinesEverySchemaObject()
+        {
+            Assert.Equal(101, TableDefinitions(typeof(Db.Tables)));
+            Assert.Equal(3, TableDefinitions(typeof(Db.Master.Tables)));
+
+            Assert.Equal(425, CreateTexts(typeof(Db.Procedures), "PROCEDURE"));
+            Assert.Equal(33, CreateTexts(typeof(Db.Master.Procedures), "PROCEDURE"));
+            Assert.Equal(27, CreateTexts(typeof(Db.Functions), "FUNCTION"));
+            List<Build.Views.View> views = Reflection.GetStaticObjects<Build.Views.View>(typeof(Db.Views));
+            Assert.Equal(6, views.Count);
+            foreach (Build.Views.View view in views)
+                Assert.StartsWith("CREATE VIEW " + view.name + " AS\r\n", view.MakeCreateCommandText());
+            Assert.Equal("CREATE PROCEDURE iServiceActionsGet\r\n    @ID int\r\nAS\r\nSELECT steps FROM Actions WHERE ID = @ID",
+                Db.Procedures.iServiceActionsGet.MakeCreateCommandText());
+        }
+
+        static int TableDefinitions(Type container)
+        {
+            List<Build.Tables.Table> tables = Reflection.GetStaticObjects<Build.Tables.Table>(container);
+            Func<Build.Tables.Table, string, bool> hasColumn = (table, column) => table.fields.Any(f => f.StartsWith("[" + column + "]", StringComparison.OrdinalIgnoreCase));
+            Assert.Equal(tables.Count, tables.Select(t => t.name.ToLowerInvariant()).Distinct().Count());
+            foreach (Build.Tables.Table table in tables)
+            {
+                Assert.True(table.fields.Length > 0, table.name);
+                foreach (Build.Tables.Table.ForeignKeyConstraint key in table.foreignKeyConstraints ?? new Build.Tables.Table.ForeignKeyConstraint[0])
+                {
+                    Build.Tables.Table target = tables.SingleOrDefault(t => string.Equals(t.name, key.foreignTable, StringComparison.OrdinalIgnoreCase));
+                    Assert.True(target != null && hasColumn(target, key.foreignColumn) && hasColumn(table, key.columnName), table.name + " " + key.name);
+                }
+            }
+            return tables.Count;
+        }
+
+        static int CreateTexts(Type container, string kind)
+        {
+            List<ProcedureBase> procedures = Reflection.GetStaticObjects<ProcedureBase>(container);
+            Assert.Equal(procedures.Count, procedures.Select(p => p.name.ToLowerInvariant()).Distinct().Count());
+            foreach (ProcedureBase procedure in procedures)
+                Assert.Matches("^CREATE " + kind + " " + procedure.name + "\r\n    [^\r\n]*\r\n(RETURNS [^\r\n]+\r\n)?AS\r\n", procedure.MakeCreateCommandText());
+            return procedures.Count;
+        }
+
+        // ---- the rules the jobs rest on ----
+
+        // Typed procedure calls send an ID string as an int, no ID as NULL (DBNull), a domain
+        // object as its ID, and report a malformed ID as the user's error. The procedure's own
+        // before-invoke hook shows the values that would go to SQL Server.
+        [Fact]
+        public void ProcedureCallsConvertIDs()
+        {
+            List<object> sent = new List<object>();
+            Db.Procedures.iServiceActionsGet.beforeInvokeHook = (connection, result, parameters, e, c) => { sent.Add(parameters[0]); return false; };
+            try
+            {
+                Form form = new Form(false);
+                form.formID = "0042";
+                foreach (IntStringID id in new IntStringID[] { "12", "", null, CompareID.StringID(form) })
+                    Assert.Null(Db.Procedures.iServiceActionsGet.Invoke(null, id, ierror, new Context()));
+                Assert.Equal(new object[] { 12, null, null, 42 }, sent);
+                Assert.Null(ierror.userErrorMessage);
+
+                Db.Procedures.iServiceActionsGet.Invoke(null, "12; DROP TABLE Actions", ierror, new Context());
+                Assert.Equal("Invalid ID specified: 12; DROP TABLE Actions", ierror.userErrorMessage);
+                Assert.DoesNotContain("12; DROP TABLE Actions", sent);
+            }
+            finally
+            {
+                Db.Procedures.iServiceActionsGet.beforeInvokeHook = null;
+            }
+        }
+
+        static string nameOuter;
+        static string nameInner = "Shared.Inner";
+
+        // Every call names itself in its Context (from the calling method when the name field is
+        // still null, then kept); tenant and connection pass down the chain. A user error is
+        // recorded and lets the caller go on; an internal error returns false and lands in the
+        // report tree under the contexts that led to it, with the SubContext description.
+        [Fact]
+        public void ErrorsAreReportedUnderTheCallingContexts()
+        {
+            Tenant tenant = NewTenant();
+            Context root = new Context { tenant = tenant };
+            Context outer = new Context(root, ref nameOuter);
+            Assert.Equal("Enterprise.Tests.SharedTests.ErrorsAreReportedUnderTheCallingContexts", nameOuter);
+            Context inner = new Context(outer, ref nameInner, "Contact 12");
+            Assert.Same(tenant, inner.tenant);
+            Assert.Same(root, inner.GetRoot());
+
+            Assert.True(ierror.UserError(inner, "Required field missing: {0}", "name"));
+            Assert.True(ierror.HaveUserError());
+            Assert.False(report.HasError());
+            ierror.ClearUserError();
+
+            using (new SubContext(inner, "Send"))
+                Assert.False(ierror.InternalError(inner, "No details returned from database."));
+            Assert.Equal("Contact 12", inner.UserDescription());
+            Assert.False(ierror.HaveUserError());
+            Assert.True(report.HasError());
+            string display = report.Display();
+            Assert.Contains("In: " + nameOuter, display);
+            Assert.Contains("+-In: Shared.Inner", display);
+            Assert.Contains("Trace: Contact 12: Send", display);
+            Assert.Contains("Error: No details returned from database.", display);
+            Assert.True(display.IndexOf(nameOuter) < display.IndexOf("Shared.Inner"));
+        }
+
+        // The caches behind the jobs: tenant objects by ID (FormMaker's include finds forms
+        // there), the mail popper's job heap, file de-duplication by MD5, and trace wording.
+        [Fact]
+        public void CachesHeapAndHashes()
+        {
+            Form.List forms = new Form.List();
+            foreach (string id in new[] { "10", "9", "x", "100" })
+            {
+                Form form = new Form(false);
+                form.formID = id;
+                form.name = "form " + id;
+                forms.Add(form);
+            }
+            Form replacement = new Form(false);
+            replacement.formID = "9";
+            forms.Add(replacement);
+            Assert.Equal(4, forms.Count);
+            Assert.Same(replacement, forms.Get("9"));
+            Assert.Null(forms.Get("11"));
+            Assert.True(forms.Has("x") && forms.Remove("x") && !forms.Has("x") && !forms.Remove("x"));
+            Assert.Equal(new[] { "9", "10", "100" }, forms.ItemsSortedByID().Select(f => f.formID));
+            Assert.Equal(new[] { "10", "9", "100" }, forms.IDs);
+
+            Heap<string> heap = new Heap<string>();
+            foreach (string item in new[] { "m", "c", "x", "a", "c" })
+                heap.Add(item);
+            Assert.Equal(new[] { "a", "c", "c", "m", "x", null }, Enumerable.Range(0, 6).Select(i => heap.Remove()));
+
+            string hex = null;
+            Assert.True(Hash.ComputeMD5("abc", ref hex, ierror, new Context()));
+            Assert.Equal("900150983cd24fb0d6963f7d28e17f72", hex);
+            Assert.True(Hash.ComputeMD5(new byte[0], ref hex, ierror, new Context()));
+            Assert.Equal("d41d8cd98f00b204e9800998ecf8427e", hex);
+            Assert.Equal(new[] { "s", "", "s" }, new[] { 0, 1, 2 }.Select(Text.Plural));
+        }
+    }
+}
