@@ -2,6 +2,7 @@
 <!DOCTYPE html>
 <html>
 <head>
+<meta charset="utf-8" />
 <title>iService</title>
 <%= head %>
 <%= styleSheet %>
