@@ -17,7 +17,6 @@ CONF="$HOSTING/nginx.conf"
 stop() {
 	if [ -f "$RUN/nginx.pid" ]; then
 		kill "$(cat "$RUN/nginx.pid")" 2>/dev/null || true
-		rm -f "$RUN/nginx.pid"
 	fi
 	if [ -f "$RUN/fastcgi.pid" ]; then
 		kill "$(cat "$RUN/fastcgi.pid")" 2>/dev/null || true

@@ -33,35 +33,13 @@ o2o.postbackToObjUrl = function (ownerID, eventName, url) {
 	o2o.postbackToObj(ownerID, eventName);
 };
 
-// partial postback: the ScriptManager posts the form and redraws the page's UpdatePanel1, which
-// holds every panel, panelID among them. (Mono's UpdatePanel drops the output of a nested panel
-// whose parent panel is not redrawn, and every page-object panel is nested.) Without the AJAX
-// client library it falls back to a full postback.
+// "ajax" postback of one panel: posted as a full postback. On Mono a partial postback loses or
+// breaks the output of a page-object panel updated inside another panel that is not (every
+// page-object panel is a Conditional UpdatePanel nested in UpdatePanel1 and in its parent
+// panel's UpdatePanel), so the whole page is posted and redrawn; the server runs the same event.
 o2o.ajaxToObj = function (panelID, ownerID, eventName) {
-	if (typeof __doPostBack == 'function' && window.Sys && Sys.WebForms && Sys.WebForms.PageRequestManager) {
-		o2o.setEvent(ownerID, eventName);
-		__doPostBack(o2o.element('UpdatePanel1') ? 'UpdatePanel1' : panelID, '');
-	}
-	else
-		o2o.postbackToObj(ownerID, eventName);
+	o2o.postbackToObj(ownerID, eventName);
 };
-
-// after a partial postback the event fields are cleared so a later postback does not repeat it
-o2o.clearEvent = function () {
-	var form = o2o.form();
-	if (form && form['__EVENTOBJECT__']) {
-		form['__EVENTOBJECT__'].value = '';
-		form['__EVENTNAME__'].value = '';
-	}
-};
-
-o2o.hookPartialPostbacks = function () {
-	if (window.Sys && Sys.WebForms && Sys.WebForms.PageRequestManager)
-		Sys.WebForms.PageRequestManager.getInstance().add_endRequest(o2o.clearEvent);
-};
-
-if (window.addEventListener)
-	window.addEventListener('load', o2o.hookPartialPostbacks);
 
 // who is signed in (LoginLoggedInResult as JSON) and what they may do
 iservice.loggedIn = { isLoggedIn: false, accessRights: [], chats: [] };

@@ -10,8 +10,8 @@ namespace SolriVan.iService.WebApp.Site
 {
 	public class Global : System.Web.HttpApplication
 	{
-		public Thread agentLogoutThread;
-		public Thread interactionPurgeThread;
+		public static Thread agentLogoutThread;
+		public static Thread interactionPurgeThread;
 
 		protected void Application_Start(object sender, EventArgs e)
 		{
