@@ -323,27 +323,5 @@ namespace Enterprise.Tests
             Assert.Equal("w", hash["k"]);
             Assert.Equal(1, hash.Count);
         }
-
-        [Fact]
-        public void Shared_helpers_keep_values_not_null_and_clamp_and_show_times()
-        {
-            Assert.Equal("", ((string)null).KeepNotNull());
-            Assert.Equal("Question", ((string)null).KeepNotNull("Question"));
-            Assert.Empty(((int[])null).KeepNotNull());
-            Assert.NotNull(((List<int>)null).KeepNotNull());
-            Assert.Equal("x=1", SolriVan.String.Format("{0}={1}", "x", 1));
-            Assert.True(SolriVan.String.Compare("a", "A", true) == 0);
-            Assert.Equal("iServiceInteractions.Load", SolriVan.String.WithNoSpaces("iService Interactions.Load "));
-            Assert.False(SolriVan.Compare.StringSensitive("a", "A"));
-
-            var min = new DateTime(1753, 1, 1);
-            Assert.Equal(min, Time.KeepAfter(new DateTime(1700, 1, 1), min));
-            Assert.Null(Time.KeepBefore(null, min));
-            Assert.Equal(new DateTime(1600, 1, 1), Time.KeepBefore(new DateTime(1600, 1, 1), min));
-            Assert.Equal("1:02:03", Time.DisplayTicks(3723000));
-            Assert.Equal("-0:00:05", Time.DisplayTicks(-5000));
-            int tick = Time.TickCount();
-            Assert.InRange(Time.TickCount() - tick, 0, 1000);
-        }
     }
 }

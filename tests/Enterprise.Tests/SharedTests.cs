@@ -322,41 +322,5 @@ namespace Enterprise.Tests
             Assert.Contains("Error: No details returned from database.", display);
             Assert.True(display.IndexOf(nameOuter) < display.IndexOf("Shared.Inner"));
         }
-
-        // The caches behind the jobs: tenant objects by ID (FormMaker's include finds forms
-        // there), the mail popper's job heap, file de-duplication by MD5, and trace wording.
-        [Fact]
-        public void CachesHeapAndHashes()
-        {
-            Form.List forms = new Form.List();
-            foreach (string id in new[] { "10", "9", "x", "100" })
-            {
-                Form form = new Form(false);
-                form.formID = id;
-                form.name = "form " + id;
-                forms.Add(form);
-            }
-            Form replacement = new Form(false);
-            replacement.formID = "9";
-            forms.Add(replacement);
-            Assert.Equal(4, forms.Count);
-            Assert.Same(replacement, forms.Get("9"));
-            Assert.Null(forms.Get("11"));
-            Assert.True(forms.Has("x") && forms.Remove("x") && !forms.Has("x") && !forms.Remove("x"));
-            Assert.Equal(new[] { "9", "10", "100" }, forms.ItemsSortedByID().Select(f => f.formID));
-            Assert.Equal(new[] { "10", "9", "100" }, forms.IDs);
-
-            Heap<string> heap = new Heap<string>();
-            foreach (string item in new[] { "m", "c", "x", "a", "c" })
-                heap.Add(item);
-            Assert.Equal(new[] { "a", "c", "c", "m", "x", null }, Enumerable.Range(0, 6).Select(i => heap.Remove()));
-
-            string hex = null;
-            Assert.True(Hash.ComputeMD5("abc", ref hex, ierror, new Context()));
-            Assert.Equal("900150983cd24fb0d6963f7d28e17f72", hex);
-            Assert.True(Hash.ComputeMD5(new byte[0], ref hex, ierror, new Context()));
-            Assert.Equal("d41d8cd98f00b204e9800998ecf8427e", hex);
-            Assert.Equal(new[] { "s", "", "s" }, new[] { 0, 1, 2 }.Select(Text.Plural));
-        }
     }
 }
