@@ -1874,7 +1874,7 @@ namespace SolriVan.Shared.iService.Database
             "iServiceInteractionsFindAnswersFeedbackGet",
             false,
             Parameters("@interactionID int", "@contactID int", "@sessionGuid nvarchar(128)", "@ipAddress nvarchar(16)"),
-            "SELECT COUNT(1), MAX(timeStamp) FROM InteractionsFindAnswersFeedback WHERE interactionID = @interactionID AND ipAddress = @ipAddress HAVING COUNT(1) > 0\r\nSELECT rating, timeStamp FROM InteractionsFindAnswersFeedback WHERE interactionID = @interactionID AND ((@contactID IS NOT NULL AND contactID = @contactID) OR (@contactID IS NULL AND sessionGuid = @sessionGuid))"
+            "IF @contactID IS NULL\r\n    SELECT COUNT(1), MAX(timeStamp) FROM InteractionsFindAnswersFeedback WHERE interactionID = @interactionID AND ipAddress = @ipAddress HAVING COUNT(1) > 0\r\nSELECT TOP 1 rating FROM InteractionsFindAnswersFeedback WHERE interactionID = @interactionID AND sessionGuid = @sessionGuid ORDER BY timeStamp DESC\r\nSELECT TOP 1 rating FROM InteractionsFindAnswersFeedback WHERE interactionID = @interactionID AND contactID = @contactID ORDER BY timeStamp DESC"
             );
 
         public static Procedure<IntStringID, DateTime, int, IntStringID, string, string> iServiceInteractionsFindAnswersFeedbackSumit = new Procedure<IntStringID, DateTime, int, IntStringID, string, string>
@@ -3722,7 +3722,7 @@ namespace SolriVan.Shared.iService.Database
             (
             "iServiceMassMailingOutNext",
             false,
-            "SELECT TOP 1 ID, mailingID, contactID FROM MassMailingOut WHERE isProcessed = 0 ORDER BY ID ASC"
+            "DECLARE @outID int\r\nSELECT TOP 1 @outID = ID FROM MassMailingOut WHERE isProcessed = 0 ORDER BY ID ASC\r\nUPDATE MassMailingOut SET isProcessed = 1 WHERE ID = @outID\r\nSELECT ID, mailingID, contactID FROM MassMailingOut WHERE ID = @outID"
             );
 
         public static Procedure<IntStringID, IntStringID> iServiceMassMailingOutProcessed = new Procedure<IntStringID, IntStringID>
@@ -4224,7 +4224,7 @@ namespace SolriVan.Shared.iService.Database
             (
             "iServiceSmtpOutPending",
             false,
-            "SELECT o.ID, o.timeIntend, CAST(o.destEmail AS nvarchar(max)), o.subject, ISNULL(CAST(r.interactionID AS nvarchar(16)), ''), CAST(o.mailboxID AS nvarchar(16)), (SELECT COUNT(1) FROM SmtpOutFailure f WHERE f.smtpMessageID = o.ID), (SELECT MAX(f.timeStamp) FROM SmtpOutFailure f WHERE f.smtpMessageID = o.ID) FROM SmtpOut o LEFT OUTER JOIN InteractionsResponses r ON r.smtpMessageID = o.ID WHERE o.isSent = 0 ORDER BY o.timeIntend ASC, o.ID ASC"
+            "SELECT o.ID, o.timeSent, CAST(o.destEmail AS nvarchar(max)), o.subject, ISNULL(CAST(o.interactionIDAttachments AS nvarchar(16)), ''), ISNULL(CAST(o.personalizationContactID AS nvarchar(16)), ''), (SELECT COUNT(1) FROM SmtpOutFailure f WHERE f.smtpMessageID = o.ID), o.timeIntend FROM SmtpOut o WHERE o.isSent = 0 ORDER BY o.timeIntend ASC, o.ID ASC"
             );
 
         public static Procedure<IntStringID, DateTime> iServiceSmtpOutSent = new Procedure<IntStringID, DateTime>
