@@ -630,10 +630,8 @@ namespace SolriVan.Shared.iService.Objects
 					!Refresh(ierror, context)
 				) return false;
 				
-				// KeysOfItem(null) collects every ID; deleted forms have their name set to null
-				// rather than removed, so how it treats those keys decides whether they show up
-				// here.
-				string[] sorted = _formNameForID.KeysOfItem(null);
+				// Every live form ID; Delete removes the ID from _formIDs but only nulls its name.
+				string[] sorted = _formIDs.Items;
 				Array.Sort(sorted, CompareFormName);
 
 				// Sorted IDs are appended to any list the caller passes in; the list is not
