@@ -82,6 +82,37 @@ namespace Enterprise.Tests
             Assert.Equal("DENY", headers.Single(h => string.Equals(h.name, "X-Frame-Options", StringComparison.OrdinalIgnoreCase)).value);
         }
 
+        // Job: 001 BatchFormSubmit lists the tenant's forms through the built-in form
+        // "webapp-api-admin" with api=formall; its embedded template answers JSON that 001 parses
+        // into AdminList (names JSON-escaped, sorted by name, no comma after the last form). The
+        // list was empty while FormsIDSorted took the IDs from KeysOfItem(null).
+        [Fact]
+        public void AdminFormListsTheTenantsFormsForBatchFormSubmit()
+        {
+            Tenant tenant = NewTenant();
+            tenant.forms._formIDs = new StringSet();
+            tenant.forms._formIDs.Add("3");
+            tenant.forms._formNameForID["3"] = "Quote \"B\" \\ $1";
+            tenant.forms._formIDs.Add("12");
+            tenant.forms._formNameForID["12"] = "Alpha <x> & 'y'";
+            Context context = new Context { tenant = tenant };
+            Form form = null;
+            Assert.True(Forms.ValidateFormID("webapp-api-admin", false, true, ref form, ierror, context), report.Display());
+            Block scope = new Block(null);
+            StringTable<string> inputs = new StringTable<string>();
+            inputs["api"] = "formall";
+            scope.SetLocal("inputs", inputs);
+            string body = null;
+            List<Forms.FormsHeader> headers = new List<Forms.FormsHeader>();
+
+            Assert.True(FormMaker.Evaluate(form.body, true, ref body, headers, scope, ierror, context), report.Display());
+
+            AssertNoErrors();
+            Sample.BatchFormSubmit.AdminList list = new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<Sample.BatchFormSubmit.AdminList>(body);
+            Assert.Equal(new[] { "12=Alpha <x> & 'y'", "3=Quote \"B\" \\ $1" }, list.forms.Select(f => f.id + "=" + f.name));
+            Assert.Equal("application/json", headers.Single(h => string.Equals(h.name, "Content-Type", StringComparison.OrdinalIgnoreCase)).value);
+        }
+
         // Job: every registered action step is written by Encode and read back by the parser that
         // loads stored actions (Actions.LookForAction), in order and with every field intact. The
         // first field of each step was lost under Mono before Base.Decode trimmed the name.
