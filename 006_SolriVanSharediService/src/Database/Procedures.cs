@@ -531,7 +531,7 @@ namespace SolriVan.Shared.iService.Database
             "iServiceAutoResponsesDelete",
             true,
             Parameters("@responseID int"),
-            "UPDATE Topics SET autoResponseID = NULL WHERE autoResponseID = @responseID\r\nUPDATE Segments SET defaultAcknowledgeID = NULL WHERE defaultAcknowledgeID = @responseID\r\nUPDATE Segments SET defaultContactCreationID = NULL WHERE defaultContactCreationID = @responseID\r\nUPDATE Segments SET defaultAgentNotifyID = NULL WHERE defaultAgentNotifyID = @responseID\r\nUPDATE Segments SET defaultArticleNotifyID = NULL WHERE defaultArticleNotifyID = @responseID\r\nUPDATE Websites SET passwordResetAutoResponseID = NULL WHERE passwordResetAutoResponseID = @responseID\r\nDELETE FROM AutoResponsesIncludeList WHERE responseID = @responseID\r\nDELETE FROM AutoResponses WHERE ID = @responseID"
+            "UPDATE Topics SET autoResponseID = NULL WHERE autoResponseID = @responseID\r\nUPDATE Segments SET defaultAcknowledgeID = NULL WHERE defaultAcknowledgeID = @responseID\r\nUPDATE Segments SET defaultContactCreationID = NULL WHERE defaultContactCreationID = @responseID\r\nUPDATE Segments SET defaultAgentNotifyID = NULL WHERE defaultAgentNotifyID = @responseID\r\nUPDATE Segments SET defaultArticleNotifyID = NULL WHERE defaultArticleNotifyID = @responseID\r\nUPDATE Websites SET passwordResetAutoResponseID = NULL WHERE passwordResetAutoResponseID = @responseID\r\nUPDATE InteractionsResponses SET autoResponseID = NULL WHERE autoResponseID = @responseID\r\nUPDATE MassMailing SET notificationID = NULL WHERE notificationID = @responseID\r\nDELETE FROM AutoResponsesIncludeList WHERE responseID = @responseID\r\nDELETE FROM AutoResponses WHERE ID = @responseID"
             );
 
         public static Procedure<IntStringID> iServiceAutoResponsesDeleteEffectSegments = new Procedure<IntStringID>
@@ -3034,7 +3034,7 @@ namespace SolriVan.Shared.iService.Database
             (
             "iServiceInteractionsSearchTransformToThreads",
             true,
-            "INSERT INTO #PartIDs (interactionID) SELECT DISTINCT ISNULL(i.threadRootID, i.ID) FROM Interactions i, #AllIDs a WHERE i.ID = a.interactionID\r\nDELETE FROM #AllIDs\r\nINSERT INTO #AllIDs (interactionID) SELECT DISTINCT interactionID FROM #PartIDs\r\nDELETE FROM #PartIDs"
+            "INSERT INTO #PartIDs (interactionID) SELECT DISTINCT ISNULL(i.threadRootID, i.ID) FROM Interactions i, #AllIDs a WHERE i.ID = a.interactionID"
             );
 
         public static Procedure<string, DateTime?, DateTime?, bool> iServiceInteractionsSearchType = new Procedure<string, DateTime?, DateTime?, bool>
@@ -3563,7 +3563,7 @@ namespace SolriVan.Shared.iService.Database
             "iServiceMassMailingCriteriaGetByID",
             false,
             Parameters("@criteriaID int"),
-            "SELECT name, description FROM MassMailingCriteria WHERE ID = @criteriaID\r\nSELECT [where], fieldID, searchString, [group] FROM MassMailingCriteriaField WHERE criteriaID = @criteriaID ORDER BY [group] ASC, [order] ASC\r\nSELECT segmentID FROM MassMailingCriteriaSegments WHERE criteriaID = @criteriaID"
+            "SELECT name, description FROM MassMailingCriteria WHERE ID = @criteriaID\r\nSELECT segmentID FROM MassMailingCriteriaSegments WHERE criteriaID = @criteriaID\r\nSELECT [where], fieldID, searchString, [group] FROM MassMailingCriteriaField WHERE criteriaID = @criteriaID ORDER BY [group] ASC, [order] ASC"
             );
 
         public static Procedure iServiceMassMailingCriteriaList = new Procedure
@@ -3953,7 +3953,7 @@ namespace SolriVan.Shared.iService.Database
             "iServiceServiceLevelsDeleteEffects",
             false,
             Parameters("@serviceLevelID int"),
-            "SELECT ID FROM Segments WHERE defaultServiceLevelID = @serviceLevelID\r\nSELECT ID FROM Topics WHERE defaultServiceLevelID = @serviceLevelID"
+            "SELECT ID FROM Topics WHERE defaultServiceLevelID = @serviceLevelID\r\nSELECT ID FROM Segments WHERE defaultServiceLevelID = @serviceLevelID"
             );
 
         public static Procedure<IntStringID> iServiceServiceLevelsGetByID = new Procedure<IntStringID>
@@ -4019,7 +4019,7 @@ namespace SolriVan.Shared.iService.Database
             "iServiceServiceLevelsUpdateInteraction",
             true,
             Parameters("@interactionID int", "@statusID int"),
-            "UPDATE i SET priorityMinutes = ISNULL((SELECT MIN(sl.minutes) FROM ServiceLevels sl WHERE sl.ID = t.defaultServiceLevelID OR sl.ID = s.defaultServiceLevelID OR (sl.interactionPropertyID IS NOT NULL AND EXISTS (SELECT 1 FROM InteractionsProperties ip WHERE ip.interactionID = i.ID AND ip.propertyID = sl.interactionPropertyID AND ip.propertyValue = sl.interactionPropertyValue)) OR (sl.contactPropertyID IS NOT NULL AND EXISTS (SELECT 1 FROM ContactsProperties cp WHERE cp.contactID = i.customerContactID AND cp.propertyID = sl.contactPropertyID AND cp.propertyValue = sl.contactPropertyValue))), 0) FROM Interactions i INNER JOIN Topics t ON i.topicID = t.ID INNER JOIN Segments s ON t.segmentID = s.ID WHERE i.ID = @interactionID"
+            "UPDATE i SET priorityMinutes = ISNULL((SELECT MIN(sl.minutes) FROM ServiceLevels sl WHERE sl.ID = t.defaultServiceLevelID OR sl.ID = s.defaultServiceLevelID OR (sl.interactionPropertyID IS NOT NULL AND EXISTS (SELECT 1 FROM InteractionsProperties ip WHERE ip.interactionID = i.ID AND ip.propertyID = sl.interactionPropertyID AND ip.propertyValue = sl.interactionPropertyValue)) OR (sl.contactPropertyID IS NOT NULL AND EXISTS (SELECT 1 FROM ContactsProperties cp WHERE cp.contactID = i.customerContactID AND cp.propertyID = sl.contactPropertyID AND cp.propertyValue = sl.contactPropertyValue))), 0) FROM Interactions i INNER JOIN Topics t ON i.topicID = t.ID INNER JOIN Segments s ON t.segmentID = s.ID WHERE i.ID = @interactionID AND i.statusID = @statusID"
             );
 
         public static Procedure<IntStringID, IntStringID> iServiceServiceLevelsUpdateSegment = new Procedure<IntStringID, IntStringID>
@@ -4494,7 +4494,7 @@ namespace SolriVan.Shared.iService.Database
             (
             "iService_SubComputeAccessAll",
             true,
-            "INSERT INTO #allaccess (contactID, segmentID) SELECT ao.contactID, a.segmentID FROM AgentsOptions ao CROSS APPLY dbo.fn_ComputeAgentSegmentAccess(ao.contactID) a"
+            "INSERT INTO #allaccess (agentID, segmentID) SELECT ao.contactID, a.segmentID FROM AgentsOptions ao CROSS APPLY dbo.fn_ComputeAgentSegmentAccess(ao.contactID) a"
             );
 
         public static Procedure<IntStringID> iService_SubComputeAccessWebsite = new Procedure<IntStringID>
@@ -4520,7 +4520,7 @@ namespace SolriVan.Shared.iService.Database
             (
             "iService_SubComputeSkillsAll",
             true,
-            "INSERT INTO #allskills (contactID, skillID) SELECT ao.contactID, s.skillID FROM AgentsOptions ao CROSS APPLY dbo.fn_ComputeAgentSkillAccess(ao.contactID) s"
+            "INSERT INTO #allskills (agentID, skillID) SELECT ao.contactID, s.skillID FROM AgentsOptions ao CROSS APPLY dbo.fn_ComputeAgentSkillAccess(ao.contactID) s"
             );
 
         public static Procedure iService_SubContactSearchAnd = new Procedure
@@ -4627,7 +4627,7 @@ namespace SolriVan.Shared.iService.Database
             (
             "iService_SubInteractionSearchResultsCleanup",
             true,
-            "DROP TABLE #access\r\nDROP TABLE #AllIDs\r\nDROP TABLE #PartIDs\r\nDROP TABLE #haveskills"
+            "DROP TABLE #access\r\nDROP TABLE #AllIDs\r\nDROP TABLE #PartIDs\r\nIF OBJECT_ID('tempdb..#haveskills') IS NOT NULL\r\n    DROP TABLE #haveskills"
             );
 
         public static Procedure iService_SubInteractionSearchResultsPriorityIds = new Procedure

@@ -325,7 +325,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         Sample.StringSet foundSegmentIDs = new Sample.StringSet();
         Sample.StringSet foundTopicIDs = new Sample.StringSet();
 
-        // The procedure returns two result sets, first the segment IDs and then the topic IDs; a
+        // The procedure returns two result sets, first the topic IDs and then the segment IDs; a
         // missing second set is treated as an internal error.
         using (Invocation iServiceServiceLevelsDeleteEffects = SolriVan.Shared.iService.Database.Procedures.iServiceServiceLevelsDeleteEffects.Invoke(context.connection, CompareID.StringID(serviceLevel), ierror, context))
         {
@@ -333,14 +333,14 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
           if (null == iServiceServiceLevelsDeleteEffects) return false;
           while(iServiceServiceLevelsDeleteEffects.Read())
           {
-            string segmentID = iServiceServiceLevelsDeleteEffects.GetString(0);
-            foundSegmentIDs.Add(segmentID);
+            string topicID = iServiceServiceLevelsDeleteEffects.GetString(0);
+            foundTopicIDs.Add(topicID);
           }
           if (!iServiceServiceLevelsDeleteEffects.NextResult()) return ierror.InternalError(context, "No segment ID result set found.");
           while(iServiceServiceLevelsDeleteEffects.Read())
           {
-            string topicID = iServiceServiceLevelsDeleteEffects.GetString(0);
-            foundTopicIDs.Add(topicID);
+            string segmentID = iServiceServiceLevelsDeleteEffects.GetString(0);
+            foundSegmentIDs.Add(segmentID);
           }
         }
 
