@@ -339,6 +339,74 @@ namespace Enterprise.Tests
                 m.tree.Accept(new Checker(s, m, problems));
         }
 
+        /// <summary>
+        /// The #tables a procedure creates, inserts into (with the columns it names) and drops
+        /// unguarded, and the procedures it EXECs.
+        /// </summary>
+        class TempTables : TSqlFragmentVisitor
+        {
+            public Dictionary<string, HashSet<string>> created = new Dictionary<string, HashSet<string>>(StringComparer.OrdinalIgnoreCase);
+            public Dictionary<string, HashSet<string>> filled = new Dictionary<string, HashSet<string>>(StringComparer.OrdinalIgnoreCase);
+            public HashSet<string> dropped = new HashSet<string>(StringComparer.OrdinalIgnoreCase), called = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            readonly HashSet<TSqlFragment> guarded = new HashSet<TSqlFragment>();
+
+            public override void Visit(CreateTableStatement n) { if (Last(n.SchemaObjectName).StartsWith("#")) created[Last(n.SchemaObjectName)] = Columns(n.Definition); }
+            public override void Visit(SelectStatement n) { if (n.Into != null && Last(n.Into).StartsWith("#")) created[Last(n.Into)] = OutputColumns(n.QueryExpression); }
+            public override void Visit(InsertSpecification n)
+            {
+                NamedTableReference t = n.Target as NamedTableReference;
+                if (t == null || !Last(t.SchemaObject).StartsWith("#")) return;
+                if (!filled.ContainsKey(Last(t.SchemaObject))) filled[Last(t.SchemaObject)] = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+                filled[Last(t.SchemaObject)].UnionWith(n.Columns.Select(c => c.MultiPartIdentifier.Identifiers.Last().Value));
+            }
+            // IF OBJECT_ID('tempdb..#x') IS NOT NULL DROP TABLE #x, and DROP TABLE IF EXISTS #x, drop only what is there.
+            public override void Visit(IfStatement n) { guarded.Add(n.ThenStatement); }
+            public override void Visit(DropTableStatement n)
+            {
+                if (!n.IsIfExists && !guarded.Contains(n)) dropped.UnionWith(n.Objects.Select(Last).Where(x => x.StartsWith("#")));
+            }
+            public override void Visit(ExecutableProcedureReference n)
+            {
+                if (n.ProcedureReference != null && n.ProcedureReference.ProcedureReference != null) called.Add(Last(n.ProcedureReference.ProcedureReference.Name));
+            }
+        }
+
+        /// <summary>
+        /// A procedure sees the #tables of the procedure that EXECs it. Where the caller creates a
+        /// #table the callee inserts into, the callee's columns must be the caller's; where the
+        /// caller creates any of the #tables the callee drops, it is the one that sets them up
+        /// (not the C# code), and must create all of them.
+        /// </summary>
+        static void CheckTempTables(Schema s, List<string> problems)
+        {
+            Dictionary<string, TempTables> all = new Dictionary<string, TempTables>(StringComparer.OrdinalIgnoreCase);
+            foreach (Module m in s.modules.Where(x => x.tree != null && x.kind == "procedure"))
+                m.tree.Accept(all[m.name] = new TempTables());
+            foreach (KeyValuePair<string, TempTables> caller in all)
+                foreach (string name in caller.Value.called.Where(all.ContainsKey))
+                {
+                    TempTables callee = all[name];
+                    foreach (KeyValuePair<string, HashSet<string>> f in callee.filled.Where(x => !callee.created.ContainsKey(x.Key) && caller.Value.created.ContainsKey(x.Key) && caller.Value.created[x.Key] != null))
+                        foreach (string column in f.Value.Where(x => !caller.Value.created[f.Key].Contains(x)))
+                            problems.Add(string.Format("procedure {0}: inserts {1}.{2}, which its caller {3} does not declare", name, f.Key, column, caller.Key));
+                    string[] drops = callee.dropped.Where(x => !callee.created.ContainsKey(x)).ToArray();
+                    if (drops.Any(caller.Value.created.ContainsKey))
+                        foreach (string table in drops.Where(x => !caller.Value.created.ContainsKey(x)))
+                            problems.Add(string.Format("procedure {0}: drops {1}, which its caller {2} does not create", name, table, caller.Key));
+                }
+        }
+
+        [Fact]
+        public void EveryTemporaryTableAProcedureFillsOrDropsIsOneItsCallersCreate()
+        {
+            List<string> problems = new List<string>();
+            Schema master = Load(typeof(Db.Master.Tables), null, null, typeof(Db.Master.Procedures), problems);
+            Schema tenant = Load(typeof(Db.Tables), typeof(Db.Views), typeof(Db.Functions), typeof(Db.Procedures), problems);
+            CheckTempTables(master, problems);
+            CheckTempTables(tenant, problems);
+            Assert.True(problems.Count == 0, problems.Count + " problems:\n" + string.Join("\n", problems));
+        }
+
         [Fact]
         public void EveryCreateTextParsesAndNamesOnlyDefinedTablesColumnsAndModules()
         {
