@@ -27,11 +27,11 @@ namespace SolriVan.iService.WebService.Services.AdditionalDetails
 			this.logFileName = logFileName;
 		}
 
-		private static string nameAdditionalDetailsGetAll = "AdditionalDetails.AdditionalDetailsGetAll";
+		private static string nameAdditionalDetailsGetAll = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.AdditionalDetails.AdditionalDetails:AdditionalDetailsGetAll");
 
 		public class AdditionalDetailsGetAllWorkResult : ServiceResultImpl<AdditionalDetailsGetAllResult>
 		{
-			private static string nameAdditionalDetailsGetAllWork = "AdditionalDetailsGetAllWorkResult.AdditionalDetailsGetAllWork";
+			private static string nameAdditionalDetailsGetAllWork = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.AdditionalDetails.AdditionalDetails.AdditionalDetailsGetAllWorkResult:AdditionalDetailsGetAllWork");
 			public bool AdditionalDetailsGetAllWork(HelperBase<AdditionalDetailsGetAllWorkResult, AdditionalDetails> webService, IError ierror, Context caller)
 			{
 				Context context = new Context(caller, ref nameAdditionalDetailsGetAllWork);
@@ -66,11 +66,11 @@ namespace SolriVan.iService.WebService.Services.AdditionalDetails
 			return helper.result.result;
 		}
 
-		private static string nameAdditionalDetailsGetByID = "AdditionalDetails.AdditionalDetailsGetByID";
+		private static string nameAdditionalDetailsGetByID = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.AdditionalDetails.AdditionalDetails:AdditionalDetailsGetByID");
 
 		public class AdditionalDetailsGetByIDWorkResult : ServiceResultImpl<AdditionalDetailsGetByIDResult>
 		{
-			private static string nameAdditionalDetailsGetByIDWork = "AdditionalDetailsGetByIDWorkResult.AdditionalDetailsGetByIDWork";
+			private static string nameAdditionalDetailsGetByIDWork = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.AdditionalDetails.AdditionalDetails.AdditionalDetailsGetByIDWorkResult:AdditionalDetailsGetByIDWork");
 			public bool AdditionalDetailsGetByIDWork(string detailID, Helper<AdditionalDetailsGetByIDWorkResult, AdditionalDetails> webService, IError ierror, Context caller)
 			{
 				Context context = new Context(caller, ref nameAdditionalDetailsGetByIDWork);
@@ -109,12 +109,12 @@ namespace SolriVan.iService.WebService.Services.AdditionalDetails
 			return helper.result.result;
 		}
 
-		private static string nameAdditionalDetailsAdd = "AdditionalDetails.AdditionalDetailsAdd";
-		private static string nameAdditionalDetailsModify = "AdditionalDetails.AdditionalDetailsModify";
+		private static string nameAdditionalDetailsAdd = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.AdditionalDetails.AdditionalDetails:AdditionalDetailsAdd");
+		private static string nameAdditionalDetailsModify = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.AdditionalDetails.AdditionalDetails:AdditionalDetailsModify");
 
 		public class AdditionalDetailsChangeResult : ServiceResultImpl<BoolWithErrorsResult>
 		{
-			private static string nameAdditionalDetailsChangeWork = "AdditionalDetailsChangeResult.AdditionalDetailsChangeWork";
+			private static string nameAdditionalDetailsChangeWork = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.AdditionalDetails.AdditionalDetails.AdditionalDetailsChangeResult:AdditionalDetailsChangeWork");
 			/// <summary>
 			/// A null detailID adds a new detail; otherwise the detail is modified. The list admin
 			/// step checks the rights, the name and the values.

@@ -40,7 +40,7 @@ namespace SolriVan.iService.WebService.Services.Login
 			this.logFileName = logFileName;
 		}
 
-		static string nameStartSession = "Login.StartSession";
+		static string nameStartSession = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.Login.Login:StartSession");
 		/// <summary>
 		/// Puts a session for the contact into the caller's SessionID header (an existing one of the
 		/// same contact and IP address is reused) and pings the contact's session activity.
@@ -67,11 +67,11 @@ namespace SolriVan.iService.WebService.Services.Login
 			}
 		}
 
-		private static string nameLoginContact = "Login.LoginContact";
+		private static string nameLoginContact = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.Login.Login:LoginContact");
 
 		public class LoginContactWorkResult : ServiceResultImpl<LoginContactResult>
 		{
-			private static string nameLoginContactWork = "LoginContactWorkResult.LoginContactWork";
+			private static string nameLoginContactWork = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.Login.Login.LoginContactWorkResult:LoginContactWork");
 			public bool LoginContactWork(string loginEmailAddress, string givenPassword, Helper<LoginContactWorkResult, Login> webService, IError ierror, Context caller)
 			{
 				Context context = new Context(caller, ref nameLoginContactWork);
@@ -116,11 +116,11 @@ namespace SolriVan.iService.WebService.Services.Login
 			return helper.result.result;
 		}
 
-		private static string nameLoginWindowsUser = "Login.LoginWindowsUser";
+		private static string nameLoginWindowsUser = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.Login.Login:LoginWindowsUser");
 
 		public class LoginWindowsUserResult : ServiceResultImpl<LoginContactResult>
 		{
-			private static string nameLoginWindowsUserWork = "LoginWindowsUserResult.LoginWindowsUserWork";
+			private static string nameLoginWindowsUserWork = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.Login.Login.LoginWindowsUserResult:LoginWindowsUserWork");
 			public bool LoginWindowsUserWork(string windowsUserName, Helper<LoginWindowsUserResult, Login> webService, IError ierror, Context caller)
 			{
 				Context context = new Context(caller, ref nameLoginWindowsUserWork);
@@ -163,11 +163,11 @@ namespace SolriVan.iService.WebService.Services.Login
 			}
 		}
 
-		private static string nameLoginLoggedIn = "Login.LoginLoggedIn";
+		private static string nameLoginLoggedIn = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.Login.Login:LoginLoggedIn");
 
 		public class LoginLoggedInResult : ServiceResultImpl<SolriVan.Shared.iService.Objects.Contacts.LoginLoggedInResult>
 		{
-			private static string nameLoginLoggedInWork = "LoginLoggedInResult.LoginLoggedInWork";
+			private static string nameLoginLoggedInWork = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.Login.Login.LoginLoggedInResult:LoginLoggedInWork");
 			public bool LoginLoggedInWork(HelperBase<LoginLoggedInResult, Login> webService, IError ierror, Context caller)
 			{
 				Context context = new Context(caller, ref nameLoginLoggedInWork);
@@ -193,11 +193,11 @@ namespace SolriVan.iService.WebService.Services.Login
 			return helper.result.result;
 		}
 
-		private static string nameLoginLogout = "Login.LoginLogout";
+		private static string nameLoginLogout = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.Login.Login:LoginLogout");
 
 		public class LoginLogoutResult : ServiceResultImpl<BoolWithErrorsResult>
 		{
-			private static string nameLoginLogoutWork = "LoginLogoutResult.LoginLogoutWork";
+			private static string nameLoginLogoutWork = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.Login.Login.LoginLogoutResult:LoginLogoutWork");
 			public bool LoginLogoutWork(HelperBase<LoginLogoutResult, Login> webService, IError ierror, Context caller)
 			{
 				Context context = new Context(caller, ref nameLoginLogoutWork);
@@ -231,11 +231,11 @@ namespace SolriVan.iService.WebService.Services.Login
 			return helper.result.result.success;
 		}
 
-		private static string nameLoginRegister = "Login.LoginRegister";
+		private static string nameLoginRegister = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.Login.Login:LoginRegister");
 
 		public class LoginRegisterResult : ServiceResultImpl<LoginContactResult>
 		{
-			private static string nameLoginRegisterWork = "LoginRegisterResult.LoginRegisterWork";
+			private static string nameLoginRegisterWork = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.Login.Login.LoginRegisterResult:LoginRegisterWork");
 			public bool LoginRegisterWork(StringTable<string> inputs, Helper<LoginRegisterResult, Login> webService, IError ierror, Context caller)
 			{
 				Context context = new Context(caller, ref nameLoginRegisterWork);
@@ -268,11 +268,11 @@ namespace SolriVan.iService.WebService.Services.Login
 			return helper.result.result;
 		}
 
-		private static string namePasswordResetSubmit = "Login.PasswordRe_setSubmit";
+		private static string namePasswordResetSubmit = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.Login.Login:PasswordRe_setSubmit");
 
 		public class PasswordResetSubmitResult : ServiceResultImpl<BoolWithErrorsResult>
 		{
-			private static string namePasswordResetSubmitWork = "PasswordResetSubmitResult.PasswordResetSubmitWork";
+			private static string namePasswordResetSubmitWork = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.Login.Login.PasswordResetSubmitResult:PasswordResetSubmitWork");
 			public bool PasswordResetSubmitWork(string loginEmailAddress, string linkUrl, Helper<PasswordResetSubmitResult, Login> webService, IError ierror, Context caller)
 			{
 				Context context = new Context(caller, ref namePasswordResetSubmitWork);
@@ -302,11 +302,11 @@ namespace SolriVan.iService.WebService.Services.Login
 			return helper.result.result;
 		}
 
-		private static string namePasswordResetConfirm = "Login.PasswordRe_setConfirm";
+		private static string namePasswordResetConfirm = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.Login.Login:PasswordRe_setConfirm");
 
 		public class PasswordResetConfirmResult : ServiceResultImpl<BoolWithErrorsResult>
 		{
-			private static string namePasswordResetConfirmWork = "PasswordResetConfirmResult.PasswordResetConfirmWork";
+			private static string namePasswordResetConfirmWork = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.Login.Login.PasswordResetConfirmResult:PasswordResetConfirmWork");
 			public bool PasswordResetConfirmWork(string confirmGuid, string newPassword, Helper<PasswordResetConfirmResult, Login> webService, IError ierror, Context caller)
 			{
 				Context context = new Context(caller, ref namePasswordResetConfirmWork);

@@ -38,7 +38,7 @@ namespace SolriVan.iService.WebService.Services.MessageQueue
 			this.logFileName = logFileName;
 		}
 
-		static string nameCheckQueue = "MessageQueue.CheckQueue";
+		static string nameCheckQueue = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageQueue.MessageQueue:CheckQueue");
 		/// <summary>
 		/// Every call needs a logged-in contact with the message queue tab right; the contact's
 		/// accessible segments are put into the scope for the shared 006 code.
@@ -66,7 +66,7 @@ namespace SolriVan.iService.WebService.Services.MessageQueue
 			}
 		}
 
-		static string nameSearch = "MessageQueue.Search";
+		static string nameSearch = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageQueue.MessageQueue:Search");
 		/// <summary>
 		/// Runs a search for the calling agent and copies every row, sorted, into result the way
 		/// MessageSearch.ListInbox does.
@@ -113,11 +113,11 @@ namespace SolriVan.iService.WebService.Services.MessageQueue
 		}
 
 		#region MessageQueueNumberAvailable
-		private static string nameMessageQueueNumberAvailable = "MessageQueue.MessageQueueNumberAvailable";
+		private static string nameMessageQueueNumberAvailable = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageQueue.MessageQueue:MessageQueueNumberAvailable");
 
 		public class MessageQueueNumberAvailableWorkResult : ServiceResultImpl<MessageQueueNumberAvailableResult>
 		{
-			private static string nameMessageQueueNumberAvailableWork = "MessageQueueNumberAvailableWorkResult.MessageQueueNumberAvailableWork";
+			private static string nameMessageQueueNumberAvailableWork = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageQueue.MessageQueue.MessageQueueNumberAvailableWorkResult:MessageQueueNumberAvailableWork");
 			public bool MessageQueueNumberAvailableWork(HelperBase<MessageQueueNumberAvailableWorkResult, MessageQueue> webService, IError ierror, Context caller)
 			{
 				Context context = new Context(caller, ref nameMessageQueueNumberAvailableWork);
@@ -163,12 +163,12 @@ namespace SolriVan.iService.WebService.Services.MessageQueue
 		#endregion
 
 		#region MessageQueueGetNext / MessageQueueGetApprove
-		private static string nameMessageQueueGetNext = "MessageQueue.MessageQueueGetNext";
-		private static string nameMessageQueueGetApprove = "MessageQueue.MessageQueueGetApprove";
+		private static string nameMessageQueueGetNext = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageQueue.MessageQueue:MessageQueueGetNext");
+		private static string nameMessageQueueGetApprove = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageQueue.MessageQueue:MessageQueueGetApprove");
 
 		public class MessageQueueGetResult : ServiceResultImpl<BoolWithErrorsResult>
 		{
-			private static string nameMessageQueueGetNextWork = "MessageQueueGetResult.MessageQueueGetNextWork";
+			private static string nameMessageQueueGetNextWork = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageQueue.MessageQueue.MessageQueueGetResult:MessageQueueGetNextWork");
 			public bool MessageQueueGetNextWork(HelperBase<MessageQueueGetResult, MessageQueue> webService, IError ierror, Context caller)
 			{
 				Context context = new Context(caller, ref nameMessageQueueGetNextWork);
@@ -192,7 +192,7 @@ namespace SolriVan.iService.WebService.Services.MessageQueue
 				}
 			}
 
-			private static string nameMessageQueueGetApproveWork = "MessageQueueGetResult.MessageQueueGetApproveWork";
+			private static string nameMessageQueueGetApproveWork = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageQueue.MessageQueue.MessageQueueGetResult:MessageQueueGetApproveWork");
 			/// <summary>
 			/// Like GetNext for the approval queue: the first pending interaction that the search
 			/// still finds pending is assigned to the caller and stays pending.
@@ -262,13 +262,13 @@ namespace SolriVan.iService.WebService.Services.MessageQueue
 		#endregion
 
 		#region MessageQueueListInbox / WaitingReply / ApproveBox
-		private static string nameMessageQueueListInbox = "MessageQueue.MessageQueueListInbox";
-		private static string nameMessageQueueListWaitingReply = "MessageQueue.MessageQueueListWaitingReply";
-		private static string nameMessageQueueListApproveBox = "MessageQueue.MessageQueueListApproveBox";
+		private static string nameMessageQueueListInbox = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageQueue.MessageQueue:MessageQueueListInbox");
+		private static string nameMessageQueueListWaitingReply = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageQueue.MessageQueue:MessageQueueListWaitingReply");
+		private static string nameMessageQueueListApproveBox = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageQueue.MessageQueue:MessageQueueListApproveBox");
 
 		public class MessageQueueListResult : ServiceResultImpl<MessageQueueListInboxResult>
 		{
-			private static string nameMessageQueueListInboxWork = "MessageQueueListResult.MessageQueueListInboxWork";
+			private static string nameMessageQueueListInboxWork = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageQueue.MessageQueue.MessageQueueListResult:MessageQueueListInboxWork");
 			public bool MessageQueueListInboxWork(ThreadSortColumn[] sort, Helper<MessageQueueListResult, MessageQueue> webService, IError ierror, Context caller)
 			{
 				Context context = new Context(caller, ref nameMessageQueueListInboxWork);
@@ -286,7 +286,7 @@ namespace SolriVan.iService.WebService.Services.MessageQueue
 				}
 			}
 
-			private static string nameMessageQueueListWaitingReplyWork = "MessageQueueListResult.MessageQueueListWaitingReplyWork";
+			private static string nameMessageQueueListWaitingReplyWork = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageQueue.MessageQueue.MessageQueueListResult:MessageQueueListWaitingReplyWork");
 			/// <summary>
 			/// The caller's answered messages that wait for the customer's reply.
 			/// </summary>
@@ -312,7 +312,7 @@ namespace SolriVan.iService.WebService.Services.MessageQueue
 				}
 			}
 
-			private static string nameMessageQueueListApproveBoxWork = "MessageQueueListResult.MessageQueueListApproveBoxWork";
+			private static string nameMessageQueueListApproveBoxWork = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageQueue.MessageQueue.MessageQueueListResult:MessageQueueListApproveBoxWork");
 			/// <summary>
 			/// The messages waiting for approval that the caller may approve.
 			/// </summary>
@@ -369,11 +369,11 @@ namespace SolriVan.iService.WebService.Services.MessageQueue
 		#endregion
 
 		#region MessageQueueGetDetails
-		private static string nameMessageQueueGetDetails = "MessageQueue.MessageQueueGetDetails";
+		private static string nameMessageQueueGetDetails = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageQueue.MessageQueue:MessageQueueGetDetails");
 
 		public class MessageQueueGetDetailsWorkResult : ServiceResultImpl<MessageQueueGetDetailsResult>
 		{
-			private static string nameMessageQueueGetDetailsWork = "MessageQueueGetDetailsWorkResult.MessageQueueGetDetailsWork";
+			private static string nameMessageQueueGetDetailsWork = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageQueue.MessageQueue.MessageQueueGetDetailsWorkResult:MessageQueueGetDetailsWork");
 			public bool MessageQueueGetDetailsWork(string interactionID, Helper<MessageQueueGetDetailsWorkResult, MessageQueue> webService, IError ierror, Context caller)
 			{
 				Context context = new Context(caller, ref nameMessageQueueGetDetailsWork);
@@ -404,7 +404,7 @@ namespace SolriVan.iService.WebService.Services.MessageQueue
 		}
 		#endregion
 
-		static string nameLoadInteraction = "MessageQueue.LoadInteraction";
+		static string nameLoadInteraction = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageQueue.MessageQueue:LoadInteraction");
 		/// <summary>
 		/// An unknown interaction ID or one outside the caller's segments is a user error.
 		/// </summary>
@@ -427,11 +427,11 @@ namespace SolriVan.iService.WebService.Services.MessageQueue
 		}
 
 		#region MessageQueueGetAgents
-		private static string nameMessageQueueGetAgents = "MessageQueue.MessageQueueGetAgents";
+		private static string nameMessageQueueGetAgents = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageQueue.MessageQueue:MessageQueueGetAgents");
 
 		public class MessageQueueGetAgentsResult : ServiceResultImpl<AgentsGetAllResult>
 		{
-			private static string nameMessageQueueGetAgentsWork = "MessageQueueGetAgentsResult.MessageQueueGetAgentsWork";
+			private static string nameMessageQueueGetAgentsWork = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageQueue.MessageQueue.MessageQueueGetAgentsResult:MessageQueueGetAgentsWork");
 			/// <summary>
 			/// The agents the interaction can be handed to: every agent of its segment for a
 			/// supervisor, else the agents of its topic.
@@ -478,11 +478,11 @@ namespace SolriVan.iService.WebService.Services.MessageQueue
 		#endregion
 
 		#region MessageQueueGetStockResponses
-		private static string nameMessageQueueGetStockResponses = "MessageQueue.MessageQueueGetStockResponses";
+		private static string nameMessageQueueGetStockResponses = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageQueue.MessageQueue:MessageQueueGetStockResponses");
 
 		public class MessageQueueGetStockResponsesResult : ServiceResultImpl<StockResponsesGetAllResult>
 		{
-			private static string nameMessageQueueGetStockResponsesWork = "MessageQueueGetStockResponsesResult.MessageQueueGetStockResponsesWork";
+			private static string nameMessageQueueGetStockResponsesWork = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageQueue.MessageQueue.MessageQueueGetStockResponsesResult:MessageQueueGetStockResponsesWork");
 			/// <summary>
 			/// The stock responses, sorted by name, that the caller may read and that belong to no
 			/// segment or to the interaction's segment.
@@ -539,12 +539,12 @@ namespace SolriVan.iService.WebService.Services.MessageQueue
 		#endregion
 
 		#region MessageQueueAnswer / MessageQueueAnswerMassUpdate
-		private static string nameMessageQueueAnswer = "MessageQueue.MessageQueueAnswer";
-		private static string nameMessageQueueAnswerMassUpdate = "MessageQueue.MessageQueueAnswerMassUpdate";
+		private static string nameMessageQueueAnswer = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageQueue.MessageQueue:MessageQueueAnswer");
+		private static string nameMessageQueueAnswerMassUpdate = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageQueue.MessageQueue:MessageQueueAnswerMassUpdate");
 
 		public class MessageQueueAnswerResult : ServiceResultImpl<BoolWithErrorsResult>
 		{
-			private static string nameMessageQueueAnswerWork = "MessageQueueAnswerResult.MessageQueueAnswerWork";
+			private static string nameMessageQueueAnswerWork = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageQueue.MessageQueue.MessageQueueAnswerResult:MessageQueueAnswerWork");
 			/// <summary>
 			/// Hands the interactions and the answer (as JSON, which the steps read) to the message
 			/// queue action step for the answer's action; the step checks the rights, the

@@ -45,11 +45,11 @@ namespace SolriVan.iService.WebService.Services.MessageSearch
 			this.logFileName = logFileName;
 		}
 
-		private static string nameMessageSearchGetSearchFields = "MessageSearch.MessageSearchGetSearchFields";
+		private static string nameMessageSearchGetSearchFields = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageSearch.MessageSearch:MessageSearchGetSearchFields");
 
 		public class MessageSearchGetSearchFieldsResult : ServiceResultImpl<SearchFields.SearchGetFieldsResult>
 		{
-			private static string nameMessageSearchGetSearchFieldsWork = "MessageSearchGetSearchFieldsResult.MessageSearchGetSearchFieldsWork";
+			private static string nameMessageSearchGetSearchFieldsWork = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageSearch.MessageSearch.MessageSearchGetSearchFieldsResult:MessageSearchGetSearchFieldsWork");
 			public bool MessageSearchGetSearchFieldsWork(HelperBase<MessageSearchGetSearchFieldsResult, MessageSearch> webService, IError ierror, Context caller)
 			{
 				Context context = new Context(caller, ref nameMessageSearchGetSearchFieldsWork);
@@ -87,11 +87,11 @@ namespace SolriVan.iService.WebService.Services.MessageSearch
 			return helper.result.result;
 		}
 
-		private static string nameMessageSearchGetStatuses = "MessageSearch.MessageSearchGetStatuses";
+		private static string nameMessageSearchGetStatuses = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageSearch.MessageSearch:MessageSearchGetStatuses");
 
 		public class MessageSearchGetStatusesWorkResult : ServiceResultImpl<MessageSearchGetStatusesResult>
 		{
-			private static string nameMessageSearchGetStatusesWork = "MessageSearchGetStatusesWorkResult.MessageSearchGetStatusesWork";
+			private static string nameMessageSearchGetStatusesWork = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageSearch.MessageSearch.MessageSearchGetStatusesWorkResult:MessageSearchGetStatusesWork");
 			public bool MessageSearchGetStatusesWork(HelperBase<MessageSearchGetStatusesWorkResult, MessageSearch> webService, IError ierror, Context caller)
 			{
 				Context context = new Context(caller, ref nameMessageSearchGetStatusesWork);
@@ -132,11 +132,11 @@ namespace SolriVan.iService.WebService.Services.MessageSearch
 			return helper.result.result;
 		}
 
-		private static string nameMessageSearchSearch = "MessageSearch.MessageSearchSearch";
+		private static string nameMessageSearchSearch = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageSearch.MessageSearch:MessageSearchSearch");
 
 		public class MessageSearchSearchResult : ServiceResultImpl<SearchObjects.MessageSearchResult>
 		{
-			private static string nameMessageSearchSearchWork = "MessageSearchSearchResult.MessageSearchSearchWork";
+			private static string nameMessageSearchSearchWork = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageSearch.MessageSearch.MessageSearchSearchResult:MessageSearchSearchWork");
 			public bool MessageSearchSearchWork(SolriVan.Shared.iService.Objects.Search.SearchAdvancedParameter parameter, int numResultsPerPage, int pageNumber,
 				SearchObjects.ThreadSortColumn[] sort, bool useCached, Helper<MessageSearchSearchResult, MessageSearch> webService, IError ierror, Context caller)
 			{
