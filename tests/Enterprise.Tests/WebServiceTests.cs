@@ -18,9 +18,13 @@ using SolriVan.Shared;
 using SolriVan.Shared.iService.MessageParse;
 using SolriVan.Shared.iService.Objects;
 using Xunit;
+using Contact = SolriVan.Shared.iService.Objects.Contact;
 using Message = SolriVan.Shared.iService.MessageParse.Message;
 using Session = SolriVan.iService.WebService.Session;
 using Skills = SolriVan.iService.WebService.Services.Skills.Skills;
+using MessageQueue = SolriVan.iService.WebService.Services.MessageQueue.MessageQueue;
+using Answer = SolriVan.Shared.iService.Objects.ActionSteps.MessageQueue.MessageQueueAnswer;
+using AnswerAction = SolriVan.Shared.iService.Objects.ActionSteps.MessageQueue.MessageQueueAnswerAction;
 
 namespace Enterprise.Tests
 {
@@ -132,6 +136,33 @@ namespace Enterprise.Tests
             Assert.True(work.SkillsGetAllWork(null, ierror, new Context()));
             Assert.Equal("Access denied (Tab.Top.AdminTools)", ierror.userErrorMessage);
             Assert.Empty(work.result.skills);
+        }
+
+        // Job: each answer the queue page sends for Save & Resolve, Reject and the preview reaches
+        // its 006 step (the preview saves the draft first); without a database the step stops at
+        // its first database read, not at "Invalid action specified".
+        [Theory]
+        [InlineData(AnswerAction.NOSEND_SAVE_RESOLVE, "MessageQueueSaveResolve.Execute")]
+        [InlineData(AnswerAction.QA_REJECT, "MessageQueueQAReject.Execute")]
+        [InlineData(AnswerAction.CHECK_FINALIZED_HTML, "MessageQueueSaveDraft.Execute")]
+        [InlineData(AnswerAction.CHECK_FINALIZED_TEXT, "MessageQueueSaveDraft.Execute")]
+        public void QueueAnswerReachesItsStep(AnswerAction action, string step)
+        {
+            MessageQueue.MessageQueueAnswerResult work = new MessageQueue.MessageQueueAnswerResult();
+            work.tenant = new Tenant(null, "acme", "localhost", "main", "sa", "pw");
+            work.callingAgent = new Contact(work.tenant.contacts);
+            // Cached data loads at most once; this marks the bare agent (no segments) as loaded.
+            work.callingAgent.CheckRefresh(null, false, new UserErrorImpl(Report.CreateReport(new Context())), new Context());
+            work.accessRights = new AccessRights.Right.List();
+            work.accessRights.Add(work.tenant.accessRights.rightTabTopMessageQueue.right = new AccessRights.Right { rightID = "1" });
+
+            // A connection to no server: its first query fails.
+            Context context = new Context { tenant = work.tenant, connection = (SolriVan.Shared.Database.Connection)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(SolriVan.Shared.Database.Connection)) };
+
+            Assert.False(work.MessageQueueAnswerWork(new[] { "7" }, new Answer { action = action }, null, ierror, context));
+            Assert.DoesNotContain("Invalid action", report.Display());
+            Assert.Contains(step, report.Display());
+            Assert.Contains("Connection.Invoke", report.Display());
         }
 
         // ---- rules ----

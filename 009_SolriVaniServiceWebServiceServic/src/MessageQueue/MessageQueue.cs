@@ -194,8 +194,8 @@ namespace SolriVan.iService.WebService.Services.MessageQueue
 
 			private static string nameMessageQueueGetApproveWork = Profiler.Global.NameToID("SolriVan.iService.WebService.Services.MessageQueue.MessageQueue.MessageQueueGetResult:MessageQueueGetApproveWork");
 			/// <summary>
-			/// Like GetNext for the approval queue: the first pending interaction that the search
-			/// still finds pending is assigned to the caller and stays pending.
+			/// Like GetNext for the approval queue: the 006 step assigns the first interaction
+			/// waiting for approval to the caller; it stays pending.
 			/// </summary>
 			public bool MessageQueueGetApproveWork(HelperBase<MessageQueueGetResult, MessageQueue> webService, IError ierror, Context caller)
 			{
@@ -211,24 +211,11 @@ namespace SolriVan.iService.WebService.Services.MessageQueue
 					if (ierror.HaveUserError())
 						return true;
 
-					InteractionSearch.SearchResults results = null;
-					if (!tenant.interactions.searches.Search(new InteractionSearch.SearchParam(InteractionSearch.SearchParam.SearchType.PrioritizedIDs, callingAgent).AddOrGroup(new InteractionSearch.SearchParam.Part("can-get-approve", null)), ref results, ierror, context))
+					Interaction interaction = null;
+					if (!SolriVan.Shared.iService.Objects.ActionSteps.MessageQueueGetApprove.GetApprove(scope, ref interaction, ierror, context))
 						return false;
-					if (!context.connection.CheckRefresh(ierror, context, tenant.descriptionCodes, tenant.statuses))
-						return false;
-					foreach (InteractionSearch.Row row in results.rows.Values)
-					{
-						Interaction interaction = null;
-						if (!tenant.interactions.LookForInteraction(row.interactionID, ref interaction, ierror, context))
-							return false;
-						if (interaction == null || interaction.status != tenant.statuses.statusPending)
-							continue;
-						if (!interaction.SetStatus(interaction.topicID, CompareID.GetID(callingAgent), tenant.statuses.statusPending, interaction.type, CompareID.GetID(callingAgent), tenant.descriptionCodes.codeGetNextApprove.codeID, ierror, context))
-							return false;
-						result.success = true;
-						result.result = interaction.interactionID;
-						break;
-					}
+					result.success = interaction != null;
+					result.result = interaction == null ? null : interaction.interactionID;
 					return true;
 				}
 				catch (Exception exception)
@@ -570,11 +557,19 @@ namespace SolriVan.iService.WebService.Services.MessageQueue
 					switch (answer.action)
 					{
 						case AnswerAction.NOSEND:
+						case AnswerAction.CHECK_FINALIZED_HTML:
+						case AnswerAction.CHECK_FINALIZED_TEXT:
 							step = new MessageQueueSaveDraft { interactionIDsField = ids, answerField = FM.Json.Serialize(answer), resultName = resultName };
 							break;
 						case AnswerAction.NOSEND_MAKE_NOTE_PRIVATE:
 						case AnswerAction.NOSEND_MAKE_NOTE_PUBLIC:
 							step = new MessageQueueSaveNote { interactionIDsField = ids, answerField = FM.Json.Serialize(answer), resultName = resultName, isPublic = answer.action == AnswerAction.NOSEND_MAKE_NOTE_PUBLIC ? "true" : "false" };
+							break;
+						case AnswerAction.NOSEND_SAVE_RESOLVE:
+							step = new MessageQueueSaveResolve { interactionIDsField = ids, answerField = FM.Json.Serialize(answer), resultName = resultName };
+							break;
+						case AnswerAction.QA_REJECT:
+							step = new MessageQueueQAReject { interactionIDsField = ids, answerField = FM.Json.Serialize(answer), resultName = resultName };
 							break;
 						case AnswerAction.SEND_LEAVE_OPEN:
 						case AnswerAction.SEND_RESOLVE:
@@ -609,8 +604,17 @@ namespace SolriVan.iService.WebService.Services.MessageQueue
 					if (ierror.HaveUserError())
 						return true;
 
-					result.success = true;
 					result.result = scope.MakeValue<StringTable<string>>("results")[resultName];
+					// A preview saves the draft as NOSEND does and returns it finalized the way a send
+					// finalizes it, without making tracked links.
+					if (answer.action == AnswerAction.CHECK_FINALIZED_HTML || answer.action == AnswerAction.CHECK_FINALIZED_TEXT)
+					{
+						string finalText = null, finalHtml = null;
+						if (!InteractionComposition.GetFinalizeComposition(scope, callingAgent, result.result, scope.MakeValue<StringSet>("accessibleSegmentIDs"), false, false, ref finalText, ref finalHtml, ierror, context))
+							return false;
+						result.result = answer.action == AnswerAction.CHECK_FINALIZED_HTML ? finalHtml : finalText;
+					}
+					result.success = true;
 					return true;
 				}
 				catch (Exception exception)
