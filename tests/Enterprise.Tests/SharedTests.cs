@@ -322,5 +322,31 @@ namespace Enterprise.Tests
             Assert.Contains("Error: No details returned from database.", display);
             Assert.True(display.IndexOf(nameOuter) < display.IndexOf("Shared.Inner"));
         }
+
+        // Job: an agent answers by replying to a notification. The notification (html, sent with
+        // its plain text, or plain) carries the answer markers with one GUID; the text of the
+        // reply mail between them is what Interactions.ReceivedReplyToNotification sends on.
+        [Fact]
+        public void ReplyToNotificationYieldsTheAnswerBetweenTheMarkers()
+        {
+            foreach (bool isHtml in new[] { true, false })
+            {
+                Block scope = new Block(null);
+                scope.SetLocal("notifyID", "57");
+                string notice = null;
+                Assert.True(FormMaker.Evaluate("$value -notifyresponse(id)$\r\n$value -notifyresponse(body)$", isHtml, ref notice, new List<Forms.FormsHeader>(), scope, ierror, new Context()), report.Display());
+                string text = System.Text.RegularExpressions.Regex.Replace(isHtml ? Message.CreatePlainBody(notice) : notice, "Begin Answer ==== \\S+\r\n", "$0Your refund is on its way.\r\n");
+                Message reply = null;
+                Assert.True(MessageParse.ProcessMessage_("From: agent@acme.example\r\nSubject: Re: notice\r\n\r\n" + text + "\r\n", new StringSet(), ref reply, ierror, new Context()));
+                string body = reply.bodiesPlain.Single();
+                Assert.Equal("57", NotifyAnswer.notifyIDRegex.Match(body).Groups[1].Value);
+                System.Text.RegularExpressions.Match start = NotifyAnswer.notifyBodyStart.Match(body);
+                System.Text.RegularExpressions.Match end = NotifyAnswer.notifyBodyEnd.Match(body, start.Index + start.Length);
+                Assert.True(start.Success && end.Success, body);
+                Assert.Equal(start.Groups["guid"].Value, end.Groups["guid"].Value);
+                Assert.Equal("Your refund is on its way.", body.Substring(start.Index + start.Length, end.Index - start.Index - start.Length).Trim());
+            }
+            AssertNoErrors();
+        }
     }
 }
