@@ -348,5 +348,22 @@ namespace Enterprise.Tests
             }
             AssertNoErrors();
         }
+
+        // A bad integer in a step's JSON details is the user's error, as the framework's
+        // deserializer reports it; a good one is read.
+        [Fact]
+        public void BadIntegerInJsonDetailsIsAUserError()
+        {
+            StringTable<string> inputs = new StringTable<string>();
+            inputs["details"] = "{\"inServer\":\"pop.example\",\"inPort\":\"abc\"}";
+            Mailboxes.MailboxesGetByIDResult details = null;
+            Assert.True(Forms.FormInputFinalizeObj("$form -id 'details'$", inputs, null, ref details, ierror, new Context()));
+            Assert.Equal("Invalid integer value: 'abc'", ierror.userErrorMessage);
+            ierror.ClearUserError();
+            inputs["details"] = "{\"inServer\":\"pop.example\",\"inPort\":995}";
+            Assert.True(Forms.FormInputFinalizeObj("$form -id 'details'$", inputs, null, ref details, ierror, new Context()));
+            Assert.Equal(995, details.inPort);
+            AssertNoErrors();
+        }
     }
 }
