@@ -365,5 +365,18 @@ namespace Enterprise.Tests
             Assert.Equal(995, details.inPort);
             AssertNoErrors();
         }
+
+        // IDs and type words compare as Compare.Comp does, ignoring case: the best address of a
+        // contact is its "Email" login, then a "Bounced" one.
+        [Fact]
+        public void BestEmailRanksLoginTypesIgnoringCase()
+        {
+            var logins = new StringTable<SolriVan.Shared.iService.Objects.Contact.Login>();
+            foreach (string[] login in new[] { new[] { "@ann", "Twitter" }, new[] { "old@example.com", "Bounced" }, new[] { "ann@example.com", "Email" } })
+                logins[login[0]] = new SolriVan.Shared.iService.Objects.Contact.Login(login[0], login[1]);
+            Assert.Equal("ann@example.com", logins.BestEmail());
+            logins.Remove("ann@example.com");
+            Assert.Equal("old@example.com", logins.BestEmail());
+        }
     }
 }

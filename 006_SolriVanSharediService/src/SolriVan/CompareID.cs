@@ -76,14 +76,11 @@ namespace SolriVan
 		}
 
 		//
-		// Same ID; two empty IDs are the same.
+		// Same ID, ignoring case as Compare.Comp does; two empty IDs are the same.
 		//
 		public static bool SameID(object left, object right)
 		{
-			string l = GetID(left), r = GetID(right);
-			if (string.IsNullOrEmpty(l) || string.IsNullOrEmpty(r))
-				return string.IsNullOrEmpty(l) && string.IsNullOrEmpty(r);
-			return string.Equals(l, r, StringComparison.Ordinal);
+			return Compare.Comp(GetID(left), GetID(right));
 		}
 
 		public static bool DiffID(object left, object right)
