@@ -1732,7 +1732,7 @@ namespace SolriVan.iService.UpdateApp {
 
 							// File.CreateText overwrites an existing file, so extracting twice
 							// into one folder replaces messages with the same ID.
-							using (StreamWriter outputFile = File.CreateText(this.textBoxTenantsAllRawMessagesFolder.Text + "\\" + rawID + ".eml"))
+							using (StreamWriter outputFile = File.CreateText(Path.Combine(this.textBoxTenantsAllRawMessagesFolder.Text, rawID + ".eml")))
 							{
 								outputFile.Write(eMail);
 								outputFile.Close();
