@@ -1,7 +1,7 @@
 #!/bin/sh
 # Runs the iService site (007 pages + iService.asmx) under Mono: fastcgi-mono-server4 on
 # 127.0.0.1:9000 behind nginx on 127.0.0.1:8080 (Debian packages mono-fastcgi-server4, nginx-light).
-#   hosting/start.sh          build the site's bin/, start both servers
+#   hosting/start.sh          build the site's bin/ (and fetch js/jquery.min.js with npm), start both servers
 #   hosting/start.sh stop     stop both servers
 # Environment: RUN_DIR (pids, logs, nginx temp; default /tmp/iservice-site-run),
 #   SKIP_BUILD=1 (use bin/ as it is), BUILD_ARGS (extra dotnet build arguments),
@@ -36,6 +36,9 @@ ln -sfn "$SITE" "$RUN/site"
 # the site's bin/ holds 007 and everything it references (008, 009, 006, 004, 003, 010, stubs, packages)
 if [ "$SKIP_BUILD" != "1" ]; then
 	dotnet build "$SITE/SolriVan.iService.WebApp.Site.csproj" -c Release -o "$SITE/bin" $BUILD_ARGS
+	# the pages link js/jquery.min.js: the npm package jquery at a pinned version (not in git)
+	npm install --prefix "$RUN/npm" --no-save --no-audit --no-fund jquery@3.7.1
+	cp "$RUN/npm/node_modules/jquery/dist/jquery.min.js" "$SITE/js/jquery.min.js"
 fi
 
 # fastcgi-mono-server4 serves the ASP.NET application (xsp4 dies at start on this Mono)

@@ -17,12 +17,15 @@ o2o.setEvent = function (ownerID, eventName) {
 		o2o.setTimeZone();
 };
 
-// full postback of the page to the object
+// full postback of the page to the object; the click that called it (an image button's hidden
+// submit input, clicked by Enter too) would otherwise post a second time, as a partial postback
 o2o.postbackToObj = function (ownerID, eventName) {
 	var form = o2o.form();
 	o2o.setEvent(ownerID, eventName);
 	if (form['__EVENTTARGET'])
 		form['__EVENTTARGET'].value = '';
+	if (window.event)
+		window.event.preventDefault();
 	form.submit();
 };
 
@@ -40,6 +43,14 @@ o2o.postbackToObjUrl = function (ownerID, eventName, url) {
 o2o.ajaxToObj = function (panelID, ownerID, eventName) {
 	o2o.postbackToObj(ownerID, eventName);
 };
+
+// the signed-in bar's empty logout cell (008 Login.cs) gets its control, posting Login's Logout event
+o2o.showLogout = function () {
+	var cells = document.querySelectorAll('td.logout-button');
+	for (var i = 0; i < cells.length; i++)
+		cells[i].innerHTML = '<a href="javascript:o2o.postbackToObj(\'Login\', \'Logout\');">Logout</a>';
+};
+document.addEventListener('DOMContentLoaded', o2o.showLogout);
 
 // who is signed in (LoginLoggedInResult as JSON) and what they may do
 iservice.loggedIn = { isLoggedIn: false, accessRights: [], chats: [] };

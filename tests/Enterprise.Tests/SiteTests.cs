@@ -36,17 +36,17 @@ namespace Enterprise.Tests
             return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "../../007_SolriVaniServiceWebAppSite"));
         }
 
-        static HttpWebResponse Request(string path, string method = "GET", string json = null)
+        static HttpWebResponse Request(string path, string method = "GET", string content = null, string contentType = "application/json")
         {
             var request = (HttpWebRequest)WebRequest.Create(Site + path);
             request.Method = method;
             request.AllowAutoRedirect = false;
             request.Proxy = null;
             request.Timeout = request.ReadWriteTimeout = 120000;
-            if (json != null)
+            if (content != null)
             {
-                byte[] data = Encoding.UTF8.GetBytes(json);
-                request.ContentType = "application/json";
+                byte[] data = Encoding.UTF8.GetBytes(content);
+                request.ContentType = contentType;
                 using (var stream = request.GetRequestStream())
                     stream.Write(data, 0, data.Length);
             }
@@ -166,6 +166,9 @@ namespace Enterprise.Tests
                                              "id=\"UpdatePanel1\"", "id=\"Nav__Updater\"", "id=\"Login__Updater\"", "id=\"LoginName\"", "\"isLoggedIn\":false" })
                 Assert.Contains(part, admin);
             Assert.DoesNotContain("id=\"___Updater\"", admin);
+            // the jQuery it links is served (start.sh installs it from npm)
+            Assert.Contains("<script src=\"js/jquery.min.js\"></script>", admin);
+            Assert.StartsWith("/*! jQuery v3.7.1 ", Body(Request("js/jquery.min.js")));
 
             string answers = Body(Request("FindAnswers.aspx"));
             foreach (string part in new[] { "id=\"___Updater\"", "id=\"__Topics__Updater\"", "id=\"__Search__Updater\"", "id=\"__Answers__Updater\"", "No answers" })
@@ -185,6 +188,23 @@ namespace Enterprise.Tests
             Assert.Equal(HttpStatusCode.OK, fileResponse.StatusCode);
             Assert.Null(fileResponse.Headers["Content-Disposition"]);
             Assert.Equal("", Body(fileResponse));
+        }
+
+        // Job: sign-out. The page script gives the signed-in bar's logout cell a link posting Login's
+        // Logout event; that post reaches Logout_Click, which calls LoginLogout and drops the sid cookie.
+        [Fact]
+        public void LogoutPostReachesLoginLogout()
+        {
+            string script = Body(Request("js/iService.js"));
+            Assert.Contains("querySelectorAll('td.logout-button')", script);
+            Assert.Contains("o2o.postbackToObj(\\'Login\\', \\'Logout\\')", script);
+            string log = Path.Combine(SiteDir(), "iService.asmx.LoginLogout.log");
+            long before = File.Exists(log) ? new FileInfo(log).Length : 0;
+            HttpWebResponse response = Request("Admin.aspx", "POST", "__EVENTOBJECT__=Login&__EVENTNAME__=Logout", "application/x-www-form-urlencoded");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Matches("sid=;.*expires=", response.Headers["Set-Cookie"]);
+            Body(response);
+            Assert.Contains("Login.LoginLogout", File.ReadAllText(log).Substring((int)before));
         }
 
         // Job: "<any path>/<name>.api" is a form with open CORS headers; GET relays FormsDisplay,
