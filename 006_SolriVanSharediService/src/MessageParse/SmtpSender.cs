@@ -94,14 +94,17 @@ namespace SolriVan.Shared.iService.MessageParse
 
 			private static string nameSend;
 			/// <summary>
-			/// Sends the message. A failure of the SMTP server or the transport is not an error here:
-			/// its text goes to errorMessage, and the caller decides whether to retry.
+			/// Sends the message; a no-send run (RuntimeOptions.allowSMTPSend false) hands nothing
+			/// over. A failure of the SMTP server or the transport is not an error here: its text goes
+			/// to errorMessage, and the caller decides whether to retry.
 			/// </summary>
 			public bool Send(SmtpSender sender, ref string errorMessage, IError ierror, Context caller)
 			{
 				Context context = new Context(caller, ref nameSend);
 				try
 				{
+					if (!RuntimeOptions.allowSMTPSend)
+						return true;
 					using (SmtpClient client = new SmtpClient(sender.server))
 					{
 						if (sender.port > 0) client.Port = sender.port;
