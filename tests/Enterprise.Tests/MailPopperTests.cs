@@ -5,7 +5,9 @@ using System.IO;
 using System.Linq;
 using SolriVan.MailPopper.GetMailbox;
 using SolriVan.MailPopper.Service;
+using EwsStandIn;
 using SolriVan.Shared;
+using SolriVan.Shared.iService.MessageParse;
 using SolriVan.Shared.iService.Objects;
 using Xunit;
 
@@ -13,7 +15,8 @@ namespace Enterprise.Tests
 {
     /// <summary>
     /// 004, the mail popper. The POP3/IMAP tests need the Dovecot that tests/mail-server.sh starts
-    /// (POP3 127.0.0.1:11110, IMAP 127.0.0.1:11143, user popper, Maildir under /tmp/popper-mail).
+    /// (POP3 127.0.0.1:11110, IMAP 127.0.0.1:11143, user popper, Maildir under /tmp/popper-mail);
+    /// the EWS tests start the stand-in stubs/Ews on a free port.
     /// </summary>
     [Collection("MailPopper")]
     public class MailPopperTests
@@ -133,8 +136,6 @@ namespace Enterprise.Tests
         [Theory]
         [InlineData("pop", 11110, "wrong", "Login failed")]
         [InlineData("pop", 1, "popper-secret", "Unable to connect")]
-        [InlineData("ews", 443, "popper-secret", "not supported")]
-        [InlineData("ews-oauth", 443, "popper-secret", "not supported")]
         public void MailboxProblemsAreUserErrors(string protocol, int port, string password, string expected)
         {
             UserErrorImpl ierror = NewError();
@@ -142,6 +143,91 @@ namespace Enterprise.Tests
             Assert.True(Pop(protocol, port, password, new Sink(), ierror, ref numRead));
             Assert.Contains(expected, ierror.userErrorMessage);
             Assert.Equal(0, numRead);
+        }
+
+        static EwsServer StartEws()
+        {
+            EwsServer server = new EwsServer(0, "popper@example.com", "popper-secret", "app-id", "app-secret", "tenant-id");
+            Ews.oAuthServer = server.url;
+            return server;
+        }
+
+        static bool PopEws(string protocol, string url, string password, string secret, Sink sink, UserErrorImpl ierror, ref int numRead)
+        {
+            using (Popper popper = protocol == "ews"
+                ? new Popper(protocol, url + "/EWS/Exchange.asmx", 0, false, "popper@example.com", password)
+                : new Popper(protocol, null, 0, false, "popper@example.com", "app-id", secret, "tenant-id"))
+                return ForReal.Create(popper, sink, ierror, new Context()).Run(new Mailbox { mailboxID = "1" }, ref numRead, ierror, new Context());
+        }
+
+        // Job: pop two messages over EWS, signed in by password ("ews") or by app token ("ews-oauth"); delete them when done.
+        [Theory]
+        [InlineData("ews")]
+        [InlineData("ews-oauth")]
+        public void PopsTwoMessagesOverEws(string protocol)
+        {
+            using (EwsServer server = StartEws())
+            {
+                for (int n = 1; n <= 2; n++)
+                    server.Deliver($"From: sender{n}@example.com\r\nTo: popper@example.com\r\nSubject: Test {n}\r\n\r\nBody {n}\r\n");
+                Sink sink = new Sink();
+                UserErrorImpl ierror = NewError();
+                int numRead = 0;
+                Assert.True(PopEws(protocol, server.url, "popper-secret", "app-secret", sink, ierror, ref numRead), ierror.error.Display());
+                Assert.Null(ierror.userErrorMessage);
+                Assert.Equal(2, numRead);
+                Assert.Equal(new[] { "Subject: Test 1", "Subject: Test 2" }, sink.texts.Select(t => t.Split('\n').First(l => l.StartsWith("Subject:")).TrimEnd('\r')).OrderBy(s => s));
+                Assert.Empty(server.inbox);
+            }
+        }
+
+        // Rule: a refused password or secret, or an EWS server that does not answer, is a user error.
+        [Theory]
+        [InlineData("ews", "wrong", "app-secret", true, "Login failed")]
+        [InlineData("ews-oauth", "popper-secret", "wrong", true, "Login failed")]
+        [InlineData("ews", "popper-secret", "app-secret", false, "Unable to connect")]
+        public void EwsProblemsAreUserErrors(string protocol, string password, string secret, bool answering, string expected)
+        {
+            using (EwsServer server = StartEws())
+            {
+                server.Deliver("Subject: Test\r\n\r\nBody\r\n");
+                if (!answering)
+                    server.Dispose();
+                UserErrorImpl ierror = NewError();
+                int numRead = 0;
+                Assert.True(PopEws(protocol, server.url, password, secret, new Sink(), ierror, ref numRead), ierror.error.Display());
+                Assert.Contains(expected, ierror.userErrorMessage);
+                Assert.Equal(0, numRead);
+                Assert.Single(server.inbox);
+            }
+        }
+
+        // Job: the SMTP job sends a message through an "ews" mailbox; a no-send run hands nothing over.
+        [Fact]
+        public void SmtpSenderSendsThroughEwsUnlessNoSend()
+        {
+            using (EwsServer server = StartEws())
+            {
+                SmtpSender sender = new SmtpSender("ews", server.url + "/EWS/Exchange.asmx", 0, false, "popper@example.com", "popper-secret", null, null, null);
+                UserErrorImpl ierror = NewError();
+                string errorMessage = null;
+                Assert.True(sender.CreateMessage("ref-1", "popper@example.com", "customer@example.com", null, null, "Answer", "Body text", null, out SmtpSender.Message message, ierror, new Context()));
+                try
+                {
+                    RuntimeOptions.allowSMTPSend = false;
+                    Assert.True(message.Send(sender, ref errorMessage, ierror, new Context()));
+                    Assert.Empty(server.sent);
+                }
+                finally
+                {
+                    RuntimeOptions.allowSMTPSend = true;
+                }
+                Assert.True(message.Send(sender, ref errorMessage, ierror, new Context()), ierror.error.Display());
+                Assert.Null(errorMessage);
+                string sent = Assert.Single(server.sent);
+                Assert.Contains("Subject: Answer", sent);
+                Assert.Contains("To: customer@example.com", sent);
+            }
         }
 
         // Rule: the config lists every <database>; a missing attribute fails the read.

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using MailKit;
@@ -7,14 +9,15 @@ using MailKit.Net.Imap;
 using MailKit.Net.Pop3;
 using MailKit.Security;
 using SolriVan.Shared;
+using SolriVan.Shared.iService.MessageParse;
 
 namespace SolriVan.MailPopper.GetMailbox
 {
 	/// <summary>
-	/// One incoming mail server session, POP3 ("pop") or IMAP ("imap", the INBOX folder), through
-	/// MailKit. Messages are addressed by index from 0 to Count - 1; deletions take effect when the
-	/// session ends (POP3 QUIT, IMAP CLOSE), so an interrupted session deletes nothing. EWS
-	/// ("ews", "ews-oauth") has no client here and gives a user error on Open.
+	/// One incoming mail server session, POP3 ("pop") or IMAP ("imap", the INBOX folder) through
+	/// MailKit, or EWS ("ews", "ews-oauth", the Inbox) through MessageParse.Ews. Messages are
+	/// addressed by index from 0 to Count - 1; deletions take effect when the session ends (POP3
+	/// QUIT, IMAP CLOSE, EWS DeleteItem), so an interrupted session deletes nothing.
 	/// </summary>
 	public class Popper : IDisposable
 	{
@@ -35,6 +38,9 @@ namespace SolriVan.MailPopper.GetMailbox
 
 		private Pop3Client pop3;
 		private ImapClient imap;
+		private Ews ews;
+		private List<string> ewsIDs;
+		private List<string> ewsDeleted = new List<string>();
 
 		public Popper(string protocol, string server, int port, bool encrypt, string userName, string password)
 		{
@@ -61,7 +67,7 @@ namespace SolriVan.MailPopper.GetMailbox
 		static string nameOpen;
 		/// <summary>
 		/// Connects, signs in and counts the messages. A server that cannot be reached or refuses
-		/// the login, and a protocol without a client, give a user error.
+		/// the login, and an unknown protocol, give a user error.
 		/// </summary>
 		public bool Open(IError ierror, Context caller)
 		{
@@ -78,6 +84,24 @@ namespace SolriVan.MailPopper.GetMailbox
 					service = pop3 = new Pop3Client();
 				else if (protocol.SameID("imap"))
 					service = imap = new ImapClient();
+				else if (protocol.SameID("ews") || protocol.SameID("ews-oauth"))
+				{
+					ews = new Ews(protocol, server, userName, password, ewsAppID, ewsSecret, ewsTenantID);
+					try
+					{
+						ewsIDs = ews.FindInbox();
+					}
+					catch (WebException e)
+					{
+						return ierror.UserError(context, "Unable to connect to {0} server {1}", protocol, e.Message);
+					}
+					catch (System.Security.Authentication.AuthenticationException e)
+					{
+						return ierror.UserError(context, "Login failed for {0} on {1}: {2}", userName, ews.url, e.Message);
+					}
+					Count = ewsIDs.Count;
+					return true;
+				}
 				else
 					return ierror.UserError(context, "Incoming protocol not supported: {0}", protocol);
 
@@ -128,9 +152,12 @@ namespace SolriVan.MailPopper.GetMailbox
 			Context context = new Context(caller, ref nameGetMessageText);
 			try
 			{
-				using (Stream stream = pop3 != null ? pop3.GetStream(index) : imap.Inbox.GetStream(index))
-				using (StreamReader reader = new StreamReader(stream, Encoding.UTF8))
-					messageText = reader.ReadToEnd();
+				if (ews != null)
+					messageText = Encoding.UTF8.GetString(ews.GetMime(ewsIDs[index]));
+				else
+					using (Stream stream = pop3 != null ? pop3.GetStream(index) : imap.Inbox.GetStream(index))
+					using (StreamReader reader = new StreamReader(stream, Encoding.UTF8))
+						messageText = reader.ReadToEnd();
 				return true;
 			}
 			catch (Exception e) when (IsMailError(e))
@@ -152,7 +179,9 @@ namespace SolriVan.MailPopper.GetMailbox
 			Context context = new Context(caller, ref nameDeleteMessage);
 			try
 			{
-				if (pop3 != null)
+				if (ews != null)
+					ewsDeleted.Add(ewsIDs[index]);
+				else if (pop3 != null)
 					pop3.DeleteMessage(index);
 				else
 					imap.Inbox.AddFlags(index, MessageFlags.Deleted, true);
@@ -175,11 +204,13 @@ namespace SolriVan.MailPopper.GetMailbox
 		{
 			return e is IOException || e is SocketException || e is ProtocolException || e is CommandException
 				|| e is AuthenticationException || e is SslHandshakeException || e is System.Security.Authentication.AuthenticationException
-				|| e is ServiceNotConnectedException || e is ServiceNotAuthenticatedException || e is TimeoutException;
+				|| e is ServiceNotConnectedException || e is ServiceNotAuthenticatedException || e is TimeoutException
+				|| e is WebException || e is Ews.EwsException;
 		}
 
 		/// <summary>
-		/// Ends the session: QUIT (POP3) or CLOSE (IMAP) removes the messages marked for deletion.
+		/// Ends the session: QUIT (POP3), CLOSE (IMAP) or DeleteItem (EWS) removes the messages
+		/// marked for deletion.
 		/// </summary>
 		public void Dispose()
 		{
@@ -193,6 +224,8 @@ namespace SolriVan.MailPopper.GetMailbox
 						imap.Inbox.Close(true);
 					imap.Disconnect(true);
 				}
+				if (ewsDeleted.Count > 0)
+					ews.Delete(ewsDeleted);
 			}
 			catch
 			{

@@ -8,7 +8,7 @@ namespace SolriVan.Shared.iService.MessageParse
 
 	/// <summary>
 	/// Hands out the SMTP sender for a tenant's mailbox, built from the mailbox's outgoing server
-	/// settings.
+	/// settings (protocol "smtp", "smtpauth", "ews" or "ews-oauth").
 	/// </summary>
 	public class SmtpSenderFactory
 	{
@@ -25,7 +25,7 @@ namespace SolriVan.Shared.iService.MessageParse
 				Objects.Mailbox mailbox = null;
 				if (!context.tenant.mailboxes.LoadMailbox(mailboxID, ref mailbox, ierror, context)) return false;
 
-				sender = new SmtpSender(mailbox.outServer, mailbox.outPort, mailbox.outEncrypt, mailbox.outUsername, mailbox.outPassword);
+				sender = new SmtpSender(mailbox.outProtocol, mailbox.outServer, mailbox.outPort, mailbox.outEncrypt, mailbox.outUsername, mailbox.outPassword, mailbox.ewsAppID, mailbox.ewsSecret, mailbox.ewsTenantID);
 				return true;
 			}
 			catch (Exception e)
@@ -36,23 +36,32 @@ namespace SolriVan.Shared.iService.MessageParse
 	}
 
 	/// <summary>
-	/// Sends messages through one SMTP server (System.Net.Mail).
+	/// Sends messages through one SMTP server (System.Net.Mail), or through EWS for "ews" and
+	/// "ews-oauth".
 	/// </summary>
 	public class SmtpSender
 	{
+		private string protocol;
 		private string server;
 		private int port;
 		private bool encrypt;
 		private string username;
 		private string password;
+		private string ewsAppID;
+		private string ewsSecret;
+		private string ewsTenantID;
 
-		public SmtpSender(string server, int port, bool encrypt, string username, string password)
+		public SmtpSender(string protocol, string server, int port, bool encrypt, string username, string password, string ewsAppID, string ewsSecret, string ewsTenantID)
 		{
+			this.protocol = protocol;
 			this.server = server;
 			this.port = port;
 			this.encrypt = encrypt;
 			this.username = username;
 			this.password = password;
+			this.ewsAppID = ewsAppID;
+			this.ewsSecret = ewsSecret;
+			this.ewsTenantID = ewsTenantID;
 		}
 
 		/// <summary>
@@ -95,8 +104,8 @@ namespace SolriVan.Shared.iService.MessageParse
 			private static string nameSend;
 			/// <summary>
 			/// Sends the message; a no-send run (RuntimeOptions.allowSMTPSend false) hands nothing
-			/// over. A failure of the SMTP server or the transport is not an error here: its text goes
-			/// to errorMessage, and the caller decides whether to retry.
+			/// over. A failure of the SMTP or EWS server or the transport is not an error here: its
+			/// text goes to errorMessage, and the caller decides whether to retry.
 			/// </summary>
 			public bool Send(SmtpSender sender, ref string errorMessage, IError ierror, Context caller)
 			{
@@ -105,6 +114,20 @@ namespace SolriVan.Shared.iService.MessageParse
 				{
 					if (!RuntimeOptions.allowSMTPSend)
 						return true;
+					if (sender.protocol.SameID("ews") || sender.protocol.SameID("ews-oauth"))
+					{
+						MemoryStream mime = new MemoryStream();
+						MimeKit.MimeMessage.CreateFromMailMessage(mailMessage).WriteTo(mime);
+						try
+						{
+							new Ews(sender.protocol, sender.server, sender.username, sender.password, sender.ewsAppID, sender.ewsSecret, sender.ewsTenantID).Send(mime.ToArray());
+						}
+						catch (Exception e) when (e is WebException || e is System.Security.Authentication.AuthenticationException || e is Ews.EwsException)
+						{
+							errorMessage = e.Message;
+						}
+						return true;
+					}
 					using (SmtpClient client = new SmtpClient(sender.server))
 					{
 						if (sender.port > 0) client.Port = sender.port;
