@@ -204,7 +204,7 @@ namespace Enterprise.Tests
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.Matches("sid=;.*expires=", response.Headers["Set-Cookie"]);
             Body(response);
-            Assert.Contains("Login.LoginLogout", File.ReadAllText(log).Substring((int)before));
+            Assert.Contains("Login.Login:LoginLogout", File.ReadAllText(log).Substring((int)before));
         }
 
         // Job: "<any path>/<name>.api" is a form with open CORS headers; GET relays FormsDisplay,
