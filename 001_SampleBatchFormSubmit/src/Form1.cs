@@ -84,7 +84,7 @@ namespace Sample.BatchFormSubmit
 			var loggedIn = worker.isLoggedIn && !buttonLogin_Click.IsRunning;
 			// Saving failed lines counts as submitting, so the input and option controls stay
 			// locked while the file is written.
-			var submitting = buttonStartSubmit_Click.IsRunning || buttonSubmitSaveErrors_Click.IsRunning;
+			var submitting = buttonStartSubmit_Click.IsRunning || buttonSubmitSaveErrors_Click.IsRunning || buttonSubmitResubmit_Click.IsRunning;
 			// Retry buttons appear only after a submit has finished and left at least one listed
 			// error.
 			var showRetry = worker.isSubmitDone && _listBoxSubmitErrors.Items.Count > 0;
