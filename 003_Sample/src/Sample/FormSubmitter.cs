@@ -59,7 +59,7 @@ namespace Sample {
             // Braces are encoded as well, so the output can pass through a later string.Format
             // without being read as placeholders. The leading CRLF matters because browsers drop
             // one newline right after <textarea>, so a value that starts with a newline keeps it.
-            return string.Format("<textarea{0}{1} type=\"text\"{3}{4}{5}{6}>\r\n{2}</textarea>", id, name, HttpUtility.HtmlEncode(value).Replace("{", "&#123;"), enabled, clazz, onblur, onfocus);
+            return string.Format("<textarea{0}{1} type=\"text\"{3}{4}{5}{6}>\r\n{2}</textarea>", id, name, HttpUtility.HtmlEncode(value).Replace("{", "&#123;").Replace("}", "&#125;"), enabled, clazz, onblur, onfocus);
         }
 
         public static string HtmlTextBox(bool isEnabled, string cssClass, string ID, string value) {
