@@ -72,9 +72,15 @@ namespace Sample.GUI
 
 		private void		Main()
 		{
-			// If commandFunc throws, the completion callback below never runs, so the thread field
-			// is never cleared.
-			commandFunc();
+			// If commandFunc throws, the exception ends here and the completion callback below
+			// still runs, so the thread field is cleared.
+			try
+			{
+				commandFunc();
+			}
+			catch (Exception)
+			{
+			}
 			// Completion is marshalled to the owner's control so that CommandDone runs on the UI
 			// thread. If that control has no handle, is disposed, or the app is quitting, the
 			// callback is skipped. The thread field then stays set, and IsRunning stays true,
@@ -207,10 +213,9 @@ namespace Sample.GUI
 
 		public void                 ItemsAdd(object item)
 		{
-			// Unlike the other wrappers, this calls Control.Invoke directly. It therefore skips
-			// the handle, disposed and quitting checks, and it throws if the control has no
-			// handle.
-			comboBox.Invoke(itemsAddFunc, item);
+			// Like the other wrappers, this goes through Invoke.Go and its handle, disposed and
+			// quitting checks.
+			Invoke.Go(comboBox, itemsAddFunc, item);
 		}
 
 		private void                ItemsAddMain(object item)
