@@ -72,7 +72,11 @@ namespace Sample {
 			// A set holding only null or default values looks empty here and nothing is removed.
 			V value = table.GetAny();
 			if (value != null)
-				Remove(value);
+				foreach (V key in table.Keys)
+					if (Equals(table[key], value)) {
+						table.Remove(key);
+						break;
+					}
 			return value;
 		}
 		///<summary>
