@@ -32,7 +32,7 @@ namespace SolriVan.MailPopper.Service.Config
             try
             {
                 settings = new Service();
-                using (Stream stream = File.Open(fileName, FileMode.Open))
+                using (Stream stream = File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     if (stream == null)
                         return ierror.InternalError(context, "Failed to open configuration file: {0}", fileName);
