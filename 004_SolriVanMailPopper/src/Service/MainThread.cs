@@ -178,7 +178,10 @@ namespace SolriVan.MailPopper.Service
                             // table is swapped, so the threads already started for this tenant are
                             // not recorded in this master's table.
                             if (!main.CreateSingleThreads(tenant, ierror, context))
+                            {
+                                tenant.Quit();
                                 return false;
+                            }
                         }
                         newTenants.Add(tenantID, tenant);
                     }
