@@ -59,7 +59,7 @@ namespace SolriVan.iService.UpdateApp.Actions
                     {
                         // Each variable runs on the output of the one before it, so the order of
                         // the array matters when one replacement could match a later pattern.
-                        if (Regex.IsMatch(form.body, variable.pattern, RegexOptions.IgnoreCase))
+                        if (form.body != null && Regex.IsMatch(form.body, variable.pattern, RegexOptions.IgnoreCase))
                         {
                             form.body = Regex.Replace(form.body, variable.pattern, variable.replaceFunc, RegexOptions.IgnoreCase);
                             isUpdate = true;
@@ -82,7 +82,7 @@ namespace SolriVan.iService.UpdateApp.Actions
                     {
                         // The constructor takes subject before bodyHtml and description after it,
                         // which differs from the column order.
-                        autoResponses.Add(new AutoResponse(invocation.GetString(0), invocation.GetString(1), invocation.GetNullableString(2), invocation.GetString(3), (bool)invocation.GetValue(4)));
+                        autoResponses.Add(new AutoResponse(invocation.GetString(0), invocation.GetString(1), String.NotNull(invocation.GetNullableString(2)), invocation.GetString(3), (bool)invocation.GetValue(4)));
                     }
                 }
                 foreach (AutoResponse autoResponse in autoResponses)
