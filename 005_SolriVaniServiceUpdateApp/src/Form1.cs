@@ -703,7 +703,8 @@ namespace SolriVan.iService.UpdateApp {
             Connection testConnection = null;
             if (!connection.GetConnection(ref testConnection, ierror, context))
                 return null;
-            return connection;
+            using (testConnection)
+                return connection;
         }
 
         #endregion
