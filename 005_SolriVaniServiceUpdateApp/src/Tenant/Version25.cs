@@ -911,6 +911,9 @@ namespace SolriVan.iService.UpdateApp.Tenant
                 if (!Tables.CreateConstraintUnique("RawMessages", "textFileID", "U_RawMessages_textFileID", ierror, context))
                     return false;
 
+                if (!context.connection.CommitTransaction(ierror, context))
+                    return false;
+
                 return true;
             }
             catch (Exception e) { return ierror.ExceptionError(context, e); }
