@@ -136,8 +136,7 @@ namespace SolriVan.Shared.iService.Database
                 );
 
             /// <summary>
-            /// Insert only: setting a name that already exists violates the UNIQUE constraint
-            /// instead of updating the value.
+            /// Updates the value when the name already exists, otherwise inserts a new setting.
             /// </summary>
             public static Procedure<string, string> iServiceSettingsSet = new Procedure<string, string>
                 (
@@ -148,7 +147,7 @@ namespace SolriVan.Shared.iService.Database
                     "@name nvarchar(256)",
                     "@value nvarchar(1024)"
                     ),
-                "INSERT INTO Settings(name, value) VALUES(@name, @value)"
+                "UPDATE Settings SET value = @value WHERE name = @name \r\nIF @@ROWCOUNT = 0 INSERT INTO Settings(name, value) VALUES(@name, @value)"
                 );
 
             /// <summary>
