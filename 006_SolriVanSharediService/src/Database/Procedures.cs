@@ -1873,7 +1873,7 @@ namespace SolriVan.Shared.iService.Database
             (
             "iServiceInteractionsFindAnswersFeedbackGet",
             false,
-            Parameters("@interactionID int", "@contactID int", "@sessionGuid nvarchar(128)", "@ipAddress nvarchar(16)"),
+            Parameters("@interactionID int", "@contactID int", "@sessionGuid nvarchar(128)", "@ipAddress nvarchar(45)"),
             "IF @contactID IS NULL\r\n    SELECT COUNT(1), MAX(timeStamp) FROM InteractionsFindAnswersFeedback WHERE interactionID = @interactionID AND ipAddress = @ipAddress HAVING COUNT(1) > 0\r\nSELECT TOP 1 rating FROM InteractionsFindAnswersFeedback WHERE interactionID = @interactionID AND sessionGuid = @sessionGuid ORDER BY timeStamp DESC\r\nSELECT TOP 1 rating FROM InteractionsFindAnswersFeedback WHERE interactionID = @interactionID AND contactID = @contactID ORDER BY timeStamp DESC"
             );
 
@@ -1881,7 +1881,7 @@ namespace SolriVan.Shared.iService.Database
             (
             "iServiceInteractionsFindAnswersFeedbackSumit",
             true,
-            Parameters("@interactionID int", "@timeStamp datetime", "@rating int", "@contactID int", "@sessionGuid nvarchar(128)", "@ipAddress nvarchar(16)"),
+            Parameters("@interactionID int", "@timeStamp datetime", "@rating int", "@contactID int", "@sessionGuid nvarchar(128)", "@ipAddress nvarchar(45)"),
             "INSERT INTO InteractionsFindAnswersFeedback(interactionID, timeStamp, rating, contactID, sessionGuid, ipAddress) VALUES(@interactionID, @timeStamp, @rating, @contactID, @sessionGuid, @ipAddress)\r\nUPDATE InteractionsFindAnswers SET ratingCount1 = ratingCount1 + CASE WHEN @rating = 1 THEN 1 ELSE 0 END, ratingCount2 = ratingCount2 + CASE WHEN @rating = 2 THEN 1 ELSE 0 END, ratingCount3 = ratingCount3 + CASE WHEN @rating = 3 THEN 1 ELSE 0 END, ratingCount4 = ratingCount4 + CASE WHEN @rating = 4 THEN 1 ELSE 0 END, ratingCount5 = ratingCount5 + CASE WHEN @rating = 5 THEN 1 ELSE 0 END WHERE interactionID = @interactionID\r\nSELECT ratingCount1, ratingCount2, ratingCount3, ratingCount4, ratingCount5 FROM InteractionsFindAnswers WHERE interactionID = @interactionID"
             );
 
@@ -4042,7 +4042,7 @@ namespace SolriVan.Shared.iService.Database
             (
             "iServiceSessionsAdd",
             true,
-            Parameters("@guid nvarchar(128)", "@contactID int", "@ipAddress nvarchar(16)"),
+            Parameters("@guid nvarchar(128)", "@contactID int", "@ipAddress nvarchar(45)"),
             "INSERT INTO Sessions(guid, contactID, ipAddress) VALUES(@guid, @contactID, @ipAddress)"
             );
 
@@ -4050,7 +4050,7 @@ namespace SolriVan.Shared.iService.Database
             (
             "iServiceSessionsFind",
             false,
-            Parameters("@contactID int", "@ipAddress nvarchar(16)"),
+            Parameters("@contactID int", "@ipAddress nvarchar(45)"),
             "SELECT guid FROM Sessions WHERE contactID = @contactID AND ipAddress = @ipAddress"
             );
 

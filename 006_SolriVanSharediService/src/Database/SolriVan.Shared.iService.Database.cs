@@ -1434,7 +1434,7 @@ namespace SolriVan.Shared.iService.Database{
 				"[rating] [int] NOT NULL",
 				"[contactID] [int] NULL",
 				"[sessionGuid] [nvarchar] (128) NULL",
-				"[ipAddress] [nvarchar] (16) NOT NULL"
+				"[ipAddress] [nvarchar] (45) NOT NULL"
 			),
 			Constraints(),
 			ForeignKeys
@@ -2258,7 +2258,7 @@ namespace SolriVan.Shared.iService.Database{
 			(
 				"[guid] [nvarchar] (128) NOT NULL UNIQUE NONCLUSTERED",
 				"[contactID] [int] NOT NULL",
-				"[ipAddress] [nvarchar] (16) NOT NULL"
+				"[ipAddress] [nvarchar] (45) NOT NULL"
 			),
 			Constraints(),
 			ForeignKeys(
