@@ -49,7 +49,7 @@ namespace SolriVan.Shared.iService.Install
             try
             {
                 // Find out where the installation actually is.
-                var appKey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\zendaTra\iService\MailPopper");
+                var appKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\zendaTra\iService\MailPopper");
                 if (appKey == null)
                     return ierror.InternalError(context, "MailPopper registry key does not exist in LOCAL_MACHINE hive.");
 

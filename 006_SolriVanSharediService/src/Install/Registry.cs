@@ -15,7 +15,7 @@ namespace SolriVan.Shared.iService.Install
 
             try
             {
-                RegistryKey appKey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\zendaTra\iService\" + appName);
+                RegistryKey appKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\zendaTra\iService\" + appName);
                 if (appKey == null)
                     return true;
 
