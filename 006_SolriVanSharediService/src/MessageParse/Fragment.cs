@@ -145,7 +145,7 @@ namespace SolriVan.Shared.iService.MessageParse
 				{
 					try
 					{
-						data = System.Text.Encoding.ASCII.GetBytes(encoded);
+						data = (new UTF8Encoding()).GetBytes(encoded);
 						return true;
 					}
 					catch

@@ -132,9 +132,8 @@ namespace SolriVan.iService.WebService.Services.ForwardExternal
 						string pre = null;
 						if (!interaction.email.GetRawMessage(ref pre, ierror, context))
 							return false;
-						// The raw message is encoded as ASCII, so any non-ASCII character in it
-						// becomes '?'.
-						this.result.contents = System.Text.Encoding.ASCII.GetBytes(pre);
+						// The raw message is encoded as UTF-8, the encoding it was read with.
+						this.result.contents = System.Text.Encoding.UTF8.GetBytes(pre);
 						this.result.mimeType = "text/message";
 						this.result.name = "Original Message.eml";
 						return true;

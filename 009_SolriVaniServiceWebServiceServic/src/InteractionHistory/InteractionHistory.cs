@@ -833,7 +833,7 @@ namespace SolriVan.iService.WebService.Services.InteractionHistory
 						string eml = null;
 						if (!interaction.email.GetRawMessage(ref eml, ierror, c))
 							return false;
-						result.contents = Encoding.ASCII.GetBytes(eml);
+						result.contents = Encoding.UTF8.GetBytes(eml);
 						result.mimeType = "text/message";
 						result.name = "Original Message.eml";
 
