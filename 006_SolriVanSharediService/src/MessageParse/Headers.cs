@@ -118,11 +118,11 @@ namespace SolriVan.Shared.iService.MessageParse
 			try
 			{
 				int encodeStart = line.IndexOf("=?");
-				int qIndex = (encodeStart == -1) ? -1 : line.IndexOf("?Q?", encodeStart + 2);
+				int qIndex = (encodeStart == -1) ? -1 : line.IndexOf("?Q?", encodeStart + 2, StringComparison.OrdinalIgnoreCase);
 				// A Q-encoded word takes precedence: "?B?" is searched only when no "?Q?" is
 				// found. Only the first encoded word in a line is decoded; the text around it is
 				// kept verbatim.
-				int bIndex = (encodeStart == -1 || qIndex != -1) ? -1 : line.IndexOf("?B?", encodeStart + 2);
+				int bIndex = (encodeStart == -1 || qIndex != -1) ? -1 : line.IndexOf("?B?", encodeStart + 2, StringComparison.OrdinalIgnoreCase);
 				int q_b_Index = (qIndex == -1) ? bIndex : qIndex;
 				int encodingEnd = (q_b_Index == -1) ? -1 : line.IndexOf("?=", q_b_Index + 3);
 
