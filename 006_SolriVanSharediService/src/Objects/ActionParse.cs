@@ -189,13 +189,16 @@ namespace SolriVan.Shared.iService.Objects
 				{
 					// Actions cannot nest. A step inside an action reuses that action, because
 					// currentAction is set for the children.
-					if (currentAction != null)
+					if (currentAction != null && block.parent != rootBlock)
 						return SetupError(context, "$action$ not allowed within another action or step: {0}", block.match.Value);
 					currentAction = new Action();
 					actions.Add(currentAction);
 
 					foreach (Block child in block.children)
-						BlockEvaluator(ref html, child, ierror, context);
+					{
+						if (!BlockEvaluator(ref html, child, ierror, context))
+							return false;
+					}
 
 					// Cleared after the children so that a later top-level step starts its own
 					// action rather than joining this one.
