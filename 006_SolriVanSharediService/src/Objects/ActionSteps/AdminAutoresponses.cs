@@ -296,6 +296,8 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         AutoResponse response = null;
         if (!context.tenant.autoResponses.LookForAutoResponse(responseID, ref response, ierror, context)) return false;
         if (null == response) return ierror.UserError(context, "Invalid response ID '{0}' specified.", responseID);
+        if (!AdminSegments.SegmentCanModify(block.GetLocal<Contact>("callingAgent"), accessRights, response.segmentID, block.MakeValue<Sample.StringSet>("accessibleSegmentIDs"), ierror, context)) return false;
+        if (ierror.HaveUserError()) return true;
 
         AutoResponses.AutoResponsesDeleteEffectResult effects = new AutoResponses.AutoResponsesDeleteEffectResult();
         if (!effects.For(response, ierror, context)) return false;
