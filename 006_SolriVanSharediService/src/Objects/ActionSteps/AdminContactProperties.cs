@@ -224,8 +224,8 @@ public class ActionsActionAdminContactProperties
 			if (ierror.HaveUserError()) {
 				return true;
 			}
-			// Creating a definition needs the segment right as well; modify and delete check only
-			// the contact property right.
+			// Creating a definition needs the segment right as well; delete checks only the contact
+			// property right.
 			if (!AdminSegments.SegmentCanModify(callingAgent, accessRights, details.segmentID, accessibleSegmentIDs, ierror, context)) {
 				return false;
 			}
@@ -296,6 +296,12 @@ public class ActionsActionAdminContactProperties
 			ContactPropertyDefinition property = context.tenant.contactPropertyDefinitions.definitionsByID.Get(definitionID);
 			if (property == null) {
 				return ierror.UserError(context, "Invalid interaction property ID: {0}", definitionID);
+			}
+			if (!AdminSegments.SegmentCanModify(callingAgent, accessRights, property.ownerSegmentID, accessibleSegmentIDs, ierror, context)) {
+				return false;
+			}
+			if (ierror.HaveUserError()) {
+				return true;
 			}
 
 

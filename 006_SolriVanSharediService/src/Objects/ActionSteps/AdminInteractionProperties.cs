@@ -215,6 +215,12 @@ public class AdminInteractionProperties : Base, Action.IActionStep {
       if (definition == null) {
         return ierror.UserError(context,"Invalid interaction property ID: {0}",definitionID);
       }
+      if (!AdminSegments.SegmentCanModify(callingAgent,accessRights,definition.segmentID,accessibleSegmentIDs,ierror,context)) {
+        return false;
+      }
+      if (ierror.HaveUserError()) { // <-- borrow space for any UserErrorEx
+        return true;
+      }
       if (details.name == "") {
         return ierror.UserError(context,"Property definition name can not be blank.");
       }
