@@ -339,6 +339,17 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps {
           return false;
         }
         if (ierror.HaveUserError()) { return true; }
+        // The hidden segment and the segment's current parent are allowed even when not in the
+        // caller's accessible set.
+        string hiddenSegmentID = null;
+        string currentParentID = null;
+        if (!context.tenant.segments.GetHiddenSegmentID(ref hiddenSegmentID, ierror, context) ||
+            !context.tenant.segments.GetSegmentParentID(segmentID, ref currentParentID, ierror, context)) {
+          return false;
+        }
+        if (CompareID.DiffID(details.parentID, hiddenSegmentID) && CompareID.DiffID(details.parentID, currentParentID) && !accessibleSegmentIDs.Has(details.parentID)) {
+          return ierror.UserError(context, "Cannot modify specified parent segment: {0}", details.parentID);
+        }
         // Walks up from the proposed parent to the root. Meeting this segment's ID on the way
         // means the move would create a cycle; this also rejects a segment made its own parent.
         // The walk relies on the root having an empty parent ID.
