@@ -386,7 +386,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
 
 
         AutoResponse notification = null;
-        if (!AutoResponses.ValidateAutoResponseID(details.passwordResetNotificationID, true, ierror, context)) { return false; }
+        if (!AutoResponses.ValidateAutoResponseID(details.passwordResetNotificationID, true, ref notification, ierror, context)) { return false; }
         if (ierror.HaveUserError()) { return true; }
         if (notification != null)
         {
