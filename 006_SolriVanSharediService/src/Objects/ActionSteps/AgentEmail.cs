@@ -312,6 +312,8 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
           if (!SendAgentEmail(arguments, websiteID, details.contactID, details.destEmail, details.cc, details.bcc, inResponseTo, topic.segmentID, topic.topicID, details.tags, details.subject, BoolQ.TrueOrNone(details.addSubjectRefNum), details.body, details.bodyHtml, BoolQ.IsFalse(details.autoGenerateHtmlIfMising), details.note, details.properties, details.caseProperties, details.uploads, details.attachments, details.expectingResponse, descriptionCode, details.magic, mailbox, callingAgent, accessibleSegmentIDs, accessRights, ref composition, ierror, context)) return false;
         }
 
+        if (ierror.HaveUserError()) return true;
+
         // Add contact ID to segment
 
         if (!theCustomer.LoadMembership(ierror, context)) return false;
