@@ -328,11 +328,11 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
     /// <summary>
     /// Reverses EncodeParameter. names and values stay parallel, one entry per parameter, with
     /// continuation lines joined back together using CRLF. A first line without a colon is skipped,
-    /// and empty lines are dropped by the split.
+    /// and so is an empty line that does not continue a value.
     /// </summary>
     public static void Decode(string encoded, List<string> names, List<string> values)
     {
-      string[] line = encoded.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+      string[] line = encoded.Split(new string[] { "\r\n" }, StringSplitOptions.None);
       
       bool breakLine = false;
 
