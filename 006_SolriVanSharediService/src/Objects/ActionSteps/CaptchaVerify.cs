@@ -155,7 +155,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         // "g-recaptcha-response" is the form field the reCAPTCHA widget posts its token under.
         var recaptchaResponse = inputs["g-recaptcha-response"];
         // Verify the CAPTCHA.
-        var request = WebRequest.Create(String.Format("https://www.google.com/recaptcha/api/siteverify?secret={0}&response={1}", secretKeyFinal, recaptchaResponse));
+        var request = WebRequest.Create(String.Format("https://www.google.com/recaptcha/api/siteverify?secret={0}&response={1}", secretKeyFinal, Uri.EscapeDataString(recaptchaResponse ?? "")));
         WebResponse webResponse = request.GetResponse();
         // Newlines are stripped from the reply before it is parsed.
         var responseJson = new StreamReader(webResponse.GetResponseStream()).ReadToEnd().Replace("\n","");
