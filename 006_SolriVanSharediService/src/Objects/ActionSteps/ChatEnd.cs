@@ -156,9 +156,9 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
             {
               // When the supervise right alone passes the check, callingAgent may still be null
               // here.
-              contactID = callingAgent.contactID;
+              contactID = callingAgent != null ? callingAgent.contactID : chat.assignedToID;
 
-              if (!ChatSend.SendChatMessage(chat, callingAgent, "<b>Agent closed the chat.</b>", arguments, ierror, context))
+              if (callingAgent != null && !ChatSend.SendChatMessage(chat, callingAgent, "<b>Agent closed the chat.</b>", arguments, ierror, context))
                 return false;
             }
             else
