@@ -56,6 +56,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
       )
       {
         itemsField = step.itemsField;
+        applicationField = step.applicationField;
 
         return true;
       }
