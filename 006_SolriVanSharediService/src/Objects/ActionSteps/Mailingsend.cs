@@ -160,6 +160,8 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
 
         MassMailingMailing mailing = null;
         if (!context.tenant.massMailing.LookForMassMailing(details.mailingID, ref mailing, ierror, context)) return false;
+        if (mailing == null)
+          return ierror.UserError(context, "Invalid mass mailing mailing ID specified: {0}", details.mailingID);
         // The mailing needs a list, a message and a mailbox before either mode can run.
         if (CompareID.EmptyID(mailing.listID))
           return ierror.UserError(context, "Mailing must have a mailing list specified.");
