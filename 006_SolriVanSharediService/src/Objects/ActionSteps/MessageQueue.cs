@@ -515,7 +515,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
           {
             // In a mass update, an empty body or note keeps what the response already holds. An
             // empty body falls back to the quoted question.
-            if (bodyHtml.Length < 1)
+            if (answer.bodyHtml.Length < 1)
             {
               if (!response.composition.GetHtmlBodyText(ref bodyHtml, ierror, context))
                 return false;
