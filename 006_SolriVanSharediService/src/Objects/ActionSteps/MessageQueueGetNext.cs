@@ -201,8 +201,8 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
             }
             else
             {
-              // Rows with no customer are also claimed once a first interaction has been taken.
-              if (iter.Customer == null || iter.Customer == interaction.Customer)
+              // Rows with no customer are not claimed once a first interaction has been taken.
+              if (iter.Customer != null && iter.Customer == interaction.Customer)
               {
                 if (!iter.SetStatus(iter.topicID, CompareID.GetID(callingAgent), tenant.statuses.statusQueued, iter.type, CompareID.GetID(callingAgent), descriptionCode, ierror, context))
                   return false;
