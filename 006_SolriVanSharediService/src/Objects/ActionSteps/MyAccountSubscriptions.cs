@@ -72,7 +72,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         <h4>My Account Subscriptions</h4>
       </div>
       <div class=""col-md-12""><div class=""row"">
-        <step-input-6 label=""'Data gathered from &#36;input&#36; vars, or supplied in bulk in form field'""><input iservice-id=""Subscription"" type=""text"" value="""" class=""form-control"" ng-model=""step.subscriptionField""></step-input-6>
+        <step-input-6 label=""'Data gathered from &#36;input&#36; vars, or supplied in bulk in form field'""><input iservice-id=""Subscription"" type=""text"" value="""" class=""form-control"" ng-model=""step.subscriptionsField""></step-input-6>
       </div></div>
     </div>
   </script>";

@@ -28,7 +28,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         <h4>Processes</h4>
       </div>
       <div class=""col-md-12""><div class=""row"">
-        <step-input-6 label=""'Items'""><input iservice-id=""Result"" type=""text"" value="""" class=""form-control"" ng-model=""step.processes""></step-input-6>
+        <step-input-6 label=""'Items'""><input iservice-id=""Result"" type=""text"" value="""" class=""form-control"" ng-model=""step.itemsField""></step-input-6>
       </div></div>
     </div>
   </script>";
