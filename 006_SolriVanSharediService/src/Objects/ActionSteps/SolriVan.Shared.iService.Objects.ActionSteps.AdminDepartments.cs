@@ -311,6 +311,8 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
           return ierror.UserError(context, "Invalid department ID '{0}' specified.", departmentID);
 
         // perform server validation (client validation has already happened)
+        if (CompareID.EmptyID(details.name))
+          return ierror.UserError(context, "Department name can not be blank.");
         if (!Departments.ValidateUniqueName(details.name, departmentID, ierror, context))
           return false;
         if (ierror.HaveUserError())
