@@ -138,6 +138,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
             {
               //Bring the unsentResponse if exists.  Unsent responses will include a final non-quoted copy of the text to be properly reassigned to another agent.
               if ( !context.tenant.interactions.GetUnsentResponse( include, ref unsentResponse, ierror, context ) ) return false;
+              includeAnswer.bodyHtml = requestedBodyHtml;
               if ( unsentResponse != null )
                 if ( !unsentResponse.GetBestHtmlBody( ref includeAnswer.bodyHtml, ierror, context ) ) return false;
               // Do not include the quoted question when resuming message, because the unsent response has the entire reply
