@@ -249,7 +249,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
           {
             Statuses.Status      statusToSet              = varTenant.statuses.statusResolved;
             if (!haveRightSend)                             statusToSet = varTenant.statuses.statusPending;
-            if (object.ReferenceEquals(answer.status, varTenant.statuses.statusSentWaitingReply))
+            if (haveRightSend && object.ReferenceEquals(answer.status, varTenant.statuses.statusSentWaitingReply))
               statusToSet = varTenant.statuses.statusSent;
             SetStatusFunc        setStatusFunc            = answer.SetStatusResolved;
             if (isApprove)       setStatusFunc            = answer.SetStatusApproved;
