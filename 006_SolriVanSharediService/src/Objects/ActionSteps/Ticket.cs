@@ -312,15 +312,17 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
 
         ticketInteraction.caseProperties.AddRange(caseProperties);
 
-        // The action read from the full creation parameters overrides the checkbox setting, and
-        // the override is written back to this step object, so later runs of the same instance
-        // keep the new value. With no action given, the configured flag decides the path.
-        if (ticketInteraction.action == AgentEmailAction.TICKET)
-          this.isTicketNotAskAQuestion = true;
-        else if (ticketInteraction.action == AgentEmailAction.ASK_A_QUESTION)
-          this.isTicketNotAskAQuestion = false;
+        // The action read from the full creation parameters overrides the checkbox setting for
+        // this run only; the step object keeps its configured value. With no action given, the
+        // configured flag decides the path.
+        bool isTicketNotAskAQuestion = this.isTicketNotAskAQuestion;
 
-        if (!this.isTicketNotAskAQuestion)
+        if (ticketInteraction.action == AgentEmailAction.TICKET)
+          isTicketNotAskAQuestion = true;
+        else if (ticketInteraction.action == AgentEmailAction.ASK_A_QUESTION)
+          isTicketNotAskAQuestion = false;
+
+        if (!isTicketNotAskAQuestion)
         {
           // CREATE AAQ
 
