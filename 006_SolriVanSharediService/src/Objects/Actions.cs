@@ -34,14 +34,15 @@ namespace SolriVan.Shared.iService.Objects
 			try
 			{
 				if ( actionIDs != null ) return true;
-				// The set is assigned before the query, so if the query fails the set stays empty
-				// but non-null and later calls skip the reload.
-				actionIDs								= new StringSet();
+				// The set is assigned only after the query succeeds, so a failed query is retried
+				// on a later call.
+				StringSet ids							= new StringSet();
 				using ( Invocation invocation = Procedures.iServiceActionsGetAll.Invoke( context.connection, ierror, context ) )
 				{
 					if ( invocation == null ) return false;
-					while ( invocation.Read() ) actionIDs.Add( invocation.GetString( 0 ) );
+					while ( invocation.Read() ) ids.Add( invocation.GetString( 0 ) );
 				}
+				actionIDs								= ids;
 				return true;
 			}
 			catch ( Exception e ) { return ierror.ExceptionError( context, e ); }
@@ -88,9 +89,7 @@ namespace SolriVan.Shared.iService.Objects
 
 				action									= new Action();
 				action.actionID							= actionID;
-				// The action is cached before its XML is read, so a failed read or parse leaves an
-				// action with no steps in the cache.
-				actions.Add( action );
+				// The action is cached only after its XML is read and parsed.
 				string xml								= "";
 				using ( Invocation invocation = Procedures.iServiceActionsGet.Invoke( context.connection, CompareID.StringID( actionID ), ierror, context ) )
 				{
@@ -106,6 +105,7 @@ namespace SolriVan.Shared.iService.Objects
 				// Only the first parsed action's steps are used; an empty parse leaves the steps
 				// unset.
 				if ( parse.actions.Count > 0 ) action.steps = parse.actions[0].steps;
+				actions.Add( action );
 				return true;
 			}
 			catch ( Exception e ) { return ierror.ExceptionError( context, e ); }
