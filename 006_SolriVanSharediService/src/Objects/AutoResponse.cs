@@ -249,8 +249,8 @@ namespace SolriVan.Shared.iService.Objects
             string rawMessage = null;
             if (!question.email.GetRawMessage(ref rawMessage, ierror, context)) return false;
 
-            // Encoding.ASCII turns every non-ASCII character of the raw message into '?'.
-            byte[] fileData = System.Text.Encoding.ASCII.GetBytes(rawMessage);
+            // Encoding.UTF8 keeps every character of the raw message.
+            byte[] fileData = System.Text.Encoding.UTF8.GetBytes(rawMessage);
 
             // upload and add the file.
             string fileName = null;
@@ -361,9 +361,8 @@ namespace SolriVan.Shared.iService.Objects
             messageKey, replyTo, destEmail, null, null, 
             this.GetID(), false, ierror, context)) return false;
 
-          // The triggering interaction is added to compositions, not the alert interaction made
-          // for it.
-          compositions.Add(triggerInteraction);
+          // The alert interaction made for the trigger is added to compositions.
+          compositions.Add(alertInteraction);
         }
 
         return true;
@@ -697,9 +696,12 @@ namespace SolriVan.Shared.iService.Objects
         // establish all the form local variables
       FormMaker.Block args = new FormMaker.Block(arguments_);
 
-        // The form always gets every segment ID of the tenant here.
-        accessibleSegmentIDs = new StringSet();
-        if (!context.tenant.segments.GetAllSegmentIDs(accessibleSegmentIDs, ierror, context)) return false;
+        // The form gets every segment ID of the tenant only when the caller passes no set.
+        if (accessibleSegmentIDs == null)
+        {
+          accessibleSegmentIDs = new StringSet();
+          if (!context.tenant.segments.GetAllSegmentIDs(accessibleSegmentIDs, ierror, context)) return false;
+        }
 
         args.SetLocal<Contact>("customer", interaction.Customer);
         args.SetLocal<string>("customerEmail", customerEmail);
