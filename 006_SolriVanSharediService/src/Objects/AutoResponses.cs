@@ -68,11 +68,11 @@ namespace SolriVan.Shared.iService.Objects
 			try
 			{
 				// A non-null ID set means the cache is already loaded, so later calls do no
-				// database work. The set is assigned before the read, so if the read fails part
-				// way, later calls see a partly filled cache and do not retry.
+				// database work. The set is assigned only after the read completes, so a failed
+				// read is tried again on the next call.
 				if (_autoResponseIDs != null) return true;
 
-				_autoResponseIDs = new StringSet();
+				StringSet autoResponseIDs = new StringSet();
 
 				using (Invocation invocation = iServiceAutoResponsesList.Invoke(context.connection, ierror, context))
 				{
@@ -84,11 +84,12 @@ namespace SolriVan.Shared.iService.Objects
 						string name = invocation.GetString(1);
 						string segmentID = invocation.GetString(2);
 
-						_autoResponseIDs.Add(responseID);
+						autoResponseIDs.Add(responseID);
 						_autoResponseNameForID[responseID] = name;
 						_autoResponseSegmentIDForID[responseID] = segmentID;
 					}
 				}
+				_autoResponseIDs = autoResponseIDs;
 
 				return true;
 			}
@@ -138,6 +139,7 @@ namespace SolriVan.Shared.iService.Objects
 			{
 				// Lookup
 				autoResponse = _autoResponses.Get(autoResponseID);
+				if (autoResponse != null && !_autoResponseIDs.Has(autoResponseID)) autoResponse = null;
 				if (autoResponse != null) return true;
 
 				// An empty ID is not an error here. The caller gets true with a null response and
