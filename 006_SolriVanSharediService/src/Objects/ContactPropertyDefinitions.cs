@@ -615,11 +615,15 @@ namespace SolriVan.Shared.iService.Objects
                 {
                     ContactPropertyDefinitions.Definition definition = null;
                     // Load may succeed with definition still null for an ID that has no detail
-                    // row. The next line reads definition.name, which relies on every refreshed ID
-                    // having one.
+                    // row. Such IDs are skipped.
                     if (!tenant.contactPropertyDefinitions.Load(propertyID, ref definition, ierror, context))
                     {
                         return false;
+                    }
+
+                    if (definition == null)
+                    {
+                        continue;
                     }
 
                     if (ContactPropertyDefinitions.IsSpecialUse(definition.name))
