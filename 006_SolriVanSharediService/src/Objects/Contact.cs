@@ -199,7 +199,7 @@ namespace SolriVan.Shared.iService.Objects
                 if (segmentIDs != null)
                     return true;
 
-                segmentIDs = new StringSet();
+                StringSet loadedIDs = new StringSet();
                 using (Invocation invocation = iServiceContactsSegmentsGet.Invoke(context.connection, CompareID.StringID(this), ierror, context))
                     {
                     if (invocation == null)
@@ -208,9 +208,10 @@ namespace SolriVan.Shared.iService.Objects
                     while (invocation.Read())
                         {
                         string segmentID = invocation.GetString(0);
-                        segmentIDs.Add(segmentID);
+                        loadedIDs.Add(segmentID);
                         }
                     }
+                segmentIDs = loadedIDs;
                 return true;
                 }
             catch (Exception e)
@@ -860,7 +861,7 @@ namespace SolriVan.Shared.iService.Objects
                 // dont reload if already there
                 if (agentInfo.session != null)
                     return true;
-                agentInfo.session = new AgentInfo.Session();
+                AgentInfo.Session session = new AgentInfo.Session();
 
                 using (Invocation invocation = iServiceContactsSessionsIsActive.Invoke(context.connection, CompareID.StringID(this), ierror, context))
                     {
@@ -868,16 +869,18 @@ namespace SolriVan.Shared.iService.Objects
                         return false;
                     if (!invocation.Read())
                         {
-                        agentInfo.session.isActive = false;
-                        agentInfo.session.lastActivity = Agents.noActivityTime;
+                        session.isActive = false;
+                        session.lastActivity = Agents.noActivityTime;
+                        agentInfo.session = session;
                         // discard error at record level
                         return true;
                         }
 
-                    agentInfo.session.isActive = (bool)invocation.GetValue(0);
-                    agentInfo.session.lastActivity = (DateTime)invocation.GetValue(1);
+                    session.isActive = (bool)invocation.GetValue(0);
+                    session.lastActivity = (DateTime)invocation.GetValue(1);
                     }
 
+                agentInfo.session = session;
                 return true;
                 }
             catch (Exception e)

@@ -40,7 +40,7 @@ namespace SolriVan.Shared.iService.Objects
 				// those made through CreateContactType and Delete on this instance.
 				if (_typeIDs != null)
 					return true;
-				_typeIDs = new StringSet();
+				StringSet typeIDs = new StringSet();
 				using (Invocation invocation = Procedures.iServiceContactTypesList.Invoke(context.connection, ierror, context))
 				{
 					if (invocation == null)
@@ -49,12 +49,13 @@ namespace SolriVan.Shared.iService.Objects
 					{
 						string contactTypeID		= invocation.GetString(0);
 						string contactTypeName = invocation.GetString(1);
-						_typeIDs.Add(contactTypeID);
+						typeIDs.Add(contactTypeID);
 						// If two rows share a name, the later row's ID replaces the earlier one in
 						// the name map.
 						_typeIDForName[contactTypeName] = contactTypeID;
 					}
 				}
+				_typeIDs = typeIDs;
 				return true;
 			}
 			catch (Exception exception) { return ierror.ExceptionError(context, exception); }
@@ -73,7 +74,7 @@ namespace SolriVan.Shared.iService.Objects
 				// Create does not add to this cache. Delete removes its entry.
 				if (_countForID == null)
 				{
-					_countForID = new StringTable<int>();
+					StringTable<int> countForID = new StringTable<int>();
 					using (Invocation invocation = Procedures.iServiceContactTypesMemberCount.Invoke(context.connection, ierror, context))
 					{
 						if (invocation == null)
@@ -85,9 +86,10 @@ namespace SolriVan.Shared.iService.Objects
 							// the database would throw here and be reported through
 							// ExceptionError.
 							int count0 = (int) invocation.GetValue(1);
-							_countForID[typeID0] = count0;
+							countForID[typeID0] = count0;
 						}
 					}
+					_countForID = countForID;
 				}
 				// A type with no row in the count result is reported as 0 members, not as an
 				// error.
@@ -200,6 +202,8 @@ namespace SolriVan.Shared.iService.Objects
 		{
 			Context context = new Context(caller, ref nameValidateUniqueName); try
 			{
+				if (!context.tenant.contactTypes.Refresh(ierror, context))
+					return false;
 				string typeID = context.tenant.contactTypes._typeIDForName[name];
 				// The name is accepted if nobody uses it, or if the only user is the given type.
 				// This lets a rename keep its own name.
