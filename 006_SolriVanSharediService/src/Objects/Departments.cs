@@ -47,9 +47,9 @@ namespace SolriVan.Shared.iService.Objects
 					return true;
 				}
 
-				// Set before the query runs, so if the query fails the set stays empty but
-				// non-null, and later calls skip reloading.
-				_departmentIDs = new StringSet ();
+				// Filled in a local set and stored only after the query succeeds, so a failed
+				// load is tried again on the next call.
+				StringSet departmentIDs = new StringSet ();
 
 				using (Invocation i1 = iServiceDepartmentsGetAll.Invoke (fr.connection, ierror, fr))
 				{
@@ -59,12 +59,14 @@ namespace SolriVan.Shared.iService.Objects
 						string departmentID = i1.GetString (0);
 						string name = i1.GetString (1);
 
-						_departmentIDs.Add (departmentID);
+						departmentIDs.Add (departmentID);
 						// If two rows share a name, the later row wins and the earlier ID can no
 						// longer be reached by name.
 						_departmentIDForName [name] = departmentID;
 					}
 				}
+
+				_departmentIDs = departmentIDs;
 
 				return true;
 			}
@@ -278,14 +280,19 @@ namespace SolriVan.Shared.iService.Objects
 		static string nameValidateUniqueName = "iService.Objects.Departments.ValidateUniqueName";
 		/// <summary>
 		/// Passes when the name is unused or is held by departmentIDAllowedToHaveIt, so a rename
-		/// can keep its own name. This reads _departmentIDForName without calling Refresh first, so
-		/// it only sees names already loaded.
+		/// can keep its own name. This calls Refresh first, so the name table is loaded before it
+		/// is read.
 		/// </summary>
 		static public bool ValidateUniqueName (string name, string departmentIDAllowedToHaveIt, IError ierror, Context caller)
 		{
 			Context fr = new Context (caller, ref nameValidateUniqueName);
 			try
 			{
+				if (! fr.tenant.departments.Refresh (ierror, fr))
+				{
+					return false;
+				}
+
 				string departmentID = fr.tenant.departments._departmentIDForName [name];
 
 				if (CompareID.NotEmpty (departmentID))
