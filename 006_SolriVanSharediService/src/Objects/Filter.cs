@@ -43,9 +43,19 @@ namespace SolriVan.Shared.iService.Objects
         /// </summary>
         public bool Contains(Filter child, ref bool hasChild, IError ierror, Context caller)
         {
+            return Contains(child, ref hasChild, new HashSet<string>(), ierror, caller);
+        }
+
+        private bool Contains(Filter child, ref bool hasChild, HashSet<string> visited, IError ierror, Context caller)
+        {
             Context fr = new Context(caller, ref nameContains);
             try
             {
+                if (!visited.Add(filterID))
+                {
+                    return true;
+                }
+
                 if (childIDs.Contains(child.filterID))
                 {
                     hasChild = true;
@@ -59,7 +69,7 @@ namespace SolriVan.Shared.iService.Objects
                     {
                         return false;
                     }
-                    if (!child1.Contains(child, ref hasChild, ierror, fr))
+                    if (!child1.Contains(child, ref hasChild, visited, ierror, fr))
                     {
                         return false;
                     }
