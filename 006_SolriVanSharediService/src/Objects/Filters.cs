@@ -102,9 +102,9 @@ namespace SolriVan.Shared.iService.Objects
 					return true;
 				}
 
-				// Set before the query runs, so if the procedure fails or throws the next call
-				// returns true with a partly filled or empty cache.
-				_filterIDs = new StringSet();
+				// Filled locally and kept only after the whole list is read, so if the procedure
+				// fails or throws the next call loads the list again.
+				StringSet filterIDs = new StringSet();
 
 				using (Shared.Database.Invocation invocation =
 					Database.Procedures.iServiceFiltersList.Invoke(
@@ -134,7 +134,7 @@ namespace SolriVan.Shared.iService.Objects
 						#region Performance: maintain only pure strings.
 #pragma warning disable 0618
 
-						_filterIDs.Add(filterID);
+						filterIDs.Add(filterID);
 						_filterNameForID[filterID] = name;
 						_filterIsGroupForID[filterID] = isGroup;
 						_filterSegmentIDForID[filterID] = segmentID;
@@ -142,6 +142,8 @@ namespace SolriVan.Shared.iService.Objects
 #pragma warning restore 0618
 						#endregion
 					}
+
+					_filterIDs = filterIDs;
 				}
 
 				return true;
@@ -997,6 +999,14 @@ namespace SolriVan.Shared.iService.Objects
 					);
 			try
 			{
+				if (!Refresh(
+					ierror,
+					context
+					))
+				{
+					return false;
+				}
+
 				if (!Procedures.iServiceFiltersDelete.NoResult(
 					context.connection,
 					CompareID.StringID(filterID),
