@@ -128,10 +128,10 @@ namespace SolriVan.iService.WebService.Services.SmtpOut
 								return ierror.InternalError(callerFunc,
 									"Smtp last time not found.");
 							}
-							// A null last-processing value from the tenant lookup is passed
+							// A null or DBNull last-processing value from the tenant lookup is passed
 							// through as null, so a queue that was never processed shows no time.
 							object lastProcessing = invocationGetTime.GetValue(0);
-							if (lastProcessing == null)
+							if (lastProcessing == null || lastProcessing is DBNull)
 							{
 								result.lastProcessing = null;
 							}

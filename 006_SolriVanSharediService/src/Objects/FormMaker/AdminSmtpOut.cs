@@ -87,9 +87,8 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
                         if (!inv.Read()) return ierror.InternalError(nv, "Smtp last time not found.");
 
                         object db = inv.GetValue(0);
-                        // Only a null reference is checked here. A DBNull value would go to the
-                        // else branch and fail the cast.
-                        if (db == null)
+                        // A null reference or a DBNull value means no processing time is recorded.
+                        if (db == null || db is DBNull)
                         {
                             reason.lastProcessing = null;
                             reason.lastProcessingUtc = "";
