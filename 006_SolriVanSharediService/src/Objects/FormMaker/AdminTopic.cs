@@ -233,12 +233,18 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 					Topic.Visibility visibility = Topic.Visibility.PRIVATE;
 					if ( !context.tenant.topics.GetTopicTreeVisibility( topicSource.topic.topicID, ref visibility, ierror, context ) ) return false;
 					// A public tree lets the topic's own segment count as accessible, even for
-					// callers outside it. This adds to the block's shared set, so later values in
-					// the same block see the extra segment.
-					if ( visibility == Topic.Visibility.PUBLIC )
+					// callers outside it. The segment is added to the block's shared set only for
+					// this lookup and taken out again afterwards.
+					bool addedSegment = false;
+					if ( visibility == Topic.Visibility.PUBLIC && !accessibleSegmentIDs.Has( topicSource.topic.segmentID ) ) {
 						accessibleSegmentIDs.Add( topicSource.topic.segmentID );
+						addedSegment = true;
+					}
 					bool isAgent = false;
-					if ( !Contact.IsAgent( callingAgent, ref isAgent, ierror, context ) ) return false;
+					if ( !Contact.IsAgent( callingAgent, ref isAgent, ierror, context ) ) {
+						if ( addedSegment ) accessibleSegmentIDs.Remove( topicSource.topic.segmentID );
+						return false;
+					}
 					// Answer properties are the default match; the other three qualifiers switch
 					// it.
 					InteractionPropertyDefinition.PropertyDefinitionMatch propertyMatch = InteractionPropertyDefinition.IsAnswer;
@@ -246,7 +252,12 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 					if ( SolriVan.CompareID.SameID( qualify, "caseproperties" ) ) { propertyMatch = InteractionPropertyDefinition.IsCase; }
 					if ( SolriVan.CompareID.SameID( qualify, "findanswerproperties" ) ) { propertyMatch = InteractionPropertyDefinition.IsFindAnswer; }
 					var propGroups = new List<Properties.PropertyGroup>();
-					if ( !Properties.GetTopicInteractionProperties( topicSource.topic.topicID, propertyMatch, null, accessibleSegmentIDs, isAgent, propGroups, ierror, context ) ) return false;
+					try {
+						if ( !Properties.GetTopicInteractionProperties( topicSource.topic.topicID, propertyMatch, null, accessibleSegmentIDs, isAgent, propGroups, ierror, context ) ) return false;
+					}
+					finally {
+						if ( addedSegment ) accessibleSegmentIDs.Remove( topicSource.topic.segmentID );
+					}
 					value = parent.EncodeJson( new JavaScriptSerializer().Serialize( propGroups ) );
 				}
 				else if ( SolriVan.Compare.Comp( qualify, "skills" ) ) {
