@@ -63,11 +63,13 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 
                     var accessRights = block.MakeValue<AccessRights.Right.List>("accessRights");
 
-                    // alertID is set only for an agent holding the admin alerts right, but the
-                    // local is stored regardless, so nested blocks in this group can still see the
-                    // ID.
-                    if ((caller0 != null) && (caller0.agentInfo != null) && accessRights.Has(nv.tenant.accessRights.rightTabAdminAlerts.right)) this.alertID = id;
-                    block.SetLocal<string>("pidAlertID" + this.group, id);
+                    // alertID and the local are set only for an agent holding the admin alerts
+                    // right, so nested blocks in this group see the ID only in that case.
+                    if ((caller0 != null) && (caller0.agentInfo != null) && accessRights.Has(nv.tenant.accessRights.rightTabAdminAlerts.right))
+                    {
+                        this.alertID = id;
+                        block.SetLocal<string>("pidAlertID" + this.group, id);
+                    }
                     return true;
                 }
 

@@ -148,14 +148,15 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 					// An ID that fails validation becomes empty rather than null, so it still
 					// stops later block walks at the stored key.
 					if (!IntStringID.Validate(pidID)) pidID = "";
-					// The parsed ID is stored for nested blocks even when it is not used below, so
-					// a later GetCustomer without a "Pid" finds it through the "pidContactID" key.
-					SetLocal<string>("pidContactID" + source.group, pidID);
-					// Only a calling agent may direct the source to an arbitrary contact; other
-					// callers keep the stored value but source.contactID stays unset.
+					// Only a calling agent may direct the source to an arbitrary contact; the ID is
+					// then also stored, so a later GetCustomer without a "Pid" finds it through the
+					// "pidContactID" key. For other callers nothing is stored.
 					Contact callingAgent = GetLocal<Contact>("callingAgent");
 					if (callingAgent != null && callingAgent.agentInfo != null)
+					{
 						source.contactID = pidID;
+						SetLocal<string>("pidContactID" + source.group, pidID);
+					}
 				}
 				else for (Block block = this; block != null; block = block.parent)
 				{
@@ -889,13 +890,15 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 				{
 					ArticleList.ParameterString(pidID, this, out pidID);
 					if (!IntStringID.Validate(pidID)) pidID = "";
-					SetLocal<string>("pidWebsiteID" + website.group, pidID);
 					Contact callingAgent = GetLocal<Contact>("callingAgent");
 					AccessRights.Right.List accessRights = MakeValue<AccessRights.Right.List>("accessRights");
 					// The admin-websites right and an agent caller are both needed before the ID
-					// is used; the parsed value is stored either way.
+					// is used or stored.
 					if (callingAgent != null && callingAgent.agentInfo != null && accessRights.Has(context.tenant.accessRights.rightTabAdminWebsites.right))
+					{
 						website.websiteID = pidID;
+						SetLocal<string>("pidWebsiteID" + website.group, pidID);
+					}
 				}
 				else for (Block block = this; block != null; block = block.parent)
 				{
@@ -951,11 +954,13 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 				{
 					ArticleList.ParameterString(pidID, this, out pidID);
 					if (!IntStringID.Validate(pidID)) pidID = "";
-					SetLocal<string>("pidIntPropertyID" + property.group, pidID);
 					Contact callingAgent = GetLocal<Contact>("callingAgent");
 					AccessRights.Right.List accessRights = MakeValue<AccessRights.Right.List>("accessRights");
 					if (callingAgent != null && callingAgent.agentInfo != null && accessRights.Has(context.tenant.accessRights.rightTabAdminInteractionProperties.right))
+					{
 						property.propertyID = pidID;
+						SetLocal<string>("pidIntPropertyID" + property.group, pidID);
+					}
 				}
 				else for (Block block = this; block != null; block = block.parent)
 				{
@@ -1016,11 +1021,13 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 				{
 					ArticleList.ParameterString(pidID, this, out pidID);
 					if (!IntStringID.Validate(pidID)) pidID = "";
-					SetLocal<string>("pidContactPropertyID" + property.group, pidID);
 					Contact callingAgent = GetLocal<Contact>("callingAgent");
 					AccessRights.Right.List accessRights = MakeValue<AccessRights.Right.List>("accessRights");
 					if (callingAgent != null && callingAgent.agentInfo != null && accessRights.Has(context.tenant.accessRights.rightTabAdminContactProperties.right))
+					{
 						property.propertyID = pidID;
+						SetLocal<string>("pidContactPropertyID" + property.group, pidID);
+					}
 				}
 				else for (Block block = this; block != null; block = block.parent)
 				{
@@ -1078,11 +1085,13 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 				{
 					ArticleList.ParameterString(pidID, this, out pidID);
 					if (!IntStringID.Validate(pidID)) pidID = "";
-					SetLocal<string>("pidUsertypeID" + source.group, pidID);
 					Contact callingAgent = GetLocal<Contact>("callingAgent");
 					AccessRights.Right.List accessRights = MakeValue<AccessRights.Right.List>("accessRights");
 					if (callingAgent != null && callingAgent.agentInfo != null && accessRights.Has(context.tenant.accessRights.rightTabAdminUserTypes.right))
+					{
 						source.usertypeID = pidID;
+						SetLocal<string>("pidUsertypeID" + source.group, pidID);
+					}
 				}
 				else for (Block block = this; block != null; block = block.parent)
 				{
@@ -1136,11 +1145,13 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 				{
 					ArticleList.ParameterString(pidID, this, out pidID);
 					if (!IntStringID.Validate(pidID)) pidID = "";
-					SetLocal<string>("pidListID" + source.group, pidID);
 					Contact callingAgent = GetLocal<Contact>("callingAgent");
 					AccessRights.Right.List accessRights = MakeValue<AccessRights.Right.List>("accessRights");
 					if (callingAgent != null && callingAgent.agentInfo != null && accessRights.Has(context.tenant.accessRights.rightTabAdminLists.right))
+					{
 						source.listID = pidID;
+						SetLocal<string>("pidListID" + source.group, pidID);
+					}
 				}
 				else for (Block block = this; block != null; block = block.parent)
 				{
@@ -1194,11 +1205,13 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 				{
 					ArticleList.ParameterString(pidID, this, out pidID);
 					if (!IntStringID.Validate(pidID)) pidID = "";
-					SetLocal<string>("pidSkillID" + source.group, pidID);
 					Contact callingAgent = GetLocal<Contact>("callingAgent");
 					AccessRights.Right.List accessRights = MakeValue<AccessRights.Right.List>("accessRights");
 					if (callingAgent != null && callingAgent.agentInfo != null && accessRights.Has(context.tenant.accessRights.rightTabTopAdminTools.right))
+					{
 						source.skillID = pidID;
+						SetLocal<string>("pidSkillID" + source.group, pidID);
+					}
 				}
 				else for (Block block = this; block != null; block = block.parent)
 				{
@@ -1550,12 +1563,14 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 				{
 					ArticleList.ParameterString(pidID, this, out pidID);
 					if (!IntStringID.Validate(pidID)) pidID = "";
-					SetLocal<string>("pidMasslistID" + masslist.group, pidID);
 					Contact callingAgent = GetLocal<Contact>("callingAgent");
-					// Even with the right, only a calling agent gets the ID; the value is still
+					// Even with the right, only a calling agent gets the ID, and only then is it
 					// stored for nested blocks.
 					if (callingAgent != null && callingAgent.agentInfo != null)
+					{
 						masslist.masslistID = pidID;
+						SetLocal<string>("pidMasslistID" + masslist.group, pidID);
+					}
 				}
 				else for (Block block = this; block != null; block = block.parent)
 				{
@@ -1619,10 +1634,12 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 				{
 					ArticleList.ParameterString(pidID, this, out pidID);
 					if (!IntStringID.Validate(pidID)) pidID = "";
-					SetLocal<string>("pidMassmessageID" + massmessage.group, pidID);
 					Contact callingAgent = GetLocal<Contact>("callingAgent");
 					if (callingAgent != null && callingAgent.agentInfo != null)
+					{
 						massmessage.massmessageID = pidID;
+						SetLocal<string>("pidMassmessageID" + massmessage.group, pidID);
+					}
 				}
 				else for (Block block = this; block != null; block = block.parent)
 				{
@@ -1686,10 +1703,12 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 				{
 					ArticleList.ParameterString(pidID, this, out pidID);
 					if (!IntStringID.Validate(pidID)) pidID = "";
-					SetLocal<string>("pidMassmailingID" + massmailing.group, pidID);
 					Contact callingAgent = GetLocal<Contact>("callingAgent");
 					if (callingAgent != null && callingAgent.agentInfo != null)
+					{
 						massmailing.massmailingID = pidID;
+						SetLocal<string>("pidMassmailingID" + massmailing.group, pidID);
+					}
 				}
 				else for (Block block = this; block != null; block = block.parent)
 				{
@@ -1753,10 +1772,12 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 				{
 					ArticleList.ParameterString(pidID, this, out pidID);
 					if (!IntStringID.Validate(pidID)) pidID = "";
-					SetLocal<string>("pidMasscriteriaID" + masscriteria.group, pidID);
 					Contact callingAgent = GetLocal<Contact>("callingAgent");
 					if (callingAgent != null && callingAgent.agentInfo != null)
+					{
 						masscriteria.masscriteriaID = pidID;
+						SetLocal<string>("pidMasscriteriaID" + masscriteria.group, pidID);
+					}
 				}
 				else for (Block block = this; block != null; block = block.parent)
 				{
@@ -1820,10 +1841,12 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 				{
 					ArticleList.ParameterString(pidID, this, out pidID);
 					if (!IntStringID.Validate(pidID)) pidID = "";
-					SetLocal<string>("pidMasscampaignID" + masscampaign.group, pidID);
 					Contact callingAgent = GetLocal<Contact>("callingAgent");
 					if (callingAgent != null && callingAgent.agentInfo != null)
+					{
 						masscampaign.masscampaignID = pidID;
+						SetLocal<string>("pidMasscampaignID" + masscampaign.group, pidID);
+					}
 				}
 				else for (Block block = this; block != null; block = block.parent)
 				{
@@ -1886,12 +1909,14 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 				{
 					ArticleList.ParameterString(pidID, this, out pidID);
 					if (!IntStringID.Validate(pidID)) pidID = "";
-					SetLocal<string>("pidMailboxID" + mailbox.group, pidID);
 					Contact callingAgent = GetLocal<Contact>("callingAgent");
 					// Mailboxes and filters need only an agent caller, with no specific access
 					// right.
 					if (callingAgent != null && callingAgent.agentInfo != null)
+					{
 						mailbox.mailboxID = pidID;
+						SetLocal<string>("pidMailboxID" + mailbox.group, pidID);
+					}
 				}
 				else for (Block block = this; block != null; block = block.parent)
 				{
@@ -1954,10 +1979,12 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 				{
 					ArticleList.ParameterString(pidID, this, out pidID);
 					if (!IntStringID.Validate(pidID)) pidID = "";
-					SetLocal<string>("pidFilterID" + filter.group, pidID);
 					Contact callingAgent = GetLocal<Contact>("callingAgent");
 					if (callingAgent != null && callingAgent.agentInfo != null)
+					{
 						filter.filterID = pidID;
+						SetLocal<string>("pidFilterID" + filter.group, pidID);
+					}
 				}
 				else for (Block block = this; block != null; block = block.parent)
 				{
