@@ -28,7 +28,11 @@ public class ArticleList: IRepeat, IIf, IValue
 		Sample.StringTable<string> inputs = block.MakeValue<Sample.StringTable<string>>("inputs");
 		if (inputs.ContainsKey(input))
 			input = inputs[input].Trim();
-		return int.TryParse(input, out value);
+		int parsed;
+		if (!int.TryParse(input, out parsed))
+			return false;
+		value = parsed;
+		return true;
 	}
 	/// <summary>
 	/// Resolves input through form inputs first, then results; if neither has it, the literal text
@@ -85,11 +89,10 @@ public class ArticleList: IRepeat, IIf, IValue
 		Context context = new Context(caller, ref nameTopicArticles);
 		try
 		{
-			// Results are cached in a global table keyed by topic, page, page size and sort, e.g.
-			// "fatopics-7-0-2500-…". The recursive flag is not in the key, so two calls differing
-			// only by it share one entry.
+			// Results are cached in a global table keyed by topic, recursive flag, page, page size
+			// and sort, e.g. "fatopics-7-True-0-2500-…".
 			Sample.StringTable<MessageSearch.MessageSearchResult> articleSearch = block.MakeGlobal<Sample.StringTable<MessageSearch.MessageSearchResult>>("messageSearches");
-			string id = string.Format("fatopics-{0}-{1}-{2}-{3}", topicID, pageNumber, numResultsPerPage, Sample.Array.ToString(sort));
+			string id = string.Format("fatopics-{0}-{1}-{2}-{3}-{4}", topicID, recursive, pageNumber, numResultsPerPage, Sample.Array.ToString(sort));
 			articles = articleSearch[id];
 			if (articles != null)
 				return true;
@@ -146,7 +149,7 @@ public class ArticleList: IRepeat, IIf, IValue
 			// This cache lives in a block value, not the global table that TopicArticles and
 			// AllArticles use, so it is not shared across blocks.
 			Sample.StringTable<MessageSearch.MessageSearchResult> articleSearch = block.MakeValue<Sample.StringTable<MessageSearch.MessageSearchResult>>("messageSearches");
-			string id = string.Format("fasearch-{0}-{1}-{2}-{3}-{4}", topicID, pageNumber, numResultsPerPage, Sample.Array.ToString(sort), searchString);
+			string id = string.Format("fasearch-{0}-{1}-{2}-{3}-{4}-{5}", topicID, recursive, pageNumber, numResultsPerPage, Sample.Array.ToString(sort), searchString);
 			articles = articleSearch[id];
 			if (articles != null)
 				return true;
