@@ -365,7 +365,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 				{
 					source.interactionID = block.locals.GetValue<string>("pidInteractionID" + source.group);
 					if (source.interactionID != null) break;
-					source.article = block.GetLocal<Interaction>("article");
+					source.article = block.locals.GetValue<Interaction>("article");
 					if (source.article != null) break;
 					
 					// dynamic answers
