@@ -162,6 +162,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
             // asked for.
             if (namedConfiguration == null || CompareID.DiffID(namedConfiguration.name, nameParam))
             {
+              namedConfiguration = null;
               using (Invocation invocation = iServiceConfigurationGet.Invoke(context.connection, nameParam, CompareID.StringID(websiteID), appParam, ierror, context))
               {
                 if (invocation == null) return false;
@@ -171,15 +172,14 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
                   string iwebsiteID = invocation.GetNullableString(1);
                   string json = invocation.GetString(2);
 
-                  // First row creates the entry; a later row with an empty website ID replaces its
-                  // data. When reloading for a new name, the old cached item gets no first-row
-                  // replacement, only empty-website rows.
+                  // First row creates the entry; a later row for the current website replaces its
+                  // data.
                   if (namedConfiguration == null)
                   {
                     namedConfiguration = new Item { name = iname, websiteID = iwebsiteID, json = json };
                     block.SetLocal<Item>("namedConfiguration", namedConfiguration);
                   }
-                  else if (CompareID.EmptyID(iwebsiteID))
+                  else if (CompareID.SameID(websiteID, iwebsiteID))
                   {
                     namedConfiguration.websiteID = iwebsiteID;
                     namedConfiguration.json = json;
