@@ -1573,7 +1573,8 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
                 Hashtable<Input, PropertyGroup> groupForInput = new Hashtable<Input, PropertyGroup>();
                 Hashtable<Input, PropertyGroup.Property> propertyForInput = new Hashtable<Input, PropertyGroup.Property>();
                 Hashtable<Input, string> flagForInput = new Hashtable<Input, string>();
-                InputEvaluatorSetup(groupForInput, flagForInput, propertyForInput);
+                if (!InputEvaluatorSetup(groupForInput, flagForInput, propertyForInput) && !setupError)
+                    return false;
                 if (setupError)
                     return true; //return true even though html is garbage. setupError goes right back up without any additional processing.
 
