@@ -80,6 +80,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
                 {
                     if (callingAgent != null)
                         callingAgent.ContactName("Agent ", ref value, ierror, context);
+                    value = parent.EncodePlain(value);
                 }
                 else if(Compare.Comp(param, "agentemail"))
                 {
@@ -89,7 +90,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
                             // The first login of type "Email" is used; with none, value stays
                             // empty.
                             if (CompareID.SameID(login.type,"Email")) {
-                                value = login.name;
+                                value = parent.EncodePlain(login.name);
                                 break;
                             }
                         }
