@@ -58,8 +58,11 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
                     var accessRights = block.MakeValue<AccessRights.Right.List>("accessRights");
                     // Access here is gated on the admin segments right, not on a right for
                     // auto-responses.
-                    if ((caller0 != null) && (caller0.agentInfo != null) && accessRights.Has(nv.tenant.accessRights.rightTabAdminSegments.right)) this.notificationID = id;
-                    block.SetLocal<string>("pidNotificationID" + this.group, id);
+                    if ((caller0 != null) && (caller0.agentInfo != null) && accessRights.Has(nv.tenant.accessRights.rightTabAdminSegments.right))
+                    {
+                        this.notificationID = id;
+                        block.SetLocal<string>("pidNotificationID" + this.group, id);
+                    }
                     return true;
                 }
 
