@@ -136,8 +136,9 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
         }
         catch (Exception)
         {
+          throw;
         }
-        // A response that does not deserialize or load still reports success; certificates added
+        // A response that does not deserialize or load reports an error; certificates added
         // before the failure stay in the table.
         return true;
       }
