@@ -46,6 +46,7 @@ namespace SolriVan.Shared.iService.Objects {
         "  postDoneCallback = function(data) {\r\n" + 
         "    $scope.$apply(function() {\r\n" + 
         "      if (data && data.errors && data.errors.length) {\r\n" + 
+        "        iservice.errors = data.errors;\r\n" + 
         "      }\r\n" + 
         "      else {\r\n" + 
         "        $scope.searchSave = $scope.search;\r\n" + 
@@ -177,7 +178,7 @@ namespace SolriVan.Shared.iService.Objects {
         "      <strong>You must log into iService to view or submit this form.</strong><br><br>\r\n" +
         "      Please enter your login details for iService below:<br><br>\r\n" +
         "      Login Name: <br><input id=\"LoginName\" name=\"LoginName\" type=\"text\" value=\"\" class=\"text\" /><br>\r\n" +
-        "      Password: <br><input id=\"LoginPassword\" name=\"LoginPassword\" type=\"password\" value=\"\" class=\"text\" ng-click=\"Login()\" /><br><br>\r\n" +
+        "      Password: <br><input id=\"LoginPassword\" name=\"LoginPassword\" type=\"password\" value=\"\" class=\"text\" /><br><br>\r\n" +
         "      <button name=\"login\" ng-click=\"Login()\">Login</button>\r\n" +
         "      <div ng-cloak ng-repeat=\"error in iservice.errors\" class=\"error-messages\"><error-display error=\"error\"></error-display></div>\r\n" +
         "    </div>\r\n" +
@@ -338,7 +339,7 @@ namespace SolriVan.Shared.iService.Objects {
         ".button-add { cursor: pointer; border: none; background-color: transparent; width: 18px; height: 18px; background-repeat: no-repeat; background-image: url(data:image/png;base64,iVBORw0KGgoAAAANSUhEUgAAABIAAAASCAYAAABWzo5XAAAAAXNSR0IArs4c6QAAAARnQU1BAACxjwv8YQUAAAAJcEhZcwAADsMAAA7DAcdvqGQAAAAZdEVYdFNvZnR3YXJlAHBhaW50Lm5ldCA0LjAuMTCtCgrAAAABNElEQVQ4T6VUO24CMRB1lYaOnp4bcID0XCEXoOMAm90Imkg5hK0IsR0HSAFCdop0W25JnSoHIPOGNWvjD5AgjZD8mXm/tRCR31LuJpU0i1LpD/r/pvqplP4slXlbqN1j7I63VtR6WEqzrpQ55qqUelO8f42jDbHB0680cfcDdPP56+AEP48ktu8hA9RoEzQnrbiUaRODGqbIwqaQEFWrQ3IY3V2q/VTAiRyloqgf0Ayupc5hSHjgRKcrfbCNGJG757NoRSAy6YHLtiw1d63TrI8IDQga0eTZtcDhjEeTG4XcWySaC8HrNIKWdj1wUOrDHWIn7T+y2Ejnf+1/VvqJ5Uhae0sgiZalL15W29FfPg/cQaA9c7IUE8k/U7q0mV+ATIId1M1N7xImde9S0z9spoU7KRS/IlvG75Hfo7sAAAAASUVORK5CYII=); }\r\n" +
         ".interaction-property-list div.interaction-property { width: 285px; position: relative; }\r\n" +
         ".interaction-property-list div.interaction-property-can-add { padding-right: 20px; }\r\n" +
-        ".interaction-property-list div.interaction-property-can-add .property-value { display: inline-block; width: calc(100% - 25px);  \r\n" +
+        ".interaction-property-list div.interaction-property-can-add .property-value { display: inline-block; width: calc(100% - 25px); }\r\n" +
         ".interaction-property-list div.interaction-property input.text-no-desc { width: 100%; }\r\n" +
         ".interaction-property-list div.interaction-property input.text-with-desc { width: 153px; margin-left: 100px; }\r\n" +
         ".interaction-property-list div.interaction-property input.date-no-desc { width: 153px; }\r\n" +
