@@ -211,7 +211,10 @@ app.controller('ControllerFALogin', ['$scope', '$http', function ($scope, $http)
     $(selector + ' :input').each(function (index) {
       inputs[$(this).attr('name')] = $(this).val();
     });
+    $scope.errors = [];
     $scope.LoginRunning = iservice.LoginRegister($http, inputs, function (data) {
+      $scope.errors = data.errors;
+      if (data.errors && data.errors.length) return;
       iservice.ProcessLogin(data.loggedIn);
       $scope.register = false;
     });
