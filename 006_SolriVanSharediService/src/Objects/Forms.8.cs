@@ -1276,13 +1276,13 @@ namespace SolriVan.Shared.iService.Objects
 								steps = Action.ActionsActionStep.List(
 									new Action.ActionsActionStep[] {
 										new Action.ActionsActionStep {
-											// The resultName here is taken from the "count" form
-											// field, not from a fixed name. The caller therefore
-											// chooses the key under which the result is stored.
+											// The result is stored under the fixed name "count",
+											// so the caller always reads it back from the same
+											// key.
 											findAnswerSendNotification = new ActionSteps.FindAnswerSendNotification.ActionsActionFindAnswerSendNotification()
 											{
 												articleID = "$form -id'articleID'$"
-												, resultName = "$form -id'count'$"
+												, resultName = "count"
 											}
 										}
 									}
