@@ -356,7 +356,7 @@ namespace SolriVan.Shared.iService.Objects
 				// replaced.
 				if (_formIDs != null) return true;
 
-				_formIDs = new StringSet();
+				StringSet formIDs = new StringSet();
 				using (SolriVan.Shared.Database.Invocation invocation = SolriVan.Shared.iService.Database.Procedures.iServiceFormsList.Invoke(context.connection, ierror, context))
 				{
 					if (invocation == null) return false;
@@ -367,7 +367,7 @@ namespace SolriVan.Shared.iService.Objects
 						string c2 = invocation.GetNullableString(2);
 						string c3 = invocation.GetNullableString(3);
 						DateTime? c4 = invocation.GetNullableValue<DateTime>(4);
-						_formIDs.Add(c0);
+						formIDs.Add(c0);
 						_formNameForID[c0] = c1;
 						_formDescriptionForID[c0] = c2;
 						_formModifierForID[c0] = c3;
@@ -375,6 +375,7 @@ namespace SolriVan.Shared.iService.Objects
 					}
 				}
 
+				_formIDs = formIDs;
 				return true;
 			}
 			catch (Exception e) { return ierror.ExceptionError(context, e); }
@@ -912,10 +913,11 @@ namespace SolriVan.Shared.iService.Objects
 				{
 					// Only an Int32 parse failure, recognised by the text of the deserializer's
 					// message, becomes a user error. Any other deserialization failure is
-					// swallowed: the method returns true and finalObj is left as it was.
+					// reported as an exception error.
 					System.Text.RegularExpressions.Match match = System.Text.RegularExpressions.Regex.Match(e.Message, "There was an error deserializing the object of type .*The value '(?<value>[^']*)' cannot be parsed as the type 'Int32'");
 					if (match.Success)
 						return ierror.UserError(context, "Invalid integer value: '{0}'", match.Groups["value"].Value);
+					return ierror.ExceptionError(context, e);
 				}
 				
 				return true;
