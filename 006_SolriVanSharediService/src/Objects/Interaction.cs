@@ -152,11 +152,14 @@ namespace SolriVan.Shared.iService.Objects {
 					if (!inv.NextResult()) {
 						return ierror.InternalError(context, "No interaction body data returned from procedure.");
 					}
+					bodies.Clear();
+					attachmentsByID = new InteractionAttachment.List();
+					tags = new Sample.StringSet();
 					while (inv.Read()) {
 						string bodyID = inv.GetString(0);
 						string type = inv.GetString(1);
-						// Bodies are only appended, never cleared, so calling Refresh again on the
-						// same object adds duplicate bodies, attachments and tags.
+						// Bodies, attachments and tags are reset above, so calling Refresh again on
+						// the same object does not add duplicates.
 						bodies.Add(new Body {
 							bodyID = bodyID,
 							type = type
@@ -1061,10 +1064,9 @@ namespace SolriVan.Shared.iService.Objects {
 					return false;
 				}
 				if (!Compare.Empty(bodyHtml)) {
-					// The Singleline regex is greedy, so everything from the first <style> to the
-					// last </style> is removed, including any content between several style
-					// blocks.
-					bodyHtml = System.Text.RegularExpressions.Regex.Replace(bodyHtml, "<style>.*</style>", "", System.Text.RegularExpressions.RegexOptions.Singleline);
+					// The Singleline regex is lazy, so each style block is removed on its own and
+					// content between several style blocks is kept.
+					bodyHtml = System.Text.RegularExpressions.Regex.Replace(bodyHtml, "<style>.*?</style>", "", System.Text.RegularExpressions.RegexOptions.Singleline);
 					return true;
 				}
 
@@ -1426,6 +1428,7 @@ namespace SolriVan.Shared.iService.Objects {
 				string agentID = null;
 				TimeSpan customerWaitingTime = new TimeSpan(0);
 				TimeSpan chatTime = new TimeSpan(0);
+				bool chatEnded = false;
 				// Walks status audit records in order: time before the first record with an
 				// assigned agent counts as customer waiting, time after counts as chat time. The
 				// walk stops at the first status that is neither chat in progress nor chat
@@ -1438,18 +1441,18 @@ namespace SolriVan.Shared.iService.Objects {
 						chatTime += audit.timeStamp - timeStamp;
 					}
 					if (CompareID.DiffID(audit.statusName, Statuses.nameChatInProgres) && CompareID.DiffID(audit.statusName, Statuses.nameChatWaiting)) {
+						chatEnded = true;
 						break;
 					}
 					timeStamp = audit.timeStamp;
 					agentID = audit.assignedToID;
 				}
 				// If the walk ran off the end while still chatting or waiting, the open interval
-				// up to now is added. After a break, timeStamp still points at the record before
-				// the break, so the interval up to now is added as well.
-				if (agentID == null) {
+				// up to now is added. After a break, nothing more is added.
+				if (!chatEnded && agentID == null) {
 					customerWaitingTime += Time.CurrentTime() - timeStamp;
 				}
-				else {
+				else if (!chatEnded) {
 					chatTime += Time.CurrentTime() - timeStamp;
 				}
 
