@@ -259,6 +259,7 @@ namespace SolriVan.Shared.iService.Objects
 				Context context = new Context(caller, ref nameComputeResult);
 				try
 				{
+					contacts = new Row.List();
 					_param = param;
 					// create temp tables
 					if (!context.connection.NonQueryCommand(

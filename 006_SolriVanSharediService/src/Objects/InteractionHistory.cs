@@ -307,6 +307,7 @@ namespace SolriVan.Shared.iService.Objects
 			{	Context context = new Context (caller, ref nameComputeResult);
 				try
 				{
+					rows = new Row.List ();
 					// In the my-account search, statuses must be current, because their sent,
 					// waiting-reply and note IDs are passed to the procedure as arguments.
 					if (param.myAccount)
@@ -320,9 +321,8 @@ namespace SolriVan.Shared.iService.Objects
 							CompareID.StringID (statuses.statusPrivateNote), ierror, context
 						))
 						{	if (invocation == null) return false;
-							// rows is not cleared first, so reading into a result that already
-							// holds rows keeps the old entries, and ReadSearchResults keeps their
-							// existing first-set fields.
+							// rows starts as a new list above, so no entries or first-set fields
+							// from an earlier computation remain.
 							if (!InteractionHistory.ReadSearchResults (invocation, rows, ierror, context)) return false;
 						}
 					}
@@ -364,6 +364,7 @@ namespace SolriVan.Shared.iService.Objects
 			{	Context context = new Context (caller, ref nameComputeResult);
 				try
 				{
+					rows = new Row.List ();
 					// This follows the same split as the thread search, but it is keyed on the
 					// parent interaction. The non-account branch does not pass the searcher.
 					if (param.myAccount)

@@ -438,6 +438,7 @@ namespace SolriVan.Shared.iService.Objects
                 Context context = new Context(caller, ref nameComputeResult);
                 try
                 {
+                    rows = new Row.List();
                     // Interaction types are refreshed first, so both the fast paths and the
                     // general path see current data.
                     if (!context.connection.CheckRefresh(ierror, context, new CachedData[] { context.tenant.interactionTypes }))
