@@ -775,7 +775,7 @@ namespace SolriVan.Shared.iService.Objects
                         }
                     }
 
-                    if (param.searcher != null && param.andGroups.Count == 1 && param.andGroups[0].parts.Count == 2
+                    if (param.searcher != null && param.type == SearchParam.SearchType.Full && param.andGroups.Count == 1 && param.andGroups[0].parts.Count == 2
                         && CompareID.SameID(param.andGroups[0].parts[0].propertyID, "status")
                         && CompareID.SameID(param.andGroups[0].parts[1].propertyID, "status"))
                     {
@@ -800,7 +800,7 @@ namespace SolriVan.Shared.iService.Objects
                         return true;
                     }
 
-                    if (param.searcher != null && param.andGroups.Count == 1 && param.andGroups[0].parts.Count == 3
+                    if (param.searcher != null && param.type == SearchParam.SearchType.Full && param.andGroups.Count == 1 && param.andGroups[0].parts.Count == 3
                         && CompareID.SameID(param.andGroups[0].parts[0].propertyID, "status")
                         && CompareID.SameID(param.andGroups[0].parts[1].propertyID, "status")
                         && CompareID.SameID(param.andGroups[0].parts[2].propertyID, "status"))
@@ -827,7 +827,7 @@ namespace SolriVan.Shared.iService.Objects
 
                     // Two groups, or three with a trailing not-findanswers group: an owner login
                     // plus two types. Owner login and types are passed as given, without checks.
-                    if (param.searcher != null && (param.andGroups.Count == 3 && NotFindAnswerIsLast(param) || param.andGroups.Count == 2))
+                    if (param.searcher != null && param.type == SearchParam.SearchType.Full && (param.andGroups.Count == 3 && NotFindAnswerIsLast(param) || param.andGroups.Count == 2))
                     {
                         if (param.andGroups[0].parts.Count == 1 && CompareID.SameID(param.andGroups[0].parts[0].propertyID, "ownerlogin")
                             && param.andGroups[1].parts.Count == 2
@@ -852,7 +852,7 @@ namespace SolriVan.Shared.iService.Objects
 
                     // The same owner shape with one more single-part group whose propertyID must
                     // be a valid integer string ID, passed along with its value.
-                    if (param.searcher != null && (param.andGroups.Count == 4 && NotFindAnswerIsLast(param) || param.andGroups.Count == 3))
+                    if (param.searcher != null && param.type == SearchParam.SearchType.Full && (param.andGroups.Count == 4 && NotFindAnswerIsLast(param) || param.andGroups.Count == 3))
                     {
                         if (param.andGroups[0].parts.Count == 1 && CompareID.SameID(param.andGroups[0].parts[0].propertyID, "ownerlogin")
                             && param.andGroups[1].parts.Count == 2
