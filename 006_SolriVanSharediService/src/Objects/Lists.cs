@@ -173,9 +173,9 @@ namespace SolriVan.Shared.iService.Objects
 			try
 			{
 				if ( _listIDs != null ) return true;
-				// Assigned before the query, so a failed query leaves an empty set that later
-				// calls will not reload.
-				_listIDs						= new StringSet();
+				// Assigned only after the query completes, so a failed query leaves the cache
+				// unloaded and a later call loads it again.
+				StringSet						listIDs			= new StringSet();
 				using ( Invocation invocation = Procedures.iServiceAdditionalDetailsList.Invoke( context.connection, ierror, context ) )
 				{
 					if ( invocation == null ) return false;
@@ -183,11 +183,12 @@ namespace SolriVan.Shared.iService.Objects
 					{ 
 						string					listID			= invocation.GetString( 0 ); 
 						string					name			= invocation.GetString( 1 );
-						_listIDs.Add( listID ); 
+						listIDs.Add( listID ); 
 						// If two rows share a name, the later row's ID wins in _listIDForName.
 						_listIDForName[name]				= listID;
 						_listNameForID[listID]				= name;
 					}
+					_listIDs						= listIDs;
 					return true;
 				}
 			}
