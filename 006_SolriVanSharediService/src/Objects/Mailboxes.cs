@@ -161,9 +161,9 @@ namespace SolriVan.Shared.iService.Objects
 				// same pass and share this one load.
 				if (_mailboxIDs != null) return true;
 
-				// The set is created before the query runs, so a second call never starts another
-				// load.
-				_mailboxIDs = new Sample.StringSet();
+				// The set is filled locally and stored only after every row has been read, so no
+				// caller sees a partial load.
+				Sample.StringSet	loadedIDs = new Sample.StringSet();
 				using (SolriVan.Shared.Database.Invocation invocation = Database.Procedures.iServiceMailboxesList.Invoke(context.connection, ierror, context))
 				{
 					if (invocation == null) return false;
@@ -177,7 +177,7 @@ namespace SolriVan.Shared.iService.Objects
 					string	replyTo = invocation.GetNullableString(4);
 					string	segmentID = invocation.GetString(5);
 
-						_mailboxIDs.Add(mailboxID);
+						loadedIDs.Add(mailboxID);
 						// The key is "login@server", the form MailboxUniqueName builds.
 						// ValidateUniqueness searches with this same key to find duplicate logins.
 						_mailboxIDForName[MailboxUniqueName(server, loginName)] = mailboxID;
@@ -185,6 +185,7 @@ namespace SolriVan.Shared.iService.Objects
 						_mailboxSegmentIDForID[mailboxID] = segmentID;
 					}
 				}
+				_mailboxIDs = loadedIDs;
 
 				return true;
 			}
