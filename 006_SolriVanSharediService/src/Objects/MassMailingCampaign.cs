@@ -78,8 +78,9 @@ namespace SolriVan.Shared.iService.Objects
                     if (!invocation.NextResult())
                         return ierror.InternalError(context, "Events list result set not found.");
 
-                    // Events are appended to the existing list, never cleared first, so a second
-                    // Refresh on the same object adds duplicates.
+                    // Events are cleared first, so a second Refresh on the same object replaces
+                    // the earlier list.
+                    events.Clear();
                     while (invocation.Read())
                     {
                         Event data = new Event();
@@ -92,10 +93,11 @@ namespace SolriVan.Shared.iService.Objects
                     if (!invocation.NextResult())
                         return ierror.InternalError(context, "Segment list result set not found.");
 
+                    // The segment set is replaced as well, so segments removed since the last
+                    // Refresh drop out.
+                    segmentIDs = new Sample.StringSet();
                     while (invocation.Read())
                     {
-                        // Segment IDs are added to the existing set as well; nothing here removes
-                        // earlier entries.
                         segmentIDs.Add(invocation.GetString(0));
                     }
                 }
