@@ -56,6 +56,7 @@ namespace SolriVan.Shared.iService.Objects
                     if (!invocation.NextResult())
                         return ierror.InternalError(context, "No segment result set found.");
 
+                    segmentIDs = new Sample.StringSet();
                     while (invocation.Read())
                         segmentIDs.Add(invocation.GetString(0));
 
@@ -65,6 +66,7 @@ namespace SolriVan.Shared.iService.Objects
 
                     // Rows are grouped by change in group number, not by value. Rows ordered 0,1,0
                     // therefore make three groups.
+                    groups = new List<SearchGroup>();
                     SearchGroup group = null;
                     int groupNumber = 0;
 
