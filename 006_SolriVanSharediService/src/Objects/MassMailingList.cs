@@ -33,8 +33,7 @@ namespace SolriVan.Shared.iService.Objects
         }
 
         /// <summary>
-        /// Reads details then segment IDs. Segments are added to the existing set without clearing
-        /// it, so repeated refreshes add to the set.
+        /// Reads details then segment IDs. The segment set is replaced on each refresh.
         /// </summary>
         public override bool Refresh(Connection connection, IError ierror, Context caller = null)
         {
@@ -57,6 +56,7 @@ namespace SolriVan.Shared.iService.Objects
                     if (!invocation.NextResult())
                         return ierror.InternalError(context, "No segment ID data set.");
 
+                    segmentIDs = new Sample.StringSet();
                     while (invocation.Read())
                         segmentIDs.Add(invocation.GetString(0));
                 }
