@@ -336,9 +336,9 @@ namespace SolriVan.Shared.iService.Objects
 				if (interaction.IsThreadRoot())
 				{
 					result.threadID = result.interactionID;
-					// interactionType is never set on this path, so threadType here is whatever
-					// result already held.
-					result.threadType = result.interactionType;
+					// interactionType is never set on this path, so threadType is taken from the
+					// interaction itself.
+					result.threadType = interaction.type.name;
 				}
 				else
 				{
