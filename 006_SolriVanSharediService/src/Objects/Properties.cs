@@ -106,7 +106,7 @@ namespace SolriVan.Shared.iService.Objects {
 			}
 
 			public int GetHashCode (PropertyValue obj) {
-				return obj.GetHashCode();
+				return unchecked(StringComparer.CurrentCulture.GetHashCode(String.NotNull(obj.description)) * 31 + StringComparer.CurrentCulture.GetHashCode(String.NotNull(obj.value)));
 			}
 		}
 
