@@ -37,9 +37,10 @@ namespace SolriVan.Shared.iService.Objects
 			{
 				string mailboxID = null;
 				var removeTime = Time.CurrentTime();
-				// Strips minutes and milliseconds but keeps seconds, so 14:37:25.500 becomes
-				// 14:00:25. The result is passed as the removal time to the procedure.
+				// Strips minutes, seconds and milliseconds, so 14:37:25.500 becomes
+				// 14:00:00. The result is passed as the removal time to the procedure.
 				removeTime = removeTime.AddMinutes(-removeTime.Minute);
+				removeTime = removeTime.AddSeconds(-removeTime.Second);
 				removeTime = removeTime.AddMilliseconds(-removeTime.Millisecond);
 				using (var invocation = Database.Procedures.iServiceRawMessagesRemoveForProcessing.Invoke(context.connection, rawMessageID, removeTime, ierror, context))
 				{
