@@ -161,6 +161,7 @@ namespace SolriVan.Shared.iService.Objects
 				{
 					this.isStandard = isStandard;
 				}
+				context.tenant.segments._segmentIsStandardForID[segmentID] = isStandard;
 
 				this.servicelevelID = servicelevelID;
 				this.queueAllSameContact = queueAllSameContact;
@@ -341,18 +342,20 @@ namespace SolriVan.Shared.iService.Objects
 					if (!IntStringID.Validate(contactID))
 						return true;
 
-					if (!context.tenant.contacts.LookForContact(contactID, ref customer, ierror, context))
+					Contact contact = null;
+					if (!context.tenant.contacts.LookForContact(contactID, ref contact, ierror, context))
 						return false;
 
-					if (customer == null)
+					if (contact == null)
 						return true;
 
-					if (!context.connection.CheckRefresh(ierror, context, customer))
+					if (!context.connection.CheckRefresh(ierror, context, contact))
 						return false;
 
-					if (!customer.logins.ContainsKey(emailAddress))
+					if (!contact.logins.ContainsKey(emailAddress))
 						return true;
 
+					customer = contact;
 					createdContact = false;
 				}
 				else
