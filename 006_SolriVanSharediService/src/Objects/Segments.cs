@@ -141,9 +141,9 @@ namespace SolriVan.Shared.iService.Objects
             try
             {
 				if ( _segmentIDs != null ) return true;
-                // The set is created before the read. If the read fails, later calls still return
-                // true and use partial tables.
-                _segmentIDs = new StringSet();
+                // The set is kept only after the read completes, so a failed read is tried again
+                // on the next call.
+                StringSet segmentIDs = new StringSet();
                 using (Invocation invocation = Procedures.iServiceSegmentsList.Invoke(context.connection, ierror, context))
                 {
                     if (invocation == null) return false;
@@ -153,13 +153,14 @@ namespace SolriVan.Shared.iService.Objects
                         string name = invocation.GetString(1);
                         string parentID = invocation.GetNullableString(2);
                         bool isStandard = (bool)invocation.GetValue(3);
-                        _segmentIDs.Add(segmentID);
+                        segmentIDs.Add(segmentID);
                         _segmentIDForName[name] = segmentID;
                         _segmentNameForID[segmentID] = name;
                         _segmentParentIDForID[segmentID] = parentID;
                         _segmentIsStandardForID[segmentID] = isStandard;
                     }
                 }
+                _segmentIDs = segmentIDs;
                 //Load hidden global parent
                 _hiddenGlobalSegmentID = _segmentIDForName[hiddenGlobalParentSegmentName];
                 // During setup the hidden root may not exist yet, so a missing root is only an
