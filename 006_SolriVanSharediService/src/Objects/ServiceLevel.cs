@@ -62,12 +62,14 @@ namespace SolriVan.Shared.iService.Objects
 					interactionProperty = serviceLevels.tenant.interactionPropertyDefinitions.definitionsByID.Get(interactionPropertyID);
 					if ( interactionProperty == null ) return ierror.InternalError(context, "Read invalid interaction property ID from database: {0}", interactionPropertyID);
 				}
+				else interactionProperty = null;
 				if ( contactPropertyID != null )
 				{
 					if ( !connection.CheckRefresh ( ierror, context, serviceLevels.tenant.contactPropertyDefinitions ) ) return false;
 					contactProperty = serviceLevels.tenant.contactPropertyDefinitions.definitionsByID.Get(contactPropertyID);
 					if ( contactProperty == null ) return ierror.InternalError(context, "Read invalid contact property ID from database: {0}", contactPropertyID);
 				}
+				else contactProperty = null;
 				return true;
 			}
 			catch( Exception e )

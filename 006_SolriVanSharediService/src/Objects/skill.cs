@@ -40,7 +40,7 @@ try
         propertyValue	= invocation.GetNullableString(1);
         }
 
-    // A null property ID leaves the property field unchanged and is not an error.
+    // A null property ID clears the property field and is not an error.
     if (propertyID != null)
         {
         // Property definitions are refreshed first so that the ID can be resolved to a cached
@@ -53,6 +53,8 @@ try
         if (property == null)
             return ierror.InternalError(context, "Read invalid interaction property ID from database: {0}", propertyID);
         }
+    else
+        property = null;
     return true;
     }
 catch (Exception exception)
