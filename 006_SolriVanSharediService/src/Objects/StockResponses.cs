@@ -57,9 +57,9 @@ namespace SolriVan.Shared.iService.Objects {
 				if (_responseIDs != null) {
 					return true;
 				}
-				// The set is assigned before the query runs. If the query fails, later calls still
-				// see a non-null set and return true with whatever rows were read.
-				_responseIDs = new StringSet ();
+				// The set is assigned only after every row has been read, so a failed query leaves
+				// the cache unloaded and a later call reads it again.
+				StringSet responseIDs = new StringSet ();
 				using (Invocation invocation = Database.Procedures.iServiceStockResponsesList.Invoke (c.connection, ierror, c)) {
 					if (invocation == null) {
 						return false;
@@ -72,12 +72,13 @@ namespace SolriVan.Shared.iService.Objects {
 						// response has no segment or no owner.
 						string segmentID = invocation.GetNullableString (2);
 						string ownerID = invocation.GetNullableString (3);
-						_responseIDs.Add (responseID);
+						responseIDs.Add (responseID);
 						_responseNameForID[responseID] = name;
 						_responseSegmentForID[responseID] = segmentID;
 						_responseOwnerForID[responseID] = ownerID;
 					}
 				}
+				_responseIDs = responseIDs;
 				return true;
 			}
 			catch (System.Exception exception) {
@@ -291,7 +292,7 @@ namespace SolriVan.Shared.iService.Objects {
 					if (!IntStringID.Validate (stockID)) {
 						return ierror.UserError (c, "Invalid stock response ID specified: {0}", stockID);
 					}
-					if (!c.tenant.stockResponses.LoadStockResponse (stockID, ref stock, ierror, c)) {
+					if (!c.tenant.stockResponses.LookForStockResponse (stockID, ref stock, ierror, c)) {
 						return false;
 					}
 					if (stock == null) {
