@@ -81,9 +81,8 @@ namespace SolriVan.Shared.iService.Objects
                     return true;
                 }
 
-                // The set is assigned before the query runs. If the reader comes back null,
-                // skillIDs stays empty but non-null, and later calls treat it as loaded.
-                skillIDs = new Sample.StringSet();
+                // Filled locally and assigned only after a full read, so a failed read is retried.
+                Sample.StringSet loadedSkillIDs = new Sample.StringSet();
 
                 using (var r = SolriVan.Shared.iService.Database.Procedures.iServiceTopicsSkillsGet.Invoke(
                     c.connection,
@@ -98,10 +97,11 @@ namespace SolriVan.Shared.iService.Objects
 
                     while (r.Read())
                     {
-                        skillIDs.Add(r.GetString(0));
+                        loadedSkillIDs.Add(r.GetString(0));
                     }
                 }
 
+                skillIDs = loadedSkillIDs;
                 return true;
             }
             catch (System.Exception exn)
@@ -125,9 +125,8 @@ namespace SolriVan.Shared.iService.Objects
                     return true;
                 }
 
-                // Assigned before the query, so a failed read leaves an empty set that later calls
-                // treat as already loaded.
-                propertyIDs = new Sample.StringSet();
+                // Filled locally and assigned only after a full read, so a failed read is retried.
+                Sample.StringSet loadedPropertyIDs = new Sample.StringSet();
 
                 using (var r = SolriVan.Shared.iService.Database.Procedures.iServiceTopicsPropertiesGet.Invoke(
                     c.connection,
@@ -142,10 +141,11 @@ namespace SolriVan.Shared.iService.Objects
 
                     while (r.Read())
                     {
-                        propertyIDs.Add(r.GetString(0));
+                        loadedPropertyIDs.Add(r.GetString(0));
                     }
                 }
 
+                propertyIDs = loadedPropertyIDs;
                 return true;
             }
             catch (System.Exception exn)

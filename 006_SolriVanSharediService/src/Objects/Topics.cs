@@ -83,9 +83,8 @@ namespace SolriVan.Shared.iService.Objects
                     return true;
                 }
 
-                // Assigned before the query, so a failed read leaves a non-null, partly filled set
-                // that is never reloaded.
-                _topicIDs = new Sample.StringSet();
+                // Filled locally and assigned only after a full read, so a failed read is retried.
+                Sample.StringSet topicIDs = new Sample.StringSet();
 
                 using (var r = SolriVan.Shared.iService.Database.Procedures.iServiceTopicsList.Invoke(
                     c.connection,
@@ -106,7 +105,7 @@ namespace SolriVan.Shared.iService.Objects
                         bool isPublic = (bool)r.GetValue(4);
                         string segmentID = r.GetString(5);
 
-                        this._topicIDs.Add(topicID);
+                        topicIDs.Add(topicID);
                         this._topicNameForID[topicID] = name;
                         this._topicParentIDForID[topicID] = parentID;
                         this._topicDeletedForID[topicID] = isDeleted;
@@ -115,6 +114,7 @@ namespace SolriVan.Shared.iService.Objects
                     }
                 }
 
+                _topicIDs = topicIDs;
                 return true;
             }
             catch (System.Exception exn)
@@ -685,8 +685,10 @@ namespace SolriVan.Shared.iService.Objects
                 }
 
 
-                // The new ID is not added to _topicIDs, and no public or segment entry is written.
-                // Validation and the public checks read those, not this code.
+                // The new ID is added to _topicIDs and to every lookup table.
+                this._topicIDs.Add(topic.topicID);
+                this._topicPublicForID[topic.topicID] = topic.isPublic;
+                this._topicSegmentIDForID[topic.topicID] = segmentID;
                 this._topics.Add(topic);
                 this._topicNameForID[topic.topicID] = name;
                 this._topicDeletedForID[topic.topicID] = false;
