@@ -30,11 +30,11 @@ namespace SolriVan.Shared.iService.Objects
         {
             Context context = new Context(caller, ref nameRefresh);	try {
 
-            // no need to refresh after failure
+            // no need to refresh once loaded
             if (_websiteIDs != null) return true;
-            // The set is assigned before the read. If the read fails, later Refresh calls return
-            // true and the maps stay incomplete until the tenant object is rebuilt.
-            _websiteIDs = new StringSet();
+            // The set is assigned only after a complete read, so a failed read is retried by the
+            // next Refresh call.
+            StringSet ids = new StringSet();
 
 
             using (Invocation iGetAll = iServiceWebsitesGetAll.Invoke(context.connection, ierror, context)) {
@@ -42,7 +42,7 @@ namespace SolriVan.Shared.iService.Objects
                 while (iGetAll.Read()) {
                     string websiteID = iGetAll.GetString(0);
                     string websiteName = iGetAll.GetString(1);
-                    _websiteIDs.Add(websiteID);
+                    ids.Add(websiteID);
                     _websiteIDForName[websiteName] = websiteID;
                 }
                 // The procedure must return two result sets, IDs with names first and then domains
@@ -55,6 +55,7 @@ namespace SolriVan.Shared.iService.Objects
                 }
             }
 
+            _websiteIDs = ids;
             return true; } catch (Exception e) { return ierror.ExceptionError(context, e); }
         } static string nameRefresh = "Websites.Refresh";
 
