@@ -25,28 +25,31 @@ namespace SolriVan.Shared.iService.Processes
 
             purge.totalMinutes = 1;
 
-            // The indexer yields null for a missing key, and the code relies on that to add new
-            // tenants.
-            ProcessStatus.Tenant d = ProcessStatus.processStatus.tenants[name];
-            if (d == null)
+            lock (statusLock)
             {
-                d = new ProcessStatus.Tenant();
-                d.name = name;
-                d.id = id;
-                d.interactionPurge = purge;
-
-                ProcessStatus.processStatus.tenants.Add(name, d);
-            }
-            else
-            {
-                if (d.interactionPurge != null)
+                // The indexer yields null for a missing key, and the code relies on that to add new
+                // tenants.
+                ProcessStatus.Tenant d = ProcessStatus.processStatus.tenants[name];
+                if (d == null)
                 {
-                    purge.totalMinutes += d.interactionPurge.totalMinutes;
-                    purge.totalDeleted += d.interactionPurge.totalDeleted;
-                    purge.totalDeletedFiles += d.interactionPurge.totalDeletedFiles;
-                }
+                    d = new ProcessStatus.Tenant();
+                    d.name = name;
+                    d.id = id;
+                    d.interactionPurge = purge;
 
-                d.interactionPurge = purge;
+                    ProcessStatus.processStatus.tenants.Add(name, d);
+                }
+                else
+                {
+                    if (d.interactionPurge != null)
+                    {
+                        purge.totalMinutes += d.interactionPurge.totalMinutes;
+                        purge.totalDeleted += d.interactionPurge.totalDeleted;
+                        purge.totalDeletedFiles += d.interactionPurge.totalDeletedFiles;
+                    }
+
+                    d.interactionPurge = purge;
+                }
             }
         }
 
@@ -63,21 +66,24 @@ namespace SolriVan.Shared.iService.Processes
                 return;
             }
 
-            ProcessStatus.Tenant d = ProcessStatus.processStatus.tenants[name];
-            if (d == null)
+            lock (statusLock)
             {
-                ProcessStatus.processStatus.tenants.Add(name, tenant);
-            }
-            else
-            {
-                if (tenant.agentInactivity != null)
+                ProcessStatus.Tenant d = ProcessStatus.processStatus.tenants[name];
+                if (d == null)
                 {
-                    d.agentInactivity = tenant.agentInactivity;
+                    ProcessStatus.processStatus.tenants.Add(name, tenant);
                 }
-
-                if (tenant.interactionPurge != null)
+                else
                 {
-                    d.interactionPurge = tenant.interactionPurge;
+                    if (tenant.agentInactivity != null)
+                    {
+                        d.agentInactivity = tenant.agentInactivity;
+                    }
+
+                    if (tenant.interactionPurge != null)
+                    {
+                        d.interactionPurge = tenant.interactionPurge;
+                    }
                 }
             }
         }
@@ -91,9 +97,11 @@ namespace SolriVan.Shared.iService.Processes
         }
 
         /// <summary>
-        /// Process-wide status shared by the purge and logout threads. There is no lock around it.
+        /// Process-wide status shared by the purge and logout threads. Merges into it take statusLock.
         /// </summary>
         public static ProcessStatus processStatus = new ProcessStatus();
+
+        private static readonly object statusLock = new object();
 
         public StringTable<ProcessStatus.Tenant> tenants = new StringTable<Tenant>();
 
