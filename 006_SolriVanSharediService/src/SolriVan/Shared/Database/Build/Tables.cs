@@ -496,7 +496,7 @@ public class Tables
 		Context context = new Context(caller, ref nameRename); 
 		try
 			{
-			string command = String.Format("ALTER TABLE {0} RENAME TO {1}", oldName, newName);
+			string command = String.Format("EXEC sp_rename '{0}', '{1}'", EscapeLiteral(oldName), EscapeLiteral(newName));
 			if (!context.connection.NonQueryCommand(command, false, ierror, context)) 
 				return false;										
 			return true;
@@ -758,7 +758,7 @@ public class Tables
 			{
 			string command = String.Format
 				(
-				"SELECT k.name FROM sys.key_constraints k, sys.tables t, sys.columns c WHERE k.type = 'UQ' AND k.parent_object_id = t.object_id AND t.object_id = c.object_id AND t.name = '{0}' AND c.name = '{1}'",
+				"SELECT k.name FROM sys.key_constraints k, sys.tables t, sys.columns c, sys.index_columns ic WHERE k.type = 'UQ' AND k.parent_object_id = t.object_id AND t.object_id = c.object_id AND ic.object_id = t.object_id AND ic.index_id = k.unique_index_id AND ic.column_id = c.column_id AND t.name = '{0}' AND c.name = '{1}'",
 				EscapeLiteral(tableName), EscapeLiteral(columnName)
 				);
 
@@ -965,7 +965,7 @@ public class Tables
 			command = String.Format
 					(
 @"select DISTINCT i.name, i.is_unique from sysindexkeys ik, sys.indexes i, sys.columns sc, sys.objects o
-                        where ik.indid = i.index_id and ik.colid = sc.column_id and sc.object_id = i.object_id AND sc.object_id = o.object_id
+                        where ik.indid = i.index_id and ik.colid = sc.column_id and sc.object_id = i.object_id AND sc.object_id = o.object_id AND ik.id = o.object_id
                         and o.name = '{0}' and sc.name = '{1}'", 
 					EscapeLiteral(tableName),
 					EscapeLiteral(columnName)
