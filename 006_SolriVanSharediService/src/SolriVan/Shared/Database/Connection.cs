@@ -320,8 +320,9 @@ namespace SolriVan.Shared.Database
 
                 // Every argument, names and values, is written to the trace to help diagnose the
                 // failing call.
-                for (int i = 0; i < parameterNameValuePairs.Length; i++)
-                    ierror.Trace(context, "Parameter {0}: {1}", i, parameterNameValuePairs[i]);
+                if (parameterNameValuePairs != null)
+                    for (int i = 0; i < parameterNameValuePairs.Length; i++)
+                        ierror.Trace(context, "Parameter {0}: {1}", i, parameterNameValuePairs[i]);
 
                 result.Dispose();
 
