@@ -104,8 +104,8 @@ namespace SolriVan.iService.WebApp
 
 		public SampleProxy.iService.iService proxy = new SampleProxy.iService.iService();
 		/// <summary>
-		/// Both offsets start as the server's offset for DateTime's default value, so
-		/// AdjustTimeZone makes no change until SetupTimeZone reads an offset from the request.
+		/// Both offsets start as the server's offset for DateTime's default value. AdjustTimeZone
+		/// subtracts the server's offset for the time being adjusted, so daylight saving is used.
 		/// </summary>
 		public System.TimeSpan serverTimeZoneOffset = TimeZone.CurrentTimeZone.GetUtcOffset(default(DateTime));
 		public System.TimeSpan userTimeZoneOffset = TimeZone.CurrentTimeZone.GetUtcOffset(default(DateTime));
@@ -379,11 +379,12 @@ var o2o = {
 		}
 
 		/// <summary>
-		/// PageStateNull removes keys from the same collection that PageStateKeys is enumerating.
+		/// The keys are copied first, because PageStateNull removes keys from the collection that
+		/// PageStateKeys returns.
 		/// </summary>
 		public void ClearPageState(string prefix)
 		{
-			foreach (string key in PageStateKeys)
+			foreach (string key in new ArrayList(PageStateKeys))
 			{
 				if (key.StartsWith(prefix))
 				{
@@ -583,7 +584,7 @@ for (var i=0, len=o2o.loggedIn.accessRights.length; i < len; i++) {
 		{
 			try
 			{
-				return time - serverTimeZoneOffset + userTimeZoneOffset;
+				return time - TimeZone.CurrentTimeZone.GetUtcOffset(time) + userTimeZoneOffset;
 			}
 			catch
 			{
