@@ -25,9 +25,9 @@ namespace SolriVan.iService.WebApp.PageObject.Admin {
             }
             StringBuilder output = new StringBuilder();
             output.AppendLine("<div>");
-            // The src is URL-encoded as a whole, so any slashes or colons in imgUrl are escaped as
-            // well; the alt text is HTML-encoded.
-            output.FormatLine("    <img src=\"{0}\" alt=\"mockup img: {1}\" />", HttpUtility.UrlEncode(imgUrl), HttpUtility.HtmlEncode(imgUrl));
+            // The src is attribute-encoded, so slashes and colons in imgUrl are kept as they are;
+            // the alt text is HTML-encoded.
+            output.FormatLine("    <img src=\"{0}\" alt=\"mockup img: {1}\" />", HttpUtility.HtmlAttributeEncode(imgUrl), HttpUtility.HtmlEncode(imgUrl));
             output.AppendLine("</div>");
             WriteHtml(ref output);
         }
