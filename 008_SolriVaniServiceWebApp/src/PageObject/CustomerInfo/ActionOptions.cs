@@ -72,10 +72,10 @@ namespace SolriVan.iService.WebApp.PageObject.CustomerInfo
                 {
                     this.selectedTopic.Set("");
                 }
-                if (this.selectedTopic.Get().Length < 1)
+                if (Pointer.KeepNotNull(this.selectedTopic.Get()).Length < 1)
                 {
                     // KeepNotNull guards an empty topic list.
-                    this.selectedTopic.Set(Pointer.KeepNotNull(this.topicSelectList.GetFirst()).topicID);
+                    this.selectedTopic.Set(Pointer.KeepNotNull(Pointer.KeepNotNull(this.topicSelectList.GetFirst()).topicID));
                 }
                 if (this.container.ShowTicketAssign(this))
                 {
