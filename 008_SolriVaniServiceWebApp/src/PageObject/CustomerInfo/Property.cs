@@ -137,9 +137,9 @@ namespace SolriVan.iService.WebApp.PageObject.CustomerInfo
             state.numValues++;
             SampleProxy.iService.PropertyValue datum = new SampleProxy.iService.PropertyValue();
             datum.value = "";
-            // The first value choice, when there is one, is placed in the description field; with
-            // no choices it is empty.
-            datum.description = state.propertyDefinition.valueChoice != null && state.propertyDefinition.valueChoice.Length != 0 ? state.propertyDefinition.valueChoice[0] : "";
+            // The first description choice, when there is one, is placed in the description field;
+            // with no choices it is empty.
+            datum.description = state.propertyDefinition.descriptionChoice != null && state.propertyDefinition.descriptionChoice.Length != 0 ? state.propertyDefinition.descriptionChoice[0] : "";
             value.SetValue(datum);
             Update();
         }
