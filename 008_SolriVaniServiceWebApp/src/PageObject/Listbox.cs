@@ -55,12 +55,12 @@ namespace SolriVan.iService.WebApp.PageObject
 			this.lineCount = lineCount;
 			this.idField = idFieldName == null ? null : typeof(T).GetProperty(idFieldName);
 			this.valueField = valueFieldName == null ? null : typeof(T).GetProperty(valueFieldName);
-			// Selection is restored only when the form posted this field; a post with nothing
-			// selected leaves the previous selection as it was.
-			if (owner.Page.Request.Form[ID] != null)
+			// Selection is restored when the form posted this field or the hidden marker written by
+			// Html for an enabled box; such a post with nothing selected clears the selection.
+			if (owner.Page.Request.Form[ID] != null || owner.Page.Request.Form[ID + "_Shown"] != null)
 			{
 				StringSet selectedIDs = new StringSet();
-				selectedIDs.Add(owner.Page.Request.Form[ID].Split(','));
+				selectedIDs.Add(owner.Page.Request.Form[ID] == null ? new string[0] : owner.Page.Request.Form[ID].Split(','));
 				foreach (Item item in Pointer.KeepNotNull(data.Get()))
 				{
 					// With no ID property the option value is the hash code of ToString(), so this
@@ -132,6 +132,10 @@ namespace SolriVan.iService.WebApp.PageObject
 					selected, HttpUtility.HtmlEncode(id), HttpUtility.HtmlEncode(value));
 			}
 			PageObject.AppendLine(html, "</select>");
+			if (isEnabled)
+			{
+				PageObject.FormatLine(html, "<input type=\"hidden\" name=\"{0}_Shown\" value=\"1\" />", ID);
+			}
 			return html.ToString();
 		}
 		/// <summary>
