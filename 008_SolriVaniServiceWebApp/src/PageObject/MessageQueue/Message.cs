@@ -93,7 +93,7 @@ namespace SolriVan.iService.WebApp.PageObject.MessageQueue {
             MessageQueueGetDetailsResult message = null;
             string messageText = null;
             MessageAnswer.MessageQueueGetDetails(Page, messageID, answer, messageInfo, ref message, ref messageText);
-            state.message = Sample.Pointer.KeepNotNull(message);
+            state.message = message = Sample.Pointer.KeepNotNull(message);
             // Attachments that are inline images in the message text are dropped, so only real
             // attachments are listed.
             state.attachments = RemoveInlineImageAttachments(message.attachment, messageText);
