@@ -130,10 +130,11 @@ namespace SolriVan.iService.WebApp.PageObject.MessageQueue
             {
                 foreach (PropertyBlock parent in this.blocks.Get())
                 {
-                    // Each block gets its own placeholder, so WriteHtml in Page_Render lines up
-                    // with the properties shown here. The two loops must visit the blocks in the
-                    // same order.
-                    this.AddPlaceholder();
+                    // Each block with properties gets its own placeholder, so WriteHtml in
+                    // Page_Render lines up with the properties shown here. The two loops must visit
+                    // the blocks in the same order.
+                    if (parent.properties.Count > 0)
+                        this.AddPlaceholder();
                     foreach (MessageProperty property in parent.properties)
                     {
                         property.Show(true, this.LastSpot());
