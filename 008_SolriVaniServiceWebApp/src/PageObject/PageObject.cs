@@ -719,6 +719,8 @@ namespace SolriVan.iService.WebApp.PageObject
                 for (int i = 0; i < Sample.Pointer.KeepNotNull(properties).Length; i++)
                 {
                     var prop = properties[i];
+                    if (prop == null)
+                        continue;
                     object xVal = prop.GetValue(x.item, null);
                     object yVal = prop.GetValue(y.item, null);
                     // Nulls sort first in ascending order and last in descending order. Two nulls
