@@ -120,9 +120,9 @@ public class CheckboxList <T> {
 	}
 
 	public CheckboxList(string ID, PageObject owner, string cssClass, string idFieldName, string valueFieldName, string parentFieldName, string clearSet, DataGetFunc DataGet, DataSetFunc DataSet) {
-		Setup(ID, owner, cssClass, idFieldName, valueFieldName, parentFieldName, clearSet);
 		this.DataSet = DataSet;
 		this.DataGet = DataGet;
+		Setup(ID, owner, cssClass, idFieldName, valueFieldName, parentFieldName, clearSet);
 	}
 
 	/// <summary>
@@ -169,6 +169,8 @@ public class CheckboxList <T> {
 	public void SetData(T[] data, params string[] clearSubsets) {
 		DataSet(data);
 		SetClearSubSets(clearSubsets);
+		checkBoxes.Clear();
+		checkBoxesCreated = false;
 	}
 
 	private void SetClearSubSets(params string[] clearSubsets) {
@@ -195,6 +197,8 @@ public class CheckboxList <T> {
 		allData.AddRange(data.KeepNotNull());
 
 		DataSet(allData.ToArray());
+		checkBoxes.Clear();
+		checkBoxesCreated = false;
 	}
 
 	public void Check(string[] ids) {
@@ -299,8 +303,8 @@ public class CheckboxList <T> {
 		string cssStr = string.Format(" class=\"checkboxlist{0}\"", (cssClass != null && cssClass != "") ? " "+cssClass : "");
 		builder.AppendFormat("<div{0}>", cssStr);
 		foreach (var cbox in checkBoxes) {
-			// Boxes always render enabled; isEnabled is not passed through.
-			builder.Append(cbox.Html(true));
+			// isEnabled is passed through to each box.
+			builder.Append(cbox.Html(isEnabled));
 			builder.Append("<br />");
 		}
 		builder.Append("</div>");
@@ -776,9 +780,10 @@ public class TextBox {
 
 		string elemFocusNow = takeFocus ? "<input style=\"visibility: hidden; position: absolute;\" id=\""+ID+"_TakeFocusNow\" name=\""+ID+"_TakeFocusNow\" type=\"text\" value=\""+ID+"\" />" : "";
 
-		// The stored password is written back into the value attribute, so it is present in the
-		// page source.
-		return $"<input id=\"{ID}\" name=\"{ID}\" type=\"password\" value=\"{HttpUtility.HtmlEncode(value.Get())}\"{htmlDisabled}{css}{htmlEnter} />{elemFocusNow}";
+		// The stored password is not written back into the value attribute, and it is emptied
+		// before view state is saved, so it is absent from the page source.
+		value.Set("");
+		return $"<input id=\"{ID}\" name=\"{ID}\" type=\"password\" value=\"\"{htmlDisabled}{css}{htmlEnter} />{elemFocusNow}";
 	}
 } // TextBox
 #endregion TextBox

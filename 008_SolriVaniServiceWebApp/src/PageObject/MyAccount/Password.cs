@@ -68,8 +68,8 @@ namespace SolriVan.iService.WebApp.PageObject.MyAccount
             if (result.errors == null || result.errors.Length < 1)
             {
                 // With no errors, the success message goes into the errors array so ShowErrors can
-                // display it. The fields are cleared only on success, so failed entries stay for a
-                // retry.
+                // display it. The fields are cleared here on success; HtmlPassword empties them on
+                // every render, so a failed entry is typed again.
                 result.errors = new string[] { "Password successfully changed" };
                 newPassword.Set("");
                 confirmPassword.Set("");
