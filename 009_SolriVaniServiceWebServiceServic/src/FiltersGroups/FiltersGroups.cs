@@ -64,8 +64,7 @@ namespace SolriVan.iService.WebService.Services.FiltersGroups
 		/// </summary>
 		public SolriVan.iService.WebService.Services.FiltersGroups.FiltersGroupsGetAllResult FiltersGroupsGetAllChildren(string segmentID)
 		{
-			// Unlike the top-level list, this passes no top-level flag to the sorted lookup and
-			// skips the segment-filters right check.
+			// Unlike the top-level list, this passes no top-level flag to the sorted lookup.
 			Context caller_ = new Context(null, ref nameFiltersGroupsGetAllChildren);
 			WebServiceHelper<FiltersGroupsGetAllChildrenResult, SolriVan.iService.WebService.Services.FiltersGroups.FiltersGroups, string> webService = new WebServiceHelper<FiltersGroupsGetAllChildrenResult, SolriVan.iService.WebService.Services.FiltersGroups.FiltersGroups, string>(this, sessionID, domainURL, ipAddress);
 			webService.WebServiceFunction(webService.result.FiltersGroupsGetAllChildrenWork, SessionManager.VerifySession, logFileName, caller_, segmentID);
@@ -181,7 +180,7 @@ namespace SolriVan.iService.WebService.Services.FiltersGroups
 				Context caller_ = new Context(caller, ref nameFiltersGroupsGetAllChildrenWork);
 				try
 				{
-					if (!(SolriVan.Shared.iService.Objects.AccessRights.VerifyAllAccessRights(accessRights, ierror, caller_, tenant.accessRights.rightTabTopAdminTools, tenant.accessRights.rightTabAdminSegments)))
+					if (!(SolriVan.Shared.iService.Objects.AccessRights.VerifyAllAccessRights(accessRights, ierror, caller_, tenant.accessRights.rightTabTopAdminTools, tenant.accessRights.rightTabAdminSegments, tenant.accessRights.rightTabSegmentsFilters)))
 					{
 						return false;
 					}
@@ -189,8 +188,7 @@ namespace SolriVan.iService.WebService.Services.FiltersGroups
 					{
 						return true;
 					}
-					// Same checks as the top-level list, except the segment-filters right is not
-					// required here.
+					// Same checks as the top-level list.
 					segmentID = String.NotNull(segmentID).Trim();
 					if (!(SolriVan.Shared.iService.Objects.Segments.ValidateSegmentID(segmentID, false, ierror, caller_)))
 					{
