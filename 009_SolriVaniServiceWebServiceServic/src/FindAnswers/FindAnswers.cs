@@ -950,7 +950,7 @@ namespace SolriVan.iService.WebService.Services.FindAnswers {
 					if(interaction.composition.findAnswer.isPublic)
 						return true;
 
-					if(resultImpl.callingAgent.agentInfo!=null)
+					if(resultImpl.callingAgent!=null&&resultImpl.callingAgent.agentInfo!=null)
 					{
 						if(!SolriVan.Shared.iService.Objects.FindAnswers.GetAccessibleSegments(resultImpl.websiteID, 
 								resultImpl.callingAgent, ref accessibleSegmentIDs, ierror, context))
