@@ -2195,7 +2195,7 @@ namespace SolriVan.iService.WebService.Services.MailProcessor
                             return false;
 
                         // Different parent?
-                        if (CompareID.DiffID(fromParent.parentID, inReplyTo.interactionID))
+                        if (fromParent == null || CompareID.DiffID(fromParent.parentID, inReplyTo.interactionID))
                             return true; // not a notification interaction...
                     }
 
