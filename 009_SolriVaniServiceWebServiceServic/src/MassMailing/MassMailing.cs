@@ -155,8 +155,9 @@ namespace SolriVan.iService.WebService.Services.MassMailing
 		public bool CheckAccessMailing(ServiceResult resultImpl, string mailingID, IError ierror, Context caller)
 																	{Context							context					= new Context(caller, ref nameCheckAccessMailing2);
 																	try
-																		{AccessControlHelper.AccessRights rightsAccess = new AccessControlHelper.AccessRights(resultImpl.tenant.accessRights.rightTabTopAdminTools, resultImpl.tenant.accessRights.rightTabAdminMailings, resultImpl.tenant.accessRights.rightTabMailingsMailings);
-																		return AccessControlHelper.CheckAccess(resultImpl, new AccessControlHelper.Test[][] { new AccessControlHelper.Test[] { rightsAccess } }, ierror, context);
+																		{AccessControlHelper.AgentMassMailingMailingAccess objectAccess = new AccessControlHelper.AgentMassMailingMailingAccess(mailingID, this, this);
+																		AccessControlHelper.AccessRights rightsAccess = new AccessControlHelper.AccessRights(resultImpl.tenant.accessRights.rightTabTopAdminTools, resultImpl.tenant.accessRights.rightTabAdminMailings, resultImpl.tenant.accessRights.rightTabMailingsMailings);
+																		return AccessControlHelper.CheckAccess(resultImpl, new AccessControlHelper.Test[][] { new AccessControlHelper.Test[] { rightsAccess, objectAccess } }, ierror, context);
 																		}
 																	catch (Exception e)
 																		{return ierror.ExceptionError(context, e);}

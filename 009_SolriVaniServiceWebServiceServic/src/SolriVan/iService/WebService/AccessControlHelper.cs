@@ -1144,6 +1144,51 @@ namespace SolriVan.iService.WebService
             static string nameEvaluate = "SolriVan.iService.WebService.AccessControlHelper.AgentMassMailingMessageAccess.Evaluate";
         }
 
+        internal class AgentMassMailingMailingAccess
+            : Test
+        {
+            public AgentMassMailingMailingAccess(string mailingID, IMassMailingMailing MassMailingMailing, IAccessibleSegmentIDs AccessibleSegmentIDs)
+            {
+                this.mailingID = mailingID;
+                this.MassMailingMailing = MassMailingMailing;
+                this.AccessibleSegmentIDs = AccessibleSegmentIDs;
+            }
+
+            /// <summary>
+            /// A mailing takes the segments of its list: a list with no segments is open to every
+            /// agent, otherwise at least one shared segment is needed.
+            /// </summary>
+            protected override bool Evaluate(ServiceResult resultImpl, ref bool passed, SolriVan.Shared.IError ierror, SolriVan.Shared.Context caller)
+            {
+                var context = new SolriVan.Shared.Context(caller, ref nameEvaluate);
+                try
+                {
+                    if (resultImpl.callingAgent == null || resultImpl.callingAgent.agentInfo == null)
+                    {
+                        return Failed(ref passed);
+                    }
+                    if (!CheckIDs(resultImpl, mailingID, MassMailingMailing, ierror, context)) return false;
+                    if (MassMailingMailing.MassMailingMailing == null) return Failed(ref passed);
+                    var list = resultImpl.tenant.massMailing.listsByID.Get(MassMailingMailing.MassMailingMailing.listID);
+                    if (list == null || list.segmentIDs.Count < 1) return Passed(ref passed);
+                    if (AccessibleSegmentIDs.AccessibleSegmentIDs == null)
+                    {
+                        AccessibleSegmentIDs.AccessibleSegmentIDs = new StringSet();
+                        if (!resultImpl.callingAgent.GetAllSegmentAccess(AccessibleSegmentIDs.AccessibleSegmentIDs, ierror, context)) return false;
+                    }
+                    if (!AccessibleSegmentIDs.AccessibleSegmentIDs.HasIntersection(list.segmentIDs)) return Failed(ref passed);
+                    return Passed(ref passed);
+                }
+                catch (Exception e) { return ierror.ExceptionError(context, e); }
+            }
+
+            string mailingID;
+            IMassMailingMailing MassMailingMailing;
+            IAccessibleSegmentIDs AccessibleSegmentIDs;
+
+            static string nameEvaluate = "SolriVan.iService.WebService.AccessControlHelper.AgentMassMailingMailingAccess.Evaluate";
+        }
+
         internal class AgentMassMailingCampaignAccess
             : Test
         {
