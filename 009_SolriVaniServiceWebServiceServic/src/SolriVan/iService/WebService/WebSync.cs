@@ -131,9 +131,9 @@ namespace SolriVan.iService.WebService
 						}
 						else if (channel.StartsWith("/agentstatus/"))
 						{
-							// The /agentstatus/ prefix shares the admin-agents check and its
-							// right, not AuthenticateAgentStatus.
-							if (!AuthenticateAdminAgents(message, channel, ierror, context))
+							// The /agentstatus/ prefix has its own check, which needs agent
+							// information rather than the admin-agents right.
+							if (!AuthenticateAgentStatus(message, channel, ierror, context))
 								return false;
 						}
 						else if (channel.StartsWith("/agent/"))
