@@ -409,5 +409,73 @@ namespace Enterprise.Tests
             logins.Remove("ann@example.com");
             Assert.Equal("old@example.com", logins.BestEmail());
         }
+
+        // A tenant cache whose first load fails (the procedure gives no result) is loaded again on
+        // the next call, not kept as loaded and empty, which would turn every valid ID away until
+        // the tenant is rebuilt.
+        [Fact]
+        public void TenantCachesLoadAgainAfterAFailedFirstLoad()
+        {
+            Tenant tenant = NewTenant();
+            Context context = new Context { tenant = tenant };
+            SolriVan.Shared.iService.Objects.Contact agent = new SolriVan.Shared.iService.Objects.Contact(tenant.contacts);
+            agent.contactID = "5";
+            agent.agentInfo = new SolriVan.Shared.iService.Objects.Contact.AgentInfo();
+            int count = 0;
+            var caches = new Tuple<ProcedureBase, Func<bool>>[]
+            {
+                Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceDepartmentsGetAll, () => tenant.departments.Refresh(ierror, context)),
+                Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceContactTypesList, () => ContactTypes.ValidateContactTypeID("5", false, ierror, context)),
+                Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceContactTypesMemberCount, () => tenant.contactTypes.TypeCount("5", ref count, ierror, context)),
+                Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceFiltersList, () => tenant.filters.Refresh(ierror, context)),
+                Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceAdditionalDetailsList, () => tenant.lists.Refresh(ierror, context)),
+                Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceMailboxesList, () => tenant.mailboxes.Refresh(ierror, context)),
+                Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceAutoResponsesList, () => tenant.autoResponses.Refresh(ierror, context)),
+                Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceContactsSegmentsGet, () => agent.LoadMembership(ierror, context)),
+                Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceContactsSessionsIsActive, () => agent.LoadSessionInfo(ierror, context)),
+            };
+            foreach (var cache in caches)
+            {
+                int calls = 0;
+                cache.Item1.beforeInvokeHook = (connection, result, parameters, e, c) => { calls++; return false; };
+                try
+                {
+                    Assert.False(cache.Item2(), cache.Item1.name);
+                    Assert.False(cache.Item2(), cache.Item1.name);
+                    Assert.Equal(2, calls);
+                }
+                finally
+                {
+                    cache.Item1.beforeInvokeHook = null;
+                }
+            }
+        }
+
+        // Job: before a filter joins a group, the group's tree is searched for it
+        // (Filter.Contains). Two groups that hold each other end the search instead of recursing
+        // until the process dies, and a filter deeper in such a tree is still found.
+        [Fact]
+        public void FilterGroupSearchEndsOnGroupsThatHoldEachOther()
+        {
+            Tenant tenant = NewTenant();
+            Filter first = new Filter { filterID = "1", isGroup = true };
+            Filter second = new Filter { filterID = "2", isGroup = true };
+            Filter leaf = new Filter { filterID = "3" };
+            first.childIDs.Add("2");
+            second.childIDs.Add("1");
+            tenant.filters._filters.Add(first);
+            tenant.filters._filters.Add(second);
+            tenant.filters._filters.Add(leaf);
+            Context context = new Context { tenant = tenant };
+
+            bool hasChild = false;
+            Assert.True(first.Contains(leaf, ref hasChild, ierror, context), report.Display());
+            Assert.False(hasChild);
+
+            second.childIDs.Add("3");
+            Assert.True(first.Contains(leaf, ref hasChild, ierror, context), report.Display());
+            Assert.True(hasChild);
+            AssertNoErrors();
+        }
     }
 }
