@@ -316,6 +316,10 @@ namespace Enterprise.Tests
             Assert.True(set.Has("B"));
             Assert.Equal("a, b", set.ItemsSortedJoined(", "));
             Assert.True(set.HasIntersection(new StringSet("x", "b")));
+            // RemoveAny takes the item out even when it has capitals, so drain loops end.
+            var drain = new StringSet("Ab");
+            Assert.Equal("Ab", drain.RemoveAny());
+            Assert.Equal(0, drain.Count);
 
             var hash = new Hashtable<string, string>("k", "v");
             hash.Add("k", "w");
