@@ -239,6 +239,9 @@ namespace Enterprise.Tests
             SolriVan.MailPopper.Service.Config.Service settings = null;
             Assert.True(SolriVan.MailPopper.Service.Config.Config.ReadConfig(file, ref settings, NewError(), new Context()));
             Assert.Equal(new[] { "127.0.0.1/m1/u/p", "h2/m2/u2/p2" }, settings.databases.Select(d => $"{d.serverName}/{d.databaseName}/{d.userName}/{d.password}"));
+            // Reading needs no write access: a config another program holds open for reading still reads.
+            using (File.Open(file, FileMode.Open, FileAccess.Read, FileShare.Read))
+                Assert.True(SolriVan.MailPopper.Service.Config.Config.ReadConfig(file, ref settings, NewError(), new Context()));
 
             File.WriteAllText(file, "<x><databases><database server='127.0.0.1' name='m1' userID='u'/></databases></x>");
             Assert.False(SolriVan.MailPopper.Service.Config.Config.ReadConfig(file, ref settings, NewError(), new Context()));
