@@ -318,6 +318,19 @@ namespace Enterprise.Tests
             }
         }
 
+        // A tenant cache whose first read fails (here: no database) is read again on the next
+        // call, instead of answering success with empty tables from then on.
+        [Fact]
+        public void FailedCacheLoadIsReadAgainOnTheNextCall()
+        {
+            Tenant tenant = NewTenant();
+            Context context = new Context { tenant = tenant };
+            Assert.False(tenant.segments.Refresh(ierror, context));
+            Assert.False(tenant.segments.Refresh(ierror, context));
+            Assert.False(tenant.autoResponses.Refresh(ierror, context));
+            Assert.False(tenant.autoResponses.Refresh(ierror, context));
+        }
+
         static string nameOuter;
         static string nameInner = "Shared.Inner";
 
