@@ -240,6 +240,35 @@ namespace Enterprise.Tests
             Assert.True(EmailAddresses.ParseAddresses("ann@@example.com", new List<EmailAddress>(), ierror, context));
             Assert.NotNull(ierror.userErrorMessage);
             Assert.False(report.HasError());
+            ierror.ClearUserError();
+
+            // Encoded words may spell their marker in lower case, and an 8bit attachment keeps
+            // the bytes beyond ASCII.
+            string raw8 = string.Join("\r\n", new[] {
+                "From: =?utf-8?q?Z=C3=B6e_Ng?= <zoe@example.com>",
+                "Subject: =?utf-8?b?" + Convert.ToBase64String(Encoding.UTF8.GetBytes("Grüße")) + "?=",
+                "Content-Type: multipart/mixed; boundary=\"b\"",
+                "",
+                "--b",
+                "Content-Type: text/plain; charset=utf-8",
+                "",
+                "hi",
+                "--b",
+                "Content-Type: text/plain; charset=utf-8; name=\"n.txt\"",
+                "Content-Disposition: attachment; filename=\"n.txt\"",
+                "Content-Transfer-Encoding: 8bit",
+                "",
+                "Straße €",
+                "--b--",
+                "" });
+            Message mail = null;
+            Assert.True(MessageParse.ProcessMessage_(raw8, new StringSet(), ref mail, ierror, context), report.Display());
+            AssertNoErrors();
+            Assert.Equal("Zöe Ng", mail.from.DisplayName);
+            Assert.Equal("Grüße", mail.subject);
+            data = null;
+            Assert.True(mail.attachments.Single().fragment.GetBinaryData(raw8, ref data, ierror, context));
+            Assert.Equal(Encoding.UTF8.GetBytes("Straße €\r\n"), data);
         }
 
         // Job: the database build holds the CREATE text of every master and tenant procedure,
