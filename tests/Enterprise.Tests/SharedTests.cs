@@ -149,6 +149,13 @@ namespace Enterprise.Tests
                 foreach (FieldInfo field in StepFields(steps[i]))
                     Assert.True(Same(field.GetValue(steps[i]), field.GetValue(decoded[i])),
                         steps[i].GetType().Name + "." + field.Name + " came back as " + field.GetValue(decoded[i]));
+
+            // Top-level steps may be followed by a top-level $action$ block, which is an action of
+            // its own.
+            parse = new ActionParse();
+            Assert.True(parse.Evaluate(encoded + "$action$\r\n" + encoded + "$endaction$\r\n", ierror, context), report.Display());
+            AssertNoErrors();
+            Assert.Equal(new[] { 80, 80 }, parse.actions.Select(a => a.steps.Count));
         }
 
         static IEnumerable<FieldInfo> StepFields(object step)
