@@ -158,6 +158,44 @@ namespace Enterprise.Tests
             Assert.Equal(new[] { 80, 80 }, parse.actions.Select(a => a.steps.Count));
         }
 
+        // Job: the tenant's caches load their ID lists once. A first load that fails is not taken
+        // as loaded, so the next call reads the list again; a stored action whose steps cannot
+        // be read is not cached.
+        [Fact]
+        public void FailedCacheLoadsAreRetried()
+        {
+            Tenant tenant = NewTenant();
+            Context context = new Context { tenant = tenant };
+            ProcedureBase[] lists = { Db.Procedures.iServiceTopicsList, Db.Procedures.iServiceStockResponsesList, Db.Procedures.iServiceWebsitesGetAll,
+                Db.Procedures.iServiceActionsGetAll, Db.Procedures.iServiceAutoResponsesList, Db.Procedures.iServiceActionsGet };
+            int calls = 0;
+            foreach (ProcedureBase list in lists)
+                list.beforeInvokeHook = (connection, result, parameters, e, c) => { calls++; return false; };
+            try
+            {
+                for (int pass = 0; pass < 2; pass++)
+                {
+                    Assert.False(tenant.topics.Refresh(ierror, context));
+                    Assert.False(tenant.stockResponses.Refresh(ierror, context));
+                    Assert.False(tenant.websites.Refresh(ierror, context));
+                    Assert.False(tenant.actions.Refresh(ierror, context));
+                    Assert.False(tenant.autoResponses.Refresh(ierror, context));
+                }
+                Assert.Equal(10, calls);
+
+                tenant.actions.actionIDs = new StringSet();
+                tenant.actions.actionIDs.Add("5");
+                Action action = null;
+                Assert.False(tenant.actions.LookForAction("5", ref action, ierror, context));
+                Assert.Null(tenant.actions.actions.Get("5"));
+            }
+            finally
+            {
+                foreach (ProcedureBase list in lists)
+                    list.beforeInvokeHook = null;
+            }
+        }
+
         static IEnumerable<FieldInfo> StepFields(object step)
         {
             return step.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance).Where(f => f.Name != "stepIndex");
