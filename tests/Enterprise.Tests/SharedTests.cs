@@ -156,6 +156,15 @@ namespace Enterprise.Tests
             Assert.True(parse.Evaluate(encoded + "$action$\r\n" + encoded + "$endaction$\r\n", ierror, context), report.Display());
             AssertNoErrors();
             Assert.Equal(new[] { 80, 80 }, parse.actions.Select(a => a.steps.Count));
+
+            // A value that ends with a line break keeps it, and the field after it is not lost.
+            var trailing = new SolriVan.Shared.iService.Objects.ActionSteps.AdminAutoresponses { mode = "new\r\n", notificationIDField = "7" };
+            encoded.Clear();
+            Assert.True(trailing.Encode(encoded, ierror, context));
+            parse = new ActionParse();
+            Assert.True(parse.Evaluate(encoded.ToString(), ierror, context), report.Display());
+            var back = (SolriVan.Shared.iService.Objects.ActionSteps.AdminAutoresponses)parse.actions.Single().steps.Single();
+            Assert.Equal(new[] { "new\r\n", "7" }, new[] { back.mode, back.notificationIDField });
         }
 
         // Job: the tenant's caches load their ID lists once. A first load that fails is not taken
