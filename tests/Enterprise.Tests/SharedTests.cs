@@ -217,6 +217,28 @@ namespace Enterprise.Tests
             return Equals(left, right);
         }
 
+        // Job: the action editor opens a stored action (Action.Wrap), binds each input of a step's
+        // template (ng-model "step.<field>") to a field of the step's wrapper, and saves the step
+        // back through the wrapper's Validate. Configuration Save lost its application on the
+        // way; My Account Subscriptions and Processes bound their input to no field.
+        [Fact]
+        public void ActionEditorKeepsEveryStepField()
+        {
+            foreach (Action.ActionInfo info in Action.actionInfo)
+                foreach (System.Text.RegularExpressions.Match model in System.Text.RegularExpressions.Regex.Matches((string)info.actionType.GetField("ngActionStepPartial").GetValue(null), "ng-model=\"step\\.(\\w+)\""))
+                    Assert.True(info.wrapperType.GetField(model.Groups[1].Value) != null, info.stepParam + " binds step." + model.Groups[1].Value);
+
+            Action action = new Action();
+            action.steps.Add(new SolriVan.Shared.iService.Objects.ActionSteps.ConfigurationSave { itemsField = "$form -id 'items'$", applicationField = "$form -id 'application'$" });
+            Action.ActionsAction edited = null;
+            Assert.True(action.Wrap(ref edited, ierror, new Context()), report.Display());
+            Action.IActionStep saved = null;
+            Assert.True(edited.steps.Single().configurationSave.Validate(null, ref saved, ierror, new Context()), report.Display());
+
+            AssertNoErrors();
+            Assert.Equal("$form -id 'application'$", ((SolriVan.Shared.iService.Objects.ActionSteps.ConfigurationSave)saved).applicationField);
+        }
+
         // Job: a raw multipart mail (alternative text + html in quoted-printable, a base64
         // attachment, RFC 2047 encoded subject and sender) is split into headers, body parts and
         // fragments; the sender's address list and name parts, and the subject's reference, are
