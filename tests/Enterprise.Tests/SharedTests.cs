@@ -239,6 +239,30 @@ namespace Enterprise.Tests
             Assert.Equal("$form -id 'application'$", ((SolriVan.Shared.iService.Objects.ActionSteps.ConfigurationSave)saved).applicationField);
         }
 
+        // Job: the Mass Mailing Send step with a mailing ID the tenant does not have (or none)
+        // answers the user with the ID, not with an internal error.
+        [Fact]
+        public void MailingSendNamesAnUnknownMailing()
+        {
+            Tenant tenant = NewTenant();
+            // Cached data loads at most once; this marks the tenant's (empty) mailings as loaded.
+            tenant.massMailing.CheckRefresh(null, false, new UserErrorImpl(Report.CreateReport(new Context())), new Context());
+            AccessRights.Right.List rights = new AccessRights.Right.List();
+            rights.Add(tenant.accessRights.rightTabMailingsMailingsSend.right = new AccessRights.Right { rightID = "1" });
+            StringTable<string> inputs = new StringTable<string>();
+            inputs["details"] = "{\"mailingID\":\"99\"}";
+            Block scope = new Block(null);
+            scope.SetLocal("inputs", inputs);
+            scope.SetLocal("accessRights", rights);
+            SolriVan.Shared.iService.Objects.ActionSteps.Mailingsend step = new SolriVan.Shared.iService.Objects.ActionSteps.Mailingsend { mode = "check", detailsField = "$form -id 'details'$" };
+            // A connection to no server; nothing here may query it.
+            Context context = new Context { tenant = tenant, connection = (SolriVan.Shared.Database.Connection)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(SolriVan.Shared.Database.Connection)) };
+
+            Assert.True(step.Execute(scope, null, ierror, context), report.Display());
+            Assert.Equal("Invalid mass mailing mailing ID specified: 99", ierror.userErrorMessage);
+            Assert.False(report.HasError(), report.Display());
+        }
+
         // Job: a raw multipart mail (alternative text + html in quoted-printable, a base64
         // attachment, RFC 2047 encoded subject and sender) is split into headers, body parts and
         // fragments; the sender's address list and name parts, and the subject's reference, are
