@@ -113,6 +113,19 @@ namespace Enterprise.Tests
             Assert.Equal("application/json", headers.Single(h => string.Equals(h.name, "Content-Type", StringComparison.OrdinalIgnoreCase)).value);
         }
 
+        // Job: the tenant's form list loads once into its cache. A load that fails (here there is
+        // no database) leaves the cache unloaded, so the next call loads again instead of taking
+        // an empty list for all forms.
+        [Fact]
+        public void FailedFormListLoadIsTriedAgain()
+        {
+            Tenant tenant = NewTenant();
+            Context context = new Context { tenant = tenant };
+            Assert.False(tenant.forms.Refresh(ierror, context));
+            Assert.False(tenant.forms.Refresh(ierror, context));
+            Assert.Null(tenant.forms._formIDs);
+        }
+
         // Job: every registered action step is written by Encode and read back by the parser that
         // loads stored actions (Actions.LookForAction), in order and with every field intact. The
         // first field of each step was lost under Mono before Base.Decode trimmed the name.
