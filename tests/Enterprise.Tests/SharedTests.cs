@@ -536,7 +536,7 @@ namespace Enterprise.Tests
         }
 
         // A bad integer in a step's JSON details is the user's error, as the framework's
-        // deserializer reports it; a good one is read.
+        // deserializer reports it; a good one is read; details that are no JSON at all fail.
         [Fact]
         public void BadIntegerInJsonDetailsIsAUserError()
         {
@@ -550,6 +550,9 @@ namespace Enterprise.Tests
             Assert.True(Forms.FormInputFinalizeObj("$form -id 'details'$", inputs, null, ref details, ierror, new Context()));
             Assert.Equal(995, details.inPort);
             AssertNoErrors();
+            inputs["details"] = "{\"inServer\":\"pop.example\",";
+            Assert.False(Forms.FormInputFinalizeObj("$form -id 'details'$", inputs, null, ref details, ierror, new Context()));
+            Assert.True(report.HasError());
         }
 
         // IDs and type words compare as Compare.Comp does, ignoring case: the best address of a
