@@ -82,6 +82,23 @@ namespace Enterprise.Tests
             Assert.Equal("DENY", headers.Single(h => string.Equals(h.name, "X-Frame-Options", StringComparison.OrdinalIgnoreCase)).value);
         }
 
+        // Job: FormMaker renders admin values. A -Pid the caller may not use (here: no agent) is
+        // not kept for a later value in the same block that has no -Pid.
+        [Fact]
+        public void FormMakerKeepsAPidTheCallerMayNotUseFromLaterValues()
+        {
+            Tenant tenant = NewTenant();
+            tenant.autoResponses._autoResponseIDs = new StringSet();
+            tenant.autoResponses._autoResponseIDs.Add("5");
+            tenant.autoResponses._autoResponses.Add(new AutoResponse { responseID = "5", name = "Refund notice" });
+            string html = null;
+
+            Assert.True(FormMaker.Evaluate("[$value -autoresponse(name) -Pid '5'$|$value -autoresponse(name)$]", true, ref html, new List<Forms.FormsHeader>(), new Block(null), ierror, new Context { tenant = tenant }), report.Display());
+
+            AssertNoErrors();
+            Assert.Equal("[|]", html);
+        }
+
         // Job: 001 BatchFormSubmit lists the tenant's forms through the built-in form
         // "webapp-api-admin" with api=formall; its embedded template answers JSON that 001 parses
         // into AdminList (names JSON-escaped, sorted by name, no comma after the last form). The
