@@ -99,6 +99,23 @@ namespace Enterprise.Tests
             Assert.Equal("[|]", html);
         }
 
+        // Job: the external forward form shows the calling agent's e-mail login, encoded like
+        // every other value.
+        [Fact]
+        public void ForwardExternalEncodesTheAgentsEmail()
+        {
+            var agent = new SolriVan.Shared.iService.Objects.Contact(null);
+            agent.logins["ann"] = new SolriVan.Shared.iService.Objects.Contact.Login("ann<b>@acme.example", "Email");
+            Block scope = new Block(null);
+            scope.SetLocal("callingAgent", agent);
+            string html = null;
+
+            Assert.True(FormMaker.Evaluate("$value -forwardexternal(agentemail)$", true, ref html, new List<Forms.FormsHeader>(), scope, ierror, new Context { tenant = NewTenant() }), report.Display());
+
+            AssertNoErrors();
+            Assert.Equal("ann&lt;b&gt;@acme.example", html);
+        }
+
         // Job: 001 BatchFormSubmit lists the tenant's forms through the built-in form
         // "webapp-api-admin" with api=formall; its embedded template answers JSON that 001 parses
         // into AdminList (names JSON-escaped, sorted by name, no comma after the last form). The
