@@ -274,6 +274,11 @@ namespace Enterprise.Tests
             Assert.Equal("é", next.pageStateEncoded["a"]);
             Assert.Equal("x,y:z", next.pageStateEncoded["b"]);
             Assert.Null(next.pageStateEncoded["junk"]);
+
+            // clearing by prefix drops every key that starts with it and keeps the others
+            page.pageState["bb"] = 4;
+            page.ClearPageState("b");
+            Assert.Equal(new[] { "a", "c" }, page.PageStateKeys.Cast<string>().OrderBy(k => k).ToArray());
         }
     }
 }
