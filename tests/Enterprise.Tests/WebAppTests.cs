@@ -280,5 +280,28 @@ namespace Enterprise.Tests
             page.ClearPageState("b");
             Assert.Equal(new[] { "a", "c" }, page.PageStateKeys.Cast<string>().OrderBy(k => k).ToArray());
         }
+
+        [Fact]
+        public void ListboxTakesThePostedSelectionAndAPostThatSelectsNothing()
+        {
+            var page = NewPage();
+            var owner = new Table<SegmentsList>("O", page, new Segments(), null, new string[0], 0, null);
+            owner.Page_Load();
+            var listbox = new Listbox<SegmentsList>("L", owner, 4, "values", "segmentID", "name");
+            listbox.SetData(new[] { Seg("1", "Sales"), Seg("2", "Support"), Seg("3", "West") });
+            listbox.Select("1", "3");
+            Assert.Contains("<option selected=\"selected\" value=\"3\">West</option>", listbox.Html());
+
+            // the next post is read by a listbox made again under the same ID, as on a postback
+            var form = page.Request.Form;
+            form.GetType().GetMethod("Unprotect", BindingFlags.Instance | BindingFlags.NonPublic)?.Invoke(form, null);
+            foreach (var field in Regex.Matches(listbox.Html(), "<input type=\"hidden\" name=\"([^\"]*)\" value=\"([^\"]*)\"").Cast<Match>())
+                form.Set(field.Groups[1].Value, field.Groups[2].Value);
+            form.Set("L", "2");
+            Assert.Equal(new[] { "2" }, new Listbox<SegmentsList>("L", owner, 4, "values", "segmentID", "name").Selected());
+            // a browser posts no field for a box with nothing selected
+            form.Remove("L");
+            Assert.Empty(new Listbox<SegmentsList>("L", owner, 4, "values", "segmentID", "name").Selected());
+        }
     }
 }
