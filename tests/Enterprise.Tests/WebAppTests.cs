@@ -303,5 +303,30 @@ namespace Enterprise.Tests
             form.Remove("L");
             Assert.Empty(new Listbox<SegmentsList>("L", owner, 4, "values", "segmentID", "name").Selected());
         }
+
+        [Fact]
+        public void LoginBoxDoesNotWriteATypedPasswordBackIntoThePage()
+        {
+            var page = NewPage("LoginName", "", "LoginPassword", "s3cret");
+            page.proxy.Url = "http://127.0.0.1:9/none";
+            page.loggedIn = new LoginLoggedInResult { contactName = "", chats = new InteractionList[0] };
+            page.navTop.ShowTabs(page);
+            var login = new Login("Login", page);
+            login.Page_Load();
+
+            Post(page, "Login", "LoginOpen");
+            Post(page, "Login", "Login");
+            login.Show(true, new PlaceHolder().Controls);
+            login.Page_LoadComplete();
+            login.Page_Render();
+            var holder = new PlaceHolder();
+            login.InstantiateIn(holder);
+            string html = ((System.Web.UI.LiteralControl)holder.Controls[0]).Text;
+
+            // the name was missing, so the box is shown again, empty, and view state keeps no password
+            Assert.Contains("<input id=\"LoginPassword\" name=\"LoginPassword\" type=\"password\" value=\"\"", html);
+            Assert.DoesNotContain("s3cret", html);
+            Assert.Equal("", page.ViewState["LoginPassword"]);
+        }
     }
 }
