@@ -147,19 +147,6 @@ namespace Enterprise.Tests
             Assert.Equal("application/json", headers.Single(h => string.Equals(h.name, "Content-Type", StringComparison.OrdinalIgnoreCase)).value);
         }
 
-        // Job: the tenant's form list loads once into its cache. A load that fails (here there is
-        // no database) leaves the cache unloaded, so the next call loads again instead of taking
-        // an empty list for all forms.
-        [Fact]
-        public void FailedFormListLoadIsTriedAgain()
-        {
-            Tenant tenant = NewTenant();
-            Context context = new Context { tenant = tenant };
-            Assert.False(tenant.forms.Refresh(ierror, context));
-            Assert.False(tenant.forms.Refresh(ierror, context));
-            Assert.Null(tenant.forms._formIDs);
-        }
-
         // Job: every registered action step is written by Encode and read back by the parser that
         // loads stored actions (Actions.LookForAction), in order and with every field intact. The
         // first field of each step was lost under Mono before Base.Decode trimmed the name.
@@ -212,44 +199,6 @@ namespace Enterprise.Tests
             Assert.True(parse.Evaluate(encoded.ToString(), ierror, context), report.Display());
             var back = (SolriVan.Shared.iService.Objects.ActionSteps.AdminAutoresponses)parse.actions.Single().steps.Single();
             Assert.Equal(new[] { "new\r\n", "7" }, new[] { back.mode, back.notificationIDField });
-        }
-
-        // Job: the tenant's caches load their ID lists once. A first load that fails is not taken
-        // as loaded, so the next call reads the list again; a stored action whose steps cannot
-        // be read is not cached.
-        [Fact]
-        public void FailedCacheLoadsAreRetried()
-        {
-            Tenant tenant = NewTenant();
-            Context context = new Context { tenant = tenant };
-            ProcedureBase[] lists = { Db.Procedures.iServiceTopicsList, Db.Procedures.iServiceStockResponsesList, Db.Procedures.iServiceWebsitesGetAll,
-                Db.Procedures.iServiceActionsGetAll, Db.Procedures.iServiceAutoResponsesList, Db.Procedures.iServiceActionsGet };
-            int calls = 0;
-            foreach (ProcedureBase list in lists)
-                list.beforeInvokeHook = (connection, result, parameters, e, c) => { calls++; return false; };
-            try
-            {
-                for (int pass = 0; pass < 2; pass++)
-                {
-                    Assert.False(tenant.topics.Refresh(ierror, context));
-                    Assert.False(tenant.stockResponses.Refresh(ierror, context));
-                    Assert.False(tenant.websites.Refresh(ierror, context));
-                    Assert.False(tenant.actions.Refresh(ierror, context));
-                    Assert.False(tenant.autoResponses.Refresh(ierror, context));
-                }
-                Assert.Equal(10, calls);
-
-                tenant.actions.actionIDs = new StringSet();
-                tenant.actions.actionIDs.Add("5");
-                Action action = null;
-                Assert.False(tenant.actions.LookForAction("5", ref action, ierror, context));
-                Assert.Null(tenant.actions.actions.Get("5"));
-            }
-            finally
-            {
-                foreach (ProcedureBase list in lists)
-                    list.beforeInvokeHook = null;
-            }
         }
 
         static IEnumerable<FieldInfo> StepFields(object step)
@@ -494,19 +443,6 @@ namespace Enterprise.Tests
             }
         }
 
-        // A tenant cache whose first read fails (here: no database) is read again on the next
-        // call, instead of answering success with empty tables from then on.
-        [Fact]
-        public void FailedCacheLoadIsReadAgainOnTheNextCall()
-        {
-            Tenant tenant = NewTenant();
-            Context context = new Context { tenant = tenant };
-            Assert.False(tenant.segments.Refresh(ierror, context));
-            Assert.False(tenant.segments.Refresh(ierror, context));
-            Assert.False(tenant.autoResponses.Refresh(ierror, context));
-            Assert.False(tenant.autoResponses.Refresh(ierror, context));
-        }
-
         static string nameOuter;
         static string nameInner = "Shared.Inner";
 
@@ -625,6 +561,12 @@ namespace Enterprise.Tests
                 Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceAutoResponsesList, () => tenant.autoResponses.Refresh(ierror, context)),
                 Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceContactsSegmentsGet, () => agent.LoadMembership(ierror, context)),
                 Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceContactsSessionsIsActive, () => agent.LoadSessionInfo(ierror, context)),
+                Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceSegmentsList, () => tenant.segments.Refresh(ierror, context)),
+                Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceFormsList, () => tenant.forms.Refresh(ierror, context)),
+                Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceTopicsList, () => tenant.topics.Refresh(ierror, context)),
+                Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceStockResponsesList, () => tenant.stockResponses.Refresh(ierror, context)),
+                Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceWebsitesGetAll, () => tenant.websites.Refresh(ierror, context)),
+                Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceActionsGetAll, () => tenant.actions.Refresh(ierror, context)),
             };
             foreach (var cache in caches)
             {
@@ -640,6 +582,21 @@ namespace Enterprise.Tests
                 {
                     cache.Item1.beforeInvokeHook = null;
                 }
+            }
+
+            // A stored action whose steps cannot be read is not cached as a valid action.
+            Db.Procedures.iServiceActionsGet.beforeInvokeHook = (connection, result, parameters, e, c) => false;
+            try
+            {
+                tenant.actions.actionIDs = new StringSet();
+                tenant.actions.actionIDs.Add("5");
+                Action action = null;
+                Assert.False(tenant.actions.LookForAction("5", ref action, ierror, context));
+                Assert.Null(tenant.actions.actions.Get("5"));
+            }
+            finally
+            {
+                Db.Procedures.iServiceActionsGet.beforeInvokeHook = null;
             }
         }
 
