@@ -82,6 +82,40 @@ namespace Enterprise.Tests
             Assert.Equal("DENY", headers.Single(h => string.Equals(h.name, "X-Frame-Options", StringComparison.OrdinalIgnoreCase)).value);
         }
 
+        // Job: FormMaker renders admin values. A -Pid the caller may not use (here: no agent) is
+        // not kept for a later value in the same block that has no -Pid.
+        [Fact]
+        public void FormMakerKeepsAPidTheCallerMayNotUseFromLaterValues()
+        {
+            Tenant tenant = NewTenant();
+            tenant.autoResponses._autoResponseIDs = new StringSet();
+            tenant.autoResponses._autoResponseIDs.Add("5");
+            tenant.autoResponses._autoResponses.Add(new AutoResponse { responseID = "5", name = "Refund notice" });
+            string html = null;
+
+            Assert.True(FormMaker.Evaluate("[$value -autoresponse(name) -Pid '5'$|$value -autoresponse(name)$]", true, ref html, new List<Forms.FormsHeader>(), new Block(null), ierror, new Context { tenant = tenant }), report.Display());
+
+            AssertNoErrors();
+            Assert.Equal("[|]", html);
+        }
+
+        // Job: the external forward form shows the calling agent's e-mail login, encoded like
+        // every other value.
+        [Fact]
+        public void ForwardExternalEncodesTheAgentsEmail()
+        {
+            var agent = new SolriVan.Shared.iService.Objects.Contact(null);
+            agent.logins["ann"] = new SolriVan.Shared.iService.Objects.Contact.Login("ann<b>@acme.example", "Email");
+            Block scope = new Block(null);
+            scope.SetLocal("callingAgent", agent);
+            string html = null;
+
+            Assert.True(FormMaker.Evaluate("$value -forwardexternal(agentemail)$", true, ref html, new List<Forms.FormsHeader>(), scope, ierror, new Context { tenant = NewTenant() }), report.Display());
+
+            AssertNoErrors();
+            Assert.Equal("ann&lt;b&gt;@acme.example", html);
+        }
+
         // Job: 001 BatchFormSubmit lists the tenant's forms through the built-in form
         // "webapp-api-admin" with api=formall; its embedded template answers JSON that 001 parses
         // into AdminList (names JSON-escaped, sorted by name, no comma after the last form). The
@@ -149,6 +183,22 @@ namespace Enterprise.Tests
                 foreach (FieldInfo field in StepFields(steps[i]))
                     Assert.True(Same(field.GetValue(steps[i]), field.GetValue(decoded[i])),
                         steps[i].GetType().Name + "." + field.Name + " came back as " + field.GetValue(decoded[i]));
+
+            // Top-level steps may be followed by a top-level $action$ block, which is an action of
+            // its own.
+            parse = new ActionParse();
+            Assert.True(parse.Evaluate(encoded + "$action$\r\n" + encoded + "$endaction$\r\n", ierror, context), report.Display());
+            AssertNoErrors();
+            Assert.Equal(new[] { 80, 80 }, parse.actions.Select(a => a.steps.Count));
+
+            // A value that ends with a line break keeps it, and the field after it is not lost.
+            var trailing = new SolriVan.Shared.iService.Objects.ActionSteps.AdminAutoresponses { mode = "new\r\n", notificationIDField = "7" };
+            encoded.Clear();
+            Assert.True(trailing.Encode(encoded, ierror, context));
+            parse = new ActionParse();
+            Assert.True(parse.Evaluate(encoded.ToString(), ierror, context), report.Display());
+            var back = (SolriVan.Shared.iService.Objects.ActionSteps.AdminAutoresponses)parse.actions.Single().steps.Single();
+            Assert.Equal(new[] { "new\r\n", "7" }, new[] { back.mode, back.notificationIDField });
         }
 
         static IEnumerable<FieldInfo> StepFields(object step)
@@ -161,6 +211,52 @@ namespace Enterprise.Tests
             if (left is List<string>)
                 return ((List<string>)left).SequenceEqual((List<string>)right);
             return Equals(left, right);
+        }
+
+        // Job: the action editor opens a stored action (Action.Wrap), binds each input of a step's
+        // template (ng-model "step.<field>") to a field of the step's wrapper, and saves the step
+        // back through the wrapper's Validate. Configuration Save lost its application on the
+        // way; My Account Subscriptions and Processes bound their input to no field.
+        [Fact]
+        public void ActionEditorKeepsEveryStepField()
+        {
+            foreach (Action.ActionInfo info in Action.actionInfo)
+                foreach (System.Text.RegularExpressions.Match model in System.Text.RegularExpressions.Regex.Matches((string)info.actionType.GetField("ngActionStepPartial").GetValue(null), "ng-model=\"step\\.(\\w+)\""))
+                    Assert.True(info.wrapperType.GetField(model.Groups[1].Value) != null, info.stepParam + " binds step." + model.Groups[1].Value);
+
+            Action action = new Action();
+            action.steps.Add(new SolriVan.Shared.iService.Objects.ActionSteps.ConfigurationSave { itemsField = "$form -id 'items'$", applicationField = "$form -id 'application'$" });
+            Action.ActionsAction edited = null;
+            Assert.True(action.Wrap(ref edited, ierror, new Context()), report.Display());
+            Action.IActionStep saved = null;
+            Assert.True(edited.steps.Single().configurationSave.Validate(null, ref saved, ierror, new Context()), report.Display());
+
+            AssertNoErrors();
+            Assert.Equal("$form -id 'application'$", ((SolriVan.Shared.iService.Objects.ActionSteps.ConfigurationSave)saved).applicationField);
+        }
+
+        // Job: the Mass Mailing Send step with a mailing ID the tenant does not have (or none)
+        // answers the user with the ID, not with an internal error.
+        [Fact]
+        public void MailingSendNamesAnUnknownMailing()
+        {
+            Tenant tenant = NewTenant();
+            // Cached data loads at most once; this marks the tenant's (empty) mailings as loaded.
+            tenant.massMailing.CheckRefresh(null, false, new UserErrorImpl(Report.CreateReport(new Context())), new Context());
+            AccessRights.Right.List rights = new AccessRights.Right.List();
+            rights.Add(tenant.accessRights.rightTabMailingsMailingsSend.right = new AccessRights.Right { rightID = "1" });
+            StringTable<string> inputs = new StringTable<string>();
+            inputs["details"] = "{\"mailingID\":\"99\"}";
+            Block scope = new Block(null);
+            scope.SetLocal("inputs", inputs);
+            scope.SetLocal("accessRights", rights);
+            SolriVan.Shared.iService.Objects.ActionSteps.Mailingsend step = new SolriVan.Shared.iService.Objects.ActionSteps.Mailingsend { mode = "check", detailsField = "$form -id 'details'$" };
+            // A connection to no server; nothing here may query it.
+            Context context = new Context { tenant = tenant, connection = (SolriVan.Shared.Database.Connection)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(SolriVan.Shared.Database.Connection)) };
+
+            Assert.True(step.Execute(scope, null, ierror, context), report.Display());
+            Assert.Equal("Invalid mass mailing mailing ID specified: 99", ierror.userErrorMessage);
+            Assert.False(report.HasError(), report.Display());
         }
 
         // Job: a raw multipart mail (alternative text + html in quoted-printable, a base64
@@ -240,6 +336,35 @@ namespace Enterprise.Tests
             Assert.True(EmailAddresses.ParseAddresses("ann@@example.com", new List<EmailAddress>(), ierror, context));
             Assert.NotNull(ierror.userErrorMessage);
             Assert.False(report.HasError());
+            ierror.ClearUserError();
+
+            // Encoded words may spell their marker in lower case, and an 8bit attachment keeps
+            // the bytes beyond ASCII.
+            string raw8 = string.Join("\r\n", new[] {
+                "From: =?utf-8?q?Z=C3=B6e_Ng?= <zoe@example.com>",
+                "Subject: =?utf-8?b?" + Convert.ToBase64String(Encoding.UTF8.GetBytes("Grüße")) + "?=",
+                "Content-Type: multipart/mixed; boundary=\"b\"",
+                "",
+                "--b",
+                "Content-Type: text/plain; charset=utf-8",
+                "",
+                "hi",
+                "--b",
+                "Content-Type: text/plain; charset=utf-8; name=\"n.txt\"",
+                "Content-Disposition: attachment; filename=\"n.txt\"",
+                "Content-Transfer-Encoding: 8bit",
+                "",
+                "Straße €",
+                "--b--",
+                "" });
+            Message mail = null;
+            Assert.True(MessageParse.ProcessMessage_(raw8, new StringSet(), ref mail, ierror, context), report.Display());
+            AssertNoErrors();
+            Assert.Equal("Zöe Ng", mail.from.DisplayName);
+            Assert.Equal("Grüße", mail.subject);
+            data = null;
+            Assert.True(mail.attachments.Single().fragment.GetBinaryData(raw8, ref data, ierror, context));
+            Assert.Equal(Encoding.UTF8.GetBytes("Straße €\r\n"), data);
         }
 
         // Job: the database build holds the CREATE text of every master and tenant procedure,
@@ -381,7 +506,7 @@ namespace Enterprise.Tests
         }
 
         // A bad integer in a step's JSON details is the user's error, as the framework's
-        // deserializer reports it; a good one is read.
+        // deserializer reports it; a good one is read; details that are no JSON at all fail.
         [Fact]
         public void BadIntegerInJsonDetailsIsAUserError()
         {
@@ -395,6 +520,9 @@ namespace Enterprise.Tests
             Assert.True(Forms.FormInputFinalizeObj("$form -id 'details'$", inputs, null, ref details, ierror, new Context()));
             Assert.Equal(995, details.inPort);
             AssertNoErrors();
+            inputs["details"] = "{\"inServer\":\"pop.example\",";
+            Assert.False(Forms.FormInputFinalizeObj("$form -id 'details'$", inputs, null, ref details, ierror, new Context()));
+            Assert.True(report.HasError());
         }
 
         // IDs and type words compare as Compare.Comp does, ignoring case: the best address of a
@@ -408,6 +536,95 @@ namespace Enterprise.Tests
             Assert.Equal("ann@example.com", logins.BestEmail());
             logins.Remove("ann@example.com");
             Assert.Equal("old@example.com", logins.BestEmail());
+        }
+
+        // A tenant cache whose first load fails (the procedure gives no result) is loaded again on
+        // the next call, not kept as loaded and empty, which would turn every valid ID away until
+        // the tenant is rebuilt.
+        [Fact]
+        public void TenantCachesLoadAgainAfterAFailedFirstLoad()
+        {
+            Tenant tenant = NewTenant();
+            Context context = new Context { tenant = tenant };
+            SolriVan.Shared.iService.Objects.Contact agent = new SolriVan.Shared.iService.Objects.Contact(tenant.contacts);
+            agent.contactID = "5";
+            agent.agentInfo = new SolriVan.Shared.iService.Objects.Contact.AgentInfo();
+            int count = 0;
+            var caches = new Tuple<ProcedureBase, Func<bool>>[]
+            {
+                Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceDepartmentsGetAll, () => tenant.departments.Refresh(ierror, context)),
+                Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceContactTypesList, () => ContactTypes.ValidateContactTypeID("5", false, ierror, context)),
+                Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceContactTypesMemberCount, () => tenant.contactTypes.TypeCount("5", ref count, ierror, context)),
+                Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceFiltersList, () => tenant.filters.Refresh(ierror, context)),
+                Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceAdditionalDetailsList, () => tenant.lists.Refresh(ierror, context)),
+                Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceMailboxesList, () => tenant.mailboxes.Refresh(ierror, context)),
+                Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceAutoResponsesList, () => tenant.autoResponses.Refresh(ierror, context)),
+                Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceContactsSegmentsGet, () => agent.LoadMembership(ierror, context)),
+                Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceContactsSessionsIsActive, () => agent.LoadSessionInfo(ierror, context)),
+                Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceSegmentsList, () => tenant.segments.Refresh(ierror, context)),
+                Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceFormsList, () => tenant.forms.Refresh(ierror, context)),
+                Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceTopicsList, () => tenant.topics.Refresh(ierror, context)),
+                Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceStockResponsesList, () => tenant.stockResponses.Refresh(ierror, context)),
+                Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceWebsitesGetAll, () => tenant.websites.Refresh(ierror, context)),
+                Tuple.Create<ProcedureBase, Func<bool>>(Db.Procedures.iServiceActionsGetAll, () => tenant.actions.Refresh(ierror, context)),
+            };
+            foreach (var cache in caches)
+            {
+                int calls = 0;
+                cache.Item1.beforeInvokeHook = (connection, result, parameters, e, c) => { calls++; return false; };
+                try
+                {
+                    Assert.False(cache.Item2(), cache.Item1.name);
+                    Assert.False(cache.Item2(), cache.Item1.name);
+                    Assert.Equal(2, calls);
+                }
+                finally
+                {
+                    cache.Item1.beforeInvokeHook = null;
+                }
+            }
+
+            // A stored action whose steps cannot be read is not cached as a valid action.
+            Db.Procedures.iServiceActionsGet.beforeInvokeHook = (connection, result, parameters, e, c) => false;
+            try
+            {
+                tenant.actions.actionIDs = new StringSet();
+                tenant.actions.actionIDs.Add("5");
+                Action action = null;
+                Assert.False(tenant.actions.LookForAction("5", ref action, ierror, context));
+                Assert.Null(tenant.actions.actions.Get("5"));
+            }
+            finally
+            {
+                Db.Procedures.iServiceActionsGet.beforeInvokeHook = null;
+            }
+        }
+
+        // Job: before a filter joins a group, the group's tree is searched for it
+        // (Filter.Contains). Two groups that hold each other end the search instead of recursing
+        // until the process dies, and a filter deeper in such a tree is still found.
+        [Fact]
+        public void FilterGroupSearchEndsOnGroupsThatHoldEachOther()
+        {
+            Tenant tenant = NewTenant();
+            Filter first = new Filter { filterID = "1", isGroup = true };
+            Filter second = new Filter { filterID = "2", isGroup = true };
+            Filter leaf = new Filter { filterID = "3" };
+            first.childIDs.Add("2");
+            second.childIDs.Add("1");
+            tenant.filters._filters.Add(first);
+            tenant.filters._filters.Add(second);
+            tenant.filters._filters.Add(leaf);
+            Context context = new Context { tenant = tenant };
+
+            bool hasChild = false;
+            Assert.True(first.Contains(leaf, ref hasChild, ierror, context), report.Display());
+            Assert.False(hasChild);
+
+            second.childIDs.Add("3");
+            Assert.True(first.Contains(leaf, ref hasChild, ierror, context), report.Display());
+            Assert.True(hasChild);
+            AssertNoErrors();
         }
     }
 }

@@ -274,6 +274,59 @@ namespace Enterprise.Tests
             Assert.Equal("é", next.pageStateEncoded["a"]);
             Assert.Equal("x,y:z", next.pageStateEncoded["b"]);
             Assert.Null(next.pageStateEncoded["junk"]);
+
+            // clearing by prefix drops every key that starts with it and keeps the others
+            page.pageState["bb"] = 4;
+            page.ClearPageState("b");
+            Assert.Equal(new[] { "a", "c" }, page.PageStateKeys.Cast<string>().OrderBy(k => k).ToArray());
+        }
+
+        [Fact]
+        public void ListboxTakesThePostedSelectionAndAPostThatSelectsNothing()
+        {
+            var page = NewPage();
+            var owner = new Table<SegmentsList>("O", page, new Segments(), null, new string[0], 0, null);
+            owner.Page_Load();
+            var listbox = new Listbox<SegmentsList>("L", owner, 4, "values", "segmentID", "name");
+            listbox.SetData(new[] { Seg("1", "Sales"), Seg("2", "Support"), Seg("3", "West") });
+            listbox.Select("1", "3");
+            Assert.Contains("<option selected=\"selected\" value=\"3\">West</option>", listbox.Html());
+
+            // the next post is read by a listbox made again under the same ID, as on a postback
+            var form = page.Request.Form;
+            form.GetType().GetMethod("Unprotect", BindingFlags.Instance | BindingFlags.NonPublic)?.Invoke(form, null);
+            foreach (var field in Regex.Matches(listbox.Html(), "<input type=\"hidden\" name=\"([^\"]*)\" value=\"([^\"]*)\"").Cast<Match>())
+                form.Set(field.Groups[1].Value, field.Groups[2].Value);
+            form.Set("L", "2");
+            Assert.Equal(new[] { "2" }, new Listbox<SegmentsList>("L", owner, 4, "values", "segmentID", "name").Selected());
+            // a browser posts no field for a box with nothing selected
+            form.Remove("L");
+            Assert.Empty(new Listbox<SegmentsList>("L", owner, 4, "values", "segmentID", "name").Selected());
+        }
+
+        [Fact]
+        public void LoginBoxDoesNotWriteATypedPasswordBackIntoThePage()
+        {
+            var page = NewPage("LoginName", "", "LoginPassword", "s3cret");
+            page.proxy.Url = "http://127.0.0.1:9/none";
+            page.loggedIn = new LoginLoggedInResult { contactName = "", chats = new InteractionList[0] };
+            page.navTop.ShowTabs(page);
+            var login = new Login("Login", page);
+            login.Page_Load();
+
+            Post(page, "Login", "LoginOpen");
+            Post(page, "Login", "Login");
+            login.Show(true, new PlaceHolder().Controls);
+            login.Page_LoadComplete();
+            login.Page_Render();
+            var holder = new PlaceHolder();
+            login.InstantiateIn(holder);
+            string html = ((System.Web.UI.LiteralControl)holder.Controls[0]).Text;
+
+            // the name was missing, so the box is shown again, empty, and view state keeps no password
+            Assert.Contains("<input id=\"LoginPassword\" name=\"LoginPassword\" type=\"password\" value=\"\"", html);
+            Assert.DoesNotContain("s3cret", html);
+            Assert.Equal("", page.ViewState["LoginPassword"]);
         }
     }
 }
