@@ -102,7 +102,7 @@ namespace Sample.BatchFormSubmit
         {
             // Records whether anything was passed at all. Flags are stripped before the positional
             // count is checked, so "-nogui" alone still counts as having arguments.
-            bool gotHasAFlagArg = args.Length > 0;
+            bool hasAnyArgs = args.Length > 0;
             List<string> newArgsList = new List<string>();
             for (int w = 0, lim = args.Length; w < lim; w++)
             {
@@ -147,7 +147,7 @@ namespace Sample.BatchFormSubmit
             // With no arguments at all the program returns true and opens the window with empty
             // fields. Any argument (even a lone flag) that does not leave exactly four positional
             // values fails and shows usage.
-            return gotHasAFlagArg ? false : true;
+            return hasAnyArgs ? false : true;
         }
         
         public class NoGUI : Worker.UI, Sample.GUI.ILabel, Sample.GUI.IProgressBar, Sample.GUI.IStatusLabel
