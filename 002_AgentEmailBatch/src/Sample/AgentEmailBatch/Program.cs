@@ -78,18 +78,18 @@ namespace Sample.AgentEmailBatch
 			Interaction interaction = new Interaction( inputFile );
 			Contact contact = new Contact( inputFile );
 
-			int coutSuccess = 0;
+			int countSuccess = 0;
 			// Any count reported by OpenFile is discarded; the total covers only rows processed in
 			// the loop below.
 			contactsCreated = 0;
-			int coutErrors = 0;
+			int countErrors = 0;
 
 			for ( InputFile.Line currLine = inputFile.NextLine(); currLine != null; currLine = inputFile.NextLine() )
 			{
 				if ( currLine.error != null )
 				{
 					Sample.Program.LogContactError( inputFileName, currLine.error );
-					coutErrors++;
+					countErrors++;
 				}
 				else
 				{
@@ -115,7 +115,7 @@ namespace Sample.AgentEmailBatch
 							}
 
 							Sample.Program.LogContactError( inputFileName, returnError );
-							coutErrors++;
+							countErrors++;
 
 							// Skips the success count; the row is counted once, as an error.
 							continue;
@@ -126,7 +126,7 @@ namespace Sample.AgentEmailBatch
 						if ( !contact.FindContact( webServices, ref returnError ) )
 						{
 							Sample.Program.LogContactError( inputFileName, returnError );
-							coutErrors++;
+							countErrors++;
 							continue;
 						}
 
@@ -136,7 +136,7 @@ namespace Sample.AgentEmailBatch
 						if ( !contact.UpdateContact( webServices, ref returnError ) )
 						{
 							Sample.Program.LogContactError( inputFileName, returnError );
-							coutErrors++;
+							countErrors++;
 							continue;
 						}
 
@@ -148,12 +148,12 @@ namespace Sample.AgentEmailBatch
 							( doNotePrivate && !interaction.CreateNote( webServices, false, ref returnError) ) )
 						{
 							Sample.Program.LogEmailError( inputFileName, returnError );
-							coutErrors++;
+							countErrors++;
 							continue;
 						}
 					}
 
-					coutSuccess++;
+					countSuccess++;
 				}
 			}
 
@@ -166,7 +166,7 @@ namespace Sample.AgentEmailBatch
 			// Clock.TickCount is in milliseconds, e.g. 90500 gives 00:01:30.5000000.
 			TimeSpan ts = new TimeSpan( 0, 0, 0, 0, endTime - startTime );
 
-			string resultMessage = string.Format( "Finished processing: {0} success, {1} failed{2}.  Total running time: {3}", coutSuccess, coutErrors, ( formSubmitter == null ) ? string.Format( ", {0} contacts created", contactsCreated ) : "", ts.ToString() );
+			string resultMessage = string.Format( "Finished processing: {0} success, {1} failed{2}.  Total running time: {3}", countSuccess, countErrors, ( formSubmitter == null ) ? string.Format( ", {0} contacts created", contactsCreated ) : "", ts.ToString() );
 			Console.WriteLine( resultMessage );
 
 			Sample.Program.ResultFileLog( inputFileName, resultMessage );
