@@ -77,11 +77,11 @@ namespace Sample {
                 to_process.RemoveAt(to_process.Count - 1);
                 // A filter can set this to false to skip a node and its whole subtree without
                 // stopping the walk.
-                var sure = true;
-                if(filter != null && !filter(top, ref sure)) {
+                var include = true;
+                if(filter != null && !filter(top, ref include)) {
                     return false;
                 }
-                if(sure) {
+                if(include) {
                     result.Add(top);
                     // getChildren must set a non-null array when it returns true, because a null
                     // here throws on Sort or Length.
