@@ -1087,7 +1087,7 @@ namespace SolriVan.iService.UpdateApp {
                 updateActions = new Hashtable<int, UpdateItem>();
                 int updateCurrentIndex = 0;
                 bool haveUpdates = false;
-                if (!DoUpdatesTenant(this.importTenant, UpdateAction.Test, ref updateCurrentIndex, this.listBoxTenantsImportUpdates, ref haveUpdates, ierror, context))
+                if (!DoUpdatesTenant(this.importTenant, UpdateAction.Detect, ref updateCurrentIndex, this.listBoxTenantsImportUpdates, ref haveUpdates, ierror, context))
                     return false;
 
                 // With no pending updates, the update step is skipped and the conflict step is
@@ -2076,10 +2076,10 @@ namespace SolriVan.iService.UpdateApp {
 
         #region UpdateItems
         /// <summary>
-        /// Test lists pending steps and records each row under its sequence number, and NoDetect
+        /// Detect lists pending steps and records each row under its sequence number, and NoDetect
         /// adds rows the same way. Do executes steps and highlights the rows recorded earlier.
         /// </summary>
-        public enum UpdateAction { Test, NoDetect, Do, Detect = Test, Update = Test, Upgrade = Test, DoUpdates = Test, DetectAndDo = Test, DetectAndFail = Test };
+        public enum UpdateAction { Detect, NoDetect, Do };
 
         // Master
         public static bool DoUpdates(Sample.GUI.IListBox listBox, SolriVan.Shared.iService.Objects.Master master, UpdateAction action, ref bool haveUpdates, IError ierror, Context caller) {
@@ -2087,7 +2087,7 @@ namespace SolriVan.iService.UpdateApp {
 
             try {
                 // Delete all items displayed in list box.
-                if (action == UpdateAction.Test) {
+                if (action == UpdateAction.Detect) {
                     listBox.ItemsClear();
                     updateActions = new Hashtable<int, UpdateItem>();
                 }
@@ -2106,7 +2106,7 @@ namespace SolriVan.iService.UpdateApp {
                     return false;
 
                 // Tenants are walked in name order in every pass, and the Do pass relies on the
-                // Test pass having used the same order because items are matched by position. A
+                // Detect pass having used the same order because items are matched by position. A
                 // tenant created, deleted or renamed between detection and performing shifts every
                 // later sequence number.
                 foreach (SolriVan.Shared.iService.Objects.Tenant tenant in master.tenantsByID.ItemsSortedByName()) {
@@ -2137,7 +2137,7 @@ namespace SolriVan.iService.UpdateApp {
         public static UpdateItem AddUpdateItem(int indent, string text, Color color, UpdateAction action, ref int updateCurrentIndex, Sample.GUI.IListBox listBox) {
             UpdateItem item = null;
 
-            if (action == UpdateAction.Test || action == UpdateAction.NoDetect) {
+            if (action == UpdateAction.Detect || action == UpdateAction.NoDetect) {
                 item = new UpdateItem(listBox.ItemsCount(), indent, updateCurrentIndex, text, color);
                 listBox.ItemsAdd(item);
                 Form1.updateActions[updateCurrentIndex] = item;
@@ -2147,7 +2147,7 @@ namespace SolriVan.iService.UpdateApp {
             }
             else {
                 // The Do pass does not create items. It looks each one up by sequence number in
-                // the table built by the last Test or NoDetect pass, so it must add items in the
+                // the table built by the last Detect or NoDetect pass, so it must add items in the
                 // same order and number as that pass, or the highlight lands on the wrong row. A
                 // null entry, such as one cleared by RemoveUpdateItem, leaves that step with no
                 // row highlighted.
@@ -2179,7 +2179,7 @@ namespace SolriVan.iService.UpdateApp {
             }
 
             // The counter advances on every call, even when no item was found, so later steps keep
-            // the same sequence numbers in the Test and Do passes.
+            // the same sequence numbers in the Detect and Do passes.
             ++updateCurrentIndex;
             return item;
         }
@@ -2267,7 +2267,7 @@ namespace SolriVan.iService.UpdateApp {
             try {
                 // Test for updates...
                 bool haveUpdates = false;
-                if (!DoUpdates(this.listBoxUpdateItems, this.master, UpdateAction.Test, ref haveUpdates, ierror, context))
+                if (!DoUpdates(this.listBoxUpdateItems, this.master, UpdateAction.Detect, ref haveUpdates, ierror, context))
                     return false;
 
                 this.doneUpdate = !haveUpdates;

@@ -129,7 +129,7 @@ namespace SolriVan.iService.UpdateApp
                 bool needsUpdate = false;
                 // The first pass only tests for pending updates and sets needsUpdate; the second
                 // pass applies them only when the test found work and itself succeeded.
-                if (!Form1.DoUpdates(list, master, Form1.UpdateAction.Test, ref needsUpdate, ierror, context))
+                if (!Form1.DoUpdates(list, master, Form1.UpdateAction.Detect, ref needsUpdate, ierror, context))
                     return false;
                 if (needsUpdate)
                     if (!Form1.DoUpdates(list, master, Form1.UpdateAction.Do, ref needsUpdate, ierror, context))

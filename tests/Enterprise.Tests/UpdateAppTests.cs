@@ -85,7 +85,7 @@ namespace Enterprise.Tests
             bool haveUpdates = false;
 
             foreach (DoUpdatesFunc doUpdates in tenantVersions)
-                Assert.True(doUpdates(ref version, UpdateAction.Test, ref index, ref haveUpdates, list, ierror, context), report.Display());
+                Assert.True(doUpdates(ref version, UpdateAction.Detect, ref index, ref haveUpdates, list, ierror, context), report.Display());
 
             Assert.False(report.HasError(), report.Display());
             Assert.True(haveUpdates);
@@ -120,7 +120,7 @@ namespace Enterprise.Tests
             bool haveUpdates = false;
 
             foreach (DoUpdatesFunc doUpdates in tenantVersions)
-                Assert.True(doUpdates(ref version, UpdateAction.Test, ref index, ref haveUpdates, list, ierror, context));
+                Assert.True(doUpdates(ref version, UpdateAction.Detect, ref index, ref haveUpdates, list, ierror, context));
 
             Assert.Empty(list.items);
             Assert.Equal(0, index);
@@ -135,8 +135,8 @@ namespace Enterprise.Tests
             NewUpdateTable();
             var list = new RecordingListBox();
             int index = 0;
-            UpdateItem a = Form1.AddUpdateItem(1, "step a", Color.Red, UpdateAction.Test, ref index, list);
-            UpdateItem b = Form1.AddUpdateItem(1, "step b", Color.Red, UpdateAction.Test, ref index, list);
+            UpdateItem a = Form1.AddUpdateItem(1, "step a", Color.Red, UpdateAction.Detect, ref index, list);
+            UpdateItem b = Form1.AddUpdateItem(1, "step b", Color.Red, UpdateAction.Detect, ref index, list);
             UpdateItem c = Form1.AddUpdateItem(1, "step c", Color.Red, UpdateAction.NoDetect, ref index, list);
             Form1.RemoveUpdateItem(b, list); // detected as done
             Assert.Equal(3, index);
@@ -177,16 +177,6 @@ namespace Enterprise.Tests
             Assert.True(haveUpdates);
             Assert.Equal(25, current);
             Assert.Equal(2, index);
-        }
-
-        // Rule: the update files name the detect pass in six other ways; all are the one action.
-        [Fact]
-        public void AllNamesOfTheDetectPassAreOneAction()
-        {
-            foreach (UpdateAction name in new[] { UpdateAction.Detect, UpdateAction.Update, UpdateAction.Upgrade, UpdateAction.DoUpdates, UpdateAction.DetectAndDo, UpdateAction.DetectAndFail })
-                Assert.Equal(UpdateAction.Test, name);
-            Assert.NotEqual(UpdateAction.Test, UpdateAction.NoDetect);
-            Assert.NotEqual(UpdateAction.Test, UpdateAction.Do);
         }
 
         static string Escape(string className, string method, string value)

@@ -1148,7 +1148,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
                 if (version > 25)
                     return true;
 
-                if (version < 25 && action == Form1.UpdateAction.Update)
+                if (version < 25 && action == Form1.UpdateAction.Detect)
                     action = Form1.UpdateAction.NoDetect;
 
                 if (!ReportsProcedures(action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context))

@@ -845,7 +845,7 @@ namespace SolriVan.iService.UpdateApp.Tenant
             try
             {
                 if (version > 27) return true;
-                if (version < 27 && action == Form1.UpdateAction.Upgrade) action = Form1.UpdateAction.NoDetect;
+                if (version < 27 && action == Form1.UpdateAction.Detect) action = Form1.UpdateAction.NoDetect;
                 if (!Chat(action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context)) return false;
                 if (!FormsEngine(action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context)) return false;
                 if (!CascadingDelete(action, ref updateCurrentIndex, ref haveUpdates, listBox, ierror, context)) return false;

@@ -349,11 +349,11 @@ namespace SolriVan.iService.UpdateApp.Tenant {
 				// Versions above 28 have already been through this upgrade, so the whole step is
 				// skipped and the version is left as it is.
 				if (version > 28) { return true; }
-				// An older tenant passes through every earlier version's steps first. Here an
-				// actual DoUpdates run is switched to NoDetect, so these steps are applied without
-				// first being detected against the current schema. A detect-only run, or a run
+				// An older tenant passes through every earlier version's steps first. Here a
+				// Detect run is switched to NoDetect, so these steps count as pending without
+				// first being detected against the current schema. A Do run, or a run
 				// that starts at exactly 28, keeps its action unchanged.
-				if (version < 28 && action == Form1.UpdateAction.DoUpdates) { action = Form1.UpdateAction.NoDetect; }
+				if (version < 28 && action == Form1.UpdateAction.Detect) { action = Form1.UpdateAction.NoDetect; }
 
 				// The order of these calls is kept as written. Each call moves updateCurrentIndex
 				// along and may set haveUpdates. The first step that returns false stops the

@@ -1181,7 +1181,7 @@ UPDATE ContactPropertyDefinitions SET valueSpecialType = 'number' WHERE valueSpe
         // When the database is older than 29, the earlier steps have just changed the schema in
         // this same run, so detection against the current schema is switched off. Every item below
         // is then applied with NoDetect instead of being skipped on a guess.
-        if(version < 29 && action == Form1.UpdateAction.DetectAndDo)
+        if(version < 29 && action == Form1.UpdateAction.Detect)
           action = Form1.UpdateAction.NoDetect;
 
         // The steps run in a fixed order, and each one stops the chain on failure. The version is

@@ -1189,9 +1189,9 @@ namespace SolriVan.iService.UpdateApp.Tenant
                     return true;
 
                 // A database below 30 is expected to lack these changes. Finding them missing is
-                // then normal, so detect-and-fail is relaxed to no-detect. A database at exactly
-                // 30 keeps detect-and-fail, so any missing change there is reported.
-                if (version < 30 && Form1.UpdateAction.DetectAndFail == action)
+                // then normal, so Detect is relaxed to NoDetect. A database at exactly
+                // 30 keeps Detect, so any missing change there is reported.
+                if (version < 30 && Form1.UpdateAction.Detect == action)
                     action = Form1.UpdateAction.NoDetect;
 
                 // The order of the steps matters. MailboxEWS commits and reopens the caller's
