@@ -389,8 +389,8 @@ namespace SolriVan.MailPopper.Service
                 return false;
             foreach (var database in settings.databases)
             {
-                SolriVan.Shared.iService.Objects.Master clientPlatform = new SolriVan.Shared.iService.Objects.Master(database.serverName, database.databaseName, database.userName, database.password);
-                masterDatabases.Add(new Master(clientPlatform));
+                SolriVan.Shared.iService.Objects.Master master = new SolriVan.Shared.iService.Objects.Master(database.serverName, database.databaseName, database.userName, database.password);
+                masterDatabases.Add(new Master(master));
             }
             return true;
         }
