@@ -699,12 +699,12 @@ namespace SolriVan.iService.UpdateApp {
         /// returns null and leaves the error in ierror.
         /// </summary>
         public static SolriVan.Shared.iService.Objects.Master GetMasterDatabase(string serverName, string databaseName, string userName, string password, IError ierror, Context context) {
-            SolriVan.Shared.iService.Objects.Master connection = new SolriVan.Shared.iService.Objects.Master(serverName, databaseName, userName, password);
+            SolriVan.Shared.iService.Objects.Master master = new SolriVan.Shared.iService.Objects.Master(serverName, databaseName, userName, password);
             Connection testConnection = null;
-            if (!connection.GetConnection(ref testConnection, ierror, context))
+            if (!master.GetConnection(ref testConnection, ierror, context))
                 return null;
             using (testConnection)
-                return connection;
+                return master;
         }
 
         #endregion
