@@ -860,7 +860,7 @@ namespace SolriVan.iService.UpdateApp {
                     this.messagesCheckboxes.Add(check);
 
                     System.Windows.Forms.Label label = new System.Windows.Forms.Label();
-                    label.Anchor = ((AnchorStyles) ((AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right)));
+                    label.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
                     label.AutoEllipsis = true;
                     label.Location = new System.Drawing.Point(226, y + 4);
                     label.Name = "labelMessagesNamePlaceholder";

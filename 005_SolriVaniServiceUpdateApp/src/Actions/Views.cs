@@ -46,7 +46,7 @@ namespace SolriVan.iService.UpdateApp.Actions
                 for (int iView = 0, nViews = Pointer.KeepNotNull(createViews).Length; iView < nViews; iView++)
                 {
                     View view = createViews[iView];
-                    item.Progress(listBox, string.Format("{0} of {1}: {2}", iView + 1, nViews, ((SolriVan.Shared.Database.View)view).name));
+                    item.Progress(listBox, string.Format("{0} of {1}: {2}", iView + 1, nViews, view.name));
                     if (!view.CreateView(ierror, context))
                     {
                         return false;
@@ -69,7 +69,7 @@ namespace SolriVan.iService.UpdateApp.Actions
                 foreach (SolriVan.Shared.Database.Build.Views.View view in Pointer.KeepNotNull(createViews))
                 {
                     bool isExists;
-                    if (!SolriVan.Shared.Database.Build.Views.Exists(((SolriVan.Shared.Database.View)view).name, out isExists, ierror, context))
+                    if (!SolriVan.Shared.Database.Build.Views.Exists(view.name, out isExists, ierror, context))
                     {
                         return false;
                     }
@@ -79,7 +79,7 @@ namespace SolriVan.iService.UpdateApp.Actions
                         return true;
                     }
                     string commands;
-                    if (!SolriVan.Shared.Database.Build.Views.GetText(((SolriVan.Shared.Database.View)view).name, out commands, ierror, context))
+                    if (!SolriVan.Shared.Database.Build.Views.GetText(view.name, out commands, ierror, context))
                     {
                         return false;
                     }
