@@ -422,7 +422,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
           // the loaded mailings is treated as an internal error, not a user error.
           foreach (string mailingID in effect.mailingIDs)
           {
-            MassMailingMailing mailing = (MassMailingMailing)(context.tenant.massMailing.mailingsByID.Get(mailingID));
+            MassMailingMailing mailing = context.tenant.massMailing.mailingsByID.Get(mailingID);
             if (mailing == null)
               return ierror.InternalError(context, "Invalid mailing ID read from database: {0}", mailingID);
 

@@ -353,7 +353,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         {
           Sample.StringSet referencedSkillSetIDs = new Sample.StringSet();
           if (!context.tenant.topics.ThatReferenceSkill(skillID, referencedSkillSetIDs, ierror, context)) { return false; }
-          foreach (string referencedSkillSetID in ((Sample.Set<string>)referencedSkillSetIDs).Values)
+          foreach (string referencedSkillSetID in referencedSkillSetIDs.Values)
           {
             Topic skillSet = null;
             if (!context.tenant.topics.LoadTopic(referencedSkillSetID, ref skillSet, ierror, context)) { return false; }
@@ -383,7 +383,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         {
           Sample.StringSet referencedDepartmentIDs = new Sample.StringSet();
           if (!context.tenant.departments.ThatReferenceSkill(skillID, referencedDepartmentIDs, ierror, context)) { return false; }
-          foreach (string referencedDepartmentID in ((Sample.Set<string>)referencedDepartmentIDs).Values)
+          foreach (string referencedDepartmentID in referencedDepartmentIDs.Values)
           {
             Department department = null;
             if (!context.tenant.departments.LoadDepartment(referencedDepartmentID, ref department, ierror, context)) { return false; }

@@ -418,7 +418,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
 												// type holds. Rights being removed are not checked.
 												// The first missing right found ends the whole
 												// change before anything is committed.
-												foreach (string rightID in ((Set<string>)rightsHelper.addItemIDs).Values)
+												foreach (string rightID in rightsHelper.addItemIDs.Values)
 												{
 													if (!agentType.rightIDs.Has(rightID))
 													{
@@ -480,7 +480,7 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
 															// The message names only the first removed ID. This
 															// is enough because reaching this point means every
 															// remaining agent right is in the removal set.
-															result = ierror.UserError(context, string.Format("Cannot remove all agent-defining access rights '{0}' because there are contacts using this contact type.", context.tenant.accessRights.rightsByID.Get(((Set<string>)rightsHelper.removeItemIDs).Items[0]).name), new object[0]);
+															result = ierror.UserError(context, string.Format("Cannot remove all agent-defining access rights '{0}' because there are contacts using this contact type.", context.tenant.accessRights.rightsByID.Get(rightsHelper.removeItemIDs.Items[0]).name), new object[0]);
 															return result;
 														}
 													}

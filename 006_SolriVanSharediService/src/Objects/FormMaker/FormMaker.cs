@@ -1772,7 +1772,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
                     if (!connection.CheckRefresh(ierror, context, tenant.interactionPropertyDefinitions))
                         return false;
 
-                    InteractionPropertyDefinition definition = (InteractionPropertyDefinition)tenant.interactionPropertyDefinitions.definitionsByID.Get(interactionPropertyID);
+                    InteractionPropertyDefinition definition = tenant.interactionPropertyDefinitions.definitionsByID.Get(interactionPropertyID);
                     if (definition == null)
                         return SetupError(context, "$input -interactionProperty{0}$ specifies invalid interaction property ID", interactionPropertyID);
 
@@ -2127,13 +2127,13 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
         {
             if (match.Groups["details"].Value.Length > 0)
             {
-                List<string> errorDetails = (List<string>)rootBlock.MakeValue<List<string>>("errorDetails");
+                List<string> errorDetails = rootBlock.MakeValue<List<string>>("errorDetails");
                 valuerMatch = match;
                 return EncodeJson(errorDetails);
             }
             else
             {
-                List<string> errors = (List<string>)rootBlock.MakeValue<List<string>>("errors");
+                List<string> errors = rootBlock.MakeValue<List<string>>("errors");
                 valuerMatch = match;
                 return EncodePlain(errors);
             }
