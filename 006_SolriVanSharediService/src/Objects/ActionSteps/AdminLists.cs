@@ -34,9 +34,9 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
 
         return true;
       }
-      catch (Exception generatedExceptionName)
+      catch (Exception exception)
       {
-        return ierror.ExceptionError(context, generatedExceptionName);
+        return ierror.ExceptionError(context, exception);
       }
     }
 
@@ -79,9 +79,9 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
 
         return true;
       }
-      catch (Exception generatedExceptionName)
+      catch (Exception exception)
       {
-        return ierror.ExceptionError(context, generatedExceptionName);
+        return ierror.ExceptionError(context, exception);
       }
     }
 
@@ -103,9 +103,9 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         }
         return true;
       }
-      catch (Exception generatedExceptionName)
+      catch (Exception exception)
       {
-        return ierror.ExceptionError(context, generatedExceptionName);
+        return ierror.ExceptionError(context, exception);
       }
     }
 
@@ -170,9 +170,9 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
 
         return ierror.UserError(context, "Invalid mode for list admin.");
       }
-      catch (Exception generatedExceptionName)
+      catch (Exception exception)
       {
-        return ierror.ExceptionError(context, generatedExceptionName);
+        return ierror.ExceptionError(context, exception);
       }
     }
 
@@ -230,9 +230,9 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         // and standard-list rules are checked a second time against the freshly created list.
         return ListsModify(block, detailType.listID, details, ierror, context);
       }
-      catch (Exception generatedExceptionName)
+      catch (Exception exception)
       {
-        return ierror.ExceptionError(context, generatedExceptionName);
+        return ierror.ExceptionError(context, exception);
       }
     }
 
@@ -343,9 +343,9 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
 
         return true;
       }
-      catch (Exception generatedExceptionName)
+      catch (Exception exception)
       {
-        return ierror.ExceptionError(context, generatedExceptionName);
+        return ierror.ExceptionError(context, exception);
       }
     }
 
@@ -394,9 +394,9 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
 
         return true;
       }
-      catch (Exception generatedExceptionName)
+      catch (Exception exception)
       {
-        return ierror.ExceptionError(context, generatedExceptionName);
+        return ierror.ExceptionError(context, exception);
       }
     }
 
@@ -450,9 +450,9 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
 
           return true;
         }
-        catch (Exception generatedExceptionName)
+        catch (Exception exception)
         {
-          return ierror.ExceptionError(context, generatedExceptionName);
+          return ierror.ExceptionError(context, exception);
         }
       }
 
