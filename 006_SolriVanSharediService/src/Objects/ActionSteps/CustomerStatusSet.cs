@@ -116,19 +116,19 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
       var context = new Context(caller, ref nameDecode);
       try
       {
-        var parameterLectures = new List<string>();
+        var parameterNames = new List<string>();
         var parameterValues = new List<string>();
-        Decode(encoded, parameterLectures, parameterValues);
-        var parameterCount = parameterLectures.Count;
+        Decode(encoded, parameterNames, parameterValues);
+        var parameterCount = parameterNames.Count;
         for (var parameterI = 0; parameterI < parameterCount; parameterI++)
         {
-          var parameterLecture = parameterLectures[parameterI];
+          var parameterName = parameterNames[parameterI];
           var parameterValue = parameterValues[parameterI];
-          if (Compare.Comp(parameterLecture, "name"))
+          if (Compare.Comp(parameterName, "name"))
             name = parameterValue;
-          else if (Compare.Comp(parameterLecture, "value"))
+          else if (Compare.Comp(parameterName, "value"))
             value = parameterValue;
-          else if (Compare.Comp(parameterLecture, "interactionIDsField"))
+          else if (Compare.Comp(parameterName, "interactionIDsField"))
             interactionIDsField = parameterValue;
         } // loop over property values
 
