@@ -51,10 +51,10 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
                     // the loop it still holds the last alert's ID.
                     block.SetLocal<string>("repeatAlertID", alertIDs[k]);
 
-                    string betweenCart = "";
-                    if (!thisParent.Evaluate(body, ref betweenCart, ierror, nv)) return false;
+                    string repeatItem = "";
+                    if (!thisParent.Evaluate(body, ref repeatItem, ierror, nv)) return false;
 
-                    repeatedBody += betweenCart;
+                    repeatedBody += repeatItem;
                 }
                 return true;
             }

@@ -71,10 +71,10 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
                     // if loading yields null, this line throws.
                     block.SetLocal<string>("repeatNotificationID", n.responseID);
 
-                    string betweenCart = "";
-                    if (!thisParent.Evaluate(body, ref betweenCart, ierror, nv)) return false;
+                    string repeatItem = "";
+                    if (!thisParent.Evaluate(body, ref repeatItem, ierror, nv)) return false;
 
-                    repeatedBody += betweenCart;
+                    repeatedBody += repeatItem;
                 }
 
                 return true;
