@@ -122,9 +122,9 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
         if(topic == null) return ierror.UserError(context, "Invalid topic ID: {0}", details.topicID);
         if(!accessibleSegmentIDs.Has(topic.segmentID)) return ierror.UserError(context, "Segment access denied.");
 
-        bool            works = false;
-        if (!context.tenant.segments.GetSegmentIsStandard(topic.segmentID, ref works, ierror, context)) return false;
-        if (!works) return ierror.UserError(context, "Can not put article in non-standard segment.");
+        bool            isStandard = false;
+        if (!context.tenant.segments.GetSegmentIsStandard(topic.segmentID, ref isStandard, ierror, context)) return false;
+        if (!isStandard) return ierror.UserError(context, "Can not put article in non-standard segment.");
         if(details.subject.Length < 1) return ierror.UserError(context, "Subject can not be blank.");
         if(details.questionHtml.Length < 1) return ierror.UserError(context, "Question can not be blank.");
         if(details.answerHtml.Length < 1) return ierror.UserError(context, "Answer can not be blank.");

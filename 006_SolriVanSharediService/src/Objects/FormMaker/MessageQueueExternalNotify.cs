@@ -30,7 +30,7 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 				AccessRights.Right.List accessRights = block.MakeValue<AccessRights.Right.List>("accessRights"); // must
 				Sample.StringSet accessibleSegmentIDs = block.MakeValue<Sample.StringSet>("accessibleSegmentIDs"); // must
 				// Collects auto-response IDs across all accessible segments, in segment order.
-				List<string> resultAgs = new List<string>();
+				List<string> autoResponseIDs = new List<string>();
 
 				// Without the message queue right the repeat renders nothing and reports success.
 				if (!accessRights.Has(context.tenant.accessRights.rightTabTopMessageQueue.right))
@@ -47,15 +47,15 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
 
 						// Passed by ref into every call, so each segment's IDs are expected to
 						// accumulate here rather than replace earlier ones.
-						if (!context.tenant.autoResponses.AutoResponsesIDSorted(segmentID, ref resultAgs, ierror, context)) return false;
+						if (!context.tenant.autoResponses.AutoResponsesIDSorted(segmentID, ref autoResponseIDs, ierror, context)) return false;
 					}
 				}
 
 				List<AutoResponse> autoResponses = new List<AutoResponse>();
-				foreach (string ag in resultAgs)
+				foreach (string autoResponseID in autoResponseIDs)
 				{
 					AutoResponse response = null;
-					if (!context.tenant.autoResponses.LoadAutoResponse(ag, ref response, ierror, context)) return false;
+					if (!context.tenant.autoResponses.LoadAutoResponse(autoResponseID, ref response, ierror, context)) return false;
 
 					// The body is evaluated only to detect the forward-external variable; the
 					// produced text is discarded.

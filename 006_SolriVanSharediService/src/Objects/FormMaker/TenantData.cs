@@ -59,8 +59,8 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
       
       else if (match.Groups["rootpath"].Value.Length > 0)
       {
-        string nameRootPath = block.MakeValue<StringTable<string>>("inputs")["rootpath"];
-        value = parent.EncodePlain(nameRootPath);
+        string rootPath = block.MakeValue<StringTable<string>>("inputs")["rootpath"];
+        value = parent.EncodePlain(rootPath);
       }
 
       else if (match.Groups["version"].Value.Length > 0)
