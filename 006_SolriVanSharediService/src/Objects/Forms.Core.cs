@@ -362,16 +362,16 @@ namespace SolriVan.Shared.iService.Objects
 					if (invocation == null) return false;
 					while (invocation.Read())
 					{
-						string c0 = invocation.GetString(0);
-						string c1 = invocation.GetString(1);
-						string c2 = invocation.GetNullableString(2);
-						string c3 = invocation.GetNullableString(3);
-						DateTime? c4 = invocation.GetNullableValue<DateTime>(4);
-						formIDs.Add(c0);
-						_formNameForID[c0] = c1;
-						_formDescriptionForID[c0] = c2;
-						_formModifierForID[c0] = c3;
-						_formTimeForID[c0] = c4;
+						string formID = invocation.GetString(0);
+						string name = invocation.GetString(1);
+						string description = invocation.GetNullableString(2);
+						string modifierID = invocation.GetNullableString(3);
+						DateTime? modifyTime = invocation.GetNullableValue<DateTime>(4);
+						formIDs.Add(formID);
+						_formNameForID[formID] = name;
+						_formDescriptionForID[formID] = description;
+						_formModifierForID[formID] = modifierID;
+						_formTimeForID[formID] = modifyTime;
 					}
 				}
 

@@ -161,8 +161,8 @@ namespace SolriVan.Shared.iService.Objects
 					foreach (Row row in rows.Items)
 						row.properties = new List<Properties.SetProperty> ();
 						
-					Row row_ObjectTracker = null;
-					Properties.SetProperty set_ObjectTracker = null;
+					Row currentRow = null;
+					Properties.SetProperty currentSet = null;
 					while (invocation.Read ())
 					{
 						string interactionID = invocation.GetString (0);
@@ -177,22 +177,22 @@ namespace SolriVan.Shared.iService.Objects
 						// property. For example, records for A/p1, A/p1, A/p2, B/p1 give A two
 						// SetProperty entries (p1 with two values, then p2) and B one entry.
 						// Unsorted input would split one property into several entries.
-						if (row_ObjectTracker == null || SolriVan.CompareID.DiffID (row_ObjectTracker.interactionID, interactionID))
-						{	row_ObjectTracker = rows.Get (interactionID);
-							set_ObjectTracker = null;
+						if (currentRow == null || SolriVan.CompareID.DiffID (currentRow.interactionID, interactionID))
+						{	currentRow = rows.Get (interactionID);
+							currentSet = null;
 						}
-						if (set_ObjectTracker == null || SolriVan.CompareID.DiffID (set_ObjectTracker.propertyID, propertyID))
-						{	set_ObjectTracker = new Properties.SetProperty ();
-							set_ObjectTracker.propertyID = propertyID;
-							row_ObjectTracker.properties.Add (set_ObjectTracker);
+						if (currentSet == null || SolriVan.CompareID.DiffID (currentSet.propertyID, propertyID))
+						{	currentSet = new Properties.SetProperty ();
+							currentSet.propertyID = propertyID;
+							currentRow.properties.Add (currentSet);
 						}
-						set_ObjectTracker.values.Add (new SolriVan.Shared.iService.Objects.Properties.PropertyValue (value, detailTypeID, dateTime, insertTime, integerValue, number));
+						currentSet.values.Add (new SolriVan.Shared.iService.Objects.Properties.PropertyValue (value, detailTypeID, dateTime, insertTime, integerValue, number));
 					}
 					// The trackers are reset so the thread root set starts a fresh group, even
 					// when its first record has the same interaction and property as the last
 					// record above.
-					row_ObjectTracker = null;
-					set_ObjectTracker = null;	
+					currentRow = null;
+					currentSet = null;	
 					// Thread root properties are added to the same rows' lists as separate
 					// SetProperty entries after the row's own properties. They are not merged with
 					// them.
@@ -207,16 +207,16 @@ namespace SolriVan.Shared.iService.Objects
 						int? integerValue = invocation.GetNullableValue <int> (5);
 						decimal? number = invocation.GetNullableValue <decimal> (6);
 						string value = invocation.GetNullableString (7);
-						if (row_ObjectTracker == null || SolriVan.CompareID.DiffID (row_ObjectTracker.interactionID, interactionID))
-						{	row_ObjectTracker = rows.Get (interactionID);
-							set_ObjectTracker = null;
+						if (currentRow == null || SolriVan.CompareID.DiffID (currentRow.interactionID, interactionID))
+						{	currentRow = rows.Get (interactionID);
+							currentSet = null;
 						}
-						if (set_ObjectTracker == null || SolriVan.CompareID.DiffID (set_ObjectTracker.propertyID, propertyID))
-						{	set_ObjectTracker = new Properties.SetProperty ();
-							set_ObjectTracker.propertyID = propertyID;
-							row_ObjectTracker.properties.Add (set_ObjectTracker);
+						if (currentSet == null || SolriVan.CompareID.DiffID (currentSet.propertyID, propertyID))
+						{	currentSet = new Properties.SetProperty ();
+							currentSet.propertyID = propertyID;
+							currentRow.properties.Add (currentSet);
 						}
-						set_ObjectTracker.values.Add (new SolriVan.Shared.iService.Objects.Properties.PropertyValue (value, detailTypeID, dateTime, insertTime, integerValue, number));
+						currentSet.values.Add (new SolriVan.Shared.iService.Objects.Properties.PropertyValue (value, detailTypeID, dateTime, insertTime, integerValue, number));
 					}
 				}
 				return true;

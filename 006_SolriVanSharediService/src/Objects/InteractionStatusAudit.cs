@@ -131,10 +131,10 @@ namespace SolriVan.Shared.iService.Objects
 					{
 						r.topicName = "** Deleted Topic **";
 					}
-					var sss = tenant.statuses.statusByID.Get(r.statusID);
-					if (sss != null)
+					var status = tenant.statuses.statusByID.Get(r.statusID);
+					if (status != null)
 					{
-						r.statusName = sss.name;
+						r.statusName = status.name;
 					}
 					else
 					{

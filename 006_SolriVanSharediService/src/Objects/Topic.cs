@@ -272,14 +272,14 @@ namespace SolriVan.Shared.iService.Objects
         {
             // Moves this topic under a new parent. The database is written first, then both
             // parents' cached child sets and the parent table are updated.
-            Context a = new Context(caller, ref nameModifyParent);
+            Context c = new Context(caller, ref nameModifyParent);
             try
             {
                 if (SolriVan.Shared.iService.Database.Procedures.iServiceTopicsSetParent.NoResult(
-                    a.connection,
+                    c.connection,
                     CompareID.StringID(topicID),
                     CompareID.StringID(parentID),
-                    ierror, a
+                    ierror, c
                 ) == false)
                 {
                     return false;
@@ -287,7 +287,7 @@ namespace SolriVan.Shared.iService.Objects
 
                 // Must run before this.parentID is overwritten, because it needs the old parent to
                 // remove this topic from its children.
-                Topic pOld = a.tenant.topics._topics.Get(this.parentID);
+                Topic pOld = c.tenant.topics._topics.Get(this.parentID);
                 if (pOld != null)
                 {
                     pOld.childIDs.Remove(topicID);
@@ -295,7 +295,7 @@ namespace SolriVan.Shared.iService.Objects
 
                 this.parentID = parentID;
 
-                Topic pNew = a.tenant.topics._topics.Get(this.parentID);
+                Topic pNew = c.tenant.topics._topics.Get(this.parentID);
                 if (pNew != null)
                 {
                     pNew.childIDs.Add(topicID);
@@ -303,13 +303,13 @@ namespace SolriVan.Shared.iService.Objects
 
                 // GetTopicChildIDs and the sorted ID tree derive children from this table, so it
                 // must change too or those results would keep the old parent.
-                a.tenant.topics._topicParentIDForID[topicID] = this.parentID;
+                c.tenant.topics._topicParentIDForID[topicID] = this.parentID;
 
                 return true;
             }
             catch (System.Exception exn)
             {
-                return ierror.ExceptionError(a, exn);
+                return ierror.ExceptionError(c, exn);
             }
         }
 

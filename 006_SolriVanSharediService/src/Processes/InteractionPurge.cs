@@ -271,27 +271,27 @@ namespace SolriVan.Shared.iService.Processes
                     InteractionPurge.Settings settings = null;
 
                     {
-                        Invocation invocation_0019 = Procedures.iServiceConfigurationGet.Invoke(context.connection,
+                        Invocation invocation = Procedures.iServiceConfigurationGet.Invoke(context.connection,
                                                                                                "interactionPurge",
                                                                                                null,
                                                                                                "backend",
                                                                                                ierror,
                                                                                                context);
-                        if (invocation_0019 == null)
+                        if (invocation == null)
                         {
                             return false;
                         }
                         else
                         {
-                            using (invocation_0019)
+                            using (invocation)
                             {
                                 // If several configuration rows come back, the last one that
                                 // deserializes wins. A bad JSON value is skipped.
-                                while (invocation_0019.Read())
+                                while (invocation.Read())
                                 {
-                                    string purge     = invocation_0019.GetString(0);
-                                    string configKey = invocation_0019.GetNullableString(1);
-                                    string configVal = invocation_0019.GetString(2);
+                                    string purge     = invocation.GetString(0);
+                                    string configKey = invocation.GetNullableString(1);
+                                    string configVal = invocation.GetString(2);
 
                                     try
                                     {
@@ -479,24 +479,24 @@ namespace SolriVan.Shared.iService.Processes
                 status.cutoffUtc = work.cutoff.GetValueOrDefault().ToUniversalTime().ToString("o");
 
                 {
-                    Invocation invocation_0147 = Procedures.iServiceInteractionsSearchPurge.Invoke(context.connection,
+                    Invocation invocation = Procedures.iServiceInteractionsSearchPurge.Invoke(context.connection,
                                                                                                     work.cutoff.Value,
                                                                                                     CompareID.StringID(tenant.interactionTypes.typeFindAnswer),
                                                                                                     ierror,
                                                                                                     context);
-                    if (invocation_0147 == null)
+                    if (invocation == null)
                     {
                         return false;
                     }
                     else
                     {
-                        using (invocation_0147)
+                        using (invocation)
                         {
                             work.interactions.Clear();
-                            while (invocation_0147.Read())
+                            while (invocation.Read())
                             {
-                                string   interactionID = invocation_0147.GetString(0);
-                                DateTime timeStamp     = (DateTime)invocation_0147.GetValue(1);
+                                string   interactionID = invocation.GetString(0);
+                                DateTime timeStamp     = (DateTime)invocation.GetValue(1);
 
                                 work.interactions.Add(new Work.Interaction()
                                 {
@@ -518,21 +518,21 @@ namespace SolriVan.Shared.iService.Processes
                 work.numPerTickInteractions = (int)Math.Ceiling((double)work.interactions.Count / 1000.0);
 
                 {
-                    Invocation invocation_0268 = Procedures.iServiceFilesFindOrphans.Invoke(context.connection,
+                    Invocation invocation = Procedures.iServiceFilesFindOrphans.Invoke(context.connection,
                                                                                             ierror,
                                                                                             context);
-                    if (invocation_0268 == null)
+                    if (invocation == null)
                     {
                         return false;
                     }
                     else
                     {
-                        using (invocation_0268)
+                        using (invocation)
                         {
                             work.fileIDs.Clear();
-                            while (invocation_0268.Read())
+                            while (invocation.Read())
                             {
-                                string fileID = invocation_0268.GetString(0);
+                                string fileID = invocation.GetString(0);
                                 work.fileIDs.Add(fileID);
                             }
                         }
@@ -579,23 +579,23 @@ namespace SolriVan.Shared.iService.Processes
                 Hashtable<DateTime,AuditDay> days = new Hashtable<DateTime, AuditDay>();
 
                 {
-                    Invocation invocation_0025 = Procedures.iServiceInteractionsPurgeAuditOld.Invoke(context.connection,
+                    Invocation invocation = Procedures.iServiceInteractionsPurgeAuditOld.Invoke(context.connection,
                                                                                                      day,
                                                                                                      ierror,
                                                                                                      context);
-                    if (invocation_0025 == null)
+                    if (invocation == null)
                     {
                         return false;
                     }
                     else
                     {
-                        using (invocation_0025)
+                        using (invocation)
                         {
-                            while (invocation_0025.Read())
+                            while (invocation.Read())
                             {
-                                DateTime oldDay        = invocation_0025.GetDateTime(0);
-                                int      total         = (int)invocation_0025.GetValue(1);
-                                int      interactionID = (int)invocation_0025.GetValue(2);
+                                DateTime oldDay        = invocation.GetDateTime(0);
+                                int      total         = (int)invocation.GetValue(1);
+                                int      interactionID = (int)invocation.GetValue(2);
 
                                 // The Hashtable indexer yields null for a missing day, and that is
                                 // how the first row of a day is detected.

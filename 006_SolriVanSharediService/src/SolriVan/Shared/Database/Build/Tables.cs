@@ -1011,12 +1011,12 @@ public class Tables
 			{
 			string columnNamesOrdered = ""; 
 
-			string string1 = ""; 
+			string separator = ""; 
 			foreach (string column in columnName)
 				{
-				columnNamesOrdered += string1;
+				columnNamesOrdered += separator;
 				columnNamesOrdered += "[" + column + "] ASC";
-				string1 = ", "; 
+				separator = ", "; 
 				}
 
 			string uniqueStr = isUnique ? "UNIQUE" : isNonclustered ? "NONCLUSTERED" : "CLUSTERED";
@@ -1027,12 +1027,12 @@ public class Tables
 				{
 				command += " INCLUDE (";
 
-				string1 = ""; 
+				separator = ""; 
 				foreach (string include in includes)
 					{
-					command += string1;
+					command += separator;
 					command += "[" + include + "]";
-					string1 = ", ";
+					separator = ", ";
 					}
 				command += ")";
 				}
