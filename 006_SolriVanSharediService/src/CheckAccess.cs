@@ -148,14 +148,14 @@ namespace SolriVan.Shared.iService
                 // Unsent: accessible if the parent interaction is assigned to the agent.
                 if (interaction.status == context.tenant.statuses.statusUnsent)
                 {
-                    var problem = default(Interaction);
-                    if (!context.tenant.interactions.LookForInteraction(interaction.parentID, ref problem, ierror, context))
+                    var parent = default(Interaction);
+                    if (!context.tenant.interactions.LookForInteraction(interaction.parentID, ref parent, ierror, context))
                         return false;
 
-                    if (problem == null)
+                    if (parent == null)
                         return true;
 
-                    if (CompareID.SameID(problem.assignedToID, agent.contactID))
+                    if (CompareID.SameID(parent.assignedToID, agent.contactID))
                     {
                         level = AccessLevel.Agent;
                         return true;

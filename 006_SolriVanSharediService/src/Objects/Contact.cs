@@ -1453,9 +1453,9 @@ namespace SolriVan.Shared.iService.Objects
                     result1.description = campaign.description;
                     result1.name = campaign.name;
                     result1.isShownMyAccount = campaign.isShownMyAccount;
-                    string not = "campaign-" + campaign.campaignID;
-                    result1.isOnList = subscriptions.Has(not);
-                    result1.isOptedOut = optouts.Has(not);
+                    string campaignValue = "campaign-" + campaign.campaignID;
+                    result1.isOnList = subscriptions.Has(campaignValue);
+                    result1.isOptedOut = optouts.Has(campaignValue);
                     result.campaigns.Add(result1);
                     }
 

@@ -447,15 +447,15 @@ namespace SolriVan.Shared.iService.Objects
 
 				if (setLogins != null)
 				{
-					Sample.StringTable<Contact.Login> definitions = new Sample.StringTable<Contact.Login>();
+					Sample.StringTable<Contact.Login> logins = new Sample.StringTable<Contact.Login>();
 					foreach (Properties.PropertyLogin login in setLogins)
 					{
 						Contact.Login item = new Contact.Login();
 						item.name = login.name;
 						item.type = login.type;
-						definitions.Add(item.name, item);
+						logins.Add(item.name, item);
 					}
-					if (!contact.LoginNamesSet(callingAgent, definitions, ierror, context))
+					if (!contact.LoginNamesSet(callingAgent, logins, ierror, context))
 						return false;
 				}
 

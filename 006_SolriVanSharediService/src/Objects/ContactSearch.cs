@@ -61,7 +61,7 @@ namespace SolriVan.Shared.iService.Objects
 				public virtual bool PerformSearch(SearchParam _param, bool combineResults,
 				                                  IError ierror, Context caller)
 				{
-					Context nameSinglePart = new Context(caller, ref namePerformSearchSinglePart);
+					Context context = new Context(caller, ref namePerformSearchSinglePart);
 					try
 					{ 
 						// "all" also sets isLogin, so an all-properties search runs both the
@@ -81,17 +81,17 @@ namespace SolriVan.Shared.iService.Objects
 							 && Int32.TryParse(propertyID, out propertyIDAsInt);
 						if (allProperties)
 						{
-							if (!Procedures.iServiceContactsPropertiesSearchAll.NoResult(nameSinglePart.connection, likeClause, combineResults, ierror, nameSinglePart))
+							if (!Procedures.iServiceContactsPropertiesSearchAll.NoResult(context.connection, likeClause, combineResults, ierror, context))
 								return false;
 						}
 						if (isLogin)
 						{
-							if (!Procedures.iServiceContactsLoginsSearch.NoResult(nameSinglePart.connection, likeClause, combineResults, ierror, nameSinglePart))
+							if (!Procedures.iServiceContactsLoginsSearch.NoResult(context.connection, likeClause, combineResults, ierror, context))
 								return false;
 						}
 						if (isLoginBounced)
 						{
-							if (!Procedures.iServiceContactsLoginsBouncedSearch.NoResult(nameSinglePart.connection, likeClause, combineResults, ierror, nameSinglePart))
+							if (!Procedures.iServiceContactsLoginsBouncedSearch.NoResult(context.connection, likeClause, combineResults, ierror, context))
 								return false;
 						}
 						if (isOtherProperty)
@@ -101,12 +101,12 @@ namespace SolriVan.Shared.iService.Objects
 							if (!doInverseSearch)
 							{
 								// inject string as string constant to prevent sql injection
-								if (!Procedures.iServiceContactsPropertiesSearch.NoResult(nameSinglePart.connection, CompareID.StringID(propertyID), likeClause, combineResults, ierror, nameSinglePart))
+								if (!Procedures.iServiceContactsPropertiesSearch.NoResult(context.connection, CompareID.StringID(propertyID), likeClause, combineResults, ierror, context))
 									return false;
 							}
 							else
 							{
-								if (!Procedures.iServiceContactsPropertiesNotSearch.NoResult(nameSinglePart.connection, CompareID.StringID(propertyID), likeClause, combineResults, ierror, nameSinglePart))
+								if (!Procedures.iServiceContactsPropertiesNotSearch.NoResult(context.connection, CompareID.StringID(propertyID), likeClause, combineResults, ierror, context))
 									return false;
 							}
 						}
@@ -115,26 +115,26 @@ namespace SolriVan.Shared.iService.Objects
 							// A searcher with access to the hidden segment may match every contact
 							// by ID; everyone else goes through the segment-limited ID search.
 							string hiddenSegmentID = null;
-							if (!nameSinglePart.tenant.segments.GetHiddenSegmentID(
-									ref hiddenSegmentID, ierror, nameSinglePart))
+							if (!context.tenant.segments.GetHiddenSegmentID(
+									ref hiddenSegmentID, ierror, context))
 								return false;
 							// With no searcher contact, the restricted ID search is always used,
 							// even when accessibleSegmentIDs holds the hidden segment.
 							if (_param.searcher != null &&
 								_param.accessibleSegmentIDs.Has(hiddenSegmentID))
 							{
-								if (!Procedures.iServiceContactsSearchIDAll.NoResult(nameSinglePart.connection, likeClause, combineResults, ierror, nameSinglePart))
+								if (!Procedures.iServiceContactsSearchIDAll.NoResult(context.connection, likeClause, combineResults, ierror, context))
 									return false;
 							}
 							else
 							{
-								if (!Procedures.iServiceContactsSearchID.NoResult(nameSinglePart.connection, likeClause, combineResults, ierror, nameSinglePart))
+								if (!Procedures.iServiceContactsSearchID.NoResult(context.connection, likeClause, combineResults, ierror, context))
 									return false;
 							}
 						}
 						if (isSegment)
 						{
-							if (!Procedures.iServiceContactsSegmentsSearch.NoResult(nameSinglePart.connection, likeClause, combineResults, ierror, nameSinglePart))
+							if (!Procedures.iServiceContactsSegmentsSearch.NoResult(context.connection, likeClause, combineResults, ierror, context))
 								return false;
 						}
 
@@ -142,7 +142,7 @@ namespace SolriVan.Shared.iService.Objects
 					}
 					catch (Exception x)
 					{
-						return ierror.ExceptionError(nameSinglePart, x);
+						return ierror.ExceptionError(context, x);
 					}
 				}
 
@@ -156,21 +156,21 @@ namespace SolriVan.Shared.iService.Objects
 				public override bool PerformSearch(SearchParam _param, bool combineResults,
 				                                   IError ierror, Context caller)
 				{
-					Context nameCampaign = new Context(caller, ref namePerformSearch);
+					Context context = new Context(caller, ref namePerformSearch);
 					try
 					{ 
 						// The campaign window runs from dayOffset days before now; a dayOffset of
 						// 7 starts it seven days back.
-						if (!Procedures.iServiceContactsSearchCampaign.NoResult(nameCampaign.connection, 
+						if (!Procedures.iServiceContactsSearchCampaign.NoResult(context.connection, 
 						                                                        CompareID.StringID(campaign),
 						                                                        Time.CurrentTime().AddDays(-dayOffset), dayOffset,
-						                                                        combineResults, ierror, nameCampaign))
+						                                                        combineResults, ierror, context))
 							return false;
 						return true;
 					}
 					catch (Exception x)
 					{
-						return ierror.ExceptionError(nameCampaign, x);
+						return ierror.ExceptionError(context, x);
 					}
 				}
 			}

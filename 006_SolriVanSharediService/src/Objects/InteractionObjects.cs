@@ -922,11 +922,11 @@ namespace SolriVan.Shared.iService.Objects
 
 					// Alerts are added in name order. The other lists are in whatever order their
 					// helper builds them.
-					foreach (Alert clientRoute in alertsReferenced.ItemsSortedByName())
+					foreach (Alert alert in alertsReferenced.ItemsSortedByName())
 					{
 						Alerts.AlertsList clientItem = new Alerts.AlertsList();
-						clientItem.alertID = clientRoute.alertID;
-						clientItem.name = clientRoute.name;
+						clientItem.alertID = alert.alertID;
+						clientItem.name = alert.name;
 						alerts.Add(clientItem);
 					}
 

@@ -305,7 +305,7 @@ namespace SolriVan.Shared
           {
             Tenant            tenant            = context.tenant;
             Contact           cagent            = arguments.GetLocal<Contact>("callingAgent");
-            Sample.StringSet  ccontrolSegments  = arguments.MakeValue<Sample.StringSet>("accessibleSegmentIDs");
+            Sample.StringSet  accessibleSegmentIDs = arguments.MakeValue<Sample.StringSet>("accessibleSegmentIDs");
             string            cwebsiteID        = arguments.GetLocal<string>("websiteID");
             Sample.StringTable<string> results  = arguments.MakeValue<Sample.StringTable<string>>("results");
             AccessRights.Right.List accessRights  = arguments.MakeValue<AccessRights.Right.List>("accessRights");
@@ -343,7 +343,7 @@ namespace SolriVan.Shared
 
               // The segment is added to the accessible set so FinalizeComposition is allowed to
               // send from it.
-              ccontrolSegments.Add(segmentID);
+              accessibleSegmentIDs.Add(segmentID);
             }
 
             // An external agent is allowed through even without the Tab.Top.MessageQueue right.
@@ -373,7 +373,7 @@ namespace SolriVan.Shared
                 {
                   // The response is composed to the question's customer at the destination address
                   // from the answer details.
-                  if (!response.FinalizeComposition(arguments, cagent, cwebsiteID, question.Customer.contactID, answerDetails.destEmail, ccontrolSegments, false, ierror, context))
+                  if (!response.FinalizeComposition(arguments, cagent, cwebsiteID, question.Customer.contactID, answerDetails.destEmail, accessibleSegmentIDs, false, ierror, context))
                     return false;
                   if (ierror.HaveUserError())
                     return true;
@@ -499,7 +499,7 @@ namespace SolriVan.Shared
           {
             Tenant          tenant            = context.tenant;
             Contact         cagent            = arguments.GetLocal<Contact>("callingAgent");
-            Sample.StringSet ccontrolSegments = arguments.MakeValue<Sample.StringSet>("accessibleSegmentIDs");
+            Sample.StringSet accessibleSegmentIDs = arguments.MakeValue<Sample.StringSet>("accessibleSegmentIDs");
             string          cwebsiteID        = arguments.GetLocal<string>("websiteID");
             Sample.StringTable<string> results  = arguments.MakeValue<Sample.StringTable<string>>("results");
             AccessRights.Right.List accessRights  = arguments.MakeValue<AccessRights.Right.List>("accessRights");
@@ -533,7 +533,7 @@ namespace SolriVan.Shared
               if (ierror.HaveUserError())
                 return true;
 
-              ccontrolSegments.Add(inquiry.segmentID);
+              accessibleSegmentIDs.Add(inquiry.segmentID);
             }
 
             var hasAccessAnswer       = accessRights.Has(tenant.accessRights.rightTabTopMessageQueue.right) || isExternal;
@@ -679,7 +679,7 @@ namespace SolriVan.Shared
           {
             Tenant            tenant            = context.tenant;
             Contact           cagent            = arguments.GetLocal<Contact>("callingAgent");
-            Sample.StringSet  ccontrolSegments  = arguments.MakeValue<Sample.StringSet>("accessibleSegmentIDs");
+            Sample.StringSet  accessibleSegmentIDs = arguments.MakeValue<Sample.StringSet>("accessibleSegmentIDs");
             string            cwebsiteID        = arguments.GetLocal<string>("websiteID");
             Sample.StringTable<string> results  = arguments.MakeValue<Sample.StringTable<string>>("results");
             AccessRights.Right.List accessRights  = arguments.MakeValue<AccessRights.Right.List>("accessRights");
@@ -710,7 +710,7 @@ namespace SolriVan.Shared
               if (ierror.HaveUserError())
                 return true;
 
-              ccontrolSegments.Add(inquiry.segmentID);
+              accessibleSegmentIDs.Add(inquiry.segmentID);
             }
 
             var hasAccessAnswer       = accessRights.Has(tenant.accessRights.rightTabTopMessageQueue.right) || isExternal;
