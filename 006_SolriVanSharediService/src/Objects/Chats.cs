@@ -232,7 +232,7 @@ namespace SolriVan.Shared.iService.Objects
                         return false;
 
                     // for each agent
-                    foreach (string agentID in ((Sample.Set<string>)update.agentIDs).Items)
+                    foreach (string agentID in update.agentIDs.Items)
                     {
                         // set properties
                         inboxUpdate.inboxUpdate.properties = null;
@@ -607,7 +607,7 @@ namespace SolriVan.Shared.iService.Objects
 
                     inboxUpdate.type = interaction.type.name;
                     // This serialises the tag set's current items as an array.
-                    inboxUpdate.tags = ((Sample.Set<string>)interaction.tags).Items;
+                    inboxUpdate.tags = interaction.tags.Items;
 
                     if (!interaction.OperatorName(ref inboxUpdate.agentName, ierror, context))
                         return false;

@@ -330,7 +330,7 @@ namespace SolriVan.Shared.iService.Objects
 				// first key is used; an unknown ID gives a null name.
 				string[] names = _departmentIDForName.KeysOfItem (departmentID);
 
-				name = names.Length > 0 ? (string)names [0] : null;
+				name = names.Length > 0 ? names [0] : null;
 
 				return true;
 			}

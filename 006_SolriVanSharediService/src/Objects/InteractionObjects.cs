@@ -271,7 +271,7 @@ namespace SolriVan.Shared.iService.Objects
 						this.detailTypeID = inv.GetNullableString(0);
 						// Only the ID is read here. It is resolved against the tenant's contact
 						// property definitions after all columns are read.
-						string valuePropertyDefinitionID = (string)inv.GetNullableString(1);
+						string valuePropertyDefinitionID = inv.GetNullableString(1);
 						this.valueSpecialType = inv.GetNullableString(2);
 						this.segmentID = inv.GetString(3);
 						this.isMultiLine = (bool)inv.GetValue(4);

@@ -446,7 +446,7 @@ namespace SolriVan.Shared.iService.Objects
 					bool customerViewing = callingAgent != null && CompareID.SameID (customerID, callingAgent.contactID);
 					if (!messageTopic.LoadProperties (ierror, context))
 						return false;
-					foreach (string propertyID in ((Sample.Set <string>) messageTopic.propertyIDs).Values)
+					foreach (string propertyID in messageTopic.propertyIDs.Values)
 					{	if (!context.connection.CheckRefresh (ierror, context, context.tenant.interactionPropertyDefinitions))
 							return false;
 						InteractionPropertyDefinition definition = context.tenant.interactionPropertyDefinitions.definitionsByID.Get (propertyID);

@@ -727,7 +727,7 @@ namespace SolriVan.Shared.iService.Objects
                 if (!context.connection.CheckRefresh(ierror, context, contact.properties)) return false;
                 if (!context.connection.CheckRefresh(ierror, context, tenant.contactPropertyDefinitions)) return false;
                 if (!context.connection.CheckRefresh(ierror, context, tenant.massMailing)) return false;
-                foreach (string prop in ((Sample.Set<string>)contact.properties.GetValueStringSet(tenant.contactPropertyDefinitions.propertySubscriptions)).Values)
+                foreach (string prop in contact.properties.GetValueStringSet(tenant.contactPropertyDefinitions.propertySubscriptions).Values)
                 {
                     if (prop.StartsWith("article-"))
                     {
@@ -1087,12 +1087,12 @@ namespace SolriVan.Shared.iService.Objects
                             context, "Invalid link.");
                     }
 
-                    mailingID = (string)inv.GetNullableString(0);
+                    mailingID = inv.GetNullableString(0);
                     inv.GetNullableString(1);
 
-                    name = (string)inv.GetString(2);
-                    string redirect = (string)inv.GetString(3);
-                    string url = (string)inv.GetString(4);
+                    name = inv.GetString(2);
+                    string redirect = inv.GetString(3);
+                    string url = inv.GetString(4);
 
                     // Verify the hash with the parameters we were given.
                     string baseString = string.Format(

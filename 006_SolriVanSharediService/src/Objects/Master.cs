@@ -113,8 +113,8 @@ namespace SolriVan.Shared.iService.Objects
 
                     while (invocation.Read())
                     {
-                        string id = (string)invocation.GetString(0);
-                        string name = (string)invocation.GetString(1);
+                        string id = invocation.GetString(0);
+                        string name = invocation.GetString(1);
 
                         // Reusing the existing Tenant object for a known ID keeps any state it
                         // already holds, such as processing flags, across a refresh. Only IDs not
@@ -132,7 +132,7 @@ namespace SolriVan.Shared.iService.Objects
                                 );
                             tenant.tenantID = id;
                         }
-                        tenant.webServiceUrl = (string)invocation.GetNullableString(2);
+                        tenant.webServiceUrl = invocation.GetNullableString(2);
 
                         tenantsByID.Add(tenant);
                         // If two rows share a name, the later row replaces the earlier one in
@@ -149,8 +149,8 @@ namespace SolriVan.Shared.iService.Objects
                         return false;
                     while (invocation.Read())
                     {
-                        string tenantID = (string)invocation.GetString(0);
-                        string domain = (string)invocation.GetString(1);
+                        string tenantID = invocation.GetString(0);
+                        string domain = invocation.GetString(1);
                         Tenant tenant = tenantsByID.Get(tenantID);
                         if (tenant == null)
                             return ierror.InternalError(
@@ -186,7 +186,7 @@ namespace SolriVan.Shared.iService.Objects
                             return false;
                         while (invocation.Read())
                         {
-                            string id = (string)invocation.GetString(0);
+                            string id = invocation.GetString(0);
                             // This relies on tenantsByID already holding every tenant the query
                             // returns, so a refresh should come before this call.
                             Tenant tenant = tenantsByID.Get(id);

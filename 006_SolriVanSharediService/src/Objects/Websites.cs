@@ -213,7 +213,7 @@ namespace SolriVan.Shared.iService.Objects
 
                 // check other tenants
                 if (!context.tenant.master.CheckRefresh(ierror, context)) return false;
-                Tenant foundTenant = (Tenant)context.tenant.master.tenantsByDomain[domainUrl];
+                Tenant foundTenant = context.tenant.master.tenantsByDomain[domainUrl];
                 if (foundTenant != null && CompareID.DiffID(foundTenant.tenantID, context.tenant.tenantID)) {
                     return ierror.UserError(context,
                         "Website domain '{0}' is in use by another tenant.", domainUrl);
