@@ -1,9 +1,9 @@
 // iService page helpers called from the HTML the page objects (008) write: o2o.element, clickMenu,
 // GotFocus/LoseFocus, feedbackShow/Restore, attachAdd, insertStockResponse(Text), the variable
-// picker (selbevik.*) and the browser's time-zone offset (__TZO__ field and "tzo" cookie).
+// picker (variablePicker.*) and the browser's time-zone offset (__TZO__ field and "tzo" cookie).
 // Plain DOM only; no library needed.
 var o2o = window.o2o || { textData: {} };
-var selbevik = window.selbevik || {};
+var variablePicker = window.variablePicker || {};
 
 o2o.element = function (id) {
 	return document.getElementById(id);
@@ -113,16 +113,16 @@ o2o.insertStockResponseText = function (sourceID, destID) {
 };
 
 // variable picker
-selbevik.element = o2o.element;
-selbevik.insertText = o2o.insertText;
+variablePicker.element = o2o.element;
+variablePicker.insertText = o2o.insertText;
 
-selbevik.focusAfterInsert = function (destID) {
+variablePicker.focusAfterInsert = function (destID) {
 	var el = o2o.element(destID);
 	if (el)
 		el.focus();
 };
 
-selbevik.pickerTabClick = function (pickerID, tabID, contentID, destID) {
+variablePicker.pickerTabClick = function (pickerID, tabID, contentID, destID) {
 	var parts = ['Vars', 'Stock', 'Form'];
 	for (var i = 0; i < parts.length; i++) {
 		var tab = o2o.element(pickerID + '_Tab' + parts[i]);

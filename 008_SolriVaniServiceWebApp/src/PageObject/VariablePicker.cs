@@ -132,11 +132,11 @@ namespace SolriVan.iService.WebApp.PageObject
             bool theFORM = showFormVariables && !theVAR && !theSTOCK;
 
             if (showMessageVariables)
-                FormatLine(html, "        <td id=\"{0}_TabVars\" class=\"picker-tab {1}\"><div class=\"tab-label\"><a href=\"\" onclick=\"selbevik.pickerTabClick('{0}', '{0}_TabVars', '{0}_Vars', '{2}'); return false;\">Variables</a></div></td><td class=\"tab-divider\"></td>", ID, theVAR ? "active" : "inactive", destID);
+                FormatLine(html, "        <td id=\"{0}_TabVars\" class=\"picker-tab {1}\"><div class=\"tab-label\"><a href=\"\" onclick=\"variablePicker.pickerTabClick('{0}', '{0}_TabVars', '{0}_Vars', '{2}'); return false;\">Variables</a></div></td><td class=\"tab-divider\"></td>", ID, theVAR ? "active" : "inactive", destID);
             if (showStockResponses)
-                FormatLine(html, "        <td id=\"{0}_TabStock\" class=\"picker-tab {1}\"><div class=\"tab-label\"><a href=\"\" onclick=\"selbevik.pickerTabClick('{0}', '{0}_TabStock', '{0}_Stock', '{2}'); return false;\">Stock&nbsp;Responses</a><div></td><td class=\"tab-divider\"></td>", ID, theSTOCK ? "active" : "inactive", destID);
+                FormatLine(html, "        <td id=\"{0}_TabStock\" class=\"picker-tab {1}\"><div class=\"tab-label\"><a href=\"\" onclick=\"variablePicker.pickerTabClick('{0}', '{0}_TabStock', '{0}_Stock', '{2}'); return false;\">Stock&nbsp;Responses</a><div></td><td class=\"tab-divider\"></td>", ID, theSTOCK ? "active" : "inactive", destID);
             if (showFormVariables)
-                FormatLine(html, "        <td id=\"{0}_TabForm\" class=\"picker-tab {1}\"><div class=\"tab-label\"><a href=\"\" onclick=\"selbevik.pickerTabClick('{0}', '{0}_TabForm', '{0}_Form', '{2}'); return false;\">Form&nbsp;Variables</a><div></td><td class=\"tab-divider\"></td>", ID, theFORM ? "active" : "inactive", destID);
+                FormatLine(html, "        <td id=\"{0}_TabForm\" class=\"picker-tab {1}\"><div class=\"tab-label\"><a href=\"\" onclick=\"variablePicker.pickerTabClick('{0}', '{0}_TabForm', '{0}_Form', '{2}'); return false;\">Form&nbsp;Variables</a><div></td><td class=\"tab-divider\"></td>", ID, theFORM ? "active" : "inactive", destID);
             AppendLine(html, "    <td class=\"tab-filler\">&nbsp;</td></tr></table>");
 
             if (showMessageVariables)
@@ -438,7 +438,7 @@ namespace SolriVan.iService.WebApp.PageObject
             foreach (Stock response in responses)
             {
                 FormatLine(html, "<div class=\"item {0}{1}\">", theOdd ? "odd" : "even", theFirst ? " first-item" : "");
-                FormatLine(html, "<a href=\"\" onclick=\"javascript:selbevik.focusAfterInsert('{1}'); return false;\" onmousedown=\"javascript:selbevik.insertText('{1}', '{2}'); \">{0}</a>", HttpUtility.HtmlEncode(response.name), destID, string.Format("$stock -id\\'{0}\\' -name\\'{1}\\'$", ScriptLiteral(response.id), ScriptLiteral(response.name)));
+                FormatLine(html, "<a href=\"\" onclick=\"javascript:variablePicker.focusAfterInsert('{1}'); return false;\" onmousedown=\"javascript:variablePicker.insertText('{1}', '{2}'); \">{0}</a>", HttpUtility.HtmlEncode(response.name), destID, string.Format("$stock -id\\'{0}\\' -name\\'{1}\\'$", ScriptLiteral(response.id), ScriptLiteral(response.name)));
                 // HTML destinations get the stored HTML with CRLF pairs removed. Plain
                 // destinations get a plain body derived from it. A null body becomes empty text.
                 string theBody = Pointer.KeepNotNull(isHtml ? Pointer.KeepNotNull(response.bodyHtml).Replace("\r\n", "") : Message.CreatePlainBody(response.bodyHtml));
@@ -446,7 +446,7 @@ namespace SolriVan.iService.WebApp.PageObject
                 // time. This keeps long bodies out of the attribute, and the browser hands back
                 // the decoded text. The textarea id is ID + "_StockText" + response id, so two
                 // responses with the same id would share one textarea.
-                FormatLine(html, "<div class=\"all-text\"><div class=\"hidden\"><textarea id=\"{2}\">{1}</textarea></div><a href=\"\" onclick=\"javascript:selbevik.focusAfterInsert('{0}'); return false;\" onmousedown=\"javascript:selbevik.insertText('{0}', $('#{3}').val());\">Text</a></div>", destID, HttpUtility.HtmlEncode(theBody), HttpUtility.HtmlAttributeEncode(ID + "_StockText" + response.id), ScriptLiteral(ID + "_StockText" + response.id));
+                FormatLine(html, "<div class=\"all-text\"><div class=\"hidden\"><textarea id=\"{2}\">{1}</textarea></div><a href=\"\" onclick=\"javascript:variablePicker.focusAfterInsert('{0}'); return false;\" onmousedown=\"javascript:variablePicker.insertText('{0}', $('#{3}').val());\">Text</a></div>", destID, HttpUtility.HtmlEncode(theBody), HttpUtility.HtmlAttributeEncode(ID + "_StockText" + response.id), ScriptLiteral(ID + "_StockText" + response.id));
                 AppendLine(html, "</div>");
                 theOdd = !theOdd;
                 theFirst = false;
@@ -478,7 +478,7 @@ namespace SolriVan.iService.WebApp.PageObject
                 string variable = variables[i + 1];
                 // Insertion happens on mousedown. The click handler only refocuses the destination
                 // and returns false, so the empty href does not navigate.
-                FormatLine(html, "{3}<a href=\"\" onclick=\"javascript:selbevik.focusAfterInsert('{0}'); return false;\" onmousedown=\"javascript:selbevik.insertText('{0}', '{1}'); \">{2}</a>{4}", destID, variable, HttpUtility.HtmlEncode(label), pre, post);
+                FormatLine(html, "{3}<a href=\"\" onclick=\"javascript:variablePicker.focusAfterInsert('{0}'); return false;\" onmousedown=\"javascript:variablePicker.insertText('{0}', '{1}'); \">{2}</a>{4}", destID, variable, HttpUtility.HtmlEncode(label), pre, post);
                 pre = " &nbsp; (";
                 post = ")";
             }

@@ -69,7 +69,7 @@ namespace SolriVan.iService.WebApp.PageObject.FindAnswers
       AppendLine(html, "    <div class=\"field-label\">SEARCH TERM</div>");
       FormatLine(html, "    {0}", term.Html());
       // Make sure to focus in on the term in the wehb page.
-      Page.bodyAttributes = string.Format("onload=\"javascript:selbevik.element('{0}').focus();\"", term.ID);
+      Page.bodyAttributes = string.Format("onload=\"javascript:variablePicker.element('{0}').focus();\"", term.ID);
       FormatLine(html, "    <div class=\"search-button\">{0}</div>", search.HtmlImage());
       RenderTabs3Close(ref html);
       AppendLine(html, "</div>");
