@@ -333,16 +333,16 @@ namespace SolriVan.iService.WebService.Services.Alerts
                         // Each stored condition gets one entry, even a kind that is not handled.
                         // That keeps the count and order matching alert.conditions, but such an
                         // entry has no unanswered part.
-                        var wrapId = new SolriVan.Shared.iService.Objects.Alerts.AlertsCondition();
-                        result.conditions.Add(wrapId);
+                        var entry = new SolriVan.Shared.iService.Objects.Alerts.AlertsCondition();
+                        result.conditions.Add(entry);
     
                         // Unanswered
                         if (condition is SolriVan.Shared.iService.Objects.AlertConditions.Unanswered)
                         {
                             var condBase = condition as SolriVan.Shared.iService.Objects.AlertConditions.Unanswered;
-                            wrapId.unanswered = new SolriVan.Shared.iService.Objects.Alerts.AlertsConditionUnanswered();
-                            wrapId.unanswered.ageMinutes = condBase.ageMinutes;
-                            wrapId.unanswered.topicIDs.AddRange(condBase.topicIDs.Items);
+                            entry.unanswered = new SolriVan.Shared.iService.Objects.Alerts.AlertsConditionUnanswered();
+                            entry.unanswered.ageMinutes = condBase.ageMinutes;
+                            entry.unanswered.topicIDs.AddRange(condBase.topicIDs.Items);
                         }
                     }
 
@@ -416,11 +416,11 @@ namespace SolriVan.iService.WebService.Services.Alerts
         /// </summary>
         public static void AddAlertEntry(SolriVan.Shared.iService.Objects.Alert alert, List<AlertsList> list)
         {
-            var wrapId = new SolriVan.Shared.iService.Objects.Alerts.AlertsList();
-            list.Add(wrapId);
-            wrapId.alertID = alert.alertID;
-            wrapId.name = alert.name;
-            wrapId.enabled = alert.enabled;
+            var entry = new SolriVan.Shared.iService.Objects.Alerts.AlertsList();
+            list.Add(entry);
+            entry.alertID = alert.alertID;
+            entry.name = alert.name;
+            entry.enabled = alert.enabled;
         }
         #endregion
 
