@@ -178,7 +178,7 @@ namespace SolriVan.iService.WebService
                 {
                     // Set to true when a test in this group fails, and only then; the group grants
                     // access while it stays false.
-                    var haveAll = false;
+                    var anyFailed = false;
                     foreach (var right in r)
                     {
                         var haveRight = false;
@@ -187,11 +187,11 @@ namespace SolriVan.iService.WebService
                         if (!right.Check(resultImpl, ref haveRight, ierror, context)) return false;
                         if (!haveRight)
                         {
-                            haveAll = true;
+                            anyFailed = true;
                             break;
                         }
                     }
-                    if (!haveAll) return true;
+                    if (!anyFailed) return true;
                 }
                 // A user error raised inside a test, such as an invalid ID, is kept in place of
                 // the generic denial message.
