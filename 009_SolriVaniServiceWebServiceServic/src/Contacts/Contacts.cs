@@ -165,7 +165,7 @@ namespace SolriVan.iService.WebService.Services.Contacts
                         return ierror.UserError(context, "Invalid contact ID specified: {0}", contactID);
 
                     StringSet agentSegmentIDs = new StringSet();
-                    if (!((SolriVan.Shared.iService.Objects.Contact)this.callingAgent).GetAllSegmentAccess(agentSegmentIDs, ierror, context))
+                    if (!this.callingAgent.GetAllSegmentAccess(agentSegmentIDs, ierror, context))
                         return false;
 
                     // Membership must be loaded before segmentIDs is read, both for the
@@ -174,7 +174,7 @@ namespace SolriVan.iService.WebService.Services.Contacts
                         return false;
 
                     bool sharesSegment = false;
-                    foreach (string memberSegmentID in ((SolriVan.Shared.iService.Objects.Contact)contact).segmentIDs.Values)
+                    foreach (string memberSegmentID in contact.segmentIDs.Values)
                     {
                         if (agentSegmentIDs.Has(memberSegmentID))
                         {
@@ -212,7 +212,7 @@ namespace SolriVan.iService.WebService.Services.Contacts
                     };
 
                     SolriVan.Shared.ModifyIDList.Helper helper = new SolriVan.Shared.ModifyIDList.Helper("segment ID",
-                                                                         ((SolriVan.Shared.iService.Objects.Contact)contact).segmentIDs,
+                                                                         contact.segmentIDs,
                                                                          isValidID,
                                                                          addSegmentID,
                                                                          removeSegmentID);

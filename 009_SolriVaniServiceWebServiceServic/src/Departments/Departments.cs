@@ -81,10 +81,10 @@ namespace SolriVan.iService.WebService.Services.Departments
 
                     // Segment and skill IDs are copied from the sets' values, and order follows
                     // the set.
-                    foreach (string segmentID in ((Set<string>)department.segmentIDs).Values)
+                    foreach (string segmentID in department.segmentIDs.Values)
                         result.segmentIDs.Add(segmentID);
 
-                    foreach (string skillID in ((Set<string>)department.skillIDs).Values)
+                    foreach (string skillID in department.skillIDs.Values)
                         result.skillIDs.Add(skillID);
 
                     return true;

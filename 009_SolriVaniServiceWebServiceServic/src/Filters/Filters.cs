@@ -518,7 +518,7 @@ namespace SolriVan.iService.WebService.Services.Filters
                         if (!context.connection.CheckRefresh(ierror, context, tenant.alerts))
                             return false;
 
-                        Alert alertObject = ((ByIDList<Alert>)tenant.alerts.alertsByID).Get(alert.alertID);
+                        Alert alertObject = tenant.alerts.alertsByID.Get(alert.alertID);
 
                         // A listed alert that cannot be found means the effect list and the cache
                         // disagree. This is reported as an internal error, not a user error.

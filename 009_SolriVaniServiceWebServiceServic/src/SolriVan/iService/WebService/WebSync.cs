@@ -209,7 +209,7 @@ namespace SolriVan.iService.WebService
 
 					// The access-rights cache is refreshed before any right is tested, so a right
 					// granted or revoked recently takes effect.
-					if (!context.connection.CheckRefresh(ierror, context, (Shared.Database.CachedData)tenant.accessRights))
+					if (!context.connection.CheckRefresh(ierror, context, tenant.accessRights))
 						return false;
 
 					if (!accessRights.Has(tenant.accessRights.rightChatBroadcast.right))
@@ -239,7 +239,7 @@ namespace SolriVan.iService.WebService
 					if (callingAgent == null)
 						return ierror.UserError(context, "Not logged in.");
 
-					if (!context.connection.CheckRefresh(ierror, context, (Shared.Database.CachedData)tenant.accessRights))
+					if (!context.connection.CheckRefresh(ierror, context, tenant.accessRights))
 						return false;
 
 					if (!accessRights.Has(tenant.accessRights.rightTabAdminAgents.right))
@@ -269,7 +269,7 @@ namespace SolriVan.iService.WebService
 					if (callingAgent == null)
 						return ierror.UserError(context, "Not logged in.");
 
-					if (!context.connection.CheckRefresh(ierror, context, (Shared.Database.CachedData)tenant.accessRights))
+					if (!context.connection.CheckRefresh(ierror, context, tenant.accessRights))
 						return false;
 
 					if (callingAgent.agentInfo == null)
@@ -305,7 +305,7 @@ namespace SolriVan.iService.WebService
 					if (callingAgent == null)
 						return ierror.UserError(context, "Not logged in.");
 
-					if (!context.connection.CheckRefresh(ierror, context, (Shared.Database.CachedData)tenant.accessRights))
+					if (!context.connection.CheckRefresh(ierror, context, tenant.accessRights))
 						return false;
 
 					if (!accessRights.Has(tenant.accessRights.rightTabMessageQueueSupervise.right))
@@ -349,7 +349,7 @@ namespace SolriVan.iService.WebService
 					if (callingAgent == null)
 						return ierror.UserError(context, "Not logged in.");
 
-					if (!context.connection.CheckRefresh(ierror, context, (Shared.Database.CachedData)tenant.accessRights))
+					if (!context.connection.CheckRefresh(ierror, context, tenant.accessRights))
 						return false;
 
 					if (!accessRights.Has(tenant.accessRights.rightTabMessageQueueSupervise.right))
