@@ -528,14 +528,14 @@ namespace SolriVan.iService.WebService.Services.MyAccount
                 try
                 {
                     #region Check access
-                    AccessControlHelper.AccessRights aaccessRights1
+                    AccessControlHelper.AccessRights rightsAccess
                         = new AccessControlHelper.AccessRights(tenant.accessRights.rightTabTopMyAccount);
-                    AccessControlHelper.CallerNotAnon aaccessRights2
+                    AccessControlHelper.CallerNotAnon notAnon
                         = new AccessControlHelper.CallerNotAnon();
 
                     // Both tests are in one inner array. Access needs the My Account tab right and
                     // a caller who is not anonymous.
-                    if (!AccessControlHelper.CheckAccess(this, new[]{new AccessControlHelper.Test[]{aaccessRights1, aaccessRights2}},
+                    if (!AccessControlHelper.CheckAccess(this, new[]{new AccessControlHelper.Test[]{rightsAccess, notAnon}},
                         ierror, _)) return false;
                     #endregion
 
@@ -600,12 +600,12 @@ namespace SolriVan.iService.WebService.Services.MyAccount
                 try
                 {
                     #region Check access
-                    AccessControlHelper.AccessRights aaccessRights1
+                    AccessControlHelper.AccessRights rightsAccess
                         = new AccessControlHelper.AccessRights(tenant.accessRights.rightTabTopMyAccount);
-                    AccessControlHelper.CallerNotAnon aaccessRights2
+                    AccessControlHelper.CallerNotAnon notAnon
                         = new AccessControlHelper.CallerNotAnon();
 
-                    if (!AccessControlHelper.CheckAccess(this, new[]{new AccessControlHelper.Test[]{aaccessRights1, aaccessRights2}},
+                    if (!AccessControlHelper.CheckAccess(this, new[]{new AccessControlHelper.Test[]{rightsAccess, notAnon}},
                         ierror, _)) return false;
                     #endregion
 
