@@ -136,11 +136,10 @@ namespace SolriVan.Shared.iService.Objects.FormMaker
         }
         catch (Exception)
         {
+          // A response that does not deserialize or load reports an error; certificates added
+          // before the failure stay in the table.
           throw;
         }
-        // A response that does not deserialize or load reports an error; certificates added
-        // before the failure stay in the table.
-        return true;
       }
       catch (Exception e)
       {
