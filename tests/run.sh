@@ -6,8 +6,8 @@ set -uo pipefail
 cd "$(dirname "$0")/.."
 dotnet build Enterprise.sln -v q -clp:NoSummary -nologo || exit 1
 bash tests/mail-server.sh || exit 1
-SKIP_BUILD=0 bash 007_SolriVaniServiceWebAppSite/hosting/start.sh >/tmp/iservice-site-start.log 2>&1 || { cat /tmp/iservice-site-start.log; exit 1; }
-trap 'bash 007_SolriVaniServiceWebAppSite/hosting/start.sh stop >/dev/null 2>&1' EXIT
+SKIP_BUILD=0 bash SolriVan.iService.WebApp.Site/hosting/start.sh >/tmp/iservice-site-start.log 2>&1 || { cat /tmp/iservice-site-start.log; exit 1; }
+trap 'bash SolriVan.iService.WebApp.Site/hosting/start.sh stop >/dev/null 2>&1' EXIT
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 export MONO_IOMAP=all
 out=$(mktemp)

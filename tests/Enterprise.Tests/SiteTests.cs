@@ -1,6 +1,6 @@
 // Tests of 007, the site: the 010 proxy against the served iService.asmx (and its WSDL), the pages
 // and the *.api handler as nginx + fastcgi-mono-server4 serve them on 127.0.0.1:8080 (started by
-// 007_SolriVaniServiceWebAppSite/hosting/start.sh; tests/run.sh starts it), and Global's routes and
+// SolriVan.iService.WebApp.Site/hosting/start.sh; tests/run.sh starts it), and Global's routes and
 // background threads in-process. No SQL Server exists, so every service call ends in the error the
 // service reports when the master database cannot be reached.
 using System;
@@ -33,7 +33,7 @@ namespace Enterprise.Tests
         // The service writes its reports to iService.asmx.<Method>.log beside the asmx.
         static string SiteDir([CallerFilePath] string here = "")
         {
-            return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "../../007_SolriVaniServiceWebAppSite"));
+            return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "../../SolriVan.iService.WebApp.Site"));
         }
 
         static HttpWebResponse Request(string path, string method = "GET", string content = null, string contentType = "application/json")
