@@ -259,6 +259,37 @@ namespace Enterprise.Tests
             Assert.False(report.HasError(), report.Display());
         }
 
+        // Job: the mass mailing list, criteria and campaign admin steps in mode new refuse an empty
+        // or unknown segment list before they create anything, as modify refuses it.
+        [Fact]
+        public void MassMailingAdminNewRefusesBadSegmentsBeforeCreating()
+        {
+            foreach (string segments in new[] { "[]", "[\"9\"]" })
+                foreach (Action.IActionStep step in new Action.IActionStep[] {
+                    new SolriVan.Shared.iService.Objects.ActionSteps.AdminMassLists { mode = "new", detailsField = "$form -id 'details'$" },
+                    new SolriVan.Shared.iService.Objects.ActionSteps.AdminMassCriterias { mode = "new", detailsField = "$form -id 'details'$" },
+                    new SolriVan.Shared.iService.Objects.ActionSteps.AdminMassCampaigns { mode = "new", detailsField = "$form -id 'details'$" } })
+                {
+                    Tenant tenant = NewTenant();
+                    // The tenant's segments are loaded and there are none.
+                    tenant.segments._segmentIDs = new StringSet();
+                    AccessRights.Right.List rights = new AccessRights.Right.List();
+                    rights.Add(tenant.accessRights.rightTabAdminMailings.right = new AccessRights.Right { rightID = "1" });
+                    StringTable<string> inputs = new StringTable<string>();
+                    inputs["details"] = "{\"name\":\"Spring\",\"segmentIDs\":" + segments + "}";
+                    Block scope = new Block(null);
+                    scope.SetLocal("inputs", inputs);
+                    scope.SetLocal("accessRights", rights);
+                    scope.SetLocal("callingAgent", new SolriVan.Shared.iService.Objects.Contact(null) { agentInfo = new SolriVan.Shared.iService.Objects.Contact.AgentInfo() });
+                    UserErrorImpl errors = new UserErrorImpl(Report.CreateReport(new Context()));
+                    // A connection to no server; nothing here may query it.
+                    Context context = new Context { tenant = tenant, connection = (SolriVan.Shared.Database.Connection)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(SolriVan.Shared.Database.Connection)) };
+
+                    Assert.True(step.Execute(scope, null, errors, context), step.GetType().Name + " " + segments + ": " + errors.error.Display());
+                    Assert.Equal(segments == "[]" ? "Must include at least one segment." : "Invalid segment ID specified: 9", errors.userErrorMessage);
+                }
+        }
+
         // Job: a raw multipart mail (alternative text + html in quoted-printable, a base64
         // attachment, RFC 2047 encoded subject and sender) is split into headers, body parts and
         // fragments; the sender's address list and name parts, and the subject's reference, are
