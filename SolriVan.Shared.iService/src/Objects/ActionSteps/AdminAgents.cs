@@ -483,6 +483,17 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
                     if (!segmentIDlist.Commit(ierror, context)) return false;
                     if (!departmentIDlist.Commit(ierror, context)) return false;
                 }
+                // Customer info is applied only when supplied, under the customer-info rules:
+                // agent settings are left to the settings below, and logins change only on one's
+                // own record or when the caller's type outranks the agent's.
+                if (custinfo != null)
+                {
+                    bool canModifyLogins = callingAgent == agent;
+                    ContactType typeOfCallingAgent = null;
+                    if (!context.tenant.contactTypes.LoadContactType(callingAgent.typeID, ref typeOfCallingAgent, ierror, context)) return false;
+                    if (!canModifyLogins && !typeOfCallingAgent.IsGreaterThan(oldType, ref canModifyLogins, ierror, context)) return false;
+                    if (!ContactProperties.SetProperties(callingAgent, new Properties.FilterCustInfo(canModifyLogins), accessibleSegmentIDs, agent, custinfo.properties, (custinfo.setLogins ? custinfo.logins : null), ierror, context)) return false;
+                }
     
                 // Settings are applied only when supplied. They are filtered to agent settings and
                 // limited by the caller's accessible segments.
