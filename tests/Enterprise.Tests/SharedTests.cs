@@ -116,6 +116,36 @@ namespace Enterprise.Tests
             Assert.Equal("ann&lt;b&gt;@acme.example", html);
         }
 
+        // Job: a reply template, as an answer is finalized with its "question" and "answer"
+        // locals, reads -answer from the answer and -question from the question ($value$, $if$
+        // and $repeat$ over the attachments).
+        [Fact]
+        public void FormMakerAnswerSelectorReadsTheAnswer()
+        {
+            Tenant tenant = NewTenant();
+            Context context = new Context { tenant = tenant, connection = (Connection)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(Connection)) };
+            Block scope = new Block(null);
+            scope.SetLocal("tenant", tenant);
+            scope.SetLocal("connection", context.connection);
+            foreach (string[] local in new[] { new[] { "question", "20" }, new[] { "answer", "21" } })
+            {
+                var interaction = new SolriVan.Shared.iService.Objects.Interaction(false) { interactionID = local[1], Customer = new SolriVan.Shared.iService.Objects.Contact(null) };
+                // Cached data loads at most once; this marks it as loaded.
+                interaction.CheckRefresh(null, false, new UserErrorImpl(Report.CreateReport(new Context())), new Context());
+                tenant.cache.interactionsByID.Add(interaction);
+                scope.SetLocal(local[0], interaction);
+            }
+            InteractionAttachment attachment = new InteractionAttachment(scope.GetLocal<SolriVan.Shared.iService.Objects.Interaction>("answer")) { attachmentID = "5", name = "quote.pdf" };
+            attachment.CheckRefresh(null, false, new UserErrorImpl(Report.CreateReport(new Context())), new Context());
+            attachment.interaction.attachmentsByID.Add(attachment);
+            string html = null;
+
+            Assert.True(FormMaker.Evaluate("$value -answer(id)$|$value -question(id)$|$if -answer(attachments)$has$else$none$endif$|$repeat -answer(attachments)$$value -attachment(name)$$endrepeat$", true, ref html, new List<Forms.FormsHeader>(), scope, ierror, context), report.Display());
+
+            AssertNoErrors();
+            Assert.Equal("21|20|has|quote.pdf", html);
+        }
+
         // Job: 001 BatchFormSubmit lists the tenant's forms through the built-in form
         // "webapp-api-admin" with api=formall; its embedded template answers JSON that 001 parses
         // into AdminList (names JSON-escaped, sorted by name, no comma after the last form). The

@@ -46,7 +46,7 @@ namespace SolriVan
         /// 
         /// 
         /// Prameter: answer-{ref}:
-        /// - the user interaction being responded to by this interaction
+        /// - the answer interaction, the response to the question
         /// 
         /// 
         /// Prameter: interaction
@@ -274,7 +274,7 @@ namespace SolriVan
                     else
                     if (Compare.Comp(valueType, "answer"))
                     {
-                        if (!block.GetQuestion(block.match, interactionSource, ierror, context)) return false;
+                        if (!block.GetAnswer(block.match, interactionSource, ierror, context)) return false;
                     }
                     else
                     if (Compare.Comp(valueType, "interaction"))
@@ -346,7 +346,7 @@ namespace SolriVan
                     else
                     if (Compare.Comp(valueType, "answer"))
                     {
-                        if (!block.GetQuestion(block.match, interactionSource, ierror, context)) return false;
+                        if (!block.GetAnswer(block.match, interactionSource, ierror, context)) return false;
                     }
                     else
                     if (Compare.Comp(valueType, "interaction"))
@@ -403,7 +403,7 @@ namespace SolriVan
                     else
                     if (Compare.Comp(valueType, "answer"))
                     {
-                        if (!block.GetQuestion(match, interactionSource, ierror, context)) return false;
+                        if (!block.GetAnswer(match, interactionSource, ierror, context)) return false;
                     }
                     else
                     if (Compare.Comp(valueType, "interaction"))
