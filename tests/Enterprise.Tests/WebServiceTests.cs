@@ -23,6 +23,7 @@ using Message = SolriVan.Shared.iService.MessageParse.Message;
 using Session = SolriVan.iService.WebService.Session;
 using Skills = SolriVan.iService.WebService.Services.Skills.Skills;
 using MessageQueue = SolriVan.iService.WebService.Services.MessageQueue.MessageQueue;
+using Topics = SolriVan.iService.WebService.Services.Topics.Topics;
 using Answer = SolriVan.Shared.iService.Objects.ActionSteps.MessageQueue.MessageQueueAnswer;
 using AnswerAction = SolriVan.Shared.iService.Objects.ActionSteps.MessageQueue.MessageQueueAnswerAction;
 
@@ -163,6 +164,33 @@ namespace Enterprise.Tests
             Assert.DoesNotContain("Invalid action", report.Display());
             Assert.Contains(step, report.Display());
             Assert.Contains("Connection.Invoke", report.Display());
+        }
+
+        // A connection to no server: its first query fails.
+        static Context NoServer(Tenant tenant)
+        {
+            return new Context { tenant = tenant, connection = (SolriVan.Shared.Database.Connection)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(SolriVan.Shared.Database.Connection)) };
+        }
+
+        // Job: like the other topic calls, the list of a topic's property definitions needs, beyond
+        // the tab rights, the right to administer the topic's segment.
+        [Fact]
+        public void TopicPropertyDefinitionsNeedTheTopicsSegment()
+        {
+            Topics.TopicsGetPropertyDefinitionListResult work = new Topics.TopicsGetPropertyDefinitionListResult();
+            work.tenant = new Tenant(null, "acme", "localhost", "main", "sa", "pw");
+            work.callingAgent = new Contact(work.tenant.contacts);
+            work.callingAgent.CheckRefresh(null, false, new UserErrorImpl(Report.CreateReport(new Context())), new Context());
+            work.accessRights = new AccessRights.Right.List();
+            work.accessRights.Add(work.tenant.accessRights.rightTabTopAdminTools.right = new AccessRights.Right { rightID = "1" });
+            work.accessRights.Add(work.tenant.accessRights.rightTabAdminSegments.right = new AccessRights.Right { rightID = "2" });
+            work.accessRights.Add(work.tenant.accessRights.rightTabSegmentsTopics.right = new AccessRights.Right { rightID = "3" });
+            work.tenant.topics._topicIDs = new StringSet("7");
+            work.tenant.topics._topics.Add(new Topic { topicID = "7", segmentID = "4" });
+
+            Assert.True(work.TopicsGetPropertyDefinitionListWork("7", null, ierror, NoServer(work.tenant)), report.Display());
+            Assert.Equal("Access denied to segment.", ierror.userErrorMessage);
+            Assert.Empty(work.result.properties);
         }
 
         // ---- rules ----

@@ -26,9 +26,9 @@ namespace SolriVan.iService.WebService.Services.Topics
                     
                     topicID = Sample.Pointer.KeepNotNull(topicID).Trim();
                     Topic topic = null;
-                    // Unlike the other topic calls, this one does not check that the caller can
-                    // administer the topic's segment.
                     if (!SolriVan.Shared.iService.Objects.Topics.ValidateTopicID(topicID, false, ref topic, ierror, C)) return false;
+                    if (ierror.HaveUserError()) return true;
+                    if (!AccessControlHelper.CanAdminSegment(callingAgent, topic.segmentID, ierror, C)) return false;
                     if (ierror.HaveUserError()) return true;
                     if (!C.connection.CheckRefresh(ierror, C, tenant.interactionPropertyDefinitions))
                         return false;
