@@ -24,6 +24,8 @@ using Session = SolriVan.iService.WebService.Session;
 using Skills = SolriVan.iService.WebService.Services.Skills.Skills;
 using MessageQueue = SolriVan.iService.WebService.Services.MessageQueue.MessageQueue;
 using Topics = SolriVan.iService.WebService.Services.Topics.Topics;
+using Filters = SolriVan.iService.WebService.Services.Filters.Filters;
+using Action = SolriVan.Shared.iService.Objects.Action;
 using Answer = SolriVan.Shared.iService.Objects.ActionSteps.MessageQueue.MessageQueueAnswer;
 using AnswerAction = SolriVan.Shared.iService.Objects.ActionSteps.MessageQueue.MessageQueueAnswerAction;
 
@@ -191,6 +193,40 @@ namespace Enterprise.Tests
             Assert.True(work.TopicsGetPropertyDefinitionListWork("7", null, ierror, NoServer(work.tenant)), report.Display());
             Assert.Equal("Access denied to segment.", ierror.userErrorMessage);
             Assert.Empty(work.result.properties);
+        }
+
+        // Job: deleting a filter shows, and then detaches, the other filters and the alerts whose
+        // actions run it; these come from the actions, before the procedure that finds the
+        // topics, mailboxes and groups (where the run stops without a database).
+        [Fact]
+        public void FilterDeleteEffectsListTheActionsThatRunIt()
+        {
+            Tenant tenant = new Tenant(null, "acme", "localhost", "main", "sa", "pw");
+            tenant.filters._filterIDs = new StringSet("5", "6", "8");
+            foreach (string id in tenant.filters._filterIDs.Values)
+            {
+                tenant.filters._filterNameForID[id] = "Filter " + id;
+                tenant.filters._filterSegmentIDForID[id] = "1";
+            }
+            tenant.filters._filters.Add(new Filter { filterID = "5" });
+            tenant.filters._filters.Add(new Filter { filterID = "6", actionID = "60" });
+            tenant.filters._filters.Add(new Filter { filterID = "8", actionID = "80" });
+            tenant.actions.actionIDs = new StringSet("60", "80", "90");
+            tenant.actions.actions.Add(new Action { actionID = "60", steps = { new SolriVan.Shared.iService.Objects.ActionSteps.Filter { filterID = "5" } } });
+            tenant.actions.actions.Add(new Action { actionID = "80", steps = { new SolriVan.Shared.iService.Objects.ActionSteps.Filter { filterID = "6" } } });
+            tenant.actions.actions.Add(new Action { actionID = "90", steps = { new SolriVan.Shared.iService.Objects.ActionSteps.Filter { filterID = "5" } } });
+            Alert alert = new Alert(tenant.alerts) { alertID = "3", name = "Late", actionID = "90" };
+            // Cached data loads at most once; this marks the alert list and the alert as loaded.
+            tenant.alerts.CheckRefresh(null, false, new UserErrorImpl(Report.CreateReport(new Context())), new Context());
+            alert.CheckRefresh(null, false, new UserErrorImpl(Report.CreateReport(new Context())), new Context());
+            tenant.alerts.alertsByID.Add(alert);
+
+            SolriVan.iService.WebService.Services.Filters.FiltersDeleteEffectResult effects = new SolriVan.iService.WebService.Services.Filters.FiltersDeleteEffectResult();
+            Assert.False(Filters.FiltersDeleteEffectResult.GetEffects(null, "5", ref effects, ierror, NoServer(tenant)));
+            Assert.Equal(new[] { "6" }, effects.filters.Select(f => f.filterID));
+            Assert.Equal(new[] { "Filter 6" }, effects.filters.Select(f => f.name));
+            Assert.Equal(new[] { "3" }, effects.alerts.Select(a => a.alertID));
+            Assert.Contains("Parameter 0: @filterID", report.Display());
         }
 
         // ---- rules ----

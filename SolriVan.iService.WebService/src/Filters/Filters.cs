@@ -611,9 +611,9 @@ namespace SolriVan.iService.WebService.Services.Filters
 
             static string nameGetEffects;
             /// <summary>
-            /// Fills the topic, mailbox and filter-group lists from three result sets in fixed
-            /// order. Each row holds ID, name and segment. The lists for other filters and alerts
-            /// are not filled here.
+            /// Fills the lists of other filters and alerts whose actions run the filter, then the
+            /// topic, mailbox and filter-group lists from three result sets in fixed order. Each
+            /// row holds ID, name and segment.
             /// </summary>
             public static bool GetEffects(
                 ServiceResult resultImpl,
@@ -626,6 +626,43 @@ namespace SolriVan.iService.WebService.Services.Filters
 
                 try
                 {
+                    // Tells whether the action with this ID has a step that runs the filter.
+                    Sample.Array.Filter<string> runsFilter = (string actionID, ref bool runs) =>
+                    {
+                        SolriVan.Shared.iService.Objects.Action action = null;
+                        if (!CompareID.EmptyID(actionID) && !context.tenant.actions.LoadAction(actionID, ref action, ierror, context)) return false;
+                        runs = action != null && action.steps.Exists(step => step is SolriVan.Shared.iService.Objects.ActionSteps.Filter && (step as SolriVan.Shared.iService.Objects.ActionSteps.Filter).filterID.SameID(filterID));
+                        return true;
+                    };
+                    StringSet filterIDs = new StringSet();
+                    StringSet alertIDs = new StringSet();
+
+                    if (!context.tenant.filters.Refresh(ierror, context) || !context.connection.CheckRefresh(ierror, context, context.tenant.alerts))
+                        return false;
+                    foreach (string otherFilterID in context.tenant.filters._filterIDs.Values)
+                    {
+                        Filter filter = null;
+                        bool runs = false;
+
+                        if (!context.tenant.filters.LoadFilter(otherFilterID, ref filter, ierror, context) || !runsFilter(filter.actionID, ref runs))
+                            return false;
+                        if (runs)
+                            filterIDs.Add(otherFilterID);
+                    }
+                    foreach (Alert alert in context.tenant.alerts.alertsByID.Values)
+                    {
+                        bool runs = false;
+
+                        // The alert is refreshed so that its actionID is loaded.
+                        if (!context.connection.CheckRefresh(ierror, context, alert) || !runsFilter(alert.actionID, ref runs))
+                            return false;
+                        if (runs)
+                            alertIDs.Add(alert.alertID);
+                    }
+                    if (!SolriVan.Shared.iService.Objects.Filters.FiltersList.FilterList(filterIDs.Values, result.filters, ierror, context) ||
+                        !SolriVan.Shared.iService.Objects.Alerts.AlertsList.AlertList(alertIDs.Values, result.alerts, ierror, context))
+                        return false;
+
                     // A null invocation means the procedure call failed and the error is already
                     // recorded, so only false is returned.
                     using (Invocation invocation = iServiceFiltersDeleteEffects.Invoke(context.connection, CompareID.StringID(filterID), ierror, context))
