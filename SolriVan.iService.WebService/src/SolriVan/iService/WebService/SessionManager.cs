@@ -40,6 +40,8 @@ namespace SolriVan.iService.WebService
 
 					session = new Session();
 
+					session.sessionGuid = sessionID;
+					session.tenant = context.tenant;
 					contactID = invocation.GetString(0);
 					session.ipAddress = invocation.GetString(1);
 				}
