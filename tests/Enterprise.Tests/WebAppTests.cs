@@ -328,5 +328,24 @@ namespace Enterprise.Tests
             Assert.DoesNotContain("s3cret", html);
             Assert.Equal("", page.ViewState["LoginPassword"]);
         }
+
+        // ---- date properties: the picked date is what is saved, and a stored date is shown again ----
+
+        [Fact]
+        public void InteractionPropertyStepSavesAndReloadsThePickedDate()
+        {
+            var page = NewPage("SValue", "old text", "SDate_Date", "2024-03-05");
+            var step = new SolriVan.iService.WebApp.PageObject.Admin.ActionStepInteractionPropertySet("S", page);
+            step.Page_Load();
+            step.properties.SetData(new[] { new InteractionPropertyDefinitionsList { propertyID = "7", name = "Due", isDate = true } });
+            step.properties.Select("7");
+            var saved = step.SaveData().interactionPropertySet;
+            Assert.Equal("2024-03-05", saved.value);
+
+            var again = new SolriVan.iService.WebApp.PageObject.Admin.ActionStepInteractionPropertySet("S", NewPage());
+            again.Page_Load();
+            again.LoadData(saved);
+            Assert.Equal(new DateTime(2024, 3, 5), again.valueDate.Get());
+        }
     }
 }

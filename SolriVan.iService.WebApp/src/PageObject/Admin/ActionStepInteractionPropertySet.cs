@@ -123,7 +123,8 @@ namespace SolriVan.iService.WebApp.PageObject.Admin
             result.interactionPropertySet = new ActionsActionInteractionPropertySet();
             result.interactionPropertySet.propertyID = properties.Selected();
             result.interactionPropertySet.doAdd = doAdd.Get();
-            result.interactionPropertySet.value = value.Get();
+            // A date property with a specific date picked saves that date, as "yyyy-MM-dd".
+            result.interactionPropertySet.value = properties.FindItem(properties.Selected()).KeepNotNull().isDate && valueDate.HasValue() ? valueDate.Get().Value.ToString("yyyy-MM-dd") : value.Get();
             result.interactionPropertySet.description = description.Get();
             return result;
         }
@@ -133,6 +134,9 @@ namespace SolriVan.iService.WebApp.PageObject.Admin
             properties.Select(step.propertyID);
             doAdd.Set(step.doAdd);
             value.Set(step.value);
+            // A value in the form the date picker saves is shown in the picker again.
+            System.DateTime date;
+            valueDate.Set(System.DateTime.TryParseExact(step.value, "yyyy-MM-dd", null, System.Globalization.DateTimeStyles.None, out date) ? date : (System.DateTime?)null);
             description.Set(step.description);
         }
     }
