@@ -347,5 +347,22 @@ namespace Enterprise.Tests
             again.LoadData(saved);
             Assert.Equal(new DateTime(2024, 3, 5), again.valueDate.Get());
         }
+
+        [Fact]
+        public void ContactDatePropertyShowsItsDateAndSendsThePickedOne()
+        {
+            var page = NewPage();
+            var property = new SolriVan.iService.WebApp.PageObject.CustomerInfo.Property("P", page);
+            property.Page_Load();
+            property.SetProperty(new Property { propertyID = "9", name = "Birthday", isDate = true,
+                value = new[] { new PropertyValue { value = "2020-01-02", valueDateUtc = "2020-01-02T00:00:00.000Z" } } });
+            Assert.Equal(new DateTime(2020, 1, 2), property.values[0].GetValueDate());
+
+            property.values[0].valueDate.Set(new DateTime(2024, 3, 5));
+            var sent = new System.Collections.Generic.List<SetProperty>();
+            property.AssembleValues(sent);
+            Assert.Equal("2024-03-05", sent[0].value.Single().value);
+            Assert.Equal("2024-03-05", sent[0].value.Single().valueDateUtc);
+        }
     }
 }

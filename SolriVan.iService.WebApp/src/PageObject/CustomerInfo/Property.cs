@@ -215,9 +215,9 @@ namespace SolriVan.iService.WebApp.PageObject.CustomerInfo
                     continue;
                 }
                 SampleProxy.iService.PropertyValue newValue = new SampleProxy.iService.PropertyValue();
-                // For date properties the stored string is taken from GetValue, not from the
-                // picked date, which is used only to decide whether to skip the row.
-                newValue.value = str.ToString();
+                // For date properties the picked date is sent, as the value and as the date.
+                newValue.value = state.propertyDefinition.isDate ? valueDate.Value.ToString("yyyy-MM-dd") : str.ToString();
+                newValue.valueDateUtc = state.propertyDefinition.isDate ? newValue.value : null;
                 newValue.description = state.propertyDefinition.hasDescriptions ? desc : null;
                 newValues.Add(newValue);
             }
@@ -533,6 +533,7 @@ namespace SolriVan.iService.WebApp.PageObject.CustomerInfo
         {
             this.value.Set(value.value);
             valueMultiline.Set(value.value);
+            valueDate.Set(CompareID.ToUtcDate(value.valueDateUtc));
             if (valueChoice.Get() != null)
             {
                 // A stored value missing from the choices is still selectable, shown with the
