@@ -364,5 +364,27 @@ namespace Enterprise.Tests
             Assert.Equal("2024-03-05", sent[0].value.Single().value);
             Assert.Equal("2024-03-05", sent[0].value.Single().valueDateUtc);
         }
+
+        [Fact]
+        public void SearchRowsKeepTheirParameterNamesAfterARowIsRemoved()
+        {
+            var page = NewPage();
+            page.extraParams["num"] = "3";
+            var fields = new SolriVan.iService.WebApp.PageObject.CustomerInfo.SearchContactFields("F", page, null);
+            fields.Page_Load();
+            fields.searchFields[0].searchString.Set("ann");
+            fields.searchFields[1].searchString.Set("bob");
+            fields.searchFields[2].searchString.Set("cy");
+
+            fields.RemoveField(fields.searchFields[0]);
+            var arguments = new System.Collections.Generic.List<object>();
+            fields.AddArguments(arguments);
+            var options = new System.Collections.Generic.List<string>();
+            fields.AddOptions(options, arguments.ToArray());
+            Assert.Contains("num=2", options);
+            Assert.Contains("s0=bob", options);
+            Assert.Contains("s1=cy", options);
+            Assert.Equal(new[] { "field0", "field1" }, fields.searchFields.Select(f => f.parameterField).ToArray());
+        }
     }
 }

@@ -36,8 +36,7 @@ namespace SolriVan.iService.WebApp.PageObject.CustomerInfo
         public string parameterOperation = "op";
 
         /// <summary>
-        /// The index is baked into the parameter names here, so each instance should be constructed
-        /// once per row position.
+        /// The index is part of the parameter names; SetIndex renames them when the row moves.
         /// </summary>
         public SearchContactField(string ID, int ourIndex, PageCommon Page, IContainer container, Button submitButton)
             : base(ID, Page)
@@ -48,16 +47,16 @@ namespace SolriVan.iService.WebApp.PageObject.CustomerInfo
         }
 
         /// <summary>
-        /// Appends the index to the current names, so a second call yields names like "field01"
-        /// rather than "field1"; only the constructor calls it.
+        /// Names the parameters after the index, e.g. "field1"; the constructor calls it, and
+        /// RemoveField again for the rows that move up.
         /// </summary>
         public void SetIndex(int ourIndex)
         {
             this.ourIndex = ourIndex;
-            parameterField += ourIndex.ToString();
-            parameterString += ourIndex.ToString();
-            parameterWhere += ourIndex.ToString();
-            parameterOperation += ourIndex.ToString();
+            parameterField = "field" + ourIndex.ToString();
+            parameterString = "s" + ourIndex.ToString();
+            parameterWhere = "where" + ourIndex.ToString();
+            parameterOperation = "op" + ourIndex.ToString();
         }
 
         public override void Page_Load()
