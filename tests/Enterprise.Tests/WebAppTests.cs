@@ -328,5 +328,63 @@ namespace Enterprise.Tests
             Assert.DoesNotContain("s3cret", html);
             Assert.Equal("", page.ViewState["LoginPassword"]);
         }
+
+        // ---- date properties: the picked date is what is saved, and a stored date is shown again ----
+
+        [Fact]
+        public void InteractionPropertyStepSavesAndReloadsThePickedDate()
+        {
+            var page = NewPage("SValue", "old text", "SDate_Date", "2024-03-05");
+            var step = new SolriVan.iService.WebApp.PageObject.Admin.ActionStepInteractionPropertySet("S", page);
+            step.Page_Load();
+            step.properties.SetData(new[] { new InteractionPropertyDefinitionsList { propertyID = "7", name = "Due", isDate = true } });
+            step.properties.Select("7");
+            var saved = step.SaveData().interactionPropertySet;
+            Assert.Equal("2024-03-05", saved.value);
+
+            var again = new SolriVan.iService.WebApp.PageObject.Admin.ActionStepInteractionPropertySet("S", NewPage());
+            again.Page_Load();
+            again.LoadData(saved);
+            Assert.Equal(new DateTime(2024, 3, 5), again.valueDate.Get());
+        }
+
+        [Fact]
+        public void ContactDatePropertyShowsItsDateAndSendsThePickedOne()
+        {
+            var page = NewPage();
+            var property = new SolriVan.iService.WebApp.PageObject.CustomerInfo.Property("P", page);
+            property.Page_Load();
+            property.SetProperty(new Property { propertyID = "9", name = "Birthday", isDate = true,
+                value = new[] { new PropertyValue { value = "2020-01-02", valueDateUtc = "2020-01-02T00:00:00.000Z" } } });
+            Assert.Equal(new DateTime(2020, 1, 2), property.values[0].GetValueDate());
+
+            property.values[0].valueDate.Set(new DateTime(2024, 3, 5));
+            var sent = new System.Collections.Generic.List<SetProperty>();
+            property.AssembleValues(sent);
+            Assert.Equal("2024-03-05", sent[0].value.Single().value);
+            Assert.Equal("2024-03-05", sent[0].value.Single().valueDateUtc);
+        }
+
+        [Fact]
+        public void SearchRowsKeepTheirParameterNamesAfterARowIsRemoved()
+        {
+            var page = NewPage();
+            page.extraParams["num"] = "3";
+            var fields = new SolriVan.iService.WebApp.PageObject.CustomerInfo.SearchContactFields("F", page, null);
+            fields.Page_Load();
+            fields.searchFields[0].searchString.Set("ann");
+            fields.searchFields[1].searchString.Set("bob");
+            fields.searchFields[2].searchString.Set("cy");
+
+            fields.RemoveField(fields.searchFields[0]);
+            var arguments = new System.Collections.Generic.List<object>();
+            fields.AddArguments(arguments);
+            var options = new System.Collections.Generic.List<string>();
+            fields.AddOptions(options, arguments.ToArray());
+            Assert.Contains("num=2", options);
+            Assert.Contains("s0=bob", options);
+            Assert.Contains("s1=cy", options);
+            Assert.Equal(new[] { "field0", "field1" }, fields.searchFields.Select(f => f.parameterField).ToArray());
+        }
     }
 }
