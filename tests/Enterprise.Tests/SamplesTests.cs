@@ -228,6 +228,17 @@ namespace Enterprise.Tests
             Assert.Contains("Login failure:", Log("FileProcessing.", "down.csv"));
         }
 
+        [Fact]
+        public void AgentEmailBatch_reports_an_empty_input_file_in_the_file_log()
+        {
+            using (var service = new FakeService(FormsAnswer)) {
+                string path = Path.Combine(dir, "empty.csv");
+                File.WriteAllText(path, "");
+                RunMain(agentEmailBatch, path, service.url + "iService.asmx", "agent", "pw");
+                Assert.Contains("Invalid column headers: No fields defined.", Log("FileProcessing.", "empty.csv"));
+            }
+        }
+
         // ---- rules ----
 
         [Fact]

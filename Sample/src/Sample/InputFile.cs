@@ -35,7 +35,8 @@ namespace Sample
         // may itself run over several physical lines.
         input.headerRecord = new InputFile.Line (input.columns);
         input.headerRecord.text = file.ReadLine ();
-        input.headerRecord.fields = ParseFields (ref input.headerRecord.text, file);
+        // An empty file has no header text, which ReadHeader rejects as no fields.
+        input.headerRecord.fields = input.headerRecord.text == null ? new string [0] : ParseFields (ref input.headerRecord.text, file);
             
         if (!input.columns.ReadHeader (proxy, input.headerRecord.fields, contactPropertyRequired, ref userError)) {
           userError = String.Format ("Invalid column headers: {0}", userError);
