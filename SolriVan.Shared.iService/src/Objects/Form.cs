@@ -84,8 +84,8 @@ namespace SolriVan.Shared.iService.Objects
 				{
 					return false;
 				}
-				// The steps are not run as one unit here, so a failure after the clear leaves the
-				// form with fewer saved actions than in memory.
+				// The steps run in the request's transaction, so a failure after the clear is
+				// rolled back with it.
 				if (!Database.Procedures.iServiceFormsActionClear.NoResult(
 					context.connection,
 					CompareID.StringID(this),

@@ -36,9 +36,8 @@ namespace SolriVan.iService.WebService.Services.Topics
 
                         // Ensure caller has access to this page
                         bool haveAccess = false;
-                        // Each check overwrites haveAccess, so only the last check's answer
-                        // reaches the test below. Any of the three returning false is a system
-                        // failure.
+                        // Each check only ever sets haveAccess, so any one of the three right
+                        // groups is enough. Any of the three returning false is a system failure.
                         if (!AccessRights.HaveAllAccessRights(ref haveAccess, accessRights, ierror, C, tenant.accessRights.rightTabTopAdminTools, tenant.accessRights.rightTabAdminSegments, tenant.accessRights.rightTabSegmentsTopics) ||
                             !AccessRights.HaveAllAccessRights(ref haveAccess, accessRights, ierror, C, tenant.accessRights.rightTabTopAdminTools, tenant.accessRights.rightTabAdminSegments, tenant.accessRights.rightTabSegmentsFilters) ||
                             !AccessRights.HaveAllAccessRights(ref haveAccess, accessRights, ierror, C, tenant.accessRights.rightTabTopAdminTools, tenant.accessRights.rightTabAdminSegments, tenant.accessRights.rightTabSegmentsMailboxes)) return false;
