@@ -631,5 +631,36 @@ namespace SolriVan.Shared.iService.Objects
                 return ierror.ExceptionError(context, e);
             }
         }
+        private static string nameValidateSegmentIDs;
+        /// <summary>
+        /// Checks a requested segment list before anything is created with it: every ID must name
+        /// a segment, and there must be at least one. Each failure is a user error.
+        /// </summary>
+        public bool ValidateSegmentIDs(List<string> segmentIDs, IError ierror, Context caller)
+        {
+            Context context = new Context(caller, ref nameValidateSegmentIDs);
+            try
+            {
+                ModifyIDList.IsValidID isValidID = delegate (string ID, ref bool valid)
+                {
+                    Segment segment = null;
+                    if (!LookForSegment(ID, ref segment, ierror, context))
+                        return false;
+                    valid = segment != null;
+                    return true;
+                };
+                if (!new ModifyIDList.Helper("segment ID", null, isValidID, null, null).Validate(segmentIDs, ierror, context))
+                    return false;
+                if (ierror.HaveUserError())
+                    return true;
+                if (segmentIDs.Count < 1)
+                    return ierror.UserError(context, "Must include at least one segment.");
+                return true;
+            }
+            catch (Exception e)
+            {
+                return ierror.ExceptionError(context, e);
+            }
+        }
     }
 }

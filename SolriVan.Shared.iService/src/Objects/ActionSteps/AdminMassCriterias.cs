@@ -274,20 +274,10 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
 
         // The segments are checked as modify checks them before the criteria is created, so that
         // a criteria modify refuses is not left behind without segments.
-        ModifyIDList.IsValidID isValid = delegate (string ID, ref bool valid)
-        {
-          Segment segment = null;
-          if (!context.tenant.segments.LookForSegment(ID, ref segment, ierror, context))
-            return false;
-          valid = segment != null;
-          return true;
-        };
-        if (!new ModifyIDList.Helper("segment ID", null, isValid, null, null).Validate(details.segmentIDs, ierror, context))
+        if (!context.tenant.segments.ValidateSegmentIDs(details.segmentIDs, ierror, context))
           return false;
         if (ierror.HaveUserError())
           return true;
-        if (details.segmentIDs.Count < 1)
-          return ierror.UserError(context, "Must include at least one segment.");
 
         // Refreshes the tenant's mass mailing data before the create, so the create works on
         // current state.

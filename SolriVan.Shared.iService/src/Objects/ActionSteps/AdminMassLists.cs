@@ -245,20 +245,10 @@ namespace SolriVan.Shared.iService.Objects.ActionSteps
 
         // The segments are checked as modify checks them before the list is created, so that a
         // list modify refuses is not left behind without segments.
-        ModifyIDList.IsValidID isValidID = delegate (string ID, ref bool valid)
-          {
-          Segment segment = null;
-          if (!context.tenant.segments.LookForSegment(ID, ref segment, ierror, context))
-            return false;
-          valid = segment != null;
-          return true;
-          };
-        if (!new ModifyIDList.Helper("segment ID", null, isValidID, null, null).Validate(details.segmentIDs, ierror, context))
+        if (!context.tenant.segments.ValidateSegmentIDs(details.segmentIDs, ierror, context))
           return false;
         if (ierror.HaveUserError())
           return true;
-        if (details.segmentIDs.Count < 1)
-          return ierror.UserError(context, "Must include at least one segment.");
 
         if (!context.connection.CheckRefresh(ierror, context, context.tenant.massMailing))
           return false;
