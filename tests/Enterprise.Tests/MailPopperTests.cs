@@ -120,6 +120,23 @@ namespace Enterprise.Tests
             Assert.Equal(0, OnServer());
         }
 
+        // Rule: a body in another charset, sent 8bit, keeps its characters through the popper and
+        // the parse.
+        [Fact]
+        public void EightBitLatin1BodyKeepsItsCharacters()
+        {
+            SeedTwoMessages();
+            foreach (string f in Directory.GetFiles(Path.Combine(maildir, "new")))
+                File.WriteAllBytes(f, System.Text.Encoding.GetEncoding("iso-8859-1").GetBytes("From: a@example.com\r\nSubject: Caf\r\nContent-Type: text/plain; charset=iso-8859-1\r\nContent-Transfer-Encoding: 8bit\r\n\r\nCafé crème\r\n"));
+            Sink sink = new Sink();
+            UserErrorImpl ierror = NewError();
+            int numRead = 0;
+            Assert.True(Pop("pop", 11110, "popper-secret", sink, ierror, ref numRead), ierror.error.Display());
+            SolriVan.Shared.iService.MessageParse.Message mail = null;
+            Assert.True(MessageParse.ProcessMessage_(sink.texts[0], new Sample.StringSet(), ref mail, ierror, new Context()), ierror.error.Display());
+            Assert.Equal("Café crème", mail.bodiesPlain.Single().TrimEnd());
+        }
+
         // Rule: a message is deleted on the server only after it is stored.
         [Fact]
         public void MessageStaysOnServerWhenStoreFails()

@@ -145,19 +145,34 @@ namespace SolriVan.MailPopper.GetMailbox
 
 		static string nameGetMessageText;
 		/// <summary>
-		/// The whole message as sent by the server (RFC 822 text), read as UTF-8.
+		/// The whole message as sent by the server (RFC 822 text), read as UTF-8. A message that is
+		/// not UTF-8, such as one with an 8bit body in another charset, has its 8bit parts written
+		/// quoted-printable or base64 first, so their bytes come through the reading.
 		/// </summary>
 		public bool GetMessageText(int index, ref string messageText, IError ierror, Context caller)
 		{
 			Context context = new Context(caller, ref nameGetMessageText);
 			try
 			{
+				MemoryStream mime = new MemoryStream();
 				if (ews != null)
-					messageText = Encoding.UTF8.GetString(ews.GetMime(ewsIDs[index]));
+					mime = new MemoryStream(ews.GetMime(ewsIDs[index]));
 				else
 					using (Stream stream = pop3 != null ? pop3.GetStream(index) : imap.Inbox.GetStream(index))
-					using (StreamReader reader = new StreamReader(stream, Encoding.UTF8))
-						messageText = reader.ReadToEnd();
+						stream.CopyTo(mime);
+				try
+				{
+					messageText = new UTF8Encoding(false, true).GetString(mime.ToArray());
+				}
+				catch (DecoderFallbackException)
+				{
+					mime.Position = 0;
+					MimeKit.MimeMessage message = MimeKit.MimeMessage.Load(mime);
+					message.Prepare(MimeKit.EncodingConstraint.SevenBit);
+					mime = new MemoryStream();
+					message.WriteTo(new MimeKit.FormatOptions { NewLineFormat = MimeKit.NewLineFormat.Dos }, mime);
+					messageText = Encoding.UTF8.GetString(mime.ToArray());
+				}
 				return true;
 			}
 			catch (Exception e) when (IsMailError(e))
