@@ -159,8 +159,7 @@ namespace Enterprise.Tests
             work.accessRights = new AccessRights.Right.List();
             work.accessRights.Add(work.tenant.accessRights.rightTabTopMessageQueue.right = new AccessRights.Right { rightID = "1" });
 
-            // A connection to no server: its first query fails.
-            Context context = new Context { tenant = work.tenant, connection = (SolriVan.Shared.Database.Connection)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(SolriVan.Shared.Database.Connection)) };
+            Context context = NoServer(work.tenant);
 
             Assert.False(work.MessageQueueAnswerWork(new[] { "7" }, new Answer { action = action }, null, ierror, context));
             Assert.DoesNotContain("Invalid action", report.Display());
